@@ -1,0 +1,12 @@
+/*
+ * Sets whether a selection covers a single cell, whole rows or whole columns.
+ */
+namespace BrireVel
+{
+    public enum GridSelectionMode
+    {
+        Cell = 1,
+        Row = 2,
+        Col = 3
+    }
+}

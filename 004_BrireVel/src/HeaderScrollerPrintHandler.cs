@@ -1,0 +1,7 @@
+/*
+ * Handler for print-page events raised by a header scroller.
+ */
+namespace BrireVel
+{
+    public delegate void HeaderScrollerPrintHandler(object sender, PrintPageEventArgsEx e);
+}
