@@ -342,6 +342,8 @@ public class OSWnd {
 			VERT = 1,
 			HORZ = 2,
 			BOTH = (VERT | HORZ),
+			SB_VERT = VERT,
+			SB_HORZ = HORZ,
 		}
 
 		/// <summary>
