@@ -33,7 +33,7 @@ namespace BrireVel
 		protected abstract object GetValue();
 
 		public CellAbstract()
-			: this(null)
+			: this((string)null)
 		{
 		}
 

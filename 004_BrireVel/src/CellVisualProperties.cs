@@ -32,7 +32,9 @@ namespace BrireVel
 			/// <summary>Fixes the text to be always visible vertically.</summary>
 			VAVertical = 2,
 			/// <summary>Apply both horizontal and vertical fixation.</summary>
-			VABoth = VAHorizontal | VAVertical
+			VABoth = VAHorizontal | VAVertical,
+			/// <summary>Same as VAVertical: the text shifts down from the cell's origin to stay visible.</summary>
+			ShiftVertFromOrigin = VAVertical
 		}
 
 		/// <summary>

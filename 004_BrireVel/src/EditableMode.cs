@@ -33,6 +33,14 @@ namespace BrireVel
 		/// <summary>
 		/// Editable when cell is clicked but only if cell is already focused.
 		/// </summary>
-		SingleClickOverFocusedCell = 16 
+		SingleClickOverFocusedCell = 16,
+		/// <summary>
+		/// Same as None: always read-only.
+		/// </summary>
+		Readonly = None,
+		/// <summary>
+		/// Same as None: always read-only.
+		/// </summary>
+		NotEditable = None
 	}
 }

@@ -12,6 +12,13 @@ namespace BrireVel
         AllowColumnResize = 1,
         AllowRowResize = 2,
         AllowAutoSize = 4,
-        
+        /// <summary>
+        /// Only the column width entry.
+        /// </summary>
+        Columns = AllowColumnResize,
+        /// <summary>
+        /// The standard grid menu: every entry, as a new grid has.
+        /// </summary>
+        StddGm = AllowColumnResize | AllowRowResize | AllowAutoSize,
     }
 }

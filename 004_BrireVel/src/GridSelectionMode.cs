@@ -7,6 +7,10 @@ namespace BrireVel
     {
         Cell = 1,
         Row = 2,
-        Col = 3
+        Col = 3,
+        /// <summary>
+        /// Cells one by one, several rectangles at once; selecting a cell adds no others.
+        /// </summary>
+        MultipleRange = 4
     }
 }
