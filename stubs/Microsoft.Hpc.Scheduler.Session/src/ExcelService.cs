@@ -1,5 +1,5 @@
-// Stand-in for the cluster scheduler's spreadsheet service client types (Microsoft.Hpc.Excel), kept in
-// the session stand-in's assembly because its ComputeNode answers this service's requests.
+// Stand-in for the cluster scheduler session API: the spreadsheet service's client types
+// (Microsoft.Hpc.Excel), kept in this assembly because its ComputeNode answers that service's requests.
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
 
