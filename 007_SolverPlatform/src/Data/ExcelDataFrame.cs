@@ -30,6 +30,15 @@ namespace SolverPlatform.Data
 			this.m_bAutoCreate = false;
 		}
 
+		/// <summary>
+		/// A frame over the cells of one model input; it is released when disposed.
+		/// </summary>
+		public unsafe ExcelDataFrame(InputData pInput)
+		{
+			this.m_pef = Module1.ExcelDataFrame_New(pInput.InternalObject());
+			this.m_bAutoCreate = true;
+		}
+
 		public DFVariant get_Item(int nRow, int nCol)
 		{
 			return this.get_Value(nRow, nCol);

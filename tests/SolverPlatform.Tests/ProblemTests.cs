@@ -1,0 +1,117 @@
+// Loads small RASON models through Problem and checks what the 006 window reads from them.
+using System;
+using System.IO;
+using SolverPlatform;
+using Xunit;
+
+namespace SolverPlatform.Tests
+{
+    public class ProblemTests
+    {
+        static string ModelFile(string strName)
+        {
+            return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Models", strName);
+        }
+
+        [Fact]
+        public void OptimizationModelSolvesToItsOptimum()
+        {
+            using (Problem prob = new Problem())
+            {
+                prob.Load(ModelFile("ProductMix.json"), File_Format.rsFF_MODEL);
+                Assert.Equal(1.0, prob.Model.Params["OptModel"].Value);
+                Assert.Equal(0.0, prob.Model.Params["SimModel"].Value);
+                Assert.Equal(File_Format.JSON, (File_Format)prob.Model.Params["FileFormat"].Value);
+                Assert.Equal(3, prob.Model.NumVariables[Variable_Type.Variable_Result_Var]);
+                Assert.Equal(2, prob.Model.NumFunctions[Function_Type.Function_Constraint]);
+                Assert.Equal(Solver_Type.Maximize, prob.Solver.SolverType);
+                Assert.Equal("Simplex LP", prob.Engine.Name);
+
+                prob.Solver.Optimize();
+
+                Assert.Equal(Optimize_Status.Optimize_Status_Optimal, prob.Solver.OptimizeStatus);
+                Assert.Equal(372, prob.Functions["profit"].FinalValue[0], 6);
+                Variable make = prob.Variables["make"];
+                Assert.Equal(24, make.FinalValue[0], 6);
+                Assert.Equal(22, make.FinalValue[1], 6);
+                Variable extra = prob.Variables["extra"];
+                Assert.InRange(extra.FinalValue[0], extra.LowerBound[0], extra.UpperBound[0]);
+                Function labor = prob.Functions["labor"];
+                Assert.Equal(100, labor.UpperBound[0]);
+                Assert.True(labor.FinalValue[0] <= labor.UpperBound[0] + 1e-9);
+            }
+        }
+
+        [Fact]
+        public void InputEditReachesTheSolve()
+        {
+            using (Problem prob = new Problem())
+            {
+                prob.Load(ModelFile("ProductMix.json"), File_Format.rsFF_MODEL);
+                prob.InputData["hours"].Value[0, 0] = 80;
+                prob.Solver.Optimize();
+                Function labor = prob.Functions["labor"];
+                Assert.Equal(80, labor.UpperBound[0]);
+                Assert.True(labor.FinalValue[0] <= 80 + 1e-9);
+            }
+        }
+
+        [Fact]
+        public void InfeasibleBoundsAreReported()
+        {
+            using (Problem prob = new Problem())
+            {
+                prob.Load(ModelFile("ProductMix.json"), File_Format.rsFF_MODEL);
+                prob.Functions["labor"].LowerBound[0] = 200;
+                prob.Solver.Optimize();
+                Assert.Equal(Optimize_Status.Optimize_Status_Infeasible, prob.Solver.OptimizeStatus);
+            }
+        }
+
+        [Fact]
+        public void SimulationModelGivesTrialStatistics()
+        {
+            using (Problem prob = new Problem())
+            {
+                prob.Load(ModelFile("Revenue.json"), File_Format.rsFF_MODEL);
+                Assert.Equal(0.0, prob.Model.Params["OptModel"].Value);
+                Assert.Equal(1.0, prob.Model.Params["SimModel"].Value);
+                Assert.Equal(2, prob.Model.NumVariables[Variable_Type.Variable_Uncertain_Var]);
+                Assert.Equal(1, prob.Model.NumFunctions[Function_Type.Function_Uncertain]);
+
+                prob.Solver.Simulate();
+
+                Assert.Equal(Simulate_Status.Simulate_Status_Exact, prob.Solver.SimulateStatus);
+                Assert.Equal(2000, prob.Solver.NumTrials);
+                Function profit = prob.Functions["profit"];
+                // E[demand * price] - cost = 100 * 10 - 200; sd about 153.
+                Assert.InRange(profit.Statistics.Mean[0], 780, 820);
+                Assert.InRange(profit.Statistics.StdDev[0], 140, 170);
+                DoubleMatrix pct = profit.Percentiles;
+                Assert.Equal(99, pct.Columns);
+                Assert.True(profit.Statistics.Minimum[0] < pct[0, 4] && pct[0, 4] < pct[0, 49]
+                    && pct[0, 49] < pct[0, 94] && pct[0, 94] < profit.Statistics.Maximum[0]);
+            }
+        }
+
+        [Fact]
+        public void FileThatIsNoModelThrows()
+        {
+            using (Problem prob = new Problem())
+            {
+                SolverException e = Assert.Throws<SolverException>(() => prob.Load(ModelFile("Notes.txt"), File_Format.rsFF_MODEL));
+                Assert.Equal(APIerr.Load_Invalid, e.ExceptionType);
+            }
+        }
+
+        [Fact]
+        public void ResultsBeforeASolveThrow()
+        {
+            using (Problem prob = new Problem())
+            {
+                prob.Load(ModelFile("Revenue.json"), File_Format.rsFF_MODEL);
+                Assert.Throws<SolverException>(() => prob.Functions["profit"].Statistics.Mean[0]);
+            }
+        }
+    }
+}
