@@ -352,8 +352,8 @@ namespace rason2pbi
         static void WriteSource(string templateDir, Visual visual, string sourceDir)
         {
             // The trailing separator makes Substring yield a clean relative path, so root "C:\t\"
-            // and file "C:\t\src\visual.ts" give "src/visual.ts".
-            string root = Path.GetFullPath(templateDir).TrimEnd('\\') + "\\";
+            // and file "C:\t\src\visual.ts" give "src/visual.ts" (root "/t/" on Mono).
+            string root = Path.GetFullPath(templateDir).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
             foreach (var file in Directory.GetFiles(root, "*", SearchOption.AllDirectories))
             {
                 string relative = file.Substring(root.Length).Replace('\\', '/');

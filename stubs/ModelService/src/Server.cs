@@ -1,0 +1,197 @@
+/*
+ * Stands in for the remote modelling service: an HttpListener on 127.0.0.1 answering the service's
+ * REST paths (under /api) from the model files in one folder. Each endpoint is one entry of the
+ * route table built in the constructor; later endpoints are added there.
+ */
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace ModelService
+{
+    public class Server
+    {
+        /// <summary>
+        /// An error reply: the status code and the message sent back as {"error": message}.
+        /// </summary>
+        public class ServiceException : Exception
+        {
+            public HttpStatusCode Status;
+            public ServiceException(HttpStatusCode status, string message) : base(message) { Status = status; }
+        }
+
+        class Route
+        {
+            public string Method;
+            public Regex Path;
+            public Func<HttpListenerRequest, Match, JToken> Handler;
+        }
+
+        readonly HttpListener listener = new HttpListener();
+        readonly List<Route> routes = new List<Route>();
+        readonly string modelDir;
+        Thread thread;
+
+        public string BaseAddress { get; }
+
+        public Server(int port, string modelDir)
+        {
+            this.modelDir = modelDir;
+            BaseAddress = "http://127.0.0.1:" + port + "/";
+            listener.Prefixes.Add(BaseAddress);
+
+            Add("GET", @"^/api/model/(?<name>[^/]+)/fitted-info$", FittedInfo);
+        }
+
+        void Add(string method, string path, Func<HttpListenerRequest, Match, JToken> handler)
+        {
+            routes.Add(new Route { Method = method, Path = new Regex(path), Handler = handler });
+        }
+
+        public void Start()
+        {
+            listener.Start();
+            thread = new Thread(Listen) { IsBackground = true };
+            thread.Start();
+        }
+
+        public void Stop()
+        {
+            listener.Stop();
+            listener.Close();
+        }
+
+        void Listen()
+        {
+            while (listener.IsListening)
+            {
+                HttpListenerContext context;
+                try { context = listener.GetContext(); }
+                catch (HttpListenerException) { return; }
+                catch (ObjectDisposedException) { return; }
+                catch (InvalidOperationException) { return; }
+                Answer(context);
+            }
+        }
+
+        void Answer(HttpListenerContext context)
+        {
+            HttpStatusCode status = HttpStatusCode.OK;
+            JToken reply;
+            try
+            {
+                string path = context.Request.Url.AbsolutePath;
+                Match match = null;
+                var route = routes.FirstOrDefault(r => r.Method == context.Request.HttpMethod && (match = r.Path.Match(path)).Success);
+                if (route == null) { throw new ServiceException(HttpStatusCode.NotFound, "No endpoint " + context.Request.HttpMethod + " " + path); }
+                RequireToken(context.Request);
+                reply = route.Handler(context.Request, match);
+            }
+            catch (ServiceException e)
+            {
+                status = e.Status;
+                reply = new JObject { { "error", e.Message } };
+            }
+            catch (Exception e)
+            {
+                status = HttpStatusCode.InternalServerError;
+                reply = new JObject { { "error", e.Message } };
+            }
+
+            byte[] body = new UTF8Encoding(false).GetBytes(reply.ToString(Formatting.None));
+            context.Response.StatusCode = (int)status;
+            context.Response.ContentType = "application/json";
+            context.Response.ContentLength64 = body.Length;
+            context.Response.OutputStream.Write(body, 0, body.Length);
+            context.Response.Close();
+        }
+
+        static void RequireToken(HttpListenerRequest request)
+        {
+            string authorization = request.Headers["Authorization"] ?? string.Empty;
+            if (!authorization.StartsWith("Bearer ", StringComparison.Ordinal) || authorization.Substring(7).Trim().Length == 0)
+            {
+                throw new ServiceException(HttpStatusCode.Unauthorized, "A bearer token is required.");
+            }
+        }
+
+        /// <summary>
+        /// Finds the model whose modelName, or else whose file name, is the given name.
+        /// </summary>
+        JObject FindModel(string name)
+        {
+            var files = Directory.GetFiles(modelDir, "*.json").Concat(Directory.GetFiles(modelDir, "*.rason"));
+            JObject byFileName = null;
+            foreach (var file in files)
+            {
+                JObject model;
+                try { model = JObject.Parse(File.ReadAllText(file)); }
+                catch (JsonException) { continue; }
+                if ((string)model["modelName"] == name) { return model; }
+                if (byFileName == null && Path.GetFileNameWithoutExtension(file) == name) { byFileName = model; }
+            }
+            if (byFileName == null) { throw new ServiceException(HttpStatusCode.NotFound, "Model '" + name + "' not found."); }
+            return byFileName;
+        }
+
+        /// <summary>
+        /// GET /api/model/{name}/fitted-info: the type, target and features of the model fitted by
+        /// the named model's fit action. The type is the fit's estimator type, the target is its
+        /// dataset's targetCol, and the features are the dataset's selectedCols, or else the
+        /// columns of its bound csv file, less the target.
+        /// </summary>
+        JToken FittedInfo(HttpListenerRequest request, Match match)
+        {
+            string name = Uri.UnescapeDataString(match.Groups["name"].Value);
+            JObject model = FindModel(name);
+
+            var fit = (model["actions"] as JObject)?.Properties()
+                .Select(p => p.Value as JObject)
+                .FirstOrDefault(a => a != null && (string)a["action"] == "fit");
+            if (fit == null) { throw new ServiceException(HttpStatusCode.BadRequest, "Model '" + name + "' has no fit action."); }
+
+            var estimator = model["estimator"]?[(string)fit["estimator"] ?? string.Empty];
+            string datasetName = (string)fit["data"] ?? (string)fit["trainData"] ?? string.Empty;
+            var dataset = model["datasets"]?[datasetName];
+            if (estimator == null || dataset == null)
+            {
+                throw new ServiceException(HttpStatusCode.BadRequest, "The fit action of model '" + name + "' names no estimator or dataset of the model.");
+            }
+
+            string target = (string)dataset["targetCol"] ?? string.Empty;
+            IEnumerable<string> columns = dataset["selectedCols"] is JArray selected
+                ? selected.Select(c => (string)c)
+                : CsvColumns(model, (string)dataset["binding"]);
+
+            return new JObject
+            {
+                { "type", (string)estimator["type"] ?? string.Empty },
+                { "targetName", target },
+                { "features", new JArray(columns.Where(c => c != target).Select(c => new JObject { { "name", c } })) }
+            };
+        }
+
+        /// <summary>
+        /// The header row of a csv datasource, read from its connection file beside the models.
+        /// </summary>
+        IEnumerable<string> CsvColumns(JObject model, string binding)
+        {
+            var source = model["datasources"]?[binding ?? string.Empty];
+            string connection = (string)source?["connection"];
+            if (source == null || (string)source["type"] != "csv" || string.IsNullOrEmpty(connection))
+            {
+                throw new ServiceException(HttpStatusCode.BadRequest, "Dataset binding '" + binding + "' is not a csv datasource.");
+            }
+            string header = File.ReadLines(Path.Combine(modelDir, connection)).FirstOrDefault() ?? string.Empty;
+            return header.Split(',').Select(c => c.Trim().Trim('"'));
+        }
+    }
+}
