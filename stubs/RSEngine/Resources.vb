@@ -1,0 +1,488 @@
+' Stands in for the native engine behind 001 (the "resource" object that the spreadsheet host hands to
+' RS.RSInterface.Init): the root whose members ProgramResources and the RSE wrappers call by name, the worksheet
+' functions (Psi...) that the engine supplies to the spreadsheet, and the simulation runs.
+' The host wires two things, as the native add-in does when the spreadsheet loads it: the spreadsheet's formula
+' evaluator calls CallFunction for the functions it does not know, and calls OnCalculate after each recalculation;
+' and AddIn is the add-in object whose page handlers the engine's page windows call.
+Imports System.Text.RegularExpressions
+
+Namespace RSEngine
+
+    ''' <summary>A control function's value (PsiTruncate, PsiShift, ...), handed as an argument to a distribution
+    ''' function: the control parameter positions it sets and their values.</summary>
+    Public Class ControlArg
+        Friend ReadOnly Name As String
+        Friend ReadOnly Positions As Integer()
+        Friend ReadOnly Values As Double()
+        Friend Sub New(name As String, positions As Integer(), values As Double())
+            Me.Name = name : Me.Positions = positions : Me.Values = values
+        End Sub
+        Public Overrides Function ToString() As String
+            Return Name
+        End Function
+    End Class
+
+    ''' <summary>The state of a running simulation: the trial, and the values drawn in it by cell and call.</summary>
+    Friend Class SimRun
+        Friend Model As WorkbookModel
+        Friend Rnd As Random
+        Friend Seeded As New Dictionary(Of String, Random)
+        Friend Counters As New Dictionary(Of String, Integer)
+        Friend Draws As New Dictionary(Of String, Double)
+    End Class
+
+    Public Class Resources
+        ' Error values as the spreadsheet's object model gives them.
+        Friend Const ErrNA As Integer = -2146826246
+        Friend Const ErrValue As Integer = -2146826273
+        Friend Const ErrNum As Integer = -2146826252
+
+        Private ReadOnly _models As New Dictionary(Of String, WorkbookModel)
+        Private _sim As SimRun
+        Private _simulating As Boolean
+        Friend Listener As EventListener
+
+        ''' <summary>The add-in (RS.RSInterface), set by the host; the page windows call its page handlers.</summary>
+        Public Property AddIn As Object
+
+        Public Property LastError As String = ""
+
+        ' Factories.
+
+        Public Function CreateProblem() As Object
+            Return New Problem(Me)
+        End Function
+
+        Public Function CreateDistribution() As Object
+            Return New Distribution()
+        End Function
+
+        Public Function CreateDistributionProperty() As Object
+            Return New DistributionProperty()
+        End Function
+
+        Public Function CreateStatisticsProperty() As Object
+            Return New StatisticsProperty()
+        End Function
+
+        Public Function CreateDoubleMatrix() As Object
+            Return New DoubleMatrix()
+        End Function
+
+        Public Function CreateConstants() As Object
+            Return New Constants()
+        End Function
+
+        Public Function CreateRiskUtils() As Object
+            Return New RiskUtils()
+        End Function
+
+        Public Function CreateEventListener() As Object
+            Listener = New EventListener(Me)
+            Return Listener
+        End Function
+
+        Public Function CreateSolverDimCollection() As Object
+            Return New SolverDimensionCollection()
+        End Function
+
+        ' Settings.
+
+        ''' <summary>0: no product; this stand-in is none of the licensed products.</summary>
+        Public ReadOnly Property SolverProduct As Integer
+            Get
+                Return 0
+            End Get
+        End Property
+
+        ''' <summary>Default kinds of censoring and truncation bounds (0: none) and default bounds (none).</summary>
+        Public ReadOnly Property CensorType As Integer
+            Get
+                Return 0
+            End Get
+        End Property
+        Public ReadOnly Property CutoffType As Integer
+            Get
+                Return 0
+            End Get
+        End Property
+        Public ReadOnly Property LowerCensor As Double
+            Get
+                Return Double.NaN
+            End Get
+        End Property
+        Public ReadOnly Property UpperCensor As Double
+            Get
+                Return Double.NaN
+            End Get
+        End Property
+        Public ReadOnly Property LowerCutoff As Double
+            Get
+                Return Double.NaN
+            End Get
+        End Property
+        Public ReadOnly Property UpperCutoff As Double
+            Get
+                Return Double.NaN
+            End Get
+        End Property
+
+        ' Simulation results.
+
+        Friend Function ModelOf(wb As Object) As WorkbookModel
+            Dim name As String = CStr(wb.Name).ToLowerInvariant()
+            Dim m As WorkbookModel = Nothing
+            If Not _models.TryGetValue(name, m) Then
+                m = New WorkbookModel()
+                _models(name) = m
+            End If
+            m.Workbook = wb
+            Return m
+        End Function
+
+        Private Function Simulated(o As Object) As Boolean
+            Dim p = TryCast(o, Problem)
+            If p IsNot Nothing Then Return p.WbModel IsNot Nothing AndAlso p.WbModel.Simulated
+            Dim m As WorkbookModel = Nothing
+            Return o IsNot Nothing AndAlso _models.TryGetValue(CStr(o.Name).ToLowerInvariant(), m) AndAlso m.Simulated
+        End Function
+
+        Public Function SimPerformed(Workbook As Object) As Boolean
+            Return Simulated(Workbook)
+        End Function
+
+        ''' <summary>The simulation shown now, counted from 1; 0 when none has run.</summary>
+        Public ReadOnly Property GetCurrentSim(Workbook As Object) As Integer
+            Get
+                Return If(Simulated(Workbook), 1, 0)
+            End Get
+        End Property
+
+        Public ReadOnly Property GetNumExecutedSim(Workbook As Object) As Integer
+            Get
+                Return If(Simulated(Workbook), 1, 0)
+            End Get
+        End Property
+
+        ''' <summary>Indices of the simulations run, for a problem or a workbook.</summary>
+        Public Function ExecutedSims(o As Object) As Integer()
+            Return If(Simulated(o), New Integer() {0}, New Integer() {})
+        End Function
+
+        ''' <summary>Whether the engine shows a status for a failed simulation (it shows none).</summary>
+        Public Function ProcessSimStatus(prob As Object) As Boolean
+            Return False
+        End Function
+
+        ''' <summary>Runs the simulation of a workbook's model: one recalculation per trial, keeping the value drawn by
+        ''' every distribution call and the value of every output cell. 0 when complete, 999 when it failed.</summary>
+        Friend Function RunSimulation(model As WorkbookModel) As Integer
+            If _simulating Then LastError = "A simulation is already running." : Return 999
+            _simulating = True
+            Dim app As Object = model.Workbook.Application
+            Try
+                Dim n As Integer = model.NumTrials
+                Dim trials As New Dictionary(Of String, Double())
+                For Each i In model.Inputs : trials(i.TrialKey) = New Double(n - 1) {} : Next
+                For Each o In model.Outputs : trials(Key(o.Address)) = New Double(n - 1) {} : Next
+                _sim = New SimRun With {.Model = model, .Rnd = New Random()}
+                For t = 0 To n - 1
+                    _sim.Counters.Clear()
+                    _sim.Draws.Clear()
+                    app.Calculate()
+                    For Each i In model.Inputs
+                        Dim v As Double
+                        trials(i.TrialKey)(t) = If(_sim.Draws.TryGetValue(i.TrialKey, v), v, Double.NaN)
+                    Next
+                    For Each o In model.Outputs
+                        Dim v As Object = o.Cell.Value2
+                        trials(Key(o.Address))(t) = If(TypeOf v Is Double, CDbl(v), Double.NaN)
+                    Next
+                Next
+                model.Trials = trials
+                model.Simulated = True
+                LastError = ""
+                Return 0
+            Catch ex As Exception
+                LastError = ex.Message
+                Return 999
+            Finally
+                _sim = Nothing
+                ' One more recalculation outside the simulation shows the base values and the statistics.
+                Try
+                    app.Calculate()
+                Catch
+                End Try
+                _simulating = False
+            End Try
+        End Function
+
+        ''' <summary>Called by the spreadsheet after a recalculation: with the event listener attached (interactive
+        ''' simulation), every recalculation of a workbook runs its simulation.</summary>
+        Public Sub OnCalculate(Workbook As Object)
+            If _simulating OrElse Listener Is Nothing OrElse Not Listener.Attached OrElse Workbook Is Nothing Then Return
+            Dim m = ModelOf(Workbook)
+            m.Scan()
+            If m.Inputs.Count > 0 Then RunSimulation(m)
+        End Sub
+
+        ' Names of cells.
+
+        Private Function CellOf(address As String) As Object
+            For Each m In _models.Values
+                For Each i In m.Inputs
+                    If Key(i.Address) = Key(address) Then Return i.Cell
+                Next
+                For Each o In m.Outputs
+                    If Key(o.Address) = Key(address) Then Return o.Cell
+                Next
+            Next
+            Return Nothing
+        End Function
+
+        Private Function FormulaOf(address As String) As String
+            Dim c = CellOf(address)
+            If c Is Nothing Then Return ""
+            Return CStr(c.Formula)
+        End Function
+
+        ''' <summary>The name given to an input with PsiName in its distribution call, else the address.</summary>
+        Public Function GetDistName2(strRange As String, strParentAddress As String) As String
+            Dim f As String = Regex.Replace(FormulaOf(strRange), "PsiOutput\s*\((\s*PsiName\s*\(\s*""[^""]*""\s*\))?\s*\)", "", RegexOptions.IgnoreCase)
+            Dim m = Regex.Match(f, "PsiName\s*\(\s*""([^""]*)""", RegexOptions.IgnoreCase)
+            Return If(m.Success, m.Groups(1).Value, strRange)
+        End Function
+
+        Public Function GetDistName(strRange As String) As String
+            Return GetDistName2(strRange, Nothing)
+        End Function
+
+        ''' <summary>The name given to an output with PsiOutput(PsiName(...)), else "".</summary>
+        Public Function GetOutputName(strRange As String) As String
+            Dim m = Regex.Match(FormulaOf(strRange), "PsiOutput\s*\(\s*PsiName\s*\(\s*""([^""]*)""", RegexOptions.IgnoreCase)
+            Return If(m.Success, m.Groups(1).Value, "")
+        End Function
+
+        ''' <summary>The workbook's defined name that refers to exactly this cell, else "".</summary>
+        Public Function GetRangeName(strRange As String) As String
+            Dim c = CellOf(strRange)
+            If c Is Nothing Then Return ""
+            Dim ws As Object = c.Worksheet
+            Dim target As String = Key(CStr(ws.Name) & "!" & ColumnName(CInt(c.Column)) & CInt(c.Row))
+            For Each n As Object In ws.Parent.Names
+                Try
+                    If Key(CStr(n.RefersTo).TrimStart("="c)) = target Then Return CStr(n.Name)
+                Catch
+                End Try
+            Next
+            Return ""
+        End Function
+
+        ' The worksheet functions.
+
+        Private Shared Function ToNumber(o As Object) As Double
+            If TypeOf o Is Double Then Return CDbl(o)
+            If TypeOf o Is Integer Then Throw New ArgumentException("error value")
+            If TypeOf o Is Boolean Then Return If(CBool(o), 1, 0)
+            If TypeOf o Is String Then
+                Dim d As Double
+                If Double.TryParse(CStr(o), Globalization.NumberStyles.Float, Globalization.CultureInfo.InvariantCulture, d) Then Return d
+                Throw New ArgumentException("not a number")
+            End If
+            If o Is Nothing Then Return 0
+            If TypeOf o Is ControlArg Then Throw New ArgumentException("misplaced control function")
+            Return ToNumber(o.Value2)
+        End Function
+
+        Private Function TrialsOfCell(o As Object) As Double()
+            Dim addr As String = OfCell(o)
+            For Each m In _models.Values
+                If Not m.Simulated Then Continue For
+                Dim t = m.TrialsOf(Key(addr))
+                If t Is Nothing Then t = m.TrialsOf(Key(addr) & "#0")
+                If t IsNot Nothing Then Return t
+            Next
+            Return Nothing
+        End Function
+
+        ''' <summary>Value of a worksheet function this engine supplies; Nothing for a name it does not know.
+        ''' Reference arguments come as the spreadsheet's range objects, other arguments as values.</summary>
+        Public Function CallFunction(name As String, args As Object(), caller As Object) As Object
+            Try
+                Dim info = ByName(name)
+                If info IsNot Nothing Then Return Distribution(info, args, caller)
+                Select Case name.ToLowerInvariant()
+                    Case "psioutput", "psiinput"
+                        Return 0.0
+                    Case "psitruncate"
+                        Return New ControlArg(name, {1, 2}, {Arg(args, 0, MINF), Arg(args, 1, PINF)})
+                    Case "psicensor"
+                        Return New ControlArg(name, {4, 5}, {Arg(args, 0, MINF), Arg(args, 1, PINF)})
+                    Case "psishift"
+                        Return New ControlArg(name, {0}, {Arg(args, 0, 0)})
+                    Case "psiseed"
+                        Return New ControlArg(name, {3}, {Arg(args, 0, 0)})
+                    Case "psibasecase"
+                        Return New ControlArg(name, {6}, {Arg(args, 0, Double.NaN)})
+                    Case "psiname", "psilock"
+                        Return New ControlArg(name, New Integer() {}, New Double() {})
+                End Select
+                For Each kv In StatisticsProperty.Names
+                    If String.Compare(kv.Value, name, True) = 0 Then Return Statistic(kv.Key, args)
+                Next
+                Return Nothing
+            Catch ex As Exception
+                Return ErrValue
+            End Try
+        End Function
+
+        Private Shared Function Arg(args As Object(), i As Integer, dflt As Double) As Double
+            If args Is Nothing OrElse i >= args.Length OrElse args(i) Is Nothing OrElse TypeOf args(i) Is Reflection.Missing Then Return dflt
+            Return ToNumber(args(i))
+        End Function
+
+        ''' <summary>A distribution call: in a simulation trial a random value (kept for the trial), otherwise the
+        ''' base case when one is given, else the mean.</summary>
+        Private Function Distribution(info As DistInfo, args As Object(), caller As Object) As Object
+            Dim p As New List(Of Double)
+            Dim st As New DistState(info, Nothing)
+            For Each a In args
+                Dim c = TryCast(a, ControlArg)
+                If c IsNot Nothing Then
+                    For j = 0 To c.Positions.Length - 1 : st.Controls(c.Positions(j)) = c.Values(j) : Next
+                ElseIf p.Count < info.ParamNames.Length Then
+                    p.Add(ToNumber(a))
+                End If
+            Next
+            While p.Count < info.ParamNames.Length : p.Add(Double.NaN) : End While
+            st.Params = p.ToArray()
+            If Not st.ArgsValid Then Return ErrNum
+            If _sim IsNot Nothing AndAlso caller IsNot Nothing Then
+                Dim addr As String = Key(OfCell(caller))
+                Dim n As Integer = 0
+                _sim.Counters.TryGetValue(addr, n)
+                _sim.Counters(addr) = n + 1
+                Dim rnd As Random = _sim.Rnd
+                If st.Controls(3) <> 0 Then
+                    If Not _sim.Seeded.TryGetValue(addr & "#" & n, rnd) Then
+                        rnd = New Random(CInt(st.Controls(3)))
+                        _sim.Seeded(addr & "#" & n) = rnd
+                    End If
+                End If
+                Dim v As Double = st.Sample(rnd)
+                _sim.Draws(addr & "#" & n) = v
+                Return v
+            End If
+            If Not Double.IsNaN(st.Controls(6)) Then Return st.Controls(6)
+            Return st.Moments()(0)
+        End Function
+
+        ''' <summary>A statistic of the last simulation's trials of the referenced cell; #N/A before a simulation.</summary>
+        Private Function Statistic(type As Integer, args As Object()) As Object
+            If _sim IsNot Nothing OrElse args.Length = 0 Then Return ErrNA
+            Dim t = TrialsOfCell(args(0))
+            If t Is Nothing Then Return ErrNA
+            Dim s As New Statistics(t)
+            Select Case type
+                Case 1 : Return s.Kurtosis(0)
+                Case 2 : Return s.Maximum(0)
+                Case 3 : Return s.Mean(0)
+                Case 4 : Return s.Minimum(0)
+                Case 6 : Return s.PercentileValue(Arg(args, 1, 0.5))
+                Case 7 : Return s.Maximum(0) - s.Minimum(0)
+                Case 8 : Return s.Skewness(0)
+                Case 9 : Return s.StdDev(0)
+                Case 10 : Return s.Target(Arg(args, 1, 0))(0)
+                Case 11 : Return s.Variance(0)
+                Case 12 : Return s.MeanAbsDev(0)
+                Case 13 : Return s.ValueAtRisk(Arg(args, 1, 0.95))(0)
+                Case 14 : Return s.CondValueAtRisk(Arg(args, 1, 0.95))(0)
+                Case 15 : Return s.SemiDeviation()(0)
+                Case 16 : Return s.SemiVariance()(0)
+                Case 19 : Return s.MeanCI(Arg(args, 1, 0.95))(0)
+                Case 27 : Return s.Median(0)
+                Case 28 : Return s.StdErr(0)
+                Case 31 : Return CDbl(s.NumValues)
+            End Select
+            Return ErrNA
+        End Function
+
+        ' The add-in's pages, shown in windows of their own.
+
+        Private Shared Function JsonString(s As String) As String
+            Return """" & If(s, "").Replace("\", "\\").Replace("""", "\""") & """"
+        End Function
+
+        Private Function Page(title As String, handler As String, request As String) As Boolean
+            Dim text As String = request
+            If AddIn IsNot Nothing Then text = CStr(CallByName(AddIn, handler, CallType.Method, request))
+            Dim w As New PageWindow(title, handler, request, text)
+            w.Show()
+            Return True
+        End Function
+
+        ''' <summary>Opens the uncertain-input page for a cell with the add-in's data for it.</summary>
+        Public Function ShowInputPage(strAddress As String, strFormula As String, nSdkIndex As Integer) As Boolean
+            Return Page("Uncertain Variable - " & strAddress, "InputPage_GetData",
+                "{""cell"":" & JsonString(strAddress) & ",""formula"":" & JsonString(strFormula) & ",""sdkIndex"":" & nSdkIndex & "}")
+        End Function
+
+        ''' <summary>Opens the uncertain-function page for a cell with the add-in's results for it.</summary>
+        Public Sub ShowOutputPage(strAddress As String)
+            Page("Uncertain Function - " & strAddress, "Output_GetData", "{""cell"":" & JsonString(strAddress) & "}")
+        End Sub
+
+        Public Function ShowOverlayPage(strChart As String) As Boolean
+            Return Page("Overlay", "Overlay_GetList", "{}")
+        End Function
+    End Class
+
+    ''' <summary>Engine utilities; none of them is reached yet.</summary>
+    Public Class RiskUtils
+    End Class
+
+    ''' <summary>Interactive simulation: while attached, each recalculation runs the simulation (Resources.OnCalculate).</summary>
+    Public Class EventListener
+        Private ReadOnly _engine As Resources
+        Private _app As Object
+
+        Friend Sub New(engine As Resources)
+            _engine = engine
+        End Sub
+
+        Public ReadOnly Property Attached As Boolean
+            Get
+                Return _app IsNot Nothing
+            End Get
+        End Property
+
+        Public Property CalcQuantum As Integer = 1
+
+        Public Sub AttachEvent(Application As Object)
+            AttachEvent(Application, False)
+        End Sub
+
+        ''' <summary>Attaches; with PerformSimulation the active workbook is simulated at once.</summary>
+        Public Sub AttachEvent(Application As Object, PerformSimulation As Boolean)
+            _app = Application
+            If PerformSimulation Then _engine.OnCalculate(Application.ActiveWorkbook)
+        End Sub
+
+        Public Sub DetachEvent()
+            _app = Nothing
+        End Sub
+    End Class
+
+    ''' <summary>Parameter dimensions of a workbook; this engine has none.</summary>
+    Public Class SolverDimensionCollection
+        Public Sub Init(wkb As Object)
+        End Sub
+
+        Public ReadOnly Property Count As Integer
+            Get
+                Return 0
+            End Get
+        End Property
+    End Class
+
+End Namespace
