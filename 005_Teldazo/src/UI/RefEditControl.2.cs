@@ -7,7 +7,12 @@ namespace Teldazo.UI
   {
     None,
     Modal,
-    Modeless
+    Modeless,
+    /// <summary>
+    /// Leaves the host's modal state as it is when an edit session begins.
+    /// </summary>
+    Normal,
+    Idle
   };
 
   public enum RefStyle
@@ -20,6 +25,14 @@ namespace Teldazo.UI
       /// <summary>
       /// Seven is 1|2|4, a mask over the three low flags.
       /// </summary>
-      refSelStyleFlags = 7
+      refSelStyleFlags = 7,
+      /// <summary>
+      /// Styles named by the forms and grid cells, in terms of the flags above: a plain or
+      /// single-area pick, a pick that may add areas, and a single cell.
+      /// </summary>
+      Normal = refAreaSel,
+      xlMergeSingleArea = refAreaSel,
+      xlMergeMultiArea = refMultiAreasSel,
+      A1 = refSingleCellSel
   };
 }

@@ -16,11 +16,6 @@ using Teldazo.UI.Baloon;
 
 namespace Teldazo.UI
 {
-	/// <summary>
-	/// Returning false rejects the proposed address; with several subscribers only the last
-	/// handler's return value counts, because that is how a multicast delegate call returns.
-	/// </summary>
-	public delegate bool RefEditValidateHandler(object sender, string strAddress);
 	[System.ComponentModel.Designer("System.Windows.Forms.Design.ParentControlDesigner,System.Design", typeof(System.ComponentModel.Design.IDesigner))]
 	[System.Drawing.ToolboxBitmap(typeof(System.Windows.Forms.TextBox))]
 	public class RefEditControl : UserControl

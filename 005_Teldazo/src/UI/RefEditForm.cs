@@ -9,5 +9,9 @@ namespace Teldazo.UI
 
   using Teldazo.Controls;
 
+  /// <summary>
+  /// Returning false rejects the proposed address; with several subscribers only the last
+  /// handler's return value counts, because that is how a multicast delegate call returns.
+  /// </summary>
   public delegate bool RefEditValidateHandler(RefEditControl sender, string strNew);
 }
