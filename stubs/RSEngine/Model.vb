@@ -668,7 +668,7 @@ Namespace RSEngine
         End Sub
 
         ''' <summary>Reads the workbook (or the workbook of a worksheet); the range argument is not used.</summary>
-        Public Sub RSInit(wkb As Object, range As Object)
+        Public Sub RSInit(wkb As Object, Optional range As Object = Nothing)
             Dim wb As Object = wkb
             Try
                 Dim sheets As Object = wb.Worksheets
