@@ -866,6 +866,17 @@ namespace RiskSolver
         {
         }
 
+        private void nudTrials_Validating(object sender, CancelEventArgs e)
+        {
+            // A simulation needs at least one trial; e.Cancel keeps focus on the box until a count
+            // of 1 or more is entered.
+            if (nudTrials.Value < 1)
+            {
+                Global.Box("The number of trials must be at least 1.", Global.AppData.Title, MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);
+                e.Cancel = true;
+            }
+        }
+
         private void lstSupportMode_Validating(object sender, CancelEventArgs e)
         {
             // Choosing index 2 of the support mode list is refused while TrialPeriod(true) returns

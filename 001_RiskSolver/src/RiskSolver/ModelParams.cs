@@ -208,6 +208,9 @@ namespace RiskSolver
 		private System.Windows.Forms.RadioButton rbMinimize;
 		private System.Windows.Forms.RadioButton rbMaximize;
 		private System.Windows.Forms.GroupBox groupBox20;
+		private Teldazo.UI.RefEditControl txtRiskTolerance;
+		private Teldazo.UI.RefEditControl txtScalarA;
+		private Teldazo.UI.RefEditControl txtScalarB;
 		private System.Windows.Forms.Label label58;
 		private System.Windows.Forms.Label label57;
 		private System.Windows.Forms.Label label56;

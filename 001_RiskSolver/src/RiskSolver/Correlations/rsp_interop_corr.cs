@@ -15,9 +15,13 @@ namespace RiskSolver.Correlations
         Both = 3,
     }
 
+    /// <summary>
+    /// CorrelationMatrix is the type PsiCorrMatrix gives, a rank correlation.
+    /// </summary>
     public enum CorrelationType
     {
         RankCorrelation = 0,
+        CorrelationMatrix = RankCorrelation,
         GaussianCopula = 1,
         StudentCopula = 2,
         ArchimedeanCopula = 3,

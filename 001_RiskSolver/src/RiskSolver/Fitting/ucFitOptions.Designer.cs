@@ -295,6 +295,8 @@ namespace RiskSolver.Fitting
         #endregion
 
         private GroupBox groupBox1;
+        // Public: the fitting dialog sets its ModalState and focuses it.
+        public Teldazo.UI.ucRefEditEx refEditData;
         private RadioButton rbDiscr;
         private RadioButton rbCont;
         private GroupBox groupBox2;

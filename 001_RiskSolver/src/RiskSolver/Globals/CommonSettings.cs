@@ -108,6 +108,15 @@ namespace RiskSolver.Globals
     }
 
     /// <summary>
+    /// Numbered as RSE.Sens_Type: rank correlation 0, moment correlation 1.
+    /// </summary>
+    public enum SensAnalysisMethod
+    {
+        Rank = 0,
+        Moment = 1,
+    }
+
+    /// <summary>
     /// Every member after None is a distinct power of two, from 1 up to Median at 67108864. Several
     /// statistics therefore fit in one int (Mean | StdDev = 12), and a bitwise &amp; tests each
     /// one.

@@ -10,9 +10,10 @@ namespace RiskSolver.RSE
 {
 	public enum Solve_Type { Solve, Analyse, NoIntegers, SolveForRecourse, SimOpt, Cluster }
 	/// <summary>
-	/// Mask = 15 keeps only the low four bits, which hold the values 0 to 4 used here.
+	/// Mask = 15 keeps only the low four bits, which hold the values 0 to 4 used here. Normal is
+	/// the cube of a plain simulation, the same value as Simulation.
 	/// </summary>
-	public enum SolverCube_Type { None = 0, Sensitivity = 1, Simulation = 2, Optimization = 3, SimStat = 4, Mask = 15}
+	public enum SolverCube_Type { None = 0, Sensitivity = 1, Simulation = 2, Optimization = 3, SimStat = 4, Mask = 15, Normal = Simulation }
 	public enum SolverSimCube_Type { None = 0, 
 		/// <summary>
 		/// Each statistic is its index shifted left four bits. For example, Mean = 5 &lt;&lt; 4 =
@@ -43,10 +44,32 @@ namespace RiskSolver.RSE
 		/// The order differs from SolverSimCube_Type (here Freq is 18, there its index is 2), so
 		/// values do not convert between the two by number.
 		/// </summary>
-		Count, ExpGain, ExpGainRatio, ExpLoss, ExpLostRatio, ExpValMargin, MeanCIB=59, SemDev2=60, SemVar2=61 // must match RSTypes.Statistics
+		Count, ExpGain, ExpGainRatio, ExpLoss, ExpLostRatio, ExpValMargin, MeanCIB=59, SemDev2=60, SemVar2=61, // must match RSTypes.Statistics
+		// A statistic given no known number, as when a list entry has none: the same value as None.
+		Unknown = None
 	};
 
 	public delegate void StateChangedEvent(EventArgs e);
+
+	/// <summary>
+	/// Positions in a distribution's ControlParams: 0 holds the shift of its lower bound, 1 and 2
+	/// the lower and upper truncation bounds.
+	/// </summary>
+	internal static class CP
+	{
+		internal const int LowerBound = 0;
+		internal const int Min = 1;
+		internal const int Max = 2;
+	}
+}
+
+namespace RiskSolver.Solver_API
+{
+	/// <summary>
+	/// Status of one optimization, numbered as Optimize_Status: 5 means no feasible solution was
+	/// found.
+	/// </summary>
+	public enum SolverStatus { NoFeasibleSol = 5 }
 }
 
 namespace RiskSolver.SimModel

@@ -17,6 +17,17 @@ namespace RiskSolver.RSE
 {
 	internal class SolverServer : RSEObject
 	{
+		/// <summary>
+		/// Values of Type. They are ints, as Type is, so they can be stored and switched on
+		/// directly.
+		/// </summary>
+		internal static class SERVER_TYPE
+		{
+			internal const int SDK_SERVER = 0;
+			internal const int RASON_CLOUD = 1;
+			internal const int RASON_CONTAINER = 2;
+		}
+
 		private SolverService _service = null;
 
 		internal SolverServer() :

@@ -95,6 +95,8 @@ namespace RiskSolver.RSE
     {
         NotExecuted = -10,
         Complete = 0,
+        // A simulation that ended normally is a complete one.
+        Normal = Complete,
         Lic_Problem = -1,
         User_Abort = 6,
         Memory_Dearth = 11,
@@ -181,11 +183,19 @@ namespace RiskSolver.RSE
         CondMean = 4,
     }
 
+    /// <summary>
+    /// Parameter, Distribution and Both name the same searches as Opt, Sim and Sen by what they
+    /// look for: optimization parameters, simulation (distribution) parameters, and both kinds for
+    /// a sensitivity analysis.
+    /// </summary>
     public enum Param_Find_Type
     {
         Opt = 0,
         Sim = 1,
         Sen = 2,
+        Parameter = Opt,
+        Distribution = Sim,
+        Both = Sen,
     }
 
     public enum Parameter_Type
@@ -432,6 +442,8 @@ namespace RiskSolver.RSE
         PortableServ = 128,
         Custom = 256,
         CPU = 512,
+        // The identifiers that stay the same while the machine runs: its disk and its processor.
+        License_SelectorCode_StableFanfare = DiskID | CPU,
     }
 
     /// <summary>
@@ -472,12 +484,17 @@ namespace RiskSolver.RSE
     }
 
     /// <summary>
-    /// Numbers are fixed and have gaps: 3, 11, 12, 23, 45, 46, 51, 56, 58 and 73 to 75 have no
-    /// member. Casting an arbitrary int can yield an unnamed value, which Enum.IsDefined detects.
+    /// Numbers are fixed and have gaps: 3, 11, 12, 23, 45, 46, 51, 56 and 58 have no member.
+    /// Casting an arbitrary int can yield an unnamed value, which Enum.IsDefined detects. Unknown
+    /// and Uninitialized are other names for None, the type the engine reports for a distribution
+    /// with no type or a function name it does not know. Discrete_UserDefined marks a user's own
+    /// entry in the distribution list, not an engine type.
     /// </summary>
     public enum Distribution_Type
     {
         None = 0,
+        Unknown = None,
+        Uninitialized = None,
         Bernoulli = 1,
         Beta = 2,
         BetaGeneral = 4,
@@ -541,7 +558,11 @@ namespace RiskSolver.RSE
         Kumaraswamy = 70,
         Levy = 71,
         Reciprocal = 72,
+        Slurp2 = 73,
+        Sip2 = 74,
+        Resample2 = 75,
         Metalog2 = 76,
+        Discrete_UserDefined = 100,
     }
 
     /// <summary>
