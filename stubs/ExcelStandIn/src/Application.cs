@@ -7,10 +7,11 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using Xl = Microsoft.Office.Interop.Excel;
 
 namespace ExcelStandIn
 {
-    public class Application
+    public partial class Application : Xl.Application
     {
         public const int CalculationAutomatic = -4105, CalculationManual = -4135;
 
@@ -66,7 +67,9 @@ namespace ExcelStandIn
 
         /// <summary>A range given by address (in any open workbook, the active sheet when no sheet is named), by
         /// defined name, or the rectangle spanned by two ranges or addresses.</summary>
-        public Range get_Range(object Cell1, object Cell2 = null)
+        public Xl.Range get_Range(object Cell1, object Cell2 = null) { return RangeOf(Cell1, Cell2); }
+
+        internal Range RangeOf(object Cell1, object Cell2 = null)
         {
             Range r1 = ToRange(Cell1);
             if (Cell2 == null || Cell2 is System.Reflection.Missing) return r1;
@@ -74,8 +77,6 @@ namespace ExcelStandIn
             Area a = r1.Areas0[0], b = r2.Areas0[0];
             return new Range(r1.Sheet, new Area(Math.Min(a.R1, b.R1), Math.Min(a.C1, b.C1), Math.Max(a.R2, b.R2), Math.Max(a.C2, b.C2)));
         }
-
-        public Range get__Default(object Cell1, object Cell2 = null) { return get_Range(Cell1, Cell2); }
 
         internal Range ToRange(object o)
         {
@@ -100,7 +101,7 @@ namespace ExcelStandIn
             {
                 string book, sh, rest;
                 A1.SplitPrefix(part, out book, out sh, out rest);
-                Worksheet ws = context;
+                Worksheet ws = sheet ?? context;
                 if (sh != null)
                 {
                     Workbook wb = book != null ? FindBook(book) : (context != null ? context.Book : Active);
@@ -194,7 +195,7 @@ namespace ExcelStandIn
         }
     }
 
-    public class Workbooks : IEnumerable
+    public partial class Workbooks : Xl.Workbooks
     {
         readonly Application _app;
         internal Workbooks(Application app) { _app = app; }

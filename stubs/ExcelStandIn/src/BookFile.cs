@@ -84,7 +84,7 @@ namespace ExcelStandIn
             {
                 Worksheet a = wb.FindSheet(activeSheet);
                 wb.Active = a;
-                if (activeSel != null) { Range r = app.Resolve(activeSel, a); if (r != null) { a.SelectionRange = r; a.Active = r[1]; } }
+                if (activeSel != null) { Range r = app.Resolve(activeSel, a); if (r != null) { a.SelectionRange = r; a.Active = r.At(1, null); } }
             }
             return wb;
         }
@@ -109,7 +109,7 @@ namespace ExcelStandIn
             foreach (DefinedName n in wb.NameList)
                 lines.Add("name\t" + Esc(n.Name) + "\t" + Esc(n.RefersTo ?? "") + (n.Visible ? "" : "\thidden"));
             if (wb.Active != null)
-                lines.Add("active\t" + Esc(wb.Active.Name) + "\t" + Esc(wb.Active.Selection.get_Address(false, false)));
+                lines.Add("active\t" + Esc(wb.Active.Name) + "\t" + Esc(wb.Active.Selection.Addr(false, false, false, false)));
             File.WriteAllLines(path, lines);
         }
     }

@@ -5,12 +5,13 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
+using Xl = Microsoft.Office.Interop.Excel;
 
 namespace ExcelStandIn
 {
     internal enum RangeKind { Cells, Rows, Columns }
 
-    public class Range : IEnumerable
+    public partial class Range : Xl.Range
     {
         internal readonly Worksheet Sheet;
         internal readonly List<Area> Areas0;
@@ -35,23 +36,20 @@ namespace ExcelStandIn
         public Worksheet Parent { get { return Sheet; } }
 
         /// <summary>The address: absolute parts by default, with the sheet (and workbook) when External is true.</summary>
-        public string get_Address(object RowAbsolute = null, object ColumnAbsolute = null, object ReferenceStyle = null, object External = null, object RelativeTo = null)
+        public string get_Address(object RowAbsolute = null, object ColumnAbsolute = null, Xl.XlReferenceStyle ReferenceStyle = Xl.XlReferenceStyle.xlA1, object External = null, object RelativeTo = null)
         {
-            return get_Address(RowAbsolute, ColumnAbsolute, ReferenceStyle, External, RelativeTo, false);
+            return Addr(Flag(RowAbsolute, true), Flag(ColumnAbsolute, true), Flag(External, false), false);
         }
 
-        internal string get_Address(object RowAbsolute, object ColumnAbsolute, object ReferenceStyle, object External, object RelativeTo, bool sheetOnly)
+        internal string Addr(bool ra, bool ca, bool ext, bool sheetOnly)
         {
-            bool ra = Flag(RowAbsolute, true), ca = Flag(ColumnAbsolute, true), ext = Flag(External, false);
+            string prefix = ext ? A1.Prefix(Sheet.Book.Name, Sheet.Name) : sheetOnly ? A1.Prefix(null, Sheet.Name) : "";
             List<string> parts = new List<string>();
-            foreach (Area a in Areas0) parts.Add(A1.Address(a, ra, ca));
-            string s = string.Join(",", parts.ToArray());
-            if (ext) s = A1.Prefix(Sheet.Book.Name, Sheet.Name) + s;
-            else if (sheetOnly) s = A1.Prefix(null, Sheet.Name) + s;
-            return s;
+            foreach (Area a in Areas0) parts.Add(prefix + A1.Address(a, ra, ca));
+            return string.Join(",", parts.ToArray());
         }
 
-        public string get_AddressLocal(object RowAbsolute = null, object ColumnAbsolute = null, object ReferenceStyle = null, object External = null, object RelativeTo = null)
+        public string get_AddressLocal(object RowAbsolute = null, object ColumnAbsolute = null, Xl.XlReferenceStyle ReferenceStyle = Xl.XlReferenceStyle.xlA1, object External = null, object RelativeTo = null)
         {
             return get_Address(RowAbsolute, ColumnAbsolute, ReferenceStyle, External, RelativeTo);
         }
@@ -80,34 +78,32 @@ namespace ExcelStandIn
 
         /// <summary>A cell relative to the top-left cell (RowIndex, ColumnIndex from 1, may go beyond the range), or
         /// with one index the n-th cell (row by row across the first area's width), row or column.</summary>
-        public Range this[object RowIndex, object ColumnIndex = null]
+        internal Range At(object RowIndex, object ColumnIndex)
         {
-            get
+            Area a = First;
+            int i = Int(RowIndex, 1);
+            if (!Given(ColumnIndex))
             {
-                Area a = First;
-                int i = Int(RowIndex, 1);
-                if (!Given(ColumnIndex))
+                if (Kind == RangeKind.Rows) return new Range(Sheet, new Area(a.R1 + i - 1, a.C1, a.R1 + i - 1, a.C2));
+                if (Kind == RangeKind.Columns) return new Range(Sheet, new Area(a.R1, a.C1 + i - 1, a.R2, a.C1 + i - 1));
+                if (Areas0.Count > 1 || i <= a.Count)
                 {
-                    if (Kind == RangeKind.Rows) return new Range(Sheet, new Area(a.R1 + i - 1, a.C1, a.R1 + i - 1, a.C2));
-                    if (Kind == RangeKind.Columns) return new Range(Sheet, new Area(a.R1, a.C1 + i - 1, a.R2, a.C1 + i - 1));
-                    if (Areas0.Count > 1 || i <= a.Count)
+                    int k = i - 1;
+                    foreach (Area b in Areas0)
                     {
-                        int k = i - 1;
-                        foreach (Area b in Areas0)
-                        {
-                            if (k < b.Count) return Single(b.R1 + k / b.Columns, b.C1 + k % b.Columns);
-                            k -= (int)b.Count;
-                        }
+                        if (k < b.Count) return Single(b.R1 + k / b.Columns, b.C1 + k % b.Columns);
+                        k -= (int)b.Count;
                     }
-                    return Single(a.R1 + (i - 1) / a.Columns, a.C1 + (i - 1) % a.Columns);
                 }
-                return Single(a.R1 + i - 1, a.C1 + Int(ColumnIndex, 1) - 1);
+                return Single(a.R1 + (i - 1) / a.Columns, a.C1 + (i - 1) % a.Columns);
             }
+            return Single(a.R1 + i - 1, a.C1 + Int(ColumnIndex, 1) - 1);
         }
 
-        public Range get__Default(object RowIndex = null, object ColumnIndex = null) { return this[RowIndex, ColumnIndex]; }
+        public Xl.Range get__Default(object RowIndex = null, object ColumnIndex = null) { return At(RowIndex, ColumnIndex); }
+        public Xl.Range get_Item(object RowIndex = null, object ColumnIndex = null) { return At(RowIndex, ColumnIndex); }
 
-        public Range get_Offset(object RowOffset = null, object ColumnOffset = null)
+        public Xl.Range get_Offset(object RowOffset = null, object ColumnOffset = null)
         {
             int dr = Int(RowOffset, 0), dc = Int(ColumnOffset, 0);
             List<Area> l = new List<Area>();
@@ -115,7 +111,7 @@ namespace ExcelStandIn
             return new Range(Sheet, l);
         }
 
-        public Range get_Resize(object RowSize = null, object ColumnSize = null)
+        public Xl.Range get_Resize(object RowSize = null, object ColumnSize = null)
         {
             Area a = First;
             return new Range(Sheet, new Area(a.R1, a.C1, a.R1 + Int(RowSize, a.Rows) - 1, a.C1 + Int(ColumnSize, a.Columns) - 1));
@@ -277,7 +273,7 @@ namespace ExcelStandIn
         {
             get
             {
-                string me = get_Address(true, true, 1, false, null, true).Replace("'", "").ToLowerInvariant();
+                string me = Addr(true, true, false, true).Replace("'", "").ToLowerInvariant();
                 foreach (DefinedName n in Sheet.Book.NameList)
                     if ((n.RefersTo ?? "").TrimStart('=').Replace("'", "").ToLowerInvariant() == me) return n;
                 return null;
@@ -346,16 +342,16 @@ namespace ExcelStandIn
             return Single(hits[0].Row, hits[0].Col);
         }
 
-        public override string ToString() { return get_Address(false, false, 1, true); }
+        public override string ToString() { return Addr(false, false, true, false); }
     }
 
-    public class Areas : IEnumerable
+    public partial class Areas : Xl.Areas
     {
         readonly Range _r;
         internal Areas(Range r) { _r = r; }
         public int Count { get { return _r.Areas0.Count; } }
         public Range this[int Index] { get { return new Range(_r.Sheet, _r.Areas0[Index - 1]); } }
-        public Range get__Default(int Index) { return this[Index]; }
+        public Xl.Range get__Default(int Index) { return this[Index]; }
         public IEnumerator GetEnumerator() { foreach (Area a in _r.Areas0) yield return new Range(_r.Sheet, a); }
     }
 }

@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using Xl = Microsoft.Office.Interop.Excel;
 
 namespace ExcelStandIn
 {
@@ -16,13 +17,16 @@ namespace ExcelStandIn
         internal string NumberFormat = "General";
         internal string Comment;
         internal bool CommentVisible;
+        // Formatting: bold, italic, fill colour, horizontal alignment, border weights by edge.
+        internal object Bold = false, Italic = false, Color, HAlign = 1;
+        internal Dictionary<int, object> BorderWeights;
         internal int Stamp;
         internal bool Busy;
         internal Cell(int row, int col) { Row = row; Col = col; }
-        internal bool IsEmpty { get { return Formula == null && Value == null && Comment == null && NumberFormat == "General"; } }
+        internal bool IsEmpty { get { return Formula == null && Value == null && Comment == null && NumberFormat == "General" && Equals(Bold, false) && Equals(Italic, false) && Color == null && Equals(HAlign, 1) && BorderWeights == null; } }
     }
 
-    public class Workbook
+    public partial class Workbook : Xl.Workbook
     {
         internal readonly Application App;
         internal readonly List<Worksheet> SheetList = new List<Worksheet>();
@@ -93,7 +97,7 @@ namespace ExcelStandIn
         }
     }
 
-    public class Sheets : IEnumerable
+    public partial class Sheets : Xl.Sheets
     {
         readonly Workbook _wb;
         internal Sheets(Workbook wb) { _wb = wb; }
@@ -121,7 +125,7 @@ namespace ExcelStandIn
         public IEnumerator GetEnumerator() { return _wb.SheetList.ToArray().GetEnumerator(); }
     }
 
-    public class Worksheet
+    public partial class Worksheet : Xl.Worksheet
     {
         internal readonly Workbook Book;
         internal readonly Dictionary<long, Cell> CellMap = new Dictionary<long, Cell>();
@@ -177,7 +181,9 @@ namespace ExcelStandIn
             }
         }
 
-        public Range get_Range(object Cell1, object Cell2 = null)
+        public Xl.Range get_Range(object Cell1, object Cell2 = null) { return RangeOf(Cell1, Cell2); }
+
+        internal Range RangeOf(object Cell1, object Cell2 = null)
         {
             Range r1 = Cell1 as Range ?? Book.App.Resolve((string)Cell1, this) ?? throw new ArgumentException("'" + Cell1 + "' is not a valid range.");
             if (Cell2 == null || Cell2 is System.Reflection.Missing) return r1;
@@ -243,7 +249,7 @@ namespace ExcelStandIn
         }
     }
 
-    public class Names : IEnumerable
+    public partial class Names : Xl.Names
     {
         readonly Workbook _wb;
         readonly Worksheet _sheet;
@@ -272,7 +278,7 @@ namespace ExcelStandIn
                 sheet = _wb.FindSheet(sh) ?? throw new ArgumentException("No sheet is named '" + sh + "'.");
                 shortName = rest;
             }
-            string refers = RefersTo is Range ? "=" + ((Range)RefersTo).get_Address(true, true, 1, false, null, true) : Convert.ToString(RefersTo, CultureInfo.InvariantCulture);
+            string refers = RefersTo is Range ? "=" + ((Range)RefersTo).Addr(true, true, false, true) : Convert.ToString(RefersTo, CultureInfo.InvariantCulture);
             if (!refers.StartsWith("=")) refers = "=" + refers;
             DefinedName n = _wb.FindName(shortName, sheet);
             if (n == null || n.Sheet != sheet) { n = new DefinedName(_wb, sheet, shortName); _wb.NameList.Add(n); }
@@ -298,7 +304,7 @@ namespace ExcelStandIn
     }
 
     /// <summary>A defined name (the application's Name object).</summary>
-    public class DefinedName
+    public partial class DefinedName : Xl.Name
     {
         readonly Workbook _wb;
         internal readonly Worksheet Sheet;
@@ -324,7 +330,7 @@ namespace ExcelStandIn
         public void Delete() { _wb.NameList.Remove(this); }
     }
 
-    public class Comment
+    public partial class Comment : Xl.Comment
     {
         readonly Cell _cell;
         readonly Worksheet _sheet;
