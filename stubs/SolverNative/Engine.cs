@@ -1,6 +1,7 @@
 // Part of the stand-in for the native solver engine under 007_SolverPlatform: a model read from a
 // RASON file (JSON with data, variables, uncertainVariables, formulas, constraints, objective,
-// uncertainFunctions and modelSettings.numTrials / randomSeed). It evaluates the formulas,
+// uncertainFunctions and modelSettings.numTrials / randomSeed) or from a workbook (WorkbookModel.cs).
+// It evaluates the formulas,
 // optimizes (Optimizer.cs), simulates the uncertain variables over trials (MathNet.Numerics for
 // the distributions and statistics) and calculates a calculation model's formulas.
 using System;
@@ -62,6 +63,8 @@ namespace SolverNative
 		internal readonly List<ModelItem> Functions = new List<ModelItem>();
 		internal readonly List<ModelItem> Formulas = new List<ModelItem>();
 		internal readonly Dictionary<string, object> Params = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+		/// <summary>The workbook the model was read from, or null for a RASON model.</summary>
+		internal WorkbookModel Book;
 		internal int OptimizeStatus = -10, SimulateStatus = -10, CalcStatus = -10, TrialsRun;
 		internal string OptimizeStatusText = "", SimulateStatusText = "", CalcStatusText = "";
 		readonly object m_lock = new object();
@@ -82,13 +85,19 @@ namespace SolverNative
 
 		internal void Load(string strFile, int nFormat)
 		{
-			if (nFormat == Codes.FF_XLStd || nFormat == Codes.FF_XLWB || nFormat == Codes.FF_X32
-				|| (nFormat == Codes.FF_Model && IsWorkbook(strFile)))
-				throw new EngineException(19, "This engine reads RASON models (JSON); it has no workbook reader for " + Path.GetFileName(strFile) + ".");
-			if (nFormat != Codes.FF_Model && nFormat != Codes.FF_JSON && nFormat != Codes.FF_RASONv2)
+			bool bWorkbook = nFormat == Codes.FF_XLStd || nFormat == Codes.FF_X32 || (nFormat == Codes.FF_Model && IsWorkbook(strFile));
+			if (!bWorkbook && nFormat != Codes.FF_Model && nFormat != Codes.FF_JSON && nFormat != Codes.FF_RASONv2)
 				throw new EngineException(19, "File format " + nFormat + " is not supported.");
 			if (!File.Exists(strFile))
 				throw new EngineException(42, "The file " + strFile + " does not exist.");
+			if (bWorkbook)
+			{
+				WorkbookModel.Load(this, strFile);
+				if (Variables.Count == 0 && Functions.Count == 0)
+					throw new EngineException(42, Path.GetFileName(strFile) + " holds no Solver model.");
+				Finish(strFile);
+				return;
+			}
 			JObject src;
 			try
 			{
@@ -132,6 +141,12 @@ namespace SolverNative
 			}
 			if (NumTrials < 1)
 				throw new EngineException(26, "numTrials must be at least 1.");
+			Finish(strFile);
+		}
+
+		/// <summary>Checks the names, sizes the functions and sets the parameters, for either kind of file.</summary>
+		void Finish(string strFile)
+		{
 
 			// Every name must be known, and one evaluation at the base case (each distribution at
 			// its mean) gives the size of every function.
@@ -245,6 +260,8 @@ namespace SolverNative
 			m_rng = rng;
 			m_memo = new Dictionary<string, Val>(StringComparer.OrdinalIgnoreCase);
 			m_evaluating = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+			if (Book != null)
+				Book.Recalc();
 		}
 
 		public Val Lookup(string strName)
@@ -260,6 +277,8 @@ namespace SolverNative
 				throw new EngineException(31, strName + " is not defined.");
 			if (item.Type == Codes.Var_Decision && !item.IsFunction)
 				return new Val((double[])item.Final.Clone(), item.Rows, item.Cols);
+			if (Book != null)
+				return m_memo[strName] = Book.Read(item);
 			if (!m_evaluating.Add(strName))
 				throw new EngineException(42, strName + " depends on itself.");
 			try
@@ -297,7 +316,7 @@ namespace SolverNative
 				return Enumerable.Repeat(fNone, nSize).ToArray();
 			Val v;
 			if (spec.Type == JTokenType.String)
-				v = new Formula((string)spec).Eval(this);
+				v = Book != null ? Book.Evaluate((string)spec) : new Formula((string)spec).Eval(this);
 			else if (spec is JArray)
 				v = new Val(((JArray)spec).Select(t => (double)t).ToArray(), 1, ((JArray)spec).Count);
 			else
@@ -395,7 +414,7 @@ namespace SolverNative
 				item.Final = (double[])item.Mean.Clone();
 			}
 			SimulateStatus = 0;
-			SimulateStatusText = "Simulation finished: " + NumTrials + " trials.";
+			SimulateStatusText = "Simulation finished successfully.";
 		}
 
 		internal void Calculate()
@@ -420,10 +439,17 @@ namespace SolverNative
 
 		internal void Save(string strFile, int nFormat)
 		{
-			if (m_src == null)
+			if (m_src == null && Book == null)
 				throw new EngineException(40, "No model has been loaded.");
 			if (nFormat != Codes.FF_JSON && nFormat != Codes.FF_RASONv2 && nFormat != Codes.FF_Model)
 				throw new EngineException(40, "This engine writes RASON models only.");
+			if (Book != null)
+			{
+				JObject rason = Book.ToRason();
+				rason["modelName"] = Name;
+				File.WriteAllText(strFile, rason.ToString(Formatting.Indented));
+				return;
+			}
 			JObject dst = (JObject)m_src.DeepClone();
 			dst["modelName"] = Name;
 			foreach (DataItem d in Data)

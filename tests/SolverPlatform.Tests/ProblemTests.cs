@@ -113,5 +113,34 @@ namespace SolverPlatform.Tests
                 Assert.Throws<SolverException>(() => prob.Functions["profit"].Statistics.Mean[0]);
             }
         }
+        [Fact]
+        public void WorkbookOptimizationModelSolves()
+        {
+            using (Problem prob = new Problem())
+            {
+                prob.Load(ModelFile("Plan.xlsx"), File_Format.rsFF_MODEL);
+                Assert.Equal(File_Format.rsFF_XL, (File_Format)prob.Model.Params["FileFormat"].Value);
+                Assert.Equal(2, prob.InputData.Count);
+                prob.Solver.Optimize();
+                Assert.Equal(Optimize_Status.Optimize_Status_Optimal, prob.Solver.OptimizeStatus);
+                // 15 x + 25 y with 2 x + 5 y <= 40 and x <= 6: x = 6, y = 5.6.
+                Assert.Equal(230, prob.Functions["Plan!B7"].FinalValue[0], 6);
+                Assert.Equal(5.6, prob.Variables["Plan!B2:C2"].FinalValue[1], 6);
+            }
+        }
+
+        [Fact]
+        public void WorkbookSimulationModelSimulates()
+        {
+            using (Problem prob = new Problem())
+            {
+                prob.Load(ModelFile("Sale.xlsx"), File_Format.rsFF_MODEL);
+                Assert.Equal(1.0, prob.Model.Params["SimModel"].Value);
+                prob.InputData["Sale!B5"].Value[0, 0] = 300;
+                prob.Solver.Simulate();
+                Assert.Equal(1000, prob.Solver.NumTrials);
+                Assert.InRange(prob.Functions["Sale!B3"].Statistics.Mean[0], 680, 720);
+            }
+        }
     }
 }
