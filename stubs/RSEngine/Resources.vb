@@ -45,6 +45,41 @@ Namespace RSEngine
         ''' <summary>The add-in (RS.RSInterface), set by the host; the page windows call its page handlers.</summary>
         Public Property AddIn As Object
 
+        ''' <summary>The spreadsheet application, set by the host: its main window and status bar.</summary>
+        Public Property Application As Object
+
+        Public ReadOnly Property AppTitle As String
+            Get
+                Return "Risk Solver"
+            End Get
+        End Property
+
+        Public ReadOnly Property AppName As String
+            Get
+                Return "RiskSolver"
+            End Get
+        End Property
+
+        ''' <summary>The spreadsheet's main window (its Hwnd), 0 when there is none.</summary>
+        Public ReadOnly Property ExcelMainHWnd As Long
+            Get
+                If Application Is Nothing Then Return 0
+                Return CLng(Application.Hwnd)
+            End Get
+        End Property
+
+        ''' <summary>This engine has no solver dialog of its own.</summary>
+        Public ReadOnly Property IsInSolverDialog As Boolean
+            Get
+                Return False
+            End Get
+        End Property
+
+        ''' <summary>Shows a message in the spreadsheet's status bar.</summary>
+        Public Sub SetStatusBar(msg As String, level As Integer)
+            If Application IsNot Nothing Then Application.StatusBar = msg
+        End Sub
+
         Public Property LastError As String = ""
 
         ' Factories.

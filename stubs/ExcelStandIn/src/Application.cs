@@ -53,6 +53,10 @@ namespace ExcelStandIn
         public object StatusBar { get; set; }
         public string Version { get { return "16.0"; } }
 
+        /// <summary>Handle of the application's main window: the stand-in has none of its own, so the host that
+        /// shows one sets it.</summary>
+        public long Hwnd { get; set; }
+
         /// <summary>Separators and other regional settings: 3 decimal separator, 5 list separator.</summary>
         public string get_International(object Index)
         {
