@@ -45,7 +45,19 @@ namespace ExcelStandIn
         public Range ActiveCell { get { return ActiveSheet?.ActiveCell; } }
         public Range Selection { get { return ActiveSheet?.Selection; } }
 
-        public int Calculation { get; set; }
+        /// <summary>Automatic (-4105) or manual (-4135); going back to automatic recalculates.</summary>
+        public int Calculation
+        {
+            get { return _calculation; }
+            set
+            {
+                bool recalc = value == CalculationAutomatic && _calculation == CalculationManual;
+                _calculation = value;
+                if (recalc && Books.Count > 0) Calculate();
+            }
+        }
+        int _calculation;
+
         public bool ScreenUpdating { get; set; }
         public bool DisplayAlerts { get; set; }
         public int Cursor { get; set; }
