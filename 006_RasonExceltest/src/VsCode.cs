@@ -40,7 +40,7 @@ namespace RasonExceltest
                 if (File.Exists(strExe)) return strExe;
             }
 
-            foreach (string strDir in (Environment.GetEnvironmentVariable("PATH") ?? "").Split(';'))
+            foreach (string strDir in (Environment.GetEnvironmentVariable("PATH") ?? "").Split(Path.PathSeparator))
             {
                 try
                 {

@@ -1,0 +1,4 @@
+using System.Runtime.CompilerServices;
+
+// The tests reach SampleProject and CellNames, which are internal.
+[assembly: InternalsVisibleTo("RasonExceltest.Tests")]
