@@ -55,7 +55,7 @@ namespace RS
                 p = new Problem();
                 // Loads the model from the active sheet, whereas the simulation export loads the
                 // whole active workbook.
-                p.RSInit(Application.ActiveSheet);
+                p.RSInit(Global.Application.ActiveSheet);
 
                 // When no optimization has run, this returns before any sign-in or network call;
                 // the finally block still disposes p and resets the cursor.
@@ -263,7 +263,7 @@ namespace RS
             {
                 p = new Problem();
                 // Loads the model from the whole active workbook.
-                p.RSInit(Application.ActiveWorkbook, Type.Missing);
+                p.RSInit(Global.Application.ActiveWorkbook, Type.Missing);
 
                 var found = false;
                 // Searches for any simulation that ended with Normal status and stops at the first

@@ -15,8 +15,6 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.IO;
 
-using RSAnalyticsClient;
-using Teldazo.Model;
 using System.Web;
 
 using Newtonsoft.Json;

@@ -18,7 +18,6 @@ using System.Text;
 using System.Threading.Tasks;
 using System.Web;
 using System.Windows.Forms;
-using Core = Microsoft.AnalysisServices.Core;
 using Excel = Microsoft.Office.Interop.Excel;
 using Msi = Microsoft.Identity.Client;
 using Newtonsoft.Json.Linq;

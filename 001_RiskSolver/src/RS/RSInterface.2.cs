@@ -14,39 +14,22 @@ using System.Windows.Forms;
 using System.Diagnostics;
 using System.Linq.Expressions;
 using System.Web;
-using Welsario.SnR.Models;
-using Teldazo.Excel.Addon;
 using Microsoft.CSharp.RuntimeBinder;
-using Property = Teldazo.RAL.RSEProperty;
-using PropertiesCollection = Teldazo.RAL.RSEPropertiesCollection;
 
 using Excel = Microsoft.Office.Interop.Excel;
+using RSE = RiskSolver.RSE;
 using RiskSolver;
-using RiskSolver.MCFilters;
 using Teldazo.Controls;
 using Newtonsoft.Json;
 using RiskSolver.SimModel;
-using Teldazo.Core;
-using Teldazo.Core.MultipleUsers;
-using Teldazo.Controls.LiveModelee;
-using CrystalDecisions.CrystalReports.Engine;
-using Teldazo.RSLib.Backup;
 using Microsoft.Win32;
 using Microsoft.Win32.SafeHandles;
 using System.Resources;
 using System.IO.Compression;
 using File = System.IO.File;
-using Microsoft.AnalysisServices.Tabular;
-using Microsoft.AnalysisServices;
-using Microsoft.AnalysisServices.AdomdClient;
-using ClassifiedCell = Teldazo.Core.ClassifiedCell;
-using ClassifiedCellsInformation = Teldazo.Core.ClassifiedCellsInformation;
-using TableView = Teldazo.Core.MultipleUsers.TableView;
-using RiskSolver.SheetObj;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Web.Script.Serialization;
-using PsiProject;
 using Microsoft.Identity.Client;
 using OSApi;
 
@@ -157,7 +140,7 @@ namespace RS
             try
             {
                 string formula = Global.Application.ActiveCell.Formula.ToString();
-                if (formula.StartsWith("=") && SimModel.DistributionParser.FindDistPositions(formula).Count > 0)
+                if (formula.StartsWith("=") && RiskSolver.SimModel.DistributionParser.FindDistPositions(formula).Count > 0)
                     Global.ShowRVFormRng(Global.Application.ActiveCell.Address[true, true, Excel.XlReferenceStyle.xlA1, true], formula, false, formula);
                 else
                 {
@@ -245,7 +228,7 @@ namespace RS
         /// </summary>
         private static int DistCallIndex(string formula, string fcnName, string altFcnName)
         {
-            var calls = SimModel.DistributionParser.FindDistPositions(formula ?? "");
+            var calls = RiskSolver.SimModel.DistributionParser.FindDistPositions(formula ?? "");
             for (int i = 0; i < calls.Count; i++)
             {
                 foreach (string name in new[] { fcnName, altFcnName })

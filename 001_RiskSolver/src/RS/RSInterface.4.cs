@@ -21,10 +21,7 @@ using System.Web;
 using System.Windows.Forms;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using l = RiskSolver.Properties.Localize;
 using c = System.Diagnostics.Contracts;
-using Microsoft.AnalysisServices.Tabular;
-using AnalysisServices = Microsoft.AnalysisServices.Tabular.Model;
 using RiskSolver;
 using Excel = Microsoft.Office.Interop.Excel;
 

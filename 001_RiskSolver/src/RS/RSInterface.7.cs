@@ -251,7 +251,7 @@ namespace RS
 								// range.
 								if (psiOutputs[k] != null)
 								{
-									((Microsoft.Office.Interop.Excel._Worksheet)cel.Worksheet).Range[psiOutputs[k], System.Type.Missing].Value2 = FreezeWeb.SpillValues(values[k]);
+									((Microsoft.Office.Interop.Excel._Worksheet)cel.Worksheet)[psiOutputs[k], System.Type.Missing].Value2 = FreezeWeb.SpillValues(values[k]);
 								}
 								else
 								{

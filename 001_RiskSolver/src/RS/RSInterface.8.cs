@@ -21,11 +21,12 @@ using System.Windows.Forms;
 using Microsoft.Office.Interop.Excel;
 using Microsoft.Win32;
 using RiskSolver;
-using RiskSolver.Properties;
 using RiskSolver.RSE;
 
 using Excel = Microsoft.Office.Interop.Excel;
 using Global = RiskSolver.Global;
+using InOutWeb = RiskSolver.InOutWeb;
+using Environment = System.Environment;
 using System.Web;
 using RiskSolver.Reports;
 

@@ -172,7 +172,7 @@ namespace RS
                 // this check only applies while a worksheet is active.
                 bool bPreviewHasFocus = (_frmPreview != null && _frmPreview.Visible == true &&
                     Form.ActiveForm == _frmPreview);
-                if (Global.ExcelMainWindow.HasExcelFocus == false && bPreviewHasFocus == false &&
+                if (((Global.ExcelWindow)Global.ExcelMainWindow).HasExcelFocus == false && bPreviewHasFocus == false &&
                     bWorksheetSelected == true)
                 {
                     if (_frmPreview != null && _frmPreview.Visible == true)

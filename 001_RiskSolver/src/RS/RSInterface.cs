@@ -365,7 +365,7 @@ namespace RS
             RiskSolver.Global.DoesContainInputOutput(RiskSolver.Global.Application.ActiveWorkbook, strRange, out bIsInput, out bIsOutput, out strTitle, out strFcn);
             if (bIsInput)
             {
-                RiskSolver.Global.ShowRVFormRng(typeof(Global), strRange, r.Formula.ToString(), false, strReset);
+                RiskSolver.Global.ShowRVFormRng(strRange, r.Formula.ToString(), false, strReset);
             }
         }
 
@@ -389,7 +389,7 @@ namespace RS
             RiskSolver.Global.DoesContainInputOutput(RiskSolver.Global.Application.ActiveWorkbook, strRange, out bIsInput, out bIsOutput, out strTitle, out strFcn);
             if (bIsInput)
             {
-                RiskSolver.Global.ShowRVFormRng(typeof(Global), strRange, r.Formula.ToString(), false, strReset, nDistPos);
+                RiskSolver.Global.ShowRVFormRng(strRange, r.Formula.ToString(), false, strReset, nDistPos);
             }
         }
         

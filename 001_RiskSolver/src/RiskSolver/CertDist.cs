@@ -4,7 +4,7 @@
  */
 using System.Windows.Forms;
 
-using RiskSolver.RS;
+using RS;
 using RiskSolver.RSE;
 
 namespace RiskSolver

@@ -9,7 +9,7 @@
  */
 using System;
 using System.Drawing;
-using RiskSolver.RS;
+using RS;
 using RiskSolver.RSE;
 using RiskSolver.Globals;
 

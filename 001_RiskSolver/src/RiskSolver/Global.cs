@@ -29,6 +29,7 @@ namespace RiskSolver
 	using System.Text;
 	using System.Windows.Forms;
 	using Reflection = System.Reflection;
+	using Environment = System.Environment;
 
 	/// <summary>
 	/// Per-session state lives in instance fields; static members reach it through _thisGlobal.
@@ -1789,7 +1790,7 @@ namespace RiskSolver
 			{
 				try
 				{
-					return Convert.ToString(wks.get_Range(strParam).Value2);
+					return Convert.ToString(wks[strParam].Value2);
 				}
 				catch { }
 			}

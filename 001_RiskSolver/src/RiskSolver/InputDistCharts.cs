@@ -24,7 +24,7 @@ namespace RiskSolver
             if (d == null)
                 throw new System.ArgumentNullException("GetDistributionData::d");
             // Distributions of type wild are rejected outright, before any output is assigned.
-            if (d.DistType == RSE.DistributionType.wild)
+            if (d.DistType == RSE.Distribution_Type.None)
                 throw new InvalidEnumArgumentException("GetDistributionData::d");
 
             dSamples = 0;

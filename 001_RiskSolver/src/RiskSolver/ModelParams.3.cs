@@ -14,9 +14,7 @@ using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 using Teldazo.Controls;
-using FrontSystem;
 using Microsoft.Office.Interop.Excel;
-using Tools = Microsoft.Office.Tools.Excel;
 using RSPClusterClient;
 using System.Web.Script.Serialization;
 using System.Web;
@@ -24,7 +22,6 @@ using _Excel = Microsoft.Office.Interop.Excel;
 using System.Windows.Forms.VisualStyles;
 using RiskSolver.UI;
 using RiskSolver.RSE;
-using RiskSolver.MSF;
 
 namespace RiskSolver
 {

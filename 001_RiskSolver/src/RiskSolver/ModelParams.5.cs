@@ -22,8 +22,6 @@ namespace RiskSolver
     using System.Linq;
     using System.Management;
 
-    using Microsoft.AnalysisServices;
-    using Microsoft.AnalysisServices.Tabular;
     using Microsoft.Office.Interop.Excel;
 
     internal partial class ModelParams : TeldazoForm

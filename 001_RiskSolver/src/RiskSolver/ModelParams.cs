@@ -14,16 +14,8 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using Excel = Microsoft.Office.Interop.Excel;
-using Microsoft.AnalysisServices;
-using RSPClusterClient.ControlPanel;
-using RSPClusterClient.ControlPanel.JobMgr;
-using RSPClusterClient.WinForm.Code;
-using RSPClusterClient.WinForm.Code.Helpers;
 using RiskSolver.RSE;
-using RiskSolver.RSP;
-using RiskSolver.Solver;
 using RSPClusterClient;
-using Test;
  
  
 

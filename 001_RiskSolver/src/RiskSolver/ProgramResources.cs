@@ -1212,7 +1212,7 @@ namespace RiskSolver
         /// <summary>
         /// The message and level are forwarded unchanged.
         /// </summary>
-        internal void SetStatusBar(string msg, int level)
+        internal void SetStatusBar(string msg, int level = 0)
         {
             _comClass.GetType().InvokeMember("SetStatusBar", System.Reflection.BindingFlags.InvokeMethod, null, _comClass, new object[] { msg, level });
         }

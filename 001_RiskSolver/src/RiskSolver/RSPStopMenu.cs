@@ -5,7 +5,7 @@
  */
 using System;
 using System.Windows.Forms;
-using RiskSolver.RS;
+using RS;
 
 namespace RiskSolver
 {

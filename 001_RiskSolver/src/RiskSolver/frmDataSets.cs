@@ -8,7 +8,7 @@
 using Microsoft.Identity.Client;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using RiskSolver.RS;
+using RS;
 using RiskSolver.UI;
 using System;
 using System.Collections.Generic;

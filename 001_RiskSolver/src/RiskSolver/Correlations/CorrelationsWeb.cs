@@ -332,8 +332,8 @@ namespace RiskSolver.Correlations
                     return null;
                 // The distribution's arguments are evaluated against the worksheet of the cell, so
                 // unqualified references resolve there.
-                dist = parser.CreateDistribution(cell.Worksheet);
-                if (dist == null || dist.DistType == DistributionType.Null || !dist.ArgsValid)
+                dist = parser.CreateDistribution((_Worksheet)cell.Worksheet);
+                if (dist == null || dist.DistType == RSE.Distribution_Type.None || !dist.ArgsValid)
                     return null;
                 var q = new double[NumQuantiles];
                 for (int k = 0; k < NumQuantiles; k++)
@@ -410,7 +410,7 @@ namespace RiskSolver.Correlations
             // The collection is copied into a list so callers can loop over it freely; each call
             // builds a new collection from the current workbook.
             var aRes = new List<CorrelationMatrix>();
-            var collection = new CorrelationCollection(prob, wkb);
+            var collection = new CorrelationCollection(prob, (_Workbook)wkb);
             foreach (CorrelationMatrix cm in collection)
                 aRes.Add(cm);
             return aRes;

@@ -126,7 +126,7 @@ namespace RiskSolver.Distributions
                             {
                                 case NAME_ATTR: g.Name = reader.Value; break;
                                 case KEY_ATTR: g.Key = reader.Value; break;
-                                case ORDER_ATTR: g.Order = reader.Value.TryParseInt(0); break;
+                                case ORDER_ATTR: g.Order = StringEx.TryParseInt(reader.Value, 0); break;
                                 case IMAGE_ATTR: g.ImageResource = reader.Value; break;
                                 case DESCR_ATTR: g.DescrResource = reader.Value; break;
                             }
@@ -199,7 +199,7 @@ namespace RiskSolver.Distributions
                                     }
                                     else if (reader.Name == ORDER_ATTR)
                                     {
-                                        dsg.Order = reader.Value.TryParseInt(0);
+                                        dsg.Order = StringEx.TryParseInt(reader.Value, 0);
                                     }
                                     else if (reader.Name == TAG_ATTR)
                                     {
@@ -329,11 +329,11 @@ ExitSubGroups:
                                     {
                                         // The parsed number is cast straight to Distribution_Type
                                         // with no range check.
-                                        dd.Type = (Distribution_Type)reader.Value.TryParseInt(0);
+                                        dd.Type = (Distribution_Type)StringEx.TryParseInt(reader.Value, 0);
                                     }
                                     else if (reader.Name == ORDER_ATTR)
                                     {
-                                        dd.Order = reader.Value.TryParseInt(0);
+                                        dd.Order = StringEx.TryParseInt(reader.Value, 0);
                                     }
                                     else if (reader.Name == ACTIONTAG_ATTR)
                                     {

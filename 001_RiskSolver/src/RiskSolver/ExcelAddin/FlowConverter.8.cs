@@ -5,9 +5,6 @@
 using System.Windows.Forms;
 using RiskSolver.Validation;
 using RiskSolver;
-using RiskSolver.Univ;
-using RiskSolver.Chart;
-using RiskSolver.TornadoChart;
 using RiskSolver.RSE;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using Teldazo.External;
 using Teldazo.Controls;
 using Teldazo.UI;
 

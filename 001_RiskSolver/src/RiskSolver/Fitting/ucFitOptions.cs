@@ -10,7 +10,6 @@ using System;
 using System.Windows.Forms;
 using System.Web;
 using Microsoft.Office.Interop.Excel;
-using Teldazo.External;
 using Teldazo.Controls;
 using Teldazo.UI;
 

@@ -13,9 +13,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using RiskSolver.Validation;
 using RiskSolver;
-using RiskSolver.Univ;
-using RiskSolver.Uif;
-using RiskSolver.GenericTaskPane;
 using RiskSolver.RSE;
 using Teldazo.Controls;
 

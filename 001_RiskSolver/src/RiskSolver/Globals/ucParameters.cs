@@ -12,9 +12,7 @@ using System.IO;
 using System.Windows.Forms;
 using Teldazo.Controls;
 using Teldazo.UI;
-using RiskSolver.Uif;
 using RiskSolver;
-using RiskSolver.GenericTaskPane;
 using RiskSolver.RSE;
 
 namespace RiskSolver.Globals

@@ -76,7 +76,7 @@ namespace RiskSolver.Globals
 
             ds.Add(new SettingListItem((int)AxisType.Auto, "Auto"));
             ds.Add(new SettingListItem((int)AxisType.Fixed, "Fixed"));
-            ds.Add(new SettingListItem((int)AxisType.StdDev, "Std. Deviation"));
+            ds.Add(new SettingListItem((int)AxisType.StdDeviation, "Std. Deviation"));
             ds.Add(new SettingListItem((int)AxisType.Percentile, "Percentile"));
         }
 
@@ -180,7 +180,7 @@ namespace RiskSolver.Globals
             ds.Add(new SettingListItem((int)NumberFormat.Currency, "Currency"));
             ds.Add(new SettingListItem((int)NumberFormat.Scientific, "Scientific"));
             ds.Add(new SettingListItem((int)NumberFormat.Percentage, "Percentage"));
-            ds.Add(new SettingListItem((int)NumberFormat.Cell, "Cell Format"));
+            ds.Add(new SettingListItem((int)NumberFormat.CellFormat, "Cell Format"));
         }
 
         public static ArrayList Data

@@ -12,7 +12,6 @@ using System.Xml.XPath;
 using RiskSolver;
 using Microsoft.Win32;
 using System.IO;
-using Teldazo.ModelTools;
 
 
 namespace RiskSolver.Globals

@@ -11,10 +11,6 @@ using System.Collections;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using Teldazo.Core;
-using RiskSolver.Engine;
-using MSAC = Microsoft.AnalysisServices;
-using MSAM = Microsoft.AnalysisServices.Tabular;
 using RiskSolver.Validation;
 using Teldazo.UI;
 
@@ -470,10 +466,10 @@ namespace RiskSolver.Globals
             if (_bInLoad) return;
 
             // Decimal places and thousands separator apply only when the selected item's ID is
-            // NumberFormat.Numeric. With no selection, all three controls are turned off.
+            // NumberFormat.Number. With no selection, all three controls are turned off.
             if (cboNumFormat.SelectedIndex >= 0)
                 lblDecPlaces.Enabled = nudDecPlaces.Enabled = chkThousandsSep.Enabled
-                = ((SettingListItem)cboNumFormat.ItemsEx[cboNumFormat.SelectedIndex].Tag).ID == (int)NumberFormat.Numeric;
+                = ((SettingListItem)cboNumFormat.ItemsEx[cboNumFormat.SelectedIndex].Tag).ID == (int)NumberFormat.Number;
             else
                 lblDecPlaces.Enabled = nudDecPlaces.Enabled = chkThousandsSep.Enabled = false;
 
@@ -508,7 +504,7 @@ namespace RiskSolver.Globals
             // notice.
             if (cboNumFormat.SelectedIndex >= 0)
                 lblDecPlaces.Enabled = nudDecPlaces.Enabled = chkThousandsSep.Enabled
-                    = ((SettingListItem)cboNumFormat.ItemsEx[cboNumFormat.SelectedIndex].Tag).ID == (int)NumberFormat.Numeric;
+                    = ((SettingListItem)cboNumFormat.ItemsEx[cboNumFormat.SelectedIndex].Tag).ID == (int)NumberFormat.Number;
             else
                 lblDecPlaces.Enabled = nudDecPlaces.Enabled = chkThousandsSep.Enabled = false;
         }

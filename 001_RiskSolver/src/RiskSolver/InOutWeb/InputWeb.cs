@@ -91,7 +91,7 @@ namespace RiskSolver.InOutWeb
                 // A formula without a leading "=" gets one before parsing, and a negative
                 // distribution index is treated as 0, the first distribution.
                 if (!p.Parse(strFormula.StartsWith("=") ? strFormula : "=" + strFormula, Math.Max(0, nSdkIndex))) { oJson["error"] = "The formula has no distribution that can be shown."; return oJson; }
-                using (RiskSolver.RSE.Distribution d = p.CreateDistribution(r.Worksheet)) using (RiskSolver.RSE.DistributionProperty prop = p.CreateDistributionProperty())
+                using (RiskSolver.RSE.Distribution d = p.CreateDistribution((XL._Worksheet)r.Worksheet)) using (RiskSolver.RSE.DistributionProperty prop = p.CreateDistributionProperty())
                 {
                     if (d == null || !d.ArgsValid) { oJson["error"] = "The parameters are not valid for this distribution."; return oJson; }
                     double[] cdfi, pdf, cdf, rcdf; int nPoints; bool bContinuous;
@@ -247,7 +247,7 @@ namespace RiskSolver.InOutWeb
                 p.ActiveWorksheet = sh;
                 // Index 0 selects the first distribution in the frequency formula.
                 if (!p.Parse(strFormula.StartsWith("=") ? strFormula : "=" + strFormula, 0)) return false;
-                using (RiskSolver.RSE.Distribution d = p.CreateDistribution(sh))
+                using (RiskSolver.RSE.Distribution d = p.CreateDistribution((XL._Worksheet)sh))
                 {
                     if (d == null || !d.ArgsValid) return false;
                     Mf = Safe(() => d.Mean); Vf = Safe(() => d.Variance); Sf = Safe(() => d.Skewness);

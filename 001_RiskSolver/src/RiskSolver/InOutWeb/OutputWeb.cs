@@ -452,7 +452,7 @@ namespace RiskSolver.InOutWeb
                     else p.SetParam("ISpMarkers", ms);
                     // The new list is applied at the scope that matches its level.
                     p.Apply(strLevel == "3" ? ParamsLevel.Workbook
-                        : strLevel == "2" ? ParamsLevel.Sheet : ParamsLevel.Range);
+                        : strLevel == "2" ? ParamsLevel.Worksheet : ParamsLevel.Range);
                 }
             }
         }
@@ -471,7 +471,7 @@ namespace RiskSolver.InOutWeb
                 string strLevel = (string)opts["level"] ?? "cell";
                 p.SetParam(r, ChartOptionsName, (string)opts["value"]);
                 p.Apply(strLevel == "workbook" ? ParamsLevel.Workbook
-                    : strLevel == "sheet" ? ParamsLevel.Sheet : ParamsLevel.Range);
+                    : strLevel == "sheet" ? ParamsLevel.Worksheet : ParamsLevel.Range);
             }
         }
 

@@ -13,7 +13,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using Teldazo.Core;
 using Microsoft.Office.Interop.Excel;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -99,7 +98,7 @@ namespace RiskSolver.InOutWeb
             // Quotes inside the sheet name are doubled, so sheet O'Hara gives 'O''Hara'!$B$3.
             // Generate uses this string as the key for data, labels and bounds.
             return "'" + c.Worksheet.Name.Replace("'", "''") + "'!" +
-                c[true, true, XlReferenceStyle.xlA1, false];
+                c.Address[true, true, XlReferenceStyle.xlA1, false];
         }
 
         // "" is the selection. A "Sheet!$B$3" address, with or without a "[Book]" prefix, is looked up on that
@@ -160,7 +159,7 @@ namespace RiskSolver.InOutWeb
                 {
                     // The returned address is relative and has no sheet, such as B3. Callers put
                     // it straight into their error message.
-                    return c[false, false, XlReferenceStyle.xlA1, false];
+                    return c.Address[false, false, XlReferenceStyle.xlA1, false];
                 }
             }
             // Also reached for a range with no cells.
@@ -173,7 +172,7 @@ namespace RiskSolver.InOutWeb
             try
             {
                 // The absolute, external address is passed so the name lookup can tell the sheet.
-                string strName = Global.ResourceLocator.GetRangeName(c[true, true, XlReferenceStyle.xlA1, true]);
+                string strName = Global.ResourceLocator.GetRangeName(c.Address[true, true, XlReferenceStyle.xlA1, true]);
                 // A result containing "$" is an address rather than a name, so it is treated like
                 // no name at all.
                 return string.IsNullOrEmpty(strName) || strName.IndexOf('$') >= 0 ? null : strName;
@@ -761,7 +760,7 @@ namespace RiskSolver.InOutWeb
             }
             FunctionPlot o = _plot;
             // The output range's absolute address becomes the plot's left-hand side.
-            o.LHS = rng[true, true, XlReferenceStyle.xlA1, false];
+            o.LHS = rng.Address[true, true, XlReferenceStyle.xlA1, false];
             // For example, nRel 0 with any strRHS sets relation 2 and right-hand side "0".
             o.Relation = nRel > 0 ? nRel : 2;
             o.RHS = nRel > 0 ? strRHS : "0";

@@ -26,15 +26,15 @@ namespace RiskSolver.RSE
 		// ------------------- Construction ----------------------------
 		internal Case(object comClass) : base(comClass) { }
 		// ------------------- Properties ------------------------------
-		internal Problem Problem { get { if (this._Problem == null) this._Problem = new Problem(this.GetProperty(property:"Problem")); return _Problem;} }
+		internal Problem Problem { get { if (this._Problem == null) this._Problem = new Problem(this.GetProperty(strName:"Problem")); return _Problem;} }
 		//
-		internal string				Name		{ get { return (string)this.GetProperty(property:"Name"); } set { this.SetProperty(property:"Name", value:value); } }
-		internal int				Index		{ get { return (int)this.GetProperty(property:"Index"); } }
-		internal Model				Model		{ get { if (this._Model == null)		this._Model = new Model(this.GetProperty(property:"Model")); return _Model;} }
-		internal Engine				Engine		{ get { if (this._Engine == null)		this._Engine = new Engine(this.GetProperty(property:"Engine")); return _Engine;} }
-		internal VariableCollection Variables	{ get { if (this._Variables == null)	this._Variables = new VariableCollection(this.GetProperty(property:"Variables")); return _Variables;} }
-		internal ParameterCollection Parameters	{ get { if (this._Parameters == null)	this._Parameters = new ParameterCollection(this.GetProperty(property:"Parameters")); return _Parameters;} }
-		internal FunctionCollection Functions	{ get { if (this._Functions == null)	this._Functions = new FunctionCollection(this.GetProperty(property:"Functions")); return _Functions;} }
+		internal string				Name		{ get { return (string)this.GetProperty(strName:"Name"); } set { this.SetProperty(strName:"Name", value:value); } }
+		internal int				Index		{ get { return (int)this.GetProperty(strName:"Index"); } }
+		internal Model				Model		{ get { if (this._Model == null)		this._Model = new Model(this.GetProperty(strName:"Model")); return _Model;} }
+		internal Engine				Engine		{ get { if (this._Engine == null)		this._Engine = new Engine(this.GetProperty(strName:"Engine")); return _Engine;} }
+		internal VariableCollection Variables	{ get { if (this._Variables == null)	this._Variables = new VariableCollection(this.GetProperty(strName:"Variables")); return _Variables;} }
+		internal ParameterCollection Parameters	{ get { if (this._Parameters == null)	this._Parameters = new ParameterCollection(this.GetProperty(strName:"Parameters")); return _Parameters;} }
+		internal FunctionCollection Functions	{ get { if (this._Functions == null)	this._Functions = new FunctionCollection(this.GetProperty(strName:"Functions")); return _Functions;} }
 		//
 		// --------------------------- Methods -------------------------
 		internal void MakeCurrent() { this.Procedure("MakeCurrent"); }
@@ -74,7 +74,7 @@ namespace RiskSolver.RSE
 		// ------------------- Construction ----------------------------
 		internal CaseCollection(object comClass) : base(comClass) {}
 		// ------------------- Properties ------------------------------
-		internal int Count { get { return (int)this.GetProperty(property:"Count"); } }
+		internal int Count { get { return (int)this.GetProperty(strName:"Count"); } }
 		//
 		private void Refresh()
 		{
@@ -103,7 +103,7 @@ namespace RiskSolver.RSE
 
 				// A new wrapper is created on every read, and its Index picks the slot, so Refresh
 				// must run first for that slot to exist.
-				Case	r = new Case(this.GetProperty(property:"Item", parameters:Index));
+				Case	r = new Case(this.GetProperty(strName:"Item", param1:Index));
 				int		i = r.Index;
 				if (this._Cases[i] != null)
 					this._Cases[i].Dispose();
@@ -114,10 +114,10 @@ namespace RiskSolver.RSE
 		/// <summary>
 		/// Passes the case's underlying COM object and returns the engine's result, cast to int.
 		/// </summary>
-		internal int Add(Case c)	{ return (int)this.Function(name:"Add", parameters:c.ComClass); }
-		internal void Insert(int nIndex, Case c)	{ this.Procedure(name:"Insert", c.ComClass); }
-		internal void Clear()		{ this.Procedure(name:"Clear"); }
-		internal void Remove(object Index) { this.Procedure(name:"Remove", Index); }
+		internal int Add(Case c)	{ return (int)this.Function(strName:"Add", p1:c.ComClass); }
+		internal void Insert(int nIndex, Case c)	{ this.Procedure(strName:"Insert", c.ComClass); }
+		internal void Clear()		{ this.Procedure(strName:"Clear"); }
+		internal void Remove(object Index) { this.Procedure(strName:"Remove", Index); }
 		//
 		public override void Dispose()
 		{

@@ -13,7 +13,7 @@ namespace RiskSolver.RSE
 		internal Constants() : base(Global.ResourceLocator.CreateConstantsObject()) {}
 		internal Constants(object comClass) : base(comClass) {}
 		// ------------------- Properties ------------------------------
-		internal double PINF { get { return (double)this.GetProperty(property:"PINF"); } }
-		internal double MINF { get { return (double)this.GetProperty(property:"MINF"); } }
+		internal double PINF { get { return (double)this.GetProperty(strName:"PINF"); } }
+		internal double MINF { get { return (double)this.GetProperty(strName:"MINF"); } }
 	}
 }

@@ -22,28 +22,28 @@ namespace RiskSolver.RSE
 		{ 
 			// The returned object is unboxed directly to double, so the call throws
 			// InvalidCastException if the COM side returns any other boxed type.
-			get { return (double)this.GetProperty(property:"Item", parameters:Index); }
-			set { this.SetProperty(property:"Item", value:value, parameters:Index); }
+			get { return (double)this.GetProperty(strName:"Item", param1:Index); }
+			set { this.SetProperty(strName:"Item", value:value, param1:Index); }
 		}
 
 		internal double[] Array
 		{
 			// The whole buffer comes back as a managed double array in one call, rather than one
 			// COM call per element.
-			get { return (double[])this.GetProperty(property:"Array"); }
-			set { this.SetProperty(property:"Array", value:value); }
+			get { return (double[])this.GetProperty(strName:"Array"); }
+			set { this.SetProperty(strName:"Array", value:value); }
 		}
 		/// <summary>
 		/// Range is passed through untyped in both directions; Ranges is read-only.
 		/// </summary>
 		internal object Range
 		{
-			get { return this.GetProperty(property:"Range"); }
-			set { this.SetProperty(property:"Range", value:value); }
+			get { return this.GetProperty(strName:"Range"); }
+			set { this.SetProperty(strName:"Range", value:value); }
 		}
 		internal object Ranges
 		{
-			get { return this.GetProperty(property:"Ranges"); }
+			get { return this.GetProperty(strName:"Ranges"); }
 		}
 	}
 	#endregion DoubleBuffer
@@ -59,20 +59,20 @@ namespace RiskSolver.RSE
 
 		internal double this[int Index] 
 		{ 
-			get { return (double)this.GetProperty(property:"Item", parameters:Index); }
+			get { return (double)this.GetProperty(strName:"Item", param1:Index); }
 		}
 
 		internal double[] Array
 		{
-			get { return (double[])this.GetProperty(property:"Array"); }
+			get { return (double[])this.GetProperty(strName:"Array"); }
 		}
 		internal object Range
 		{
-			get { return this.GetProperty(property:"Range"); }
+			get { return this.GetProperty(strName:"Range"); }
 		}
 		internal object Ranges
 		{
-			get { return this.GetProperty(property:"Ranges"); }
+			get { return this.GetProperty(strName:"Ranges"); }
 		}
 	}
 	#endregion DoubleBufferRO
@@ -96,14 +96,14 @@ namespace RiskSolver.RSE
 		{ 
 			// The numeric indexer reads the AsDouble property but writes Item, so a value read
 			// here comes from a different property than the one written.
-			get { return (double)this.GetProperty(property:"AsDouble", parameters:Index); }
-			set { this.SetProperty(property:"Item", value:value, parameters:Index); }
+			get { return (double)this.GetProperty(strName:"AsDouble", param1:Index); }
+			set { this.SetProperty(strName:"Item", value:value, param1:Index); }
 		}
 		internal VariantBufferValue Value { get {return m_v;} }
 		internal object Array
 		{
-			get { return this.GetProperty(property:"Array"); }
-			set { this.SetProperty(property:"Array", value:value); }
+			get { return this.GetProperty(strName:"Array"); }
+			set { this.SetProperty(strName:"Array", value:value); }
 		}
 		internal class VariantBufferValue
 		{
@@ -114,8 +114,8 @@ namespace RiskSolver.RSE
 			/// </summary>
 			internal object this[int Index]
 			{
-				get { return m_p.GetProperty(property:"Item", parameters:Index); }
-				set { m_p.SetProperty(property:"Item", value:value, parameters:Index); }
+				get { return m_p.GetProperty(strName:"Item", param1:Index); }
+				set { m_p.SetProperty(strName:"Item", value:value, param1:Index); }
 			}
 			private VariantBuffer	m_p;
 		}
@@ -132,14 +132,14 @@ namespace RiskSolver.RSE
 		{ 
 			// The COM value is unboxed as int and then cast to the enum, so an int the enum does
 			// not name still passes through unchanged.
-			get { return (IIS_Status)(int)this.GetProperty(property:"Item", parameters:Index); }
+			get { return (IIS_Status)(int)this.GetProperty(strName:"Item", param1:Index); }
 		}
 
 		internal IIS_Status[] Array
 		{
 			get 
 			{
-				int[] rgi = (int[])this.GetProperty(property:"Array");
+				int[] rgi = (int[])this.GetProperty(strName:"Array");
 				IIS_Status[] rgiis = new IIS_Status[rgi.Length];
 				// Converts element by element from the back; an empty array yields an empty enum
 				// array.
@@ -160,16 +160,16 @@ namespace RiskSolver.RSE
 
 		internal Integer_Type this[int Index] 
 		{ 
-			get { return (Integer_Type)(int)this.GetProperty(property:"Item", parameters:Index); }
+			get { return (Integer_Type)(int)this.GetProperty(strName:"Item", param1:Index); }
 			// Single elements are written as their underlying int.
-			set { this.SetProperty(property:"Item", value:(int)value, parameters:Index); }
+			set { this.SetProperty(strName:"Item", value:(int)value, param1:Index); }
 		}
 
 		internal Integer_Type[] Array
 		{
 			get 
 			{
-				int[] rgi = (int[])this.GetProperty(property:"Array");
+				int[] rgi = (int[])this.GetProperty(strName:"Array");
 				Integer_Type[] rgit = new Integer_Type[rgi.Length];
 				for (int i = rgi.Length-1; i>= 0; i--)
 					rgit[i] = (Integer_Type)rgi[i];
@@ -182,7 +182,7 @@ namespace RiskSolver.RSE
 				int[] rgit = new int[value.Length];
 				for (int i = value.Length-1; i>= 0; i--)
 					rgit[i] = (int)value[i];
-				this.SetProperty(property:"Array", value:rgit);
+				this.SetProperty(strName:"Array", value:rgit);
 			}
 		}
 	}
@@ -197,14 +197,14 @@ namespace RiskSolver.RSE
 
 		internal int this[int Index] 
 		{ 
-			get { return (int)this.GetProperty(property:"Item", parameters:Index); }
-			set { this.SetProperty(property:"Item", value:value, parameters:Index); }
+			get { return (int)this.GetProperty(strName:"Item", param1:Index); }
+			set { this.SetProperty(strName:"Item", value:value, param1:Index); }
 		}
 
 		internal int[] Array
 		{
-			get { return (int[])this.GetProperty(property:"Array"); }
-			set { this.SetProperty(property:"Array", value:value); }
+			get { return (int[])this.GetProperty(strName:"Array"); }
+			set { this.SetProperty(strName:"Array", value:value); }
 		}
 	}
 	#endregion IntegerBuffer
@@ -220,12 +220,12 @@ namespace RiskSolver.RSE
 
 		internal int this[int Index] 
 		{ 
-			get { return (int)this.GetProperty(property:"Item", parameters:Index); }
+			get { return (int)this.GetProperty(strName:"Item", param1:Index); }
 		}
 
 		internal int[] Array
 		{
-			get { return (int[])this.GetProperty(property:"Array"); }
+			get { return (int[])this.GetProperty(strName:"Array"); }
 		}
 
 	}
@@ -240,15 +240,15 @@ namespace RiskSolver.RSE
 
 		internal Cone_Type this[int Index] 
 		{ 
-			get { return (Cone_Type)(int)this.GetProperty(property:"Item", parameters:Index); }
-			set { this.SetProperty(property:"Item", value:(int)value, parameters:Index); }
+			get { return (Cone_Type)(int)this.GetProperty(strName:"Item", param1:Index); }
+			set { this.SetProperty(strName:"Item", value:(int)value, param1:Index); }
 		}
 
 		internal Cone_Type[] Array
 		{
 			get 
 			{
-				int[] rgi = (int[])this.GetProperty(property:"Array");
+				int[] rgi = (int[])this.GetProperty(strName:"Array");
 				Cone_Type[] rgct = new Cone_Type[rgi.Length];
 				for (int i = rgi.Length-1; i>= 0; i--)
 					rgct[i] = (Cone_Type)rgi[i];
@@ -259,7 +259,7 @@ namespace RiskSolver.RSE
 				int[] rgi = new int[value.Length];
 				for (int i = value.Length-1; i>= 0; i--)
 					rgi[i] = (int)value[i];
-				this.SetProperty(property:"Array", value:rgi);
+				this.SetProperty(strName:"Array", value:rgi);
 			}
 		}
 	}
@@ -273,13 +273,13 @@ namespace RiskSolver.RSE
 
 		internal string this[int Index] 
 		{ 
-			get { return (string)this.GetProperty(property:"Item", parameters:Index); }
+			get { return (string)this.GetProperty(strName:"Item", param1:Index); }
 		}
 
 		internal string[] Array
 		{
 			// The array is cast directly, so it must arrive from COM as a string array.
-			get { return (string[])this.GetProperty(property:"Array"); }
+			get { return (string[])this.GetProperty(strName:"Array"); }
 		}
 	}
 	#endregion StringBufferRO
@@ -292,14 +292,14 @@ namespace RiskSolver.RSE
 
 		internal DistParam_Type this[int Index] 
 		{ 
-			get { return (DistParam_Type)(int)this.GetProperty(property:"Item", parameters:Index); }
+			get { return (DistParam_Type)(int)this.GetProperty(strName:"Item", param1:Index); }
 		}
 
 		internal DistParam_Type[] Array
 		{
 			get 
 			{
-				int[] rgi = (int[])this.GetProperty(property:"Array");
+				int[] rgi = (int[])this.GetProperty(strName:"Array");
 				DistParam_Type[] rgpt = new DistParam_Type[rgi.Length];
 				for (int i = rgi.Length-1; i>= 0; i--)
 					rgpt[i] = (DistParam_Type)rgi[i];

@@ -11,7 +11,6 @@ using System.Collections.Generic;
 using System.Reflection;
 
 using System.Windows.Forms;
-using RiskSolver.Common;
 
 namespace RiskSolver.RSE
 {

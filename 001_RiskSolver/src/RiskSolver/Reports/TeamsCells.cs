@@ -15,7 +15,7 @@ using Microsoft.CSharp.RuntimeBinder;
 using Microsoft.Office.Interop.Excel;
 using Newtonsoft.Json.Linq;
 using RiskSolver.RSE;
-using ResourceLocator = Global.ResourceLocator;
+using static RiskSolver.Global;
 
 namespace RiskSolver.Reports
 {

@@ -327,7 +327,7 @@ namespace RiskSolver.SimModel
         /// </summary>
         public void Init(Excel.Range Range, List<Excel.Range> Titles, Dictionary<uint, double> cachedValues, CorrelationMatrix.CorrWeightTypeCollection corrWeights, bool bWriteTitles, String strName, Correlations.CorrelationType corrType, Correlations.ArchimedeanType archType, double freedom, Correlations.Reflex reflex, List<int> distIndexes = null)
         {
-			using (new SimModel.RSPStopMenu(false))
+			using (new RiskSolver.RSPStopMenu(false))
 			{
 				if (corrType != Correlations.CorrelationType.ArchimedeanCopula)
 					Validate(Range, Titles);

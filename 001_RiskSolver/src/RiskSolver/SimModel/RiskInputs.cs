@@ -58,7 +58,7 @@ namespace RiskSolver.SimModel
 		{
 			Collection.Clear();
 			var earlier = bDistLabels ? new List<Range>() : null;
-			foreach (var v in problem.Variables)
+			foreach (Variable v in problem.Variables)
 			{
 				Range r = Global.Application.Range[v.Name];
 				Collection.Add(new RiskInput(r, earlier, earlier != null ? earlier.Count : 0, bDistLabels));

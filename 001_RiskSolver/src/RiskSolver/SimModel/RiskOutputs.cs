@@ -16,7 +16,7 @@ namespace RiskSolver.SimModel
     /// RSOL problem. It generates RiskOutput objects for every Output cell in the problem. The second constructor accepts a Range
     /// object, and generates a collection of RiskOutput objects that wrap each cell of this range. 
 	/// </summary>
-	internal class RiskOutputs : RiskSolver.ResourcesHolder
+	internal class RiskOutputs : RiskSolver.SimModel.ResourcesHolder
 	{
 		/// <summary>
 		/// Backing list shared by all constructors and exposed through Collection; Init clears it

@@ -7,9 +7,7 @@
 namespace RiskSolver.SimModel
 {
     using System;
-    using Global;
     using RSE;
-    using Office = Microsoft.Office.Core;
     using Excel = Microsoft.Office.Interop.Excel;
 
     /// <summary>
@@ -44,7 +42,7 @@ namespace RiskSolver.SimModel
 
             foreach (Excel._Worksheet wrkSheet in wkb.Worksheets)
             {
-                Excel.Range pRange = (Excel.Range)RiskUtils.FindPSIFuncs(wrkSheet.Cells);
+                Excel.Range pRange = (Excel.Range)Global.RiskUtils.FindPSIFuncs(wrkSheet.Cells);
                 string firstFind = "";     // for overwrite test
 
                 // FindNext wraps round to the first match, so the loop stops when the first

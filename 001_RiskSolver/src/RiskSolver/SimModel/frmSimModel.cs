@@ -450,7 +450,7 @@ namespace RiskSolver.SimModel
 				new RiskInputs(_problem, false).PopulateTreeView(panelInputs.TreeView);
 				new RiskOutputs(_problem).PopulateTreeView(panelOutputs.TreeView);
 				new RiskStatistics(_problem).PopulateTreeView(panelStatistics.TreeView);
-				new CorrelationCollection(_problem, _Workbook).PopulateTreeView(panelCorrelations.TreeView);
+				new CorrelationCollection(_problem, (Excel._Workbook)_Workbook).PopulateTreeView(panelCorrelations.TreeView);
 			}
 			catch (Exception ex)
 			{

@@ -17,9 +17,8 @@ using System.Runtime.Remoting.Messaging;
 using System.Windows.Forms;
 using RiskSolver.UI;
 using RiskSolver.UI.XPPane;
-using RS.RSInterface;
+using static RS.RSInterface;
 using Microsoft.Office.Interop.Excel;
-using RSPSolver;
 using RiskSolver.RSE;
 
 namespace RiskSolver.SimModel

@@ -54,7 +54,7 @@ namespace RiskSolver.UI
                 // disposed after each read.
                 using (DistributionProperty dp = ((DistributionParser)DataGridView.Tag).CreateDistributionProperty())
                 {
-                    return dp.DistType == DistType.None || dp.AltFcnName == "";
+                    return dp.DistType == Distribution_Type.None || dp.AltFcnName == "";
                 }
             }
             // Assigned values are ignored, so the getter alone decides.

@@ -11,12 +11,8 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using Excel = Microsoft.Office.Interop.Excel;
-using RiskSolver.Controls;
 using RiskSolver.Globals;
 using RiskSolver.SimModel;
-using RiskSolver.Charting;
-using RiskSolver.Charting.ChartProps;
-using RiskSolver.ExcelTools;
 using RiskSolver.RSE;
 
 namespace RiskSolver.UI
@@ -45,7 +41,7 @@ namespace RiskSolver.UI
         internal bool ThousandsSep;
         internal bool UseLabels;
 
-		internal Color ChartColor = Charting.ChartProps.Constants.Input.CONT_COLOR;
+		internal Color ChartColor = ChartProps.Constants.Input.CONT_COLOR;
 		internal ChartType ChartType = ChartType.Area;
 		internal int Scheme = 3;
 		internal int Variant = 1;

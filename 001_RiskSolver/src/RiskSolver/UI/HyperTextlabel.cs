@@ -9,12 +9,7 @@
 namespace RiskSolver.UI
 {
     using RiskSolver.Globals;
-    using RiskSolver.SimFile;
-    using RiskSolver.Charting;
-    using RiskSolver.Charting.ChartProps;
-    using RiskSolver.ExcelTools;
     using RiskSolver.RSE;
-    using RiskSolver.Serializers;
     using System;
     using System.Collections.Generic;
     using System.Drawing;

@@ -125,7 +125,7 @@ namespace RiskSolver.UI
 			RiskSolver.SimModel.DistributionParser dp = new RiskSolver.SimModel.DistributionParser();
 			dp.Parse(strFormula, nDistIndex);
 			RiskSolver.RSE.Distribution d = dp.CreateDistribution(null);
-			if (d == null || d.DistType == RiskSolver.RSE.DistributionTypes.NonDist)
+			if (d == null || d.DistType == RiskSolver.RSE.Distribution_Type.None)
 				return null;
 
 			Point[] vRet = SetInputFormula(d, nWidth, nHeight, nMaxBarWidth, out bContinuous, out fLowerCut, out fUpperCut, out nBarWidth);

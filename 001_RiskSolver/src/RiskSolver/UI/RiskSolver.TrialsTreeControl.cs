@@ -11,7 +11,6 @@ using System.Drawing.Imaging;
 using System.Windows.Forms;
 using RiskSolver.SimModel;
 using RiskSolver;
-using RiskSolver.FuncLib;
 using RiskSolver.UI;
 
 namespace RiskSolver.UI

@@ -9,11 +9,8 @@ using System;
 using System.Drawing;
 using Excel = Microsoft.Office.Interop.Excel;
 using RiskSolver.Globals;
-using RiskSolver.SimFile;
 using RiskSolver.SimModel;
-using RiskSolver.Charting;
 using RiskSolver.RSE;
-using static RiskSolver.Common;
 
 namespace RiskSolver.UI
 {

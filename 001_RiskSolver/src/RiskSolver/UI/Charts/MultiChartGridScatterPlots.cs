@@ -14,7 +14,6 @@ using System.Windows.Forms;
 using RiskSolver.RSE;
 
 using RiskSolver.UI.Charts;
-using RiskSolver.UI.Constants;
 
 namespace RiskSolver.UI.Charts
 {
