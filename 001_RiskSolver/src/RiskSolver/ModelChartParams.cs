@@ -793,7 +793,7 @@ namespace RiskSolver
 			string s6 = NextString(ref s);
 			// Fields are name, size, style, unit, charset and vertical flag, matching the
 			// ToString(Font) order below.
-			return new System.Drawing.Font(s1, (float)int.Parse(s2), (System.Drawing.FontStyle)int.Parse(s3), (System.Drawing.GraphicsUnit)int.Parse(s4), (byte)int.Parse(s5), int.Parse(s6) != 0);
+			return new System.Drawing.Font(s1, float.Parse(s2), (System.Drawing.FontStyle)int.Parse(s3), (System.Drawing.GraphicsUnit)int.Parse(s4), (byte)int.Parse(s5), int.Parse(s6) != 0);
 		}
 		private static string ToString(System.Drawing.Font f)
 		{

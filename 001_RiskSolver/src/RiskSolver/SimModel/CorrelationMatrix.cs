@@ -1209,9 +1209,9 @@ namespace RiskSolver.SimModel
                         }
                     }
                 for (int i = 0; i < _Range.Columns.Count; i++)
-                    _Range.Worksheet.Cells[nRow + _Range.Rows.Count, nColumn + i] = "";
+                    _Range.Worksheet.Cells[nRow + _Range.Rows.Count, nColumn + i].Value2 = "";
                 for (int i = 0; i < _Range.Rows.Count; i++)
-                    _Range.Worksheet.Cells[nRow + i, nColumn + _Range.Columns.Count] = "";
+                    _Range.Worksheet.Cells[nRow + i, nColumn + _Range.Columns.Count].Value2 = "";
 
                 // Minus one for the inclusive end, and minus one more for the removed row and
                 // column.
