@@ -105,6 +105,22 @@ namespace RiskSolver.UI {
 			ShowFormula();
 		}
 
+		// Asks for a range the way an input box would, but stays modeless over Excel while it is
+		// open, pumping messages here until the dialog closes. Returns the accepted range, or null
+		// when the dialog was cancelled or closed.
+		internal static Range Ask(string strPrompt, string strDefault, string strFormula) {
+			using(FrmSelectRange frm = new FrmSelectRange(strPrompt, strDefault, strFormula)) {
+				frm.Show(Global.ExcelMainWindow);
+				frm.FocusText();
+				while(!frm._bDone) {
+					Application.DoEvents();
+					if(!frm._bDone)
+						WaitMessage();
+				}
+				return frm._result;
+			}
+		}
+
 		protected override void OnLoad(EventArgs e) {
 			base.OnLoad(e);
 			// Set after base.OnLoad, because TeldazoForm's restyling there turns every
