@@ -418,7 +418,7 @@ namespace RiskSolver.Fitting
             Distribution dist = new Distribution();
             bool bCont = ucFitOpt.SampleDataIsContnuous;
             Globals.FittingMethod fitMethod = ucFitOpt.FitMethod;
-            int siglev = ucFitOpt.SigLevel;
+            double siglev = ucFitOpt.SigLevel;
             _sd = sd;
             try
             {
