@@ -201,7 +201,7 @@ namespace RS
             try{
                 p = new Problem();
                 p.RSInit(RiskSolver.Global.Application.ActiveWorkbook);
-                RiskSolver.SimModel.CorrelationCollection CorrMatrixColl = new RiskSolver.SimModel.CorrelationCollection(p, RiskSolver.Global.Application.ActiveWorkbook);
+                RiskSolver.SimModel.CorrelationCollection CorrMatrixColl = new RiskSolver.SimModel.CorrelationCollection(p, (_Workbook)RiskSolver.Global.Application.ActiveWorkbook);
                 RiskSolver.SimModel.CorrelationMatrix CorrMatrix = CorrMatrixColl.FindMatrix(strRange, strName);
                 if (CorrMatrix != null)
                     CorrMatrix.DeleteAllTitles();
