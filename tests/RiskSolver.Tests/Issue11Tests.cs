@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using Newtonsoft.Json.Linq;
+using RiskSolver.ExcelAddin;
+using RiskSolver.InOutWeb;
 using RiskSolver.Utils;
 using Xunit;
 
@@ -7,6 +10,36 @@ namespace RiskSolver.Tests
 {
     public class Issue11Tests
     {
+        [Fact]
+        public void WorkflowOfDataAndTreeBecomesOneFittedAndScoredStage()
+        {
+            string flow = @"{""nodes"":[
+                {""flowid"":""data-1"",""funcId"":1000,""group"":false,
+                 ""params"":{""wkbk"":""Book1.xlsx"",""wksheet"":""Data"",""data_range"":""A1:C10"",""has_header"":true,
+                             ""input_cols"":[{""varName"":""Age""},{""varName"":""Income""}],""output_var"":{""varName"":""Buy""}},
+                 ""connections"":[{""source"":""data-1"",""target"":""tree-2""}]},
+                {""flowid"":""tree-2"",""funcId"":600,""group"":false,
+                 ""params"":{""input_cols"":[{""varName"":""Age""},{""varName"":""Income""}],""output_var"":{""varName"":""Buy""},
+                             ""estimatorParams"":{""treeLimitLevels"":4}},
+                 ""connections"":[]}]}";
+
+            JObject result = JObject.Parse(FlowConverter.ConvertFlow(flow, "Conn1", "myFlow"));
+
+            Assert.Equal("myFlow", (string)result["flow"]);
+            JObject stage = (JObject)result["decisionTree-2"];
+            Assert.Equal("name=Conn1", (string)stage["datasources"]["msExcelSrc"]["connection"]);
+            Assert.Equal("Data!A2:C10", (string)stage["datasources"]["msExcelSrc"]["selection"]);
+            Assert.Equal("Buy", (string)stage["datasets"]["myData"]["targetCol"]);
+            JObject tree = (JObject)stage["estimator"]["decisionTree-2"];
+            Assert.Equal("classification", (string)tree["type"]);
+            Assert.Equal("decisionTree", (string)tree["algorithm"]);
+            Assert.Equal(4, (int)tree["parameters"]["maxNumLevels"]);
+            Assert.Equal("fit", (string)stage["actions"]["decisionTree-2Model"]["action"]);
+            Assert.Equal("myData", (string)stage["actions"]["decisionTree-2Model"]["data"]);
+            Assert.Equal("predict", (string)stage["actions"]["decisionTree-2Score"]["action"]);
+            Assert.Equal("decisionTree-2Model", (string)stage["actions"]["decisionTree-2Score"]["fittedModel"]);
+        }
+
         static SolverDataFrame Frame(string key, params string[] cols)
         {
             return new SolverDataFrame { key = key, colNames = new List<string>(cols),
@@ -30,6 +63,36 @@ namespace RiskSolver.Tests
             Assert.Contains("    Previous = " + prev + ",", merged);
             Assert.Contains("Table.NestedJoin(Source, {\"__rowid\"}, Previous, {\"__rowid\"}, \"__previous\", JoinKind.LeftOuter)", merged);
             Assert.EndsWith("Table.ExpandTableColumn(Joined, \"__previous\", {\"old\"}, {\"old\"})\r\nin\r\n    Merged", merged);
+        }
+
+        [Fact]
+        public void FrozenNoteSplitsIntoFormulaAndTheNoteKeptBeforeIt()
+        {
+            // Freeze writes the formula, then the cell's earlier note on the next line.
+            string note = "=PsiNormal(10,2)+A1" + "\n" + "Unit cost\nfrom the 2024 budget";
+            Assert.True(FreezeWeb.SplitFrozenNote(note, out string formula, out string kept));
+            Assert.Equal("=PsiNormal(10,2)+A1", formula);
+            Assert.Equal("Unit cost\nfrom the 2024 budget", kept);
+            Assert.Equal(note, formula + "\n" + kept);
+
+            Assert.False(FreezeWeb.SplitFrozenNote("See the Psi manual", out formula, out kept));
+            Assert.False(FreezeWeb.SplitFrozenNote("=A1*2", out formula, out kept));
+        }
+
+        [Fact]
+        public void FrozenSpillSplitsIntoItsRangeAndFormula()
+        {
+            Assert.True(FreezeWeb.SplitSpill("Spill:$C$1:$C$5=PsiSimData(B2)", out string range, out string formula));
+            Assert.Equal("$C$1:$C$5", range);
+            Assert.Equal("=PsiSimData(B2)", formula);
+            Assert.False(FreezeWeb.SplitSpill("=PsiMean(B2)", out range, out formula));
+        }
+
+        [Fact]
+        public void FrozenErrorValueIsWrittenAsItsErrorFormula()
+        {
+            Assert.Equal("=#DIV/0!", FreezeWeb.FrozenErrorFormula(unchecked((int)0x800A07D7)));
+            Assert.Null(FreezeWeb.FrozenErrorFormula(3.5));
         }
     }
 }
