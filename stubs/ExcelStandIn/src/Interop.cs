@@ -12,9 +12,11 @@ using Xl = Microsoft.Office.Interop.Excel;
 
 namespace ExcelStandIn
 {
-    public partial class Application
+    public partial class Application : Xl.AppEvents_Event
     {
         readonly Window _window = new Window();
+        public event Xl.AppEvents_SheetSelectionChangeEventHandler SheetSelectionChange;
+        internal void OnSelectionChange(Worksheet sheet, Range target) { SheetSelectionChange?.Invoke(sheet, target); }
         readonly AddIns _addIns = new AddIns();
 
         [IndexerName("_Default")]

@@ -285,6 +285,7 @@ namespace ExcelStandIn
             Sheet.Activate();
             Sheet.SelectionRange = this;
             Sheet.Active = Single(Row, Column);
+            Sheet.Book.App.OnSelectionChange(Sheet, this);
             return true;
         }
 

@@ -15,6 +15,8 @@ using Range = Microsoft.Office.Interop.Excel.Range;
 using Workbook = Microsoft.Office.Interop.Excel.Workbook;
 using Worksheet = Microsoft.Office.Interop.Excel.Worksheet;
 using XlReferenceStyle = Microsoft.Office.Interop.Excel.XlReferenceStyle;
+using AppEvents_Event = Microsoft.Office.Interop.Excel.AppEvents_Event;
+using AppEvents_SheetSelectionChangeEventHandler = Microsoft.Office.Interop.Excel.AppEvents_SheetSelectionChangeEventHandler;
 
 namespace RiskSolver.UI {
 	// A prompt for the user to select cells on the sheet: type a reference, or just click
@@ -110,12 +112,23 @@ namespace RiskSolver.UI {
 		// when the dialog was cancelled or closed.
 		internal static Range Ask(string strPrompt, string strDefault, string strFormula) {
 			using(FrmSelectRange frm = new FrmSelectRange(strPrompt, strDefault, strFormula)) {
-				frm.Show(Global.ExcelMainWindow);
-				frm.FocusText();
-				while(!frm._bDone) {
-					Application.DoEvents();
-					if(!frm._bDone)
-						WaitMessage();
+				// Selections made on the sheet while the dialog is open are written into its box.
+				AppEvents_Event events = Global.Application as AppEvents_Event;
+				AppEvents_SheetSelectionChangeEventHandler onChange = new AppEvents_SheetSelectionChangeEventHandler(frm.OnSheetSelectionChange);
+				if(events != null)
+					events.SheetSelectionChange += onChange;
+				try {
+					frm.Show(Global.ExcelMainWindow);
+					frm.FocusText();
+					while(!frm._bDone) {
+						Application.DoEvents();
+						if(!frm._bDone)
+							WaitMessage();
+					}
+				}
+				finally {
+					if(events != null)
+						events.SheetSelectionChange -= onChange;
 				}
 				return frm._result;
 			}
