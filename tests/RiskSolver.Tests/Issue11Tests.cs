@@ -1,5 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Security.Cryptography;
+using System.Text;
+using Microsoft.AnalysisServices.Tabular;
 using Newtonsoft.Json.Linq;
 using RiskSolver.ExcelAddin;
 using RiskSolver.InOutWeb;
@@ -93,6 +97,56 @@ namespace RiskSolver.Tests
         {
             Assert.Equal("=#DIV/0!", FreezeWeb.FrozenErrorFormula(unchecked((int)0x800A07D7)));
             Assert.Null(FreezeWeb.FrozenErrorFormula(3.5));
+        }
+
+        // A workspace of the report designer whose engine listens on the port.
+        static void Workspace(int port)
+        {
+            string root = Path.Combine(Path.GetTempPath(), "ws" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(root, "Report1", "Data"));
+            File.WriteAllText(Path.Combine(root, "Report1", "Data", "msmdsrv.port.txt"), port.ToString());
+            Environment.SetEnvironmentVariable("ANALYSIS_WORKSPACES", root);
+        }
+
+        [Fact]
+        public void FrameIsWrittenAsTableNamedAfterItsKey()
+        {
+            Workspace(52101);
+            using (var server = new Server())
+            {
+                server.Connect("localhost:52101");
+                TableWriter.CreateOrReplaceTable(server, Frame(" results..x ", "x", "y"));
+            }
+            using (var server = new Server())
+            {
+                server.Connect("localhost:52101");
+                Table t = server.Databases[0].Model.Tables["results_x"];
+                Assert.Equal(MBuilder.BuildMExpression(Frame("", "x", "y")), ((MPartitionSource)t.Partitions[0].Source).Expression);
+                Assert.NotNull(t.RefreshedTime);
+            }
+        }
+
+        [Fact]
+        public void ExportWritesModelContentAndItsHashAsAnnotations()
+        {
+            Workspace(52102);
+            JObject model = JObject.Parse("{\"modelName\":\"m\",\"variables\":{\"x\":{\"lower\":0}}}");
+            PowerBi.ExportRasonModelToPowerBi("Ann", "u1", "My model", model, new PowerBiInstance { Port = 52102 });
+
+            using (var server = new Server())
+            {
+                server.Connect("localhost:52102");
+                var annotations = server.Databases[0].Model.Annotations;
+                string text = model.ToString(Newtonsoft.Json.Formatting.None);
+                Assert.Equal(text, annotations.Find("RasonModelContent").Value);
+                Assert.Equal("My model", annotations.Find("RasonModelName").Value);
+                JObject meta = JObject.Parse(annotations.Find("RasonModelMetadata").Value);
+                string hash;
+                using (var sha = SHA256.Create())
+                    hash = BitConverter.ToString(sha.ComputeHash(Encoding.UTF8.GetBytes(text))).Replace("-", "").ToLowerInvariant();
+                Assert.Equal(hash, (string)meta["modelHash"]);
+                Assert.Equal("u1", (string)meta["exportedByUserId"]);
+            }
         }
     }
 }
