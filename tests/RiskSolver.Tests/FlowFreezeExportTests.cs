@@ -12,7 +12,7 @@ using Xunit;
 
 namespace RiskSolver.Tests
 {
-    public class Issue11Tests
+    public class FlowFreezeExportTests
     {
         [Fact]
         public void WorkflowOfDataAndTreeBecomesOneFittedAndScoredStage()

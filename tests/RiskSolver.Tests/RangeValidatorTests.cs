@@ -4,7 +4,7 @@ using Xunit;
 
 namespace RiskSolver.Tests
 {
-    public class Issue10Tests
+    public class RangeValidatorTests
     {
         // The fitting options bind a RangeValidator of type Double from "0.0" to "1.0" to the
         // significance level: both bounds are valid, blank text is left to the required-field
