@@ -362,6 +362,13 @@ Namespace RSEngine
             End Get
         End Property
 
+        ''' <summary>The parameters' symbols: this engine writes each parameter by its name.</summary>
+        Public ReadOnly Property ParamSymbols As StringBufferRO
+            Get
+                Return New StringBufferRO(If(_info Is Nothing, New String() {}, _info.ParamNames))
+            End Get
+        End Property
+
         Public ReadOnly Property ParamLower As DoubleBufferRO
             Get
                 Return New DoubleBufferRO(If(_info Is Nothing, New Double() {}, _info.ParamLower))

@@ -136,7 +136,7 @@ namespace RS
                         Excel.XlSheetType si = (Excel.XlSheetType)obj.GetType().InvokeMember("Type",
                         BindingFlags.GetProperty, null, obj, null);
                         bWorksheetSelected = si == Excel.XlSheetType.xlWorksheet;
-                        Marshal.ReleaseComObject(obj);
+                        if (Marshal.IsComObject(obj)) Marshal.ReleaseComObject(obj);
                     }
                 }
                 catch { ;}
@@ -157,9 +157,9 @@ namespace RS
                     pcomment = prange.Comment;
                     bool hasComment = pcomment != null ? pcomment.Visible : false;
                     if (pcomment != null)
-                        Marshal.ReleaseComObject(pcomment);
+                        if (Marshal.IsComObject(pcomment)) Marshal.ReleaseComObject(pcomment);
                     if (prange != null)
-                        Marshal.ReleaseComObject(prange);
+                        if (Marshal.IsComObject(prange)) Marshal.ReleaseComObject(prange);
                 }
                 catch
                 {
@@ -215,13 +215,13 @@ namespace RS
                     {
                         if (prange2.Formula.ToString() == "")
                             _frmPreview.Visible = false;
-                        Marshal.ReleaseComObject(prange2);
+                        if (Marshal.IsComObject(prange2)) Marshal.ReleaseComObject(prange2);
                         return;
                     }
                     _frmPreview.Visible = false;
                     _frmPreview.Dispose();
                     _frmPreview = null;
-                    Marshal.ReleaseComObject(prange2);
+                    if (Marshal.IsComObject(prange2)) Marshal.ReleaseComObject(prange2);
                     return;
                 }
 
@@ -249,7 +249,7 @@ namespace RS
                 TimeSpan hoverTime = DateTime.UtcNow - _hoverSince;
                 if (hoverTime.TotalMilliseconds < kHoverMs)
                 {
-                    Marshal.ReleaseComObject(prange2);
+                    if (Marshal.IsComObject(prange2)) Marshal.ReleaseComObject(prange2);
                     return;
                 }
 
@@ -258,7 +258,7 @@ namespace RS
                 // preview.
                 if (strFormula == "" || strFormula.ToLower().IndexOf("psicertified") >= 0)
                 {
-                    Marshal.ReleaseComObject(prange2);
+                    if (Marshal.IsComObject(prange2)) Marshal.ReleaseComObject(prange2);
                     return;
                 }
                 if (_frmPreview != null)
@@ -273,7 +273,7 @@ namespace RS
                     {
                         if (_frmPreview.Visible)
                             _frmPreview.Visible = false;
-                        Marshal.ReleaseComObject(prange2);
+                        if (Marshal.IsComObject(prange2)) Marshal.ReleaseComObject(prange2);
                         return;
                     }
                 }
@@ -294,13 +294,13 @@ namespace RS
                         Excel.Range prange4 = prange12.Cells[1, pcols.Count];
                         nLeft = prange3.Row;
                         nTop = prange4.Column;
-                        Marshal.ReleaseComObject(prows);
-                        Marshal.ReleaseComObject(prange3);
-                        Marshal.ReleaseComObject(pcols);
-                        Marshal.ReleaseComObject(prange4);
+                        if (Marshal.IsComObject(prows)) Marshal.ReleaseComObject(prows);
+                        if (Marshal.IsComObject(prange3)) Marshal.ReleaseComObject(prange3);
+                        if (Marshal.IsComObject(pcols)) Marshal.ReleaseComObject(pcols);
+                        if (Marshal.IsComObject(prange4)) Marshal.ReleaseComObject(prange4);
                     }
-                    Marshal.ReleaseComObject(prange11);
-                    Marshal.ReleaseComObject(prange12);
+                    if (Marshal.IsComObject(prange11)) Marshal.ReleaseComObject(prange11);
+                    if (Marshal.IsComObject(prange12)) Marshal.ReleaseComObject(prange12);
                 }
                 catch { }
 
@@ -323,10 +323,10 @@ namespace RS
                 else
                     _frmPreview.Location = new Point(nPtLeft + nPtWidth - _frmPreview.Width, nPtTop + nPtHeight);
                 if (ppcomment !=null)
-                    Marshal.ReleaseComObject(ppcomment);
-                Marshal.ReleaseComObject(pcell);
-                Marshal.ReleaseComObject(pcellrange);
-                Marshal.ReleaseComObject(psheet);
+                    if (Marshal.IsComObject(ppcomment)) Marshal.ReleaseComObject(ppcomment);
+                if (Marshal.IsComObject(pcell)) Marshal.ReleaseComObject(pcell);
+                if (Marshal.IsComObject(pcellrange)) Marshal.ReleaseComObject(pcellrange);
+                if (Marshal.IsComObject(psheet)) Marshal.ReleaseComObject(psheet);
 
                 // After the preview is shown, focus goes back to Excel so the keyboard keeps
                 // working on the sheet.

@@ -1371,10 +1371,10 @@ namespace RiskSolver
 			// locator and clears _thisGlobal, so the static accessors return null and a new Global
 			// can be built.
 			if (_Application != null)
-				Marshal.ReleaseComObject(_Application);
+				if (Marshal.IsComObject(_Application)) Marshal.ReleaseComObject(_Application);
 			_Application = null;
 			if (_AddInInst != null)
-				Marshal.ReleaseComObject(_AddInInst);
+				if (Marshal.IsComObject(_AddInInst)) Marshal.ReleaseComObject(_AddInInst);
 			_AddInInst = null;
 			if (_ResourceLocator != null)
 				_ResourceLocator.Dispose();

@@ -47,7 +47,7 @@ namespace RiskSolver
                 // Only the reference held in _comClass is released here; objects handed out by the
                 // factory methods are not tracked by this class, and their owners must release
                 // them.
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(_comClass);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(_comClass)) System.Runtime.InteropServices.Marshal.ReleaseComObject(_comClass);
             }
             _comClass = null;
         }

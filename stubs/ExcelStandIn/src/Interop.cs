@@ -19,8 +19,19 @@ namespace ExcelStandIn
         internal void OnSelectionChange(Worksheet sheet, Range target) { SheetSelectionChange?.Invoke(sheet, target); }
         readonly AddIns _addIns = new AddIns();
 
+        /// <summary>The range of an address or name; a number, with or without a sheet prefix, is a value and gives
+        /// no range.</summary>
         [IndexerName("_Default")]
-        public Xl.Range this[object Cell1, object Cell2 = null] { get { return RangeOf(Cell1, Cell2); } }
+        public Xl.Range this[object Cell1, object Cell2 = null]
+        {
+            get
+            {
+                string s = Cell1 as string;
+                double d;
+                if (s != null && double.TryParse(s.Substring(s.LastIndexOf('!') + 1), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out d)) return null;
+                return RangeOf(Cell1, Cell2);
+            }
+        }
 
         Xl.Range Xl._Application.ActiveCell { get { return ActiveCell; } }
         Xl.Worksheet Xl._Application.ActiveSheet { get { return ActiveSheet; } }

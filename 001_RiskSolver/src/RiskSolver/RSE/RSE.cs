@@ -280,7 +280,7 @@ namespace RiskSolver.RSE
 		public virtual void Dispose()
 		{
 			if (_comClass != null)
-				System.Runtime.InteropServices.Marshal.ReleaseComObject(_comClass);
+				if (System.Runtime.InteropServices.Marshal.IsComObject(_comClass)) System.Runtime.InteropServices.Marshal.ReleaseComObject(_comClass);
 			_comClass = null;
 
 		}

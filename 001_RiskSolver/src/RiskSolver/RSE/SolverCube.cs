@@ -266,7 +266,7 @@ namespace RiskSolver.RSE
 			// any other managed reference to it.
 			if (_comClass != null)
 			{
-				Marshal.ReleaseComObject(_comClass);
+				if (Marshal.IsComObject(_comClass)) Marshal.ReleaseComObject(_comClass);
 			}
 			_comClass = null;
 		}

@@ -646,7 +646,7 @@ namespace RiskSolver.SimModel
             }
             finally
             {   if (rngRes != null)
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(rngRes);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(rngRes)) System.Runtime.InteropServices.Marshal.ReleaseComObject(rngRes);
                 if(setW)   
                     wksAct.Activate();
             }

@@ -698,7 +698,7 @@ namespace RiskSolver.UI
 			finally
 			{
 				if (range != null)
-					System.Runtime.InteropServices.Marshal.ReleaseComObject(range);
+					if (System.Runtime.InteropServices.Marshal.IsComObject(range)) System.Runtime.InteropServices.Marshal.ReleaseComObject(range);
 			}
 			return true;
 		}

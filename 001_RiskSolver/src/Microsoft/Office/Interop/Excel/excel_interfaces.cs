@@ -1,7 +1,7 @@
 /*
- * Declares local COM definitions of the workbook and worksheet interfaces. TypeIdentifier makes
- * each one equivalent to the Excel interface that has the same GUID, so the add-in can call a live
- * workbook and its sheets through them. Each member's DispId ties it to the matching Excel member.
+ * Declares local COM definitions of the workbook and worksheet interfaces. A cast of a live workbook
+ * or sheet to one queries it for the interface with the same GUID, so the add-in can call it through
+ * them (no TypeIdentifier: that would hide them from the host's implementation). Each member's DispId ties it to the matching Excel member.
  * Sheets and parents come back either as interfaces or as untyped IDispatch objects. Optional
  * VARIANT arguments let callers pass only what they need.
  */
@@ -13,7 +13,6 @@ namespace Microsoft.Office.Interop.Excel
 {
     [ComImport]
     [GuidAttribute("000208DA-0000-0000-C000-000000000046")]
-    [TypeIdentifier]
     public interface _Workbook
     {
         [DispId(148)]
@@ -126,7 +125,6 @@ namespace Microsoft.Office.Interop.Excel
 
     [ComImport]
     [Guid("000208D8-0000-0000-C000-000000000046")]
-    [TypeIdentifier]
     public interface _Worksheet
     {
         /// <summary>

@@ -1,0 +1,125 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace RiskSolver.Tests
+{
+    // The add-in's jobs through RS.RSInterface, joined to the spreadsheet and engine stand-ins as the host example
+    // joins them, on Data/Profit.book (Demand =PsiNormal(100,10), Unit cost =PsiTriangular(4,5,7), Profit output).
+    [Collection("add-in host")]
+    public class HostJobsTests : IDisposable
+    {
+        readonly ExcelStandIn.Application _excel = new ExcelStandIn.Application();
+        readonly Form _main = new Form { Text = "Spreadsheet" };
+        readonly RS.RSInterface _rs;
+
+        public HostJobsTests()
+        {
+            _main.Show();
+            _excel.Hwnd = (long)_main.Handle;
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".book");
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Profit.book"), path);
+            _excel.Workbooks.Open(path);
+            _rs = AddinHost.Program.Load(_excel);
+        }
+
+        public void Dispose()
+        {
+            _rs.Term();
+            _main.Close();
+        }
+
+        string Formula(string cell) { return (string)_excel.ActiveSheet.get_Range(cell, Type.Missing).Formula; }
+
+        bool AddinWindowOpen() { return Application.OpenForms.Cast<Form>().Any(f => f != _main && f.Visible); }
+
+        [Fact]
+        public void InitJoinsTheSpreadsheetAndTermLetsItGo()
+        {
+            Assert.Same(_excel, RiskSolver.Global.Application);
+            _rs.Term();
+            Assert.Null(RiskSolver.Global.Application);
+        }
+
+        [Fact]
+        public void DefineInputInCellMakesTheSelectedCellAnInput()
+        {
+            _excel.ActiveSheet.get_Range("B3", Type.Missing).Select();
+            _rs.DefineInputInCell();
+            Assert.Equal("= 9 + PsiInput()", Formula("B3"));
+        }
+
+        [Fact]
+        public void DefineOutputInCellMakesTheSelectedCellAnOutput()
+        {
+            _excel.ActiveSheet.get_Range("B6", Type.Missing).Select();
+            _rs.DefineOutputInCell();
+            Assert.Equal("=B3-B2 + PsiOutput()", Formula("B6"));
+        }
+
+        [Fact]
+        public void InputPageGetDataDescribesTheCellsDistribution()
+        {
+            JObject o = JObject.Parse(_rs.InputPage_GetData("{\"cell\":\"Model!B1\"}"));
+            JObject d = (JObject)o["distData"];
+            Assert.Equal("edit", (string)o["mode"]);
+            Assert.Equal(100, (double)d["mean"], 6);
+            Assert.Equal(10, (double)d["stdev"], 6);
+            Assert.Equal(100, (double)d["perc"][50], 6);
+            Assert.Equal(112.8155, (double)d["perc"][90], 3);
+        }
+
+        [Fact]
+        public void InputPageEvaluateDescribesAnEditedFormula()
+        {
+            JObject d = (JObject)JObject.Parse(_rs.InputPage_Evaluate("{\"address\":\"Model!B2\",\"formula\":\"=PsiTriangular(4,5,9)\"}"))["distData"];
+            Assert.Equal(6, (double)d["mean"], 6);
+            Assert.Equal(4, (double)d["minimum"], 6);
+            Assert.Equal(9, (double)d["maximum"], 6);
+            // The cell keeps its own formula until the page saves.
+            Assert.Equal("=PsiTriangular(4,5,7)", Formula("B2"));
+        }
+
+        [Fact]
+        public void InputPageSaveWritesTheFormula()
+        {
+            Assert.Equal("", _rs.InputPage_Save("{\"address\":\"Model!B1\",\"formula\":\"PsiNormal(120,15)\"}"));
+            Assert.Equal("=PsiNormal(120,15)", Formula("B1"));
+        }
+
+        [Fact]
+        public void SimulationGivesTheOutputsTrialsAndStatistics()
+        {
+            _rs.SimButton_Action();
+            JObject o = (JObject)JObject.Parse(_rs.Output_GetData("{\"cell\":\"Model!B5\"}"))["simResults"]["0"]["outputs"]["'Model'!$B$5"];
+            // Profit = Demand * (9 - Unit cost) - 150: mean 100 * (9 - 16/3) - 150 = 216.67.
+            JArray values = (JArray)o["trialValues"], perc = (JArray)o["percentiles"];
+            Assert.Equal(1000, values.Count);
+            Assert.InRange((double)o["statistics"]["mean"], 206.67, 226.67);
+            Assert.Equal(values.Average(v => (double)v), (double)o["statistics"]["mean"], 6);
+            Assert.True(perc.Zip(perc.Skip(1), (a, b) => (double)a <= (double)b).All(x => x));
+            JArray list = (JArray)JObject.Parse(_rs.Overlay_GetList("{}"))["inputs"];
+            Assert.Equal(2, list.Count);
+            JArray trials = (JArray)JObject.Parse(_rs.Overlay_GetData("{\"ids\":[\"o:'Model'!$B$5\"]}"))["series"]["o:'Model'!$B$5"]["trials"];
+            Assert.Equal(values.Select(v => (double)v), trials.Select(v => (double)v));
+        }
+
+        [Fact]
+        public void ShowInputForRangeOpensTheInputWindow()
+        {
+            _rs.Show_Input_ForRange("Model!B1", "");
+            Assert.True(AddinWindowOpen());
+        }
+
+        [Fact]
+        public void ShowOutputForRangeOpensTheOutputWindow()
+        {
+            _rs.SimButton_Action();
+            _rs.Show_Output_ForRange("Model!B5");
+            Assert.True(AddinWindowOpen());
+        }
+    }
+}
