@@ -15,14 +15,14 @@ namespace RiskSolver.Tests
         readonly ExcelStandIn.Application _excel = new ExcelStandIn.Application();
         readonly Form _main = new Form { Text = "Spreadsheet" };
         readonly RS.RSInterface _rs;
+        readonly string _path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".book");
 
         public HostJobsTests()
         {
             _main.Show();
             _excel.Hwnd = (long)_main.Handle;
-            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".book");
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Profit.book"), path);
-            _excel.Workbooks.Open(path);
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Profit.book"), _path);
+            _excel.Workbooks.Open(_path);
             _rs = AddinHost.Program.Load(_excel);
         }
 
@@ -30,6 +30,7 @@ namespace RiskSolver.Tests
         {
             _rs.Term();
             _main.Close();
+            File.Delete(_path);
         }
 
         string Formula(string cell) { return (string)_excel.ActiveSheet.get_Range(cell, Type.Missing).Formula; }
