@@ -40,6 +40,7 @@ Namespace RSEngine
         Private ReadOnly _models As New Dictionary(Of String, WorkbookModel)
         Private _sim As SimRun
         Private _simulating As Boolean
+        Private _servers As SolverServerCollection
         Friend Listener As EventListener
 
         ''' <summary>The add-in (RS.RSInterface), set by the host; the page windows call its page handlers.</summary>
@@ -119,6 +120,21 @@ Namespace RSEngine
 
         Public Function CreateSolverDimCollection() As Object
             Return New SolverDimensionCollection()
+        End Function
+
+        ''' <summary>The configured Solver Servers, read once from where they are kept.</summary>
+        Public Function CreateSolverServers() As Object
+            If _servers Is Nothing Then _servers = New SolverServerCollection()
+            Return _servers
+        End Function
+
+        Public Function CreateSolverServer() As Object
+            Return New SolverServer()
+        End Function
+
+        ''' <summary>The object through which the add-in's cell-reference controls reach the spreadsheet.</summary>
+        Public Function CreateSharedResources() As Object
+            Return New SharedResources(Me)
         End Function
 
         ' Settings.

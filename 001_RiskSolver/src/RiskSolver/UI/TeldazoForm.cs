@@ -324,7 +324,10 @@ namespace RiskSolver.UI {
 		private void AlignRow(List<Button> row, int right) {
 			// Example at 96 DPI with FrmSelectRange: gap is 6, right is 416 and need is 88 + 6 +
 			// 88 = 182. Cancel moves to 416 - 88 = 328 and OK to 328 - 6 - 88 = 234.
-			int gap = (int) Math.Round(6 * DeviceDpi / 96.0);
+			// The form's screen resolution, read through its Graphics (Mono has no DeviceDpi).
+			int gap;
+			using(Graphics g = CreateGraphics())
+				gap = (int) Math.Round(6 * g.DpiX / 96.0);
 			// When there is no content above, or the content passes the client edge, the row ends
 			// two gaps in from the right.
 			if(right <= 0 || right > ClientSize.Width)

@@ -1,0 +1,237 @@
+' Stands in for the native engine's Solver Server objects that the add-in reaches by name (RSE/SolverServers.cs):
+' one server's connection settings, and the list of configured servers with the default one, kept for the current
+' user in the registry, so every change made through the list is there the next time the engine starts.
+Imports Microsoft.Win32
+
+Namespace RSEngine
+
+    ''' <summary>One server's connection settings; Index is its place in the list (-1 until it is added).</summary>
+    Public Class SolverServer
+        Friend _name As String = "", _address As String = "", _userId As String = "", _token As String = ""
+        Friend _port As Integer, _type As Integer, _pollingInterval As Integer, _promptUser As Integer
+        Friend _certificate As String = ""
+        Friend _index As Integer = -1
+        ''' <summary>The list holding this server; a change to a listed server is saved with the list.</summary>
+        Friend _owner As SolverServerCollection
+
+        Private Sub Changed()
+            If _owner IsNot Nothing Then _owner.Save()
+        End Sub
+
+        Public Property Name As String
+            Get
+                Return _name
+            End Get
+            Set(value As String)
+                _name = value : Changed()
+            End Set
+        End Property
+
+        Public Property Address As String
+            Get
+                Return _address
+            End Get
+            Set(value As String)
+                _address = value : Changed()
+            End Set
+        End Property
+
+        Public Property UserId As String
+            Get
+                Return _userId
+            End Get
+            Set(value As String)
+                _userId = value : Changed()
+            End Set
+        End Property
+
+        Public Property Token As String
+            Get
+                Return _token
+            End Get
+            Set(value As String)
+                _token = value : Changed()
+            End Set
+        End Property
+
+        Public Property Port As Integer
+            Get
+                Return _port
+            End Get
+            Set(value As Integer)
+                _port = value : Changed()
+            End Set
+        End Property
+
+        Public Property Type As Integer
+            Get
+                Return _type
+            End Get
+            Set(value As Integer)
+                _type = value : Changed()
+            End Set
+        End Property
+
+        Public Property PollingInterval As Integer
+            Get
+                Return _pollingInterval
+            End Get
+            Set(value As Integer)
+                _pollingInterval = value : Changed()
+            End Set
+        End Property
+
+        Public Property PromptUser As Integer
+            Get
+                Return _promptUser
+            End Get
+            Set(value As Integer)
+                _promptUser = value : Changed()
+            End Set
+        End Property
+
+        Public ReadOnly Property Index As Integer
+            Get
+                Return _index
+            End Get
+        End Property
+
+        ''' <summary>The client certificate registered for this machine on the server; "" when none is.</summary>
+        Public ReadOnly Property Certificate As String
+            Get
+                Return _certificate
+            End Get
+        End Property
+
+        Friend Function Copy() As SolverServer
+            Dim s = DirectCast(MemberwiseClone(), SolverServer)
+            s._owner = Nothing
+            Return s
+        End Function
+    End Class
+
+    ''' <summary>The configured servers, in order, and the default one (-1: none); each change is saved at once.</summary>
+    Public Class SolverServerCollection
+        Private Const KeyPath As String = "Software\TeldazoSystems\AnalyticSolverPlatform\SolverServers"
+        Private ReadOnly _servers As New List(Of SolverServer)
+        Private _default As Integer = -1
+
+        Friend Sub New()
+            Load()
+        End Sub
+
+        Public ReadOnly Property Count As Integer
+            Get
+                Return _servers.Count
+            End Get
+        End Property
+
+        ''' <summary>A server by its place in the list, or by its name.</summary>
+        Default Public ReadOnly Property Item(Index As Object) As SolverServer
+            Get
+                If TypeOf Index Is String Then
+                    Dim s = _servers.Find(Function(x) String.Compare(x.Name, CStr(Index), True) = 0)
+                    If s Is Nothing Then Throw New ArgumentException("No server is named " & CStr(Index) & ".")
+                    Return s
+                End If
+                Return _servers(CInt(Index))
+            End Get
+        End Property
+
+        Public Property [Default] As Integer
+            Get
+                Return _default
+            End Get
+            Set(value As Integer)
+                If value < -1 OrElse value >= _servers.Count Then Throw New ArgumentOutOfRangeException("Default")
+                _default = value
+                Save()
+            End Set
+        End Property
+
+        ''' <summary>Adds a copy of the server at the end; its place in the list.</summary>
+        Public Function Add(Server As Object) As Integer
+            Insert(_servers.Count, Server)
+            Return _servers.Count - 1
+        End Function
+
+        Public Sub Insert(Index As Integer, Server As Object)
+            Dim s = DirectCast(Server, SolverServer)
+            If String.IsNullOrEmpty(s.Name) Then Throw New ArgumentException("A server needs a name.")
+            If _servers.Exists(Function(x) String.Compare(x.Name, s.Name, True) = 0) Then
+                Throw New ArgumentException("A server named " & s.Name & " is already set up.")
+            End If
+            _servers.Insert(Index, s.Copy())
+            If _default >= Index Then _default += 1
+            Save()
+        End Sub
+
+        Public Sub Remove(Index As Object)
+            Dim i As Integer = Item(Index).Index
+            _servers(i)._owner = Nothing
+            _servers.RemoveAt(i)
+            If _default = i Then
+                _default = -1
+            ElseIf _default > i Then
+                _default -= 1
+            End If
+            Save()
+        End Sub
+
+        Public Sub Clear()
+            For Each s In _servers : s._owner = Nothing : Next
+            _servers.Clear()
+            _default = -1
+            Save()
+        End Sub
+
+        ' The list is kept as one subkey per server, named by its place, and the default's place.
+
+        Private Sub Load()
+            Using key = Registry.CurrentUser.OpenSubKey(KeyPath)
+                If key Is Nothing Then Return
+                Dim n As Integer = CInt(key.GetValue("Count", 0))
+                For i = 0 To n - 1
+                    Using k = key.OpenSubKey(i.ToString())
+                        If k Is Nothing Then Continue For
+                        _servers.Add(New SolverServer With {
+                            ._name = CStr(k.GetValue("Name", "")), ._address = CStr(k.GetValue("Address", "")),
+                            ._userId = CStr(k.GetValue("UserId", "")), ._token = CStr(k.GetValue("Token", "")),
+                            ._port = CInt(k.GetValue("Port", 0)), ._type = CInt(k.GetValue("Type", 0)),
+                            ._pollingInterval = CInt(k.GetValue("PollingInterval", 0)), ._promptUser = CInt(k.GetValue("PromptUser", 0)),
+                            ._certificate = CStr(k.GetValue("Certificate", ""))})
+                    End Using
+                Next
+                _default = CInt(key.GetValue("Default", -1))
+                If _default >= _servers.Count Then _default = -1
+            End Using
+            Renumber()
+        End Sub
+
+        Friend Sub Save()
+            Renumber()
+            Registry.CurrentUser.DeleteSubKeyTree(KeyPath, False)
+            Using key = Registry.CurrentUser.CreateSubKey(KeyPath)
+                key.SetValue("Count", _servers.Count)
+                key.SetValue("Default", _default)
+                For Each s In _servers
+                    Using k = key.CreateSubKey(s.Index.ToString())
+                        k.SetValue("Name", s.Name) : k.SetValue("Address", s.Address)
+                        k.SetValue("UserId", If(s.UserId, "")) : k.SetValue("Token", If(s.Token, ""))
+                        k.SetValue("Port", s.Port) : k.SetValue("Type", s.Type)
+                        k.SetValue("PollingInterval", s.PollingInterval) : k.SetValue("PromptUser", s.PromptUser)
+                        k.SetValue("Certificate", s.Certificate)
+                    End Using
+                Next
+            End Using
+        End Sub
+
+        Private Sub Renumber()
+            For i = 0 To _servers.Count - 1
+                _servers(i)._index = i
+                _servers(i)._owner = Me
+            Next
+        End Sub
+    End Class
+
+End Namespace
