@@ -41,6 +41,8 @@ Namespace RSEngine
         Private _sim As SimRun
         Private _simulating As Boolean
         Private _servers As SolverServerCollection
+        ''' <summary>In a run of an OptPlot, the tick and tick count of each varied parameter cell, by address.</summary>
+        Friend OptTicks As Dictionary(Of String, Integer())
         Friend Listener As EventListener
 
         ''' <summary>The add-in (RS.RSInterface), set by the host; the page windows call its page handlers.</summary>
@@ -135,6 +137,10 @@ Namespace RSEngine
         ''' <summary>The object through which the add-in's cell-reference controls reach the spreadsheet.</summary>
         Public Function CreateSharedResources() As Object
             Return New SharedResources(Me)
+        End Function
+
+        Public Function CreateOptPlot() As Object
+            Return New OptPlot(Me)
         End Function
 
         ' Settings.
@@ -377,6 +383,8 @@ Namespace RSEngine
                         Return New ControlArg(name, {6}, {Arg(args, 0, Double.NaN)})
                     Case "psiname", "psilock"
                         Return New ControlArg(name, New Integer() {}, New Double() {})
+                    Case "psioptparam"
+                        Return OptParam(args, caller)
                 End Select
                 For Each kv In StatisticsProperty.Names
                     If String.Compare(kv.Value, name, True) = 0 Then Return Statistic(kv.Key, args)
@@ -385,6 +393,18 @@ Namespace RSEngine
             Catch ex As Exception
                 Return ErrValue
             End Try
+        End Function
+
+        ''' <summary>A parameter: in a run of an OptPlot that varies its cell, lower + (upper - lower) * tick / (ticks - 1);
+        ''' otherwise the base case when one is given, else the lower bound.</summary>
+        Private Function OptParam(args As Object(), caller As Object) As Object
+            Dim lo As Double = Arg(args, 0, Double.NaN), hi As Double = Arg(args, 1, Double.NaN)
+            If Double.IsNaN(lo) OrElse Double.IsNaN(hi) OrElse lo > hi Then Return ErrNum
+            Dim t As Integer() = Nothing
+            If OptTicks IsNot Nothing AndAlso caller IsNot Nothing AndAlso OptTicks.TryGetValue(Key(OfCell(caller)), t) Then
+                Return If(t(1) < 2, lo, lo + (hi - lo) * t(0) / (t(1) - 1))
+            End If
+            Return Arg(args, 2, lo)
         End Function
 
         Private Shared Function Arg(args As Object(), i As Integer, dflt As Double) As Double
