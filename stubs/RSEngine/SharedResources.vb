@@ -5,7 +5,9 @@ Namespace RSEngine
 
     Public Class SharedResources
         Private ReadOnly _engine As Resources
-        ''' <summary>The control taking the cells picked on the sheet now (its message interface); Nothing when none.</summary>
+        ''' <summary>The control taking the cells picked on the sheet now (its message interface), Nothing when none,
+        ''' and whether it is modal. The spreadsheet stand-in has no sheet window whose mouse messages could be sent to
+        ''' it, so it is only kept.</summary>
         Private _refEdit As Object
         Private _modal As Boolean
 
