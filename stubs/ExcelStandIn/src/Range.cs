@@ -1,6 +1,7 @@
 // Stands in for the spreadsheet application's Range and Areas: one or more rectangles of cells on one sheet, with
 // their addresses, cells, rows and columns, formulas, values, formats, comments, Find/FindNext, selection.
 using System;
+using System.Text.RegularExpressions;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
@@ -302,14 +303,15 @@ namespace ExcelStandIn
         // Find.
 
         /// <summary>Whether a cell matches: in its formula text (LookIn -4123, the default), value (-4163) or comment
-        /// (-4144); whole content (LookAt 1) or part (2, the default); with or without case.</summary>
+        /// (-4144); whole content (LookAt 1) or part (2, the default); with or without case. As in the spreadsheet,
+        /// * stands for any run of characters, ? for any one, and ~ takes the next character as it is.</summary>
         static bool Matches(Cell c, object what, int lookIn, bool whole, bool matchCase)
         {
             string s = lookIn == -4144 ? c.Comment : lookIn == -4163 ? Text(c.Value) : (c.Formula ?? Text(c.Value));
             if (string.IsNullOrEmpty(s)) return false;
-            string w = Text(what);
-            StringComparison cmp = matchCase ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase;
-            return whole ? string.Equals(s, w, cmp) : s.IndexOf(w, cmp) >= 0;
+            string p = Regex.Replace(Text(what), @"~(.)|[*?]|[^~*?]+", m => m.Groups[1].Success ? Regex.Escape(m.Groups[1].Value)
+                : m.Value == "*" ? ".*" : m.Value == "?" ? "." : Regex.Escape(m.Value));
+            return Regex.IsMatch(s, whole ? "^" + p + "$" : p, RegexOptions.Singleline | (matchCase ? RegexOptions.None : RegexOptions.IgnoreCase));
         }
 
         /// <summary>The first matching cell after After (row by row, wrapping round; backwards with SearchDirection 2),
