@@ -274,10 +274,13 @@ Namespace RSEngine
             End Try
         End Function
 
+        ''' <summary>Off while the add-in rewrites cells (freeze and thaw): recalculations then run no simulation.</summary>
+        Public Property SimulationEnabled As Boolean = True
+
         ''' <summary>Called by the spreadsheet after a recalculation: with the event listener attached (interactive
         ''' simulation), every recalculation of a workbook runs its simulation.</summary>
         Public Sub OnCalculate(Workbook As Object)
-            If _simulating OrElse Listener Is Nothing OrElse Not Listener.Attached OrElse Workbook Is Nothing Then Return
+            If _simulating OrElse Not SimulationEnabled OrElse Listener Is Nothing OrElse Not Listener.Attached OrElse Workbook Is Nothing Then Return
             Dim m = ModelOf(Workbook)
             m.Scan()
             If m.Inputs.Count > 0 Then RunSimulation(m)

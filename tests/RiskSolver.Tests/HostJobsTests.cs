@@ -46,6 +46,17 @@ namespace RiskSolver.Tests
         }
 
         [Fact]
+        public void FreezeKeepsPsiFormulasAsValuesAndUndoRestoresThem()
+        {
+            Assert.Equal(3, (int)JObject.Parse(_rs.Freeze_State("{}"))["formulas"]);
+            _rs.Freeze_Run("{}");
+            Assert.DoesNotContain("Psi", Formula("B1"));
+            Assert.Equal(3, (int)JObject.Parse(_rs.Freeze_State("{}"))["frozen"]);
+            _rs.Freeze_Undo("{}");
+            Assert.Equal("=PsiNormal(100,10)", Formula("B1"));
+        }
+
+        [Fact]
         public void DefineInputInCellMakesTheSelectedCellAnInput()
         {
             _excel.ActiveSheet.get_Range("B3", Type.Missing).Select();
