@@ -152,6 +152,20 @@ Namespace RSEngine
             End Get
         End Property
 
+        ''' <summary>This engine runs every trial here: it has no compute cluster.</summary>
+        Public ReadOnly Property IsClusterEnabled As Boolean
+            Get
+                Return False
+            End Get
+        End Property
+
+        ''' <summary>Whether the engine measures over dimensions: this one has none (see SolverDimensionCollection).</summary>
+        Public ReadOnly Property DimsPresent As Boolean
+            Get
+                Return False
+            End Get
+        End Property
+
         ''' <summary>Default kinds of censoring and truncation bounds (0: none) and default bounds (none).</summary>
         Public ReadOnly Property CensorType As Integer
             Get
@@ -285,6 +299,34 @@ Namespace RSEngine
             m.Scan()
             If m.Inputs.Count > 0 Then RunSimulation(m)
         End Sub
+
+        ''' <summary>The cells of a workbook that hold its outputs (or its inputs), one line per cell: sheet, left, top,
+        ''' right and bottom, separated by tabs.</summary>
+        Public Function PsiCells(wkb As Object, bOutputs As Boolean) As String
+            Dim m = ModelOf(wkb)
+            m.Scan()
+            Dim cells As IEnumerable(Of Object) = If(bOutputs, m.Outputs.Select(Function(o) o.Cell), m.Inputs.Select(Function(i) i.Cell))
+            Dim sb As New System.Text.StringBuilder()
+            Dim done As New HashSet(Of String)
+            For Each c As Object In cells
+                Dim row As Integer = CInt(c.Row), col As Integer = CInt(c.Column)
+                Dim line As String = CStr(c.Worksheet.Name) & vbTab & col & vbTab & row & vbTab & col & vbTab & row
+                If done.Add(line) Then sb.Append(line).Append(vbLf)
+            Next
+            Return sb.ToString()
+        End Function
+
+        ''' <summary>The external addresses of the output cells of the open workbook of that name.</summary>
+        Public Function GetAllOutpus(Workbook As String) As String()
+            For Each wb As Object In Application.Workbooks
+                If String.Equals(CStr(wb.Name), Workbook, StringComparison.OrdinalIgnoreCase) Then
+                    Dim m = ModelOf(wb)
+                    m.Scan()
+                    Return m.Outputs.Select(Function(o) o.Address).ToArray()
+                End If
+            Next
+            Return Nothing
+        End Function
 
         ' Names of cells.
 
