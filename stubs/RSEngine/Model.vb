@@ -1,5 +1,5 @@
 ' Stands in for the native engine's simulation model: Problem, Model, Solver, Variable, Function, Statistics and
-' their collections. Problem.RSInit reads a workbook through the spreadsheet's object model (by late binding, as the
+' their collections, and the ParamsFinder that lists a workbook's parameter cells. Problem.RSInit reads a workbook through the spreadsheet's object model (by late binding, as the
 ' native engine reads it through COM) and finds its uncertain inputs (each call of a distribution function in a cell
 ' formula is one variable) and its outputs (cells whose formula calls PsiOutput). Solver.Simulate recalculates the
 ' workbook once per trial, the distribution functions drawing their values through the engine (see Resources.vb),
@@ -551,11 +551,17 @@ Namespace RSEngine
             End Get
         End Property
 
+        ''' <summary>Comparison key of an address; one without a workbook names a cell of the problem's workbook.</summary>
+        Private Function InBook(address As String) As String
+            If address.Contains("]") OrElse _p.WbModel Is Nothing Then Return Key(address)
+            Return Key("[" & CStr(_p.WbModel.Workbook.Name) & "]" & address)
+        End Function
+
         ''' <summary>The first variable of the cell named; throws when the cell holds none.</summary>
         Public ReadOnly Property NameVariable(Index As String) As Variable
             Get
                 For Each v In _p.Vars
-                    If Key(v.Name) = Key(Index) Then Return v
+                    If Key(v.Name) = InBook(Index) Then Return v
                 Next
                 Throw New ArgumentException("'" & Index & "' is not an uncertain variable of the model.")
             End Get
@@ -565,7 +571,7 @@ Namespace RSEngine
         Public ReadOnly Property NameFunction(Index As String) As [Function]
             Get
                 For Each f In _p.Fcns
-                    If Key(f.Name) = Key(Index) Then Return f
+                    If Key(f.Name) = InBook(Index) Then Return f
                 Next
                 Throw New ArgumentException("'" & Index & "' is not an uncertain function of the model.")
             End Get
@@ -735,6 +741,39 @@ Namespace RSEngine
         Public ReadOnly Property Parameters As ParameterCollection
             Get
                 Return New ParameterCollection()
+            End Get
+        End Property
+    End Class
+
+    ''' <summary>Finds the parameter cells of a workbook: cells whose formula calls PsiOptParam (ParamType 0),
+    ''' PsiSimParam (1) or PsiSenParam (2). Item gives each cell's external address.</summary>
+    Public Class ParamsFinder
+        Private ReadOnly _found As New List(Of String)
+
+        Public Property Workbook As Object
+        Public Property ParamType As Integer
+
+        Public Sub DoFind()
+            _found.Clear()
+            Dim fcn As String = If(ParamType = 0, "PsiOptParam", If(ParamType = 1, "PsiSimParam", "PsiSenParam"))
+            For Each ws As Object In Workbook.Worksheets
+                For Each c As Object In ws.UsedRange.Cells
+                    If CBool(c.HasFormula) AndAlso Regex.IsMatch(CStr(c.Formula), "(?<![A-Za-z0-9_.])" & fcn & "\s*\(", RegexOptions.IgnoreCase) Then
+                        _found.Add(OfCell(c))
+                    End If
+                Next
+            Next
+        End Sub
+
+        Public ReadOnly Property Count As Integer
+            Get
+                Return _found.Count
+            End Get
+        End Property
+
+        Default Public ReadOnly Property Item(Index As Integer) As String
+            Get
+                Return _found(Index)
             End Get
         End Property
     End Class

@@ -143,6 +143,17 @@ Namespace RSEngine
             Return New OptPlot(Me)
         End Function
 
+        Public Function CreateParamsFinder() As Object
+            Return New ParamsFinder()
+        End Function
+
+        ''' <summary>Named strings the add-in leaves with the engine for the length of a job.</summary>
+        Private ReadOnly _storage As New Dictionary(Of String, String)
+
+        Public Sub setStorage(name As String, value As String)
+            _storage(name) = value
+        End Sub
+
         ' Settings.
 
         ''' <summary>0: no product; this stand-in is none of the licensed products.</summary>
