@@ -120,6 +120,29 @@ namespace RiskSolver.Tests
         }
 
         [Fact]
+        public void FindCompareItemsListsTheModelsInputs()
+        {
+            JArray items = (JArray)JObject.Parse(_rs.InOutPage_FindCompareItems("{\"text\":\"B\"}"))["items"];
+            Assert.Equal(new[] { "'Model'!$B$1", "'Model'!$B$2" }, items.Select(i => (string)i["id"]));
+        }
+
+        [Fact]
+        public void CubeAnalysisListOffersTheOutputs()
+        {
+            JArray results = (JArray)JObject.Parse(_rs.CubeAnalysis_List("{}"))["results"];
+            Assert.Equal("'Model'!$B$5", (string)results.Single()["addr"]);
+        }
+
+        [Fact]
+        public void ScatterInputGivesTheTrialsOfTheInputNamed()
+        {
+            _rs.SimButton_Action();
+            JObject o = JObject.Parse(_rs.Output_GetScatterInput("{\"cell\":\"Model!B5\",\"id\":\"'Model'!$B$1\"}"));
+            Assert.Null(o["error"]);
+            Assert.InRange(((JArray)o["trials"]).Average(v => (double)v), 95, 105);
+        }
+
+        [Fact]
         public void ShowInputForRangeOpensTheInputWindow()
         {
             _rs.Show_Input_ForRange("Model!B1", "");
