@@ -51,6 +51,8 @@ namespace AddinHost
             engine.Application = excel;
             engine.AddIn = rs;
             rs.Init(excel, engine);
+            // With the engine's functions in place, the open workbooks' Psi cells recalculate.
+            excel.Calculate();
             return rs;
         }
 
