@@ -292,28 +292,14 @@ Namespace RSEngine
         End Function
     End Class
 
-    ''' <summary>An uncertain variable: one distribution call in a cell.</summary>
-    Public Class Variable
+    ''' <summary>What uncertain variables and functions share: one cell each, its place in the model and its trials.</summary>
+    Public MustInherit Class UncertainItem
         Friend ReadOnly Model As WorkbookModel
-        Friend ReadOnly Input As ModelInput
         Friend ReadOnly Idx As Integer
 
-        Friend Sub New(model As WorkbookModel, input As ModelInput, idx As Integer)
-            Me.Model = model : Me.Input = input : Me.Idx = idx
+        Friend Sub New(model As WorkbookModel, idx As Integer)
+            Me.Model = model : Me.Idx = idx
         End Sub
-
-        Public ReadOnly Property Name As String
-            Get
-                Return Input.Address
-            End Get
-        End Property
-
-        ''' <summary>2: uncertain.</summary>
-        Public ReadOnly Property VariableType As Integer
-            Get
-                Return 2
-            End Get
-        End Property
 
         Public ReadOnly Property Size As Integer
             Get
@@ -333,11 +319,7 @@ Namespace RSEngine
             End Get
         End Property
 
-        Friend ReadOnly Property TrialValues As Double()
-            Get
-                Return Model.TrialsOf(Input.TrialKey)
-            End Get
-        End Property
+        Friend MustOverride ReadOnly Property TrialValues As Double()
 
         Public ReadOnly Property AllTrials As DoubleMatrix
             Get
@@ -360,14 +342,45 @@ Namespace RSEngine
         End Property
     End Class
 
+    ''' <summary>An uncertain variable: one distribution call in a cell.</summary>
+    Public Class Variable
+        Inherits UncertainItem
+        Friend ReadOnly Input As ModelInput
+
+        Friend Sub New(model As WorkbookModel, input As ModelInput, idx As Integer)
+            MyBase.New(model, idx)
+            Me.Input = input
+        End Sub
+
+        Public ReadOnly Property Name As String
+            Get
+                Return Input.Address
+            End Get
+        End Property
+
+        ''' <summary>2: uncertain.</summary>
+        Public ReadOnly Property VariableType As Integer
+            Get
+                Return 2
+            End Get
+        End Property
+
+        Friend Overrides ReadOnly Property TrialValues As Double()
+            Get
+                Return Model.TrialsOf(Input.TrialKey)
+            End Get
+        End Property
+
+    End Class
+
     ''' <summary>An uncertain function: an output cell.</summary>
     Public Class [Function]
-        Friend ReadOnly Model As WorkbookModel
+        Inherits UncertainItem
         Friend ReadOnly Output As ModelOutput
-        Friend ReadOnly Idx As Integer
 
         Friend Sub New(model As WorkbookModel, output As ModelOutput, idx As Integer)
-            Me.Model = model : Me.Output = output : Me.Idx = idx
+            MyBase.New(model, idx)
+            Me.Output = output
         End Sub
 
         Public ReadOnly Property Name As String
@@ -383,49 +396,12 @@ Namespace RSEngine
             End Get
         End Property
 
-        Public ReadOnly Property Size As Integer
-            Get
-                Return 1
-            End Get
-        End Property
-
-        Public ReadOnly Property Index As Integer
-            Get
-                Return Idx
-            End Get
-        End Property
-
-        Public ReadOnly Property Position As Integer
-            Get
-                Return Idx
-            End Get
-        End Property
-
-        Friend ReadOnly Property TrialValues As Double()
+        Friend Overrides ReadOnly Property TrialValues As Double()
             Get
                 Return Model.TrialsOf(Key(Output.Address))
             End Get
         End Property
 
-        Public ReadOnly Property AllTrials As DoubleMatrix
-            Get
-                Dim t = TrialValues
-                If t Is Nothing Then Return New DoubleMatrix()
-                Return New DoubleMatrix(1, t.Length, t)
-            End Get
-        End Property
-
-        Public ReadOnly Property Statistics As Statistics
-            Get
-                Return New Statistics(TrialValues)
-            End Get
-        End Property
-
-        Public ReadOnly Property Percentiles As DoubleMatrix
-            Get
-                Return New DoubleMatrix(1, 99, New Statistics(TrialValues).Percentiles())
-            End Get
-        End Property
 
         Public Function GetSensitivity(SenType As Integer) As DoubleMatrix
             Return GetSensitivity(SenType, Model.Inputs.Count)
