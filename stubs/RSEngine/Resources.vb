@@ -147,6 +147,10 @@ Namespace RSEngine
             Return New ParamsFinder()
         End Function
 
+        Public Function CreateSolverItemProps() As Object
+            Return New SolverItemProps(Me)
+        End Function
+
         ''' <summary>Named strings the add-in leaves with the engine for the length of a job.</summary>
         Private ReadOnly _storage As New Dictionary(Of String, String)
 
@@ -351,6 +355,40 @@ Namespace RSEngine
                 Next
             Next
             Return Nothing
+        End Function
+
+        ''' <summary>The trials of the last simulation at a cell, an input's or an output's (the workbook part of the
+        ''' address may be left out); Nothing when there are none.</summary>
+        Friend Function TrialsAt(address As String) As Double()
+            Dim same = Function(a As String) Key(a) = Key(address) OrElse Key(a).EndsWith("]" & Key(address))
+            For Each m In _models.Values
+                For Each o In m.Outputs
+                    If same(o.Address) Then Return m.TrialsOf(Key(o.Address))
+                Next
+                For Each i In m.Inputs
+                    If same(i.Address) Then Return m.TrialsOf(i.TrialKey)
+                Next
+            Next
+            Return Nothing
+        End Function
+
+        ''' <summary>The frequency chart of an output's last trials: counts in numPoints equal bins from the least to the
+        ''' greatest trial (running totals for type 1, totals from the right for type 2), scaled so that the largest is
+        ''' maxHeight; Nothing when the output has no trials.</summary>
+        Public Function GetFrequencyChartForAnOutput(strOutCellAddress As String, nSim As Integer, nFreqType As Integer, nNumPoints As Integer, nMaxHeight As Integer) As Integer()
+            Dim t As Double() = TrialsAt(strOutCellAddress)
+            If t Is Nothing OrElse t.Length = 0 OrElse nNumPoints < 1 Then Return Nothing
+            Dim lo As Double = t.Min(), width As Double = (t.Max() - lo) / nNumPoints
+            Dim counts(nNumPoints - 1) As Double
+            For Each x In t
+                counts(If(width > 0, Math.Min(nNumPoints - 1, CInt(Math.Floor((x - lo) / width))), 0)) += 1
+            Next
+            For i = 1 To nNumPoints - 1
+                If nFreqType = 1 Then counts(i) += counts(i - 1)
+                If nFreqType = 2 Then counts(nNumPoints - 1 - i) += counts(nNumPoints - i)
+            Next
+            Dim top As Double = counts.Max()
+            Return counts.Select(Function(c) CInt(Math.Round(c * nMaxHeight / top))).ToArray()
         End Function
 
         Private Function FormulaOf(address As String) As String
