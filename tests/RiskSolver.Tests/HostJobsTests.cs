@@ -156,5 +156,29 @@ namespace RiskSolver.Tests
             _rs.Show_Output_ForRange("Model!B5");
             Assert.True(AddinWindowOpen());
         }
+        [Fact]
+        public void SelectRangeReturnsTheRangeTypedInTheRangePrompt()
+        {
+            // As a user would: type a reference in the prompt's box and press OK.
+            Timer user = new Timer { Interval = 100 };
+            user.Tick += (s, e) =>
+            {
+                Form prompt = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "FrmSelectRange");
+                if (prompt == null) return;
+                user.Stop();
+                prompt.Controls.OfType<TextBox>().First().Text = "Model!B2";
+                prompt.Controls.OfType<Button>().First(b => b.Text == "OK").PerformClick();
+            };
+            user.Start();
+            Assert.EndsWith("]Model!$B$2", _rs.SelectRange("=B1", "Pick a cell"));
+        }
+
+        [Fact]
+        public void ScatterPlotsReportOpensTheOutputsGrid()
+        {
+            _rs.SimButton_Action();
+            _rs.ScatterPlotsReport_Action();
+            Assert.Contains(Application.OpenForms.Cast<Form>(), f => f.GetType().Name == "FormModelOutputs" && f.Visible);
+        }
     }
 }
