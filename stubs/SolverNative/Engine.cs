@@ -309,7 +309,7 @@ namespace SolverNative
 			throw new EngineException(44, d.Name + " holds the text \"" + cell + "\", not a number.");
 		}
 
-		/// <summary>A bound as numbers: none, a value, a list of values or a formula.</summary>
+		/// <summary>A bound as numbers: none, a value, a list of values (null: no bound there) or a formula.</summary>
 		internal double[] Bound(JToken spec, int nSize, double fNone)
 		{
 			if (spec == null || spec.Type == JTokenType.Null)
@@ -318,7 +318,7 @@ namespace SolverNative
 			if (spec.Type == JTokenType.String)
 				v = Book != null ? Book.Evaluate((string)spec) : new Formula((string)spec).Eval(this);
 			else if (spec is JArray)
-				v = new Val(((JArray)spec).Select(t => (double)t).ToArray(), 1, ((JArray)spec).Count);
+				v = new Val(((JArray)spec).Select(t => t.Type == JTokenType.Null ? fNone : (double)t).ToArray(), 1, ((JArray)spec).Count);
 			else
 				v = new Val((double)spec);
 			if (v.A.Length == 1)

@@ -69,6 +69,20 @@ namespace SolverPlatform.Tests
         }
 
         [Fact]
+        public void AnInfiniteBoundIsNoBound()
+        {
+            using (Problem prob = new Problem())
+            {
+                prob.Load(ModelFile("ProductMix.json"), File_Format.rsFF_MODEL);
+                prob.Functions["material"].UpperBound[0] = Constants.PINF;
+                prob.Solver.Optimize();
+                // Without the material limit, all 100 hours make the second product: 6 * 100.
+                Assert.Equal(Optimize_Status.Optimize_Status_Optimal, prob.Solver.OptimizeStatus);
+                Assert.Equal(600, prob.Functions["profit"].FinalValue[0], 6);
+            }
+        }
+
+        [Fact]
         public void SimulationModelGivesTrialStatistics()
         {
             using (Problem prob = new Problem())

@@ -331,7 +331,7 @@ namespace RS
             // C:\X\Bin\..\Help, that is C:\X\Help. Process.Start opens the PDF in the default
             // viewer.
             var path = System.Reflection.Assembly.GetExecutingAssembly().Location;
-            path = path.Substring(0, path.LastIndexOf('\\'));
+            path = System.IO.Path.GetDirectoryName(path);
             System.Diagnostics.Process.Start(path + "\\..\\Help\\ExampleVendorUserGuide.pdf");
 
         }

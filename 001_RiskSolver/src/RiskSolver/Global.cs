@@ -1968,7 +1968,7 @@ namespace RiskSolver
 			// The guide is opened through the shell from a Help folder beside the assembly's own
 			// folder.
 			String asmPath = System.Reflection.Assembly.GetExecutingAssembly().Location;
-			asmPath = asmPath.Substring(0, asmPath.LastIndexOf('\\'));
+			asmPath = System.IO.Path.GetDirectoryName(asmPath);
 			System.Diagnostics.Process.Start(asmPath + "\\..\\Help\\TeldazoSolversUserGuide.pdf");
 		}
 
