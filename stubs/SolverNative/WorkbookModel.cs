@@ -214,29 +214,112 @@ namespace SolverNative
 			return dist.Sample();
 		}
 
-		/// <summary>The model as RASON: the workbook's cells and formulas under their addresses.</summary>
+		static readonly Regex s_reReference = new Regex(@"(?<![A-Za-z0-9_.$!])((?:'[^']+'|[A-Za-z_][A-Za-z0-9_.]*)!)?(\$?[A-Za-z]{1,3}\$?\d+(?::\$?[A-Za-z]{1,3}\$?\d+)?|[A-Za-z_][A-Za-z0-9_.]*)(?![A-Za-z0-9_.(!])");
+
+		/// <summary>
+		/// The model as RASON that opens again as the same model. Every item, and every cell that
+		/// their formulas reach, is written under a name that the model defines: its address as a
+		/// name (Mix!B10 is Mix_B10, Mix!B2:C2 is Mix_B2_C2); a cell inside a range item is that
+		/// item indexed (Mix_B2_C2[2]); other cells of constants become data, other formula cells
+		/// formulas. A function on a cell without a formula refers to that cell.
+		/// </summary>
 		internal JObject ToRason()
 		{
 			SolverModel mdl = this.m_model;
+			List<KeyValuePair<string, Xl.Range>> defined = mdl.Data.Select(d => d.Name).Concat(mdl.Variables.Concat(mdl.Functions).Select(i => i.Name))
+				.Select(n => new KeyValuePair<string, Xl.Range>(n, this.m_ranges[n])).ToList();
+			JObject data = new JObject(), formulas = new JObject();
+			Func<string, Xl.Worksheet, string, string> translate = null;
+			// The name for a range; strSelf is the function whose own formula is being written.
+			Func<Xl.Range, string, string> nameOf = (r, strSelf) =>
+			{
+				// A cell is first the data or variable it is, then the one it is in, then the function it is.
+				string strAddress = Address(r);
+				int nInputs = mdl.Data.Count + mdl.Variables.Count;
+				foreach (var kv in defined.Take(nInputs).Where(kv => Address(kv.Value) == strAddress))
+					return RasonName(kv.Key);
+				if (r.Count == 1)
+					foreach (var kv in defined.Take(nInputs).Where(kv => kv.Value.Count > 1 && m_app.Intersect(kv.Value, r) != null))
+						return RasonName(kv.Key) + "[" + ((r.Row - kv.Value.Row) * kv.Value.Columns.Count + r.Column - kv.Value.Column + 1) + "]";
+				foreach (var kv in defined.Skip(nInputs).Where(kv => kv.Key != strSelf && Address(kv.Value) == strAddress))
+					return RasonName(kv.Key);
+				string strName = RasonName(strAddress);
+				if (data[strName] != null || formulas[strName] != null)
+					return strName;
+				List<Xl.Range> cells = r.Cells.Cast<Xl.Range>().ToList();
+				if (!cells.Any(c => c.HasFormula))
+				{
+					JValue[] values = cells.Select(c => new JValue(c.Value2 is double ? c.Value2 : Convert.ToString(c.Value2, CultureInfo.InvariantCulture) ?? "")).ToArray();
+					data[strName] = new JObject { ["value"] = cells.Count == 1 ? (JToken)values[0] : new JArray(Enumerable.Range(0, r.Rows.Count).Select(i => new JArray(values.Skip(i * r.Columns.Count).Take(r.Columns.Count)))) };
+				}
+				else if (cells.Count == 1)
+				{
+					formulas[strName] = new JObject();
+					formulas[strName]["formula"] = translate(Convert.ToString(r.Formula, CultureInfo.InvariantCulture), r.Worksheet, null);
+				}
+				else
+					throw new EngineException(42, strAddress + " holds formulas and is not an item of the model.");
+				return strName;
+			};
+			// A formula with each reference and defined name replaced by its name in the model.
+			translate = (strFormula, ws, strSelf) =>
+			{
+				string[] parts = Regex.Replace(strFormula, @"\bPsiOutput\s*\(\s*\)", "0", RegexOptions.IgnoreCase).Split('"');
+				for (int i = 0; i < parts.Length; i += 2)
+					parts[i] = s_reReference.Replace(parts[i], m =>
+					{
+						Xl.Range r = null;
+						string strSheet = m.Groups[1].Success ? m.Groups[1].Value : "'" + ws.Name + "'!";
+						if (Regex.IsMatch(m.Groups[2].Value, @"^\$?[A-Za-z]{1,3}\$?\d+"))
+							r = RangeOf(strSheet + m.Groups[2].Value);
+						else if (!m.Groups[1].Success)
+							foreach (Xl.DefinedName n in this.m_wb.Names)
+								if (n.Visible && string.Equals(n.Name, m.Value, StringComparison.OrdinalIgnoreCase))
+									r = n.RefersToRange;
+						return r == null ? m.Value : nameOf(r, strSelf);
+					});
+				return string.Join("\"", parts);
+			};
+			Func<ModelItem, JObject> withFormula = item =>
+			{
+				Xl.Range r = this.m_ranges[item.Name];
+				string strFormula = r.Count == 1 && !r.HasFormula ? "=" + item.Name : this.m_formulas[item.Name];
+				return new JObject { ["formula"] = translate(strFormula, r.Worksheet, item.Name) };
+			};
+			Func<ModelItem, JObject, JObject> bounds = (item, spec) =>
+			{
+				foreach (string strBound in new[] { "lower", "upper" })
+				{
+					JToken t = strBound == "lower" ? item.LowerSpec : item.UpperSpec;
+					if (t == null) continue;
+					double f;
+					string strText = t.Type == JTokenType.String ? translate((string)t, this.m_ranges[item.Name].Worksheet, null) : null;
+					spec[strBound] = strText == null ? t.DeepClone() : double.TryParse(strText, NumberStyles.Float, CultureInfo.InvariantCulture, out f) ? new JValue(f) : new JValue(strText);
+				}
+				return spec;
+			};
 			Func<IEnumerable<ModelItem>, Func<ModelItem, JObject>, JObject> section = (items, make) =>
-				new JObject(items.Select(i => new JProperty(i.Name, make(i))));
-			JObject doc = new JObject { ["modelName"] = mdl.Name };
-			doc["data"] = new JObject(mdl.Data.Select(d => new JProperty(d.Name, new JObject { ["value"] = new JArray(Enumerable.Range(0, d.Rows).Select(r => new JArray(d.Cells.Skip(r * d.Cols).Take(d.Cols)))) })));
-			doc["variables"] = section(mdl.Variables.Where(v => v.Type == Codes.Var_Decision), v => Spec(v, new JObject { ["value"] = new JArray(v.Final) }));
-			doc["uncertainVariables"] = section(mdl.Variables.Where(v => v.Type == Codes.Type_Uncertain), v => new JObject { ["formula"] = this.m_formulas[v.Name] });
-			doc["objective"] = section(mdl.Functions.Where(f => f.Type == Codes.Fcn_Objective), f => new JObject { ["type"] = mdl.SolverType == Codes.Solver_Minimize ? "minimize" : "maximize", ["formula"] = this.m_formulas[f.Name] });
-			doc["constraints"] = section(mdl.Functions.Where(f => f.Type == Codes.Fcn_Constraint), f => Spec(f, new JObject { ["formula"] = this.m_formulas[f.Name] }));
-			doc["uncertainFunctions"] = section(mdl.Functions.Where(f => f.Type == Codes.Type_Uncertain), f => new JObject { ["formula"] = this.m_formulas[f.Name] });
+				new JObject(items.Select(i => new JProperty(RasonName(i.Name), make(i))));
+			JObject doc = new JObject { ["modelName"] = mdl.Name, ["data"] = data };
+			foreach (DataItem d in mdl.Data)
+				data[RasonName(d.Name)] = new JObject { ["value"] = d.Cells.Length == 1 ? new JValue(d.Cells[0])
+					: new JArray(Enumerable.Range(0, d.Rows).Select(i => new JArray(d.Cells.Skip(i * d.Cols).Take(d.Cols)))) };
+			doc["variables"] = section(mdl.Variables.Where(v => v.Type == Codes.Var_Decision), v => bounds(v, v.Size == 1
+				? new JObject { ["value"] = v.Final[0] } : new JObject { ["dimensions"] = new JArray(v.Rows, v.Cols), ["value"] = new JArray(v.Final) }));
+			doc["uncertainVariables"] = section(mdl.Variables.Where(v => v.Type == Codes.Type_Uncertain), withFormula);
+			doc["objective"] = section(mdl.Functions.Where(f => f.Type == Codes.Fcn_Objective), f => { JObject o = withFormula(f); o.AddFirst(new JProperty("type", mdl.SolverType == Codes.Solver_Minimize ? "minimize" : "maximize")); return o; });
+			doc["constraints"] = section(mdl.Functions.Where(f => f.Type == Codes.Fcn_Constraint), f => bounds(f, withFormula(f)));
+			doc["uncertainFunctions"] = section(mdl.Functions.Where(f => f.Type == Codes.Type_Uncertain), withFormula);
+			doc["formulas"] = formulas;
 			foreach (string strEmpty in doc.Properties().Where(p => p.Value is JObject && !((JObject)p.Value).HasValues).Select(p => p.Name).ToList())
 				doc.Remove(strEmpty);
 			return doc;
 		}
 
-		static JObject Spec(ModelItem item, JObject spec)
+		/// <summary>An address as a name formulas can use: Mix!B2:C2 is Mix_B2_C2.</summary>
+		static string RasonName(string strAddress)
 		{
-			if (item.LowerSpec != null) spec["lower"] = item.LowerSpec.DeepClone();
-			if (item.UpperSpec != null) spec["upper"] = item.UpperSpec.DeepClone();
-			return spec;
+			return Regex.Replace(strAddress.Replace("'", "").Replace("$", ""), "[^A-Za-z0-9_]", "_");
 		}
 	}
 }

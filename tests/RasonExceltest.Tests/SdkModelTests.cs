@@ -83,7 +83,7 @@ namespace RasonExceltest.Tests
                 Assert.Equal(ModelKind.Simulation, model.Kind);
                 JObject rason = JObject.Parse(model.GetRason());
                 Assert.Equal("!Sale plan.xlsx", (string)rason["modelName"]);
-                Assert.Equal("=PsiNormal(B4,10)", (string)rason["uncertainVariables"]["Sale!B1"]["formula"]);
+                Assert.Equal("=PsiNormal(Sale_B4,10)", (string)rason["uncertainVariables"]["Sale_B1"]["formula"]);
                 model.Solve();
                 Assert.InRange(model.Results.Single().Value, 780, 820);
             }

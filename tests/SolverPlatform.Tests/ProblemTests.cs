@@ -144,6 +144,29 @@ namespace SolverPlatform.Tests
         }
 
         [Fact]
+        public void WorkbookModelSavedAsRasonSolvesTheSame()
+        {
+            string strFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".json");
+            try
+            {
+                using (Problem prob = new Problem())
+                {
+                    prob.Load(ModelFile("Plan.xlsx"), File_Format.rsFF_MODEL);
+                    prob.Save(strFile, File_Format.JSON);
+                }
+                using (Problem prob = new Problem())
+                {
+                    prob.Load(strFile, File_Format.rsFF_MODEL);
+                    prob.Solver.Optimize();
+                    Assert.Equal(Optimize_Status.Optimize_Status_Optimal, prob.Solver.OptimizeStatus);
+                    Assert.Equal(230, prob.Functions["Plan_B7"].FinalValue[0], 6);
+                    Assert.Equal(5.6, prob.Variables["Plan_B2_C2"].FinalValue[1], 6);
+                }
+            }
+            finally { File.Delete(strFile); }
+        }
+
+        [Fact]
         public void WorkbookSimulationModelSimulates()
         {
             using (Problem prob = new Problem())
