@@ -65,6 +65,13 @@ Namespace RSEngine
         Friend Inputs As New List(Of ModelInput)
         Friend Outputs As New List(Of ModelOutput)
         Friend NumTrials As Integer = 1000
+        Friend NumSimulations As Integer = 1
+        Friend TrialIndex As Integer
+        Friend TrialDisplay As Integer
+        Friend EngineParams As New Dictionary(Of String, Double)(StringComparer.OrdinalIgnoreCase)
+        Friend ModelParams As New Dictionary(Of String, Double)(StringComparer.OrdinalIgnoreCase)
+        ''' <summary>-10 not run yet, 0 complete, 6 stopped by the user, 999 failed.</summary>
+        Friend SimulateStatus As Integer = -10
         Friend Simulated As Boolean
         Friend Trials As New Dictionary(Of String, Double())
 
@@ -509,6 +516,12 @@ Namespace RSEngine
             End Get
         End Property
 
+        Public ReadOnly Property Params As ParamCollection
+            Get
+                Return New ParamCollection(_p.WbModel.ModelParams)
+            End Get
+        End Property
+
         Public ReadOnly Property NumCorrelations As Integer
             Get
                 Return 0
@@ -557,7 +570,6 @@ Namespace RSEngine
     ''' <summary>Runs simulations of a problem's workbook.</summary>
     Public Class Solver
         Private ReadOnly _p As Problem
-        Private _status As Integer = -10
         Friend Sub New(p As Problem)
             _p = p
         End Sub
@@ -574,10 +586,33 @@ Namespace RSEngine
             End Get
         End Property
 
-        Public ReadOnly Property NumSimulations As Integer
+        Public Property NumSimulations As Integer
             Get
-                Return 1
+                Return _p.WbModel.NumSimulations
             End Get
+            Set(value As Integer)
+                If value < 1 Then Throw New ArgumentOutOfRangeException("NumSimulations")
+                _p.WbModel.NumSimulations = value
+            End Set
+        End Property
+
+        ''' <summary>The trial shown in the workbook's cells (0: none chosen) and how trials are shown.</summary>
+        Public Property TrialIndex As Integer
+            Get
+                Return _p.WbModel.TrialIndex
+            End Get
+            Set(value As Integer)
+                _p.WbModel.TrialIndex = value
+            End Set
+        End Property
+
+        Public Property TrialDisplay As Integer
+            Get
+                Return _p.WbModel.TrialDisplay
+            End Get
+            Set(value As Integer)
+                _p.WbModel.TrialDisplay = value
+            End Set
         End Property
 
         ''' <summary>This engine runs one simulation per model; index 0 is the only one.</summary>
@@ -621,24 +656,24 @@ Namespace RSEngine
             End Get
         End Property
 
-        ''' <summary>-10 not run yet, 0 complete, 6 stopped by the user, 999 failed.</summary>
+        ''' <summary>The workbook model's last simulation: -10 not run yet, 0 complete, 6 stopped by the user, 999 failed.</summary>
         Public ReadOnly Property SimulateStatus As Integer
             Get
-                Return _status
+                Return _p.WbModel.SimulateStatus
             End Get
         End Property
 
         Public Sub Simulate(SimType As Integer, Index As Integer)
             If SimType <> 0 Then Throw New NotSupportedException("Only local simulation is supported.")
-            _status = _p.Engine.RunSimulation(_p.WbModel)
+            _p.WbModel.SimulateStatus = _p.Root.RunSimulation(_p.WbModel)
             _p.Reload()
-            If _status <> 0 Then Throw New InvalidOperationException(_p.Engine.LastError)
+            If _p.WbModel.SimulateStatus <> 0 Then Throw New InvalidOperationException(_p.Root.LastError)
         End Sub
     End Class
 
     ''' <summary>A problem: the model of one workbook, as RSInit reads it.</summary>
     Public Class Problem
-        Friend ReadOnly Engine As Resources
+        Friend ReadOnly Root As Resources
         Friend WbModel As WorkbookModel
         Friend Vars As New List(Of Variable)
         Friend Fcns As New List(Of [Function])
@@ -646,7 +681,7 @@ Namespace RSEngine
         Private _model As Model
 
         Friend Sub New(engine As Resources)
-            Me.Engine = engine
+            Root = engine
         End Sub
 
         ''' <summary>Reads the workbook (or the workbook of a worksheet); the range argument is not used.</summary>
@@ -657,7 +692,7 @@ Namespace RSEngine
             Catch ex As MissingMemberException
                 wb = wkb.Parent
             End Try
-            WbModel = Engine.ModelOf(wb)
+            WbModel = Root.ModelOf(wb)
             WbModel.Scan()
             Reload()
         End Sub
@@ -689,6 +724,13 @@ Namespace RSEngine
                 NeedInit()
                 If _solver Is Nothing Then _solver = New Solver(Me)
                 Return _solver
+            End Get
+        End Property
+
+        Public ReadOnly Property Engine As Engine
+            Get
+                NeedInit()
+                Return New Engine(Me)
             End Get
         End Property
 

@@ -156,21 +156,60 @@ namespace RiskSolver.Tests
             _rs.Show_Output_ForRange("Model!B5");
             Assert.True(AddinWindowOpen());
         }
+        /// <summary>Acts as the user on the add-in's window of that class once it is open (a modal one included).</summary>
+        static void AsUser(string strForm, Action<Form> act)
+        {
+            Timer user = new Timer { Interval = 100 };
+            user.Tick += (s, e) =>
+            {
+                Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == strForm && f.Visible);
+                if (form == null) return;
+                user.Stop();
+                act(form);
+            };
+            user.Start();
+        }
+
+        static System.Collections.Generic.IEnumerable<Control> All(Control c)
+        {
+            return c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
+        }
+
+        static void Click(Form form, string strText)
+        {
+            All(form).OfType<Button>().First(b => b.Text == strText).PerformClick();
+        }
+
         [Fact]
         public void SelectRangeReturnsTheRangeTypedInTheRangePrompt()
         {
             // As a user would: type a reference in the prompt's box and press OK.
-            Timer user = new Timer { Interval = 100 };
-            user.Tick += (s, e) =>
+            AsUser("FrmSelectRange", prompt =>
             {
-                Form prompt = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "FrmSelectRange");
-                if (prompt == null) return;
-                user.Stop();
                 prompt.Controls.OfType<TextBox>().First().Text = "Model!B2";
-                prompt.Controls.OfType<Button>().First(b => b.Text == "OK").PerformClick();
-            };
-            user.Start();
+                Click(prompt, "OK");
+            });
             Assert.EndsWith("]Model!$B$2", _rs.SelectRange("=B1", "Pick a cell"));
+        }
+
+        [Fact]
+        public void SettingsKeepTheTrialsForTheNextSimulation()
+        {
+            Action<Form, int> trials = (dlg, n) =>
+            {
+                ((NumericUpDown)dlg.Controls.Find("nudTrials", true)[0]).Value = n;
+                ((NumericUpDown)dlg.Controls.Find("nudTrialShow", true)[0]).Value = n;
+                Click(dlg, "OK");
+            };
+            AsUser("ModelParams", dlg => trials(dlg, 500));
+            _rs.Settings_Action();
+            decimal shown = 0;
+            AsUser("ModelParams", dlg => { shown = ((NumericUpDown)dlg.Controls.Find("nudTrials", true)[0]).Value; Click(dlg, "Cancel"); });
+            _rs.Settings_Action();
+            Assert.Equal(500, shown);
+            _rs.SimButton_Action();
+            JObject o = (JObject)JObject.Parse(_rs.Output_GetData("{\"cell\":\"Model!B5\"}"))["simResults"]["0"]["outputs"]["'Model'!$B$5"];
+            Assert.Equal(500, ((JArray)o["trialValues"]).Count);
         }
 
         [Fact]
