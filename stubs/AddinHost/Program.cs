@@ -4,7 +4,8 @@
 // what each returns (a Task is awaited while the message loop runs), runs the message loop while a window of the
 // add-in is open, then calls Term.
 //   AddinHost <workbook> [<method> [<argument> ...]] [-- <method> [<argument> ...]] ...
-//   (arguments: strings, numbers, true/false; a ref/out parameter without an argument takes its default)
+//   (arguments: strings, numbers, true/false, addresses for a range; a ref/out parameter without an argument takes its
+//   default)
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -19,6 +20,8 @@ namespace AddinHost
 {
     public static class Program
     {
+        static ExcelStandIn.Application s_excel;
+
         [STAThread]
         public static int Main(string[] args)
         {
@@ -64,6 +67,7 @@ namespace AddinHost
         /// <summary>Joins the engine and the add-in to the spreadsheet as the native loader does, and calls Init.</summary>
         public static RS.RSInterface Load(ExcelStandIn.Application excel)
         {
+            s_excel = excel;
             RSEngine.Resources engine = new RSEngine.Resources();
             RS.RSInterface rs = new RS.RSInterface();
             excel.UserFunction = engine.CallFunction;
@@ -88,6 +92,9 @@ namespace AddinHost
             object[] values = ps.Select((p, i) =>
             {
                 Type t = p.ParameterType.IsByRef ? p.ParameterType.GetElementType() : p.ParameterType;
+                // The spreadsheet hands its events a cell range: an address names it.
+                if (i < args.Length && t == typeof(Microsoft.Office.Interop.Excel.Range))
+                    return s_excel.get_Range(args[i]);
                 if (i < args.Length) return Convert.ChangeType(args[i], t, CultureInfo.InvariantCulture);
                 return p.HasDefaultValue ? p.DefaultValue : t.IsValueType ? Activator.CreateInstance(t) : null;
             }).ToArray();

@@ -186,6 +186,22 @@ Namespace RSEngine
             End Get
         End Property
 
+        ''' <summary>The examples workbook, in the examples folder the add-in finds (the ExamplesDir setting): the same
+        ''' one for optimization and simulation.</summary>
+        Public ReadOnly Property OptExamplesFile As String = "Examples.book"
+        Public ReadOnly Property SimExamplesFile As String = "Examples.book"
+
+        ''' <summary>The certified distributions the add-in found in the open workbooks (PsiCertify cells).</summary>
+        Friend ReadOnly CertifiedDists As New List(Of CertifiedDistribution)
+
+        Public Function CreateCertifiedDistCollection() As Object
+            Return New CertifiedDistCollection(CertifiedDists)
+        End Function
+
+        ''' <summary>The engine's usage tracking: this stand-in sends it nowhere.</summary>
+        Public Sub TrackAnEvent([Event] As String, Value As String)
+        End Sub
+
         ''' <summary>The settings' support mode is the user's to choose: this engine does not fix it.</summary>
         Public ReadOnly Property FixSup As Boolean
             Get
@@ -502,7 +518,7 @@ Namespace RSEngine
                         Return New ControlArg(name, {3}, {Arg(args, 0, 0)})
                     Case "psibasecase"
                         Return New ControlArg(name, {6}, {Arg(args, 0, Double.NaN)})
-                    Case "psiname", "psilock"
+                    Case "psiname", "psilock", "psicertify"
                         Return New ControlArg(name, New Integer() {}, New Double() {})
                     Case "psioptparam"
                         Return OptParam(args, caller)
@@ -601,7 +617,7 @@ Namespace RSEngine
 
         ' The add-in's pages, shown in windows of their own.
 
-        Private Shared Function JsonString(s As String) As String
+        Friend Shared Function JsonString(s As String) As String
             Return """" & If(s, "").Replace("\", "\\").Replace("""", "\""") & """"
         End Function
 
@@ -631,6 +647,31 @@ Namespace RSEngine
 
     ''' <summary>Engine utilities.</summary>
     Public Class RiskUtils
+        ''' <summary>The spreadsheet stand-in draws no grid: its cells are taken as 64 by 20 pixels laid from the top left
+        ''' of its main window's client area.</summary>
+        Private Const CellWidth As Integer = 64, CellHeight As Integer = 20
+
+        Private Shared Function MainWindow(Application As Object) As System.Windows.Forms.Control
+            Return System.Windows.Forms.Control.FromHandle(New IntPtr(CLng(Application.Hwnd)))
+        End Function
+
+        ''' <summary>The screen rectangle of a cell.</summary>
+        Public Sub RowColToMousePoint(Application As Object, Row As Integer, Col As Integer, ByRef X As Integer, ByRef Y As Integer, ByRef W As Integer, ByRef H As Integer)
+            Dim main = MainWindow(Application)
+            Dim o = If(main Is Nothing, Drawing.Point.Empty, main.PointToScreen(Drawing.Point.Empty))
+            X = o.X + (Col - 1) * CellWidth : Y = o.Y + (Row - 1) * CellHeight : W = CellWidth : H = CellHeight
+        End Sub
+
+        ''' <summary>The cell under a screen point; -1 for both when the point is not over the main window.</summary>
+        Public Sub MousePointToRowCol(Application As Object, X As Integer, Y As Integer, ByRef Row As Integer, ByRef Column As Integer)
+            Dim main = MainWindow(Application)
+            Row = -1 : Column = -1
+            If main Is Nothing Then Return
+            Dim p = main.PointToClient(New Drawing.Point(X, Y))
+            If Not main.ClientRectangle.Contains(p) Then Return
+            Row = p.Y \ CellHeight + 1 : Column = p.X \ CellWidth + 1
+        End Sub
+
         ''' <summary>The cells of the problem's workbook whose formulas call a statistic function (PsiMean, ...), by
         ''' external address.</summary>
         Public Function GetStatistics(problem As Object) As Object()

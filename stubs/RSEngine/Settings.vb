@@ -1,6 +1,6 @@
 ' Part of the engine stand-in: the engine's and the model's parameters as the add-in's settings dialog reads and writes
 ' them (Problem.Engine.Params, Problem.Model.Params), kept by name with the workbook's model; the engine's limits
-' (Engine.Limit): this engine sets none; and the problem's sizes (CreateProblemLimits).
+' (Engine.Limit): this engine sets none; the problem's sizes (CreateProblemLimits); and the certified distributions.
 Namespace RSEngine
 
     ''' <summary>One named parameter of a store: its value, or its default until it is set.</summary>
@@ -145,6 +145,57 @@ Namespace RSEngine
         Public ReadOnly Property VarRecourse As Integer = 0
         Public ReadOnly Property Bounds As Integer = 0
         Public ReadOnly Property Integers As Integer = 0
+    End Class
+
+End Namespace
+
+Namespace RSEngine
+
+    ''' <summary>A certified distribution as a PsiCertify cell describes it.</summary>
+    Public Class CertifiedDistribution
+        Public Property Name As String
+        Public Property DefaultVal As Double
+        Public Property ShortDesc As String
+        Public Property FullDesc As String
+        Public Property Version As String
+        Public Property Author As String
+        Public Property Copyright As String
+        Public Property Trademark As String
+        Public Property History As String
+    End Class
+
+    ''' <summary>The engine's certified distributions, as the add-in fills them.</summary>
+    Public Class CertifiedDistCollection
+        Private ReadOnly _list As List(Of CertifiedDistribution)
+
+        Friend Sub New(list As List(Of CertifiedDistribution))
+            _list = list
+        End Sub
+
+        Public ReadOnly Property Count As Integer
+            Get
+                Return _list.Count
+            End Get
+        End Property
+
+        ''' <summary>A distribution by its place, or by its name.</summary>
+        Public ReadOnly Property Item(Index As Object) As CertifiedDistribution
+            Get
+                If TypeOf Index Is String Then Return _list.First(Function(d) String.Compare(d.Name, CStr(Index), True) = 0)
+                Return _list(CInt(Index))
+            End Get
+        End Property
+
+        Public Sub Clear()
+            _list.Clear()
+        End Sub
+
+        Public Sub Add(Name As String, DefaultVal As Double, ShortDesc As String, FullDesc As String, Version As String,
+                       Author As String, Copyright As String, Trademark As String, History As String)
+            _list.Add(New CertifiedDistribution With {.Name = Name, .DefaultVal = DefaultVal, .ShortDesc = ShortDesc,
+                .FullDesc = FullDesc, .Version = Version, .Author = Author, .Copyright = Copyright, .Trademark = Trademark,
+                .History = History})
+        End Sub
     End Class
 
 End Namespace

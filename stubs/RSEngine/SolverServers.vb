@@ -103,6 +103,58 @@ Namespace RSEngine
             End Get
         End Property
 
+        ''' <summary>What the server answered to the last Ping.</summary>
+        Private _service As SolverService
+
+        Public ReadOnly Property Service As SolverService
+            Get
+                If _service Is Nothing Then Throw New InvalidOperationException("The server has not been reached yet.")
+                Return _service
+            End Get
+        End Property
+
+        ''' <summary>Asks the server at Address:Port over HTTP: it is up when it answers at all.</summary>
+        Public Sub Ping()
+            Using answer = Ask("GET", "/", Nothing)
+                _service = New SolverService(If(answer.Server = "", _address, answer.Server), answer.ProtocolVersion.Major,
+                                             CInt(answer.StatusCode) & " " & answer.StatusDescription, _certificate <> "")
+            End Using
+        End Sub
+
+        ''' <summary>Sends the user's id, the certificate's name and its days to the server; a certificate it accepts is
+        ''' kept for this machine, and any other answer is reported.</summary>
+        Public Sub CertRegister(strUID As String, strPWD As String, strName As String, nDays As Integer)
+            Dim body As String = "{""userId"":" & Resources.JsonString(strUID) & ",""name"":" & Resources.JsonString(strName) & ",""days"":" & nDays & "}"
+            Using answer = Ask("POST", "/certificates", body)
+                If CInt(answer.StatusCode) >= 300 Then
+                    Using r As New IO.StreamReader(answer.GetResponseStream())
+                        Throw New InvalidOperationException("The server did not register the certificate (" & CInt(answer.StatusCode) & "): " & r.ReadToEnd())
+                    End Using
+                End If
+            End Using
+            _certificate = strName : Changed()
+        End Sub
+
+        Private Function Ask(method As String, path As String, body As String) As Net.HttpWebResponse
+            Dim request = DirectCast(Net.WebRequest.Create("http://" & _address & ":" & _port & path), Net.HttpWebRequest)
+            request.Method = method
+            request.Timeout = 10000
+            If body IsNot Nothing Then
+                request.ContentType = "application/json"
+                Dim bytes = Text.Encoding.UTF8.GetBytes(body)
+                Using w = request.GetRequestStream()
+                    w.Write(bytes, 0, bytes.Length)
+                End Using
+            End If
+            Try
+                Return DirectCast(request.GetResponse(), Net.HttpWebResponse)
+            Catch ex As Net.WebException When ex.Response IsNot Nothing
+                Return DirectCast(ex.Response, Net.HttpWebResponse)
+            Catch ex As Net.WebException
+                Throw New InvalidOperationException("The server " & _address & ":" & _port & " does not answer: " & ex.Message)
+            End Try
+        End Function
+
         Friend Function Copy() As SolverServer
             Dim s = DirectCast(MemberwiseClone(), SolverServer)
             s._owner = Nothing
@@ -232,6 +284,20 @@ Namespace RSEngine
                 _servers(i)._owner = Me
             Next
         End Sub
+    End Class
+
+    ''' <summary>A server's service as it answered a Ping: its name, protocol version, the status it gave and whether
+    ''' this machine holds a certificate for it.</summary>
+    Public Class SolverService
+        Friend Sub New(name As String, version As Integer, description As String, certified As Boolean)
+            Me.Name = name : Me.Version = version : Me.Description = description : Me.Certified = certified
+        End Sub
+
+        Public ReadOnly Property Name As String
+        Public ReadOnly Property Version As Integer
+        Public ReadOnly Property OS As String = ""
+        Public ReadOnly Property Description As String
+        Public ReadOnly Property Certified As Boolean
     End Class
 
 End Namespace

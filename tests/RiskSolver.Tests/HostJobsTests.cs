@@ -219,5 +219,21 @@ namespace RiskSolver.Tests
             _rs.ScatterPlotsReport_Action();
             Assert.Contains(Application.OpenForms.Cast<Form>(), f => f.GetType().Name == "FormModelOutputs" && f.Visible);
         }
+        [Fact]
+        public void DoubleClickOnAnInputOpensItsWindow()
+        {
+            Assert.True(_rs.SheetBeforeDoubleClick(_excel.ActiveSheet, (Microsoft.Office.Interop.Excel.Range)_excel.ActiveSheet.get_Range("B1", Type.Missing)));
+            Assert.True(AddinWindowOpen());
+        }
+
+        [Fact]
+        public void ExamplesOpenFromTheExamplesFolderSet()
+        {
+            // Where an installer records the examples folder; under Mono the registry is a folder of files.
+            using (var key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\TeldazoSystems\AnalyticSolverPlatform\17.0"))
+                key.SetValue("ExamplesDir", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Examples"));
+            _rs.Examples_OnAction();
+            Assert.Equal("Examples.book", _excel.ActiveWorkbook.Name);
+        }
     }
 }
