@@ -759,7 +759,7 @@ namespace RS
                 // GetProxy returns the same URI when the request would bypass the proxy. That case
                 // and a missing proxy both give "none"; a proxy at host p1 on port 8080 gives
                 // "p1:8080"; any exception gives "unknown".
-                var uri = new Uri("https://graph.microsoft.com/");
+                var uri = new Uri(GraphDomain);
                 var proxy = WebRequest.DefaultWebProxy?.GetProxy(uri);
                 return proxy == null || proxy == uri ? "none" : proxy.Host + ":" + proxy.Port;
             }

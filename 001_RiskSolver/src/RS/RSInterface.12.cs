@@ -39,17 +39,21 @@ namespace RS
         internal static string examplesFolder = "/common/webaddins/CommonApp/Examples/";
 
         #region Domains
-        internal static string AnalyticSolverAddinDomain = "https://addin.example";
-        internal static string AnalyticSolverDomain = "https://solverapp.example";
-        internal static string RasonDomain = "https://modelserver.example";
-        internal static string RasonServerDomain = "https://modelserver-api.example";
+        // Each can be pointed elsewhere by a value of the same name in the add-in's machine settings.
+        internal static string AnalyticSolverAddinDomain = RiskSolver.Global.MachineSetting("AnalyticSolverAddinDomain") ?? "https://addin.example";
+        internal static string AnalyticSolverDomain = RiskSolver.Global.MachineSetting("AnalyticSolverDomain") ?? "https://solverapp.example";
+        internal static string RasonDomain = RiskSolver.Global.MachineSetting("RasonDomain") ?? "https://modelserver.example";
+        internal static string RasonServerDomain = RiskSolver.Global.MachineSetting("RasonServerDomain") ?? "https://modelserver-api.example";
+        internal static string UpdateDomain = RiskSolver.Global.MachineSetting("UpdateDomain") ?? "https://www.vendor.example/";
+        internal static string GraphDomain = RiskSolver.Global.MachineSetting("GraphDomain") ?? "https://graph.microsoft.com/";
+        internal static string LoginDomain = RiskSolver.Global.MachineSetting("LoginDomain") ?? "https://login.microsoftonline.com/";
         #endregion
 
         #region PBI Encryption/Decryption
         private static readonly string strPassword = "YOUR_PASSWORD";
         private static readonly string strMap = "YOUR_CHARACTER_MAP";
 
-        private static string datasetsUri = "https://api.powerbi.com/v1.0/myorg/datasets";
+        internal static string datasetsUri = RiskSolver.Global.MachineSetting("DatasetsUri") ?? "https://api.powerbi.com/v1.0/myorg/datasets";
 
         public class XLMDataSetDescriptor
         {
@@ -243,13 +247,13 @@ namespace RS
                 try
                 {
 
-                    TeamQueryResponse teamsResponse = JsonConvert.DeserializeObject<TeamQueryResponse>(await RSInterface.CallGraphAPIGet("https://graph.microsoft.com/v1.0/me/joinedTeams", accessToken));
+                    TeamQueryResponse teamsResponse = JsonConvert.DeserializeObject<TeamQueryResponse>(await RSInterface.CallGraphAPIGet(GraphDomain + "v1.0/me/joinedTeams", accessToken));
 
 
                     var teamList = teamsResponse.Teams.ToList();
 
                     // flatten requests to parallel requests for team channels
-                    var tasks = teamList.Select(entry => RSInterface.CallGraphAPIGet("https://graph.microsoft.com/v1.0/teams/" + entry.Id + "/channels", accessToken));
+                    var tasks = teamList.Select(entry => RSInterface.CallGraphAPIGet(GraphDomain + "v1.0/teams/" + entry.Id + "/channels", accessToken));
                     var channelInfo = await Task.WhenAll(tasks);
 
 
@@ -453,7 +457,7 @@ namespace RS
 
         private async Task<FileCreated> UploadSpreadsheetToOneDrive(string teamID, string channelID, string channelName, string fileName, byte[] spreadsheetBytes, string accessToken)
         {
-            var channelFolder = JsonConvert.DeserializeObject<ChannelFolder>(await RSInterface.CallGraphAPIGet("https://graph.microsoft.com/v1.0/teams/" + teamID + "/channels/" + channelID + "/filesFolder", accessToken));
+            var channelFolder = JsonConvert.DeserializeObject<ChannelFolder>(await RSInterface.CallGraphAPIGet(GraphDomain + "v1.0/teams/" + teamID + "/channels/" + channelID + "/filesFolder", accessToken));
 
             // First just try the upload assuming there's no conflict in the drive's default folder/@microsoft.graph.conflictBehavior=error
             try
@@ -475,7 +479,7 @@ namespace RS
         // post the model file 
         private async Task<FileCreated> UploadToChannelFolder(string driveID, string channelName, string fileName, byte[] spreadsheetBytes, string accessToken)
         {
-            string url = "https://graph.microsoft.com/v1.0/drives/" + driveID + "/items/root:/" + Uri.EscapeDataString(channelName) + "/" + Uri.EscapeDataString(fileName) + ":/createUploadSession";
+            string url = GraphDomain + "v1.0/drives/" + driveID + "/items/root:/" + Uri.EscapeDataString(channelName) + "/" + Uri.EscapeDataString(fileName) + ":/createUploadSession";
 
             try
             {
@@ -521,7 +525,7 @@ namespace RS
             string clientId = "YOUR_CLIENT_ID";
 
             string teamsTenant = "common";
-            string teamsLoginUrl = "https://login.microsoftonline.com/";
+            string teamsLoginUrl = LoginDomain;
 
             var clientApp = PublicClientApplicationBuilder.Create(clientId)
                 .WithAuthority(teamsLoginUrl + teamsTenant, true)

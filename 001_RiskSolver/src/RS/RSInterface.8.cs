@@ -537,7 +537,7 @@ namespace RS
             // four characters match, 2 otherwise, and -1 on any exception.
             try
             {
-                var url = "https://www.vendor.example/";
+                var url = UpdateDomain;
                 var request = new HttpRequestMessage(HttpMethod.Get, $"{url}update/RSP.txt");
                 HttpResponseMessage response = httpClient.SendAsync(request).Result;
 

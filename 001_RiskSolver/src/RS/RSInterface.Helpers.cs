@@ -273,7 +273,7 @@ namespace RS
 
                 step = "post the message";
                 progress?.Step("Posting the message...");
-                string url = "https://graph.microsoft.com/v1.0/teams/" + teamId + "/channels/" + channelId + "/messages";
+                string url = GraphDomain + "v1.0/teams/" + teamId + "/channels/" + channelId + "/messages";
                 JObject answer = page ? await PostFromPage(url, token, message.ToString(Formatting.None), messageLink.ToString(Formatting.None)) : null;
                 if (answer == null)
                     await CallGraphAPIWithBody(url, HttpMethod.Post, token, message.ToString(Formatting.None));

@@ -1068,6 +1068,19 @@ namespace RiskSolver
 
 		internal static String ExamplesFolder()
 		{
+			// Returns the first registry view whose ExamplesDir value, with environment variables
+			// expanded, names an existing directory, minus any trailing backslash; errors move on
+			// to the next view and then to the default folder.
+			String strDir = MachineSetting("ExamplesDir", s => Directory.Exists(Environment.ExpandEnvironmentVariables(s)));
+			return strDir != null ? Environment.ExpandEnvironmentVariables(strDir).TrimEnd('\\') : DefaultExamplesFolder();
+		}
+
+		/// <summary>
+		/// A value of the add-in's machine settings key, from the first registry view holding a
+		/// non-empty one that the check accepts; null when none does.
+		/// </summary>
+		internal static String MachineSetting(String strName, Func<String, Boolean> accept = null)
+		{
 			// check the 64-bit and the 32-bit registry views, no matter what DLL bitness we are
 			Microsoft.Win32.RegistryView[] libraryViews = new Microsoft.Win32.RegistryView[]
 			{
@@ -1075,9 +1088,6 @@ namespace RiskSolver
 				Microsoft.Win32.RegistryView.Registry32,
 			};
 
-			// Returns the first registry view whose ExamplesDir value, with environment variables
-			// expanded, names an existing directory, minus any trailing backslash; errors move on
-			// to the next view and then to the default folder.
 			foreach (var libView in libraryViews)
 			{
 				try
@@ -1087,14 +1097,14 @@ namespace RiskSolver
 					using (var key = hklm.OpenSubKey(
 						@"SOFTWARE\TeldazoSystems\AnalyticSolverPlatform\17.0"))
 					{
-						String strDir = key == null ? null : (key.GetValue("ExamplesDir") as String);
-						if (!String.IsNullOrEmpty(strDir) && Directory.Exists(Environment.ExpandEnvironmentVariables(strDir)))
-							return Environment.ExpandEnvironmentVariables(strDir).TrimEnd('\\');
+						String strValue = key == null ? null : (key.GetValue(strName) as String);
+						if (!String.IsNullOrEmpty(strValue) && (accept == null || accept(strValue)))
+							return strValue;
 					}
 				}
 				catch { }
 			}
-			return DefaultExamplesFolder();
+			return null;
 		}
 
 		// Returns the candidate paths of an example file: first under the registered examples folder,

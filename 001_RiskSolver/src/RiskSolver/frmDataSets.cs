@@ -41,7 +41,7 @@ namespace RiskSolver
 		/// <summary>
 		/// A GET on this address returns the JSON dataset list that InitDataSets parses.
 		/// </summary>
-		private static string datasetsUri = "https://api.powerbi.com/v1.0/myorg/datasets";
+		private static string datasetsUri = RS.RSInterface.datasetsUri;
 
 		/// <summary>
 		/// The total Ctrl+wheel scaling so far, clamped to at least 1.
