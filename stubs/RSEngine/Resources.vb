@@ -198,6 +198,46 @@ Namespace RSEngine
             Return New CertifiedDistCollection(CertifiedDists)
         End Function
 
+        ' Output of a run on a server: while it runs the status bar says so; this engine has no Stop key of its own, so a
+        ' stop is never pressed.
+
+        Public Sub StartOutput()
+            SetStatusBar("Running...", 0)
+        End Sub
+
+        Public Sub FinishOutput()
+            SetStatusBar("", 0)
+        End Sub
+
+        Public ReadOnly Property IsStopPressed As Boolean = False
+
+        Public Sub ResetStop()
+        End Sub
+
+        ''' <summary>Loads a solution a server sent (its result as XML text) into the active workbook: each variable
+        ''' named by a range of the workbook gets its final values, in the range's cells in order. Gives the
+        ''' solution's status.</summary>
+        Public Function LoadSolutionFile(name As String) As String
+            Dim result = Xml.Linq.XElement.Parse(name)
+            If result.Attribute("error") IsNot Nothing Then Throw New InvalidOperationException(result.Attribute("error").Value)
+            For Each v In result.Elements("variable")
+                Dim range As Object
+                Try
+                    range = Application.get_Range(v.Attribute("name").Value)
+                Catch ex As Exception
+                    Continue For
+                End Try
+                Dim values = v.Value.Split({" "c}, StringSplitOptions.RemoveEmptyEntries)
+                Dim i As Integer = 0
+                For Each c As Object In range.Cells
+                    If i < values.Length Then c.Value2 = Double.Parse(values(i), Globalization.CultureInfo.InvariantCulture)
+                    i += 1
+                Next
+            Next
+            Application.Calculate()
+            Return If(result.Attribute("status")?.Value, "")
+        End Function
+
         ''' <summary>The engine's usage tracking: this stand-in sends it nowhere.</summary>
         Public Sub TrackAnEvent([Event] As String, Value As String)
         End Sub

@@ -19,6 +19,7 @@ namespace RiskSolver.Tests
 
         public HostJobsTests()
         {
+            Assert.NotEqual(0, ServiceSettings.Port);
             _main.Show();
             _excel.Hwnd = (long)_main.Handle;
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Profit.book"), _path);
@@ -229,9 +230,7 @@ namespace RiskSolver.Tests
         [Fact]
         public void ExamplesOpenFromTheExamplesFolderSet()
         {
-            // Where an installer records the examples folder; under Mono the registry is a folder of files.
-            using (var key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\TeldazoSystems\AnalyticSolverPlatform\17.0"))
-                key.SetValue("ExamplesDir", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Examples"));
+            // The examples folder is in the add-in's settings (ServiceSettings).
             _rs.Examples_OnAction();
             Assert.Equal("Examples.book", _excel.ActiveWorkbook.Name);
         }

@@ -1,7 +1,8 @@
 /*
  * Stands in for the remote modelling service: an HttpListener on 127.0.0.1 answering the service's
  * REST paths (under /api) from the model files in one folder. Each endpoint is one entry of the
- * route table built in the constructor; later endpoints are added there.
+ * route table built in the constructor; later endpoints are added there. A GET that no endpoint
+ * answers is served from the file of that path in the folder (update checks, examples).
  */
 using System;
 using System.Collections.Generic;
@@ -17,7 +18,7 @@ using Newtonsoft.Json.Linq;
 
 namespace ModelService
 {
-    public class Server
+    public partial class Server
     {
         /// <summary>
         /// An error reply: the status code and the message sent back as {"error": message}.
@@ -32,7 +33,18 @@ namespace ModelService
         {
             public string Method;
             public Regex Path;
-            public Func<HttpListenerRequest, Match, JToken> Handler;
+            public Func<HttpListenerRequest, Match, object> Handler;
+        }
+
+        /// <summary>
+        /// A reply other than a JSON body with status 200: its status, Location and body.
+        /// </summary>
+        class Reply
+        {
+            public HttpStatusCode Status = HttpStatusCode.OK;
+            public string Location;
+            public string ContentType = "application/json";
+            public byte[] Body;
         }
 
         readonly HttpListener listener = new HttpListener();
@@ -49,9 +61,17 @@ namespace ModelService
             listener.Prefixes.Add(BaseAddress);
 
             Add("GET", @"^/api/model/(?<name>[^/]+)/fitted-info$", FittedInfo);
+            Add("POST", @"^/api/datautil/0/GetRasonModel$", GetRasonModel);
+            Add("PUT", @"^/api/model/(?<name>[^/]+)$", PutModel);
+            Add("GET", @"^/api/model/(?<name>[^/]+)/solve$", Solve);
+            Add("GET", @"^/api/model/(?<name>[^/]+)/status$", Status);
+            Add("POST", @"^/api/model/(?<name>[^/]+)/stop$", Stop);
+            Add("GET", @"^/api/model/(?<name>[^/]+)/result$", Result);
+            Add("DELETE", @"^/api/model/(?<name>[^/]+)$", DeleteModel);
+            Add("GET", @"^/(?!api/)(?<path>.+)$", StaticFile);
         }
 
-        void Add(string method, string path, Func<HttpListenerRequest, Match, JToken> handler)
+        void Add(string method, string path, Func<HttpListenerRequest, Match, object> handler)
         {
             routes.Add(new Route { Method = method, Path = new Regex(path), Handler = handler });
         }
@@ -84,34 +104,45 @@ namespace ModelService
 
         void Answer(HttpListenerContext context)
         {
-            HttpStatusCode status = HttpStatusCode.OK;
-            JToken reply;
+            Reply reply;
             try
             {
                 string path = context.Request.Url.AbsolutePath;
                 Match match = null;
                 var route = routes.FirstOrDefault(r => r.Method == context.Request.HttpMethod && (match = r.Path.Match(path)).Success);
                 if (route == null) { throw new ServiceException(HttpStatusCode.NotFound, "No endpoint " + context.Request.HttpMethod + " " + path); }
-                RequireToken(context.Request);
-                reply = route.Handler(context.Request, match);
+                if (path.StartsWith("/api/", StringComparison.Ordinal)) { RequireToken(context.Request); }
+                object result = route.Handler(context.Request, match);
+                reply = result as Reply ?? Json(HttpStatusCode.OK, (JToken)result);
             }
             catch (ServiceException e)
             {
-                status = e.Status;
-                reply = new JObject { { "error", e.Message } };
+                reply = Json(e.Status, new JObject { { "error", e.Message } });
             }
             catch (Exception e)
             {
-                status = HttpStatusCode.InternalServerError;
-                reply = new JObject { { "error", e.Message } };
+                reply = Json(HttpStatusCode.InternalServerError, new JObject { { "error", e.Message } });
             }
 
-            byte[] body = new UTF8Encoding(false).GetBytes(reply.ToString(Formatting.None));
-            context.Response.StatusCode = (int)status;
-            context.Response.ContentType = "application/json";
-            context.Response.ContentLength64 = body.Length;
-            context.Response.OutputStream.Write(body, 0, body.Length);
-            context.Response.Close();
+            // A client that has gone away, or a reply that cannot be written, ends this request only.
+            try
+            {
+                context.Response.StatusCode = (int)reply.Status;
+                context.Response.ContentType = reply.ContentType;
+                if (reply.Location != null) { context.Response.Headers["Location"] = reply.Location; }
+                context.Response.ContentLength64 = reply.Body.Length;
+                context.Response.OutputStream.Write(reply.Body, 0, reply.Body.Length);
+                context.Response.Close();
+            }
+            catch (Exception e) when (e is HttpListenerException || e is IOException || e is InvalidOperationException || e is ObjectDisposedException)
+            {
+                context.Response.Abort();
+            }
+        }
+
+        static Reply Json(HttpStatusCode status, JToken body)
+        {
+            return new Reply { Status = status, Body = new UTF8Encoding(false).GetBytes(body.ToString(Formatting.None)) };
         }
 
         static void RequireToken(HttpListenerRequest request)
@@ -148,7 +179,7 @@ namespace ModelService
         /// dataset's targetCol, and the features are the dataset's selectedCols, or else the
         /// columns of its bound csv file, less the target.
         /// </summary>
-        JToken FittedInfo(HttpListenerRequest request, Match match)
+        object FittedInfo(HttpListenerRequest request, Match match)
         {
             string name = Uri.UnescapeDataString(match.Groups["name"].Value);
             JObject model = FindModel(name);

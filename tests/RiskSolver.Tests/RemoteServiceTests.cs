@@ -1,0 +1,110 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Windows.Forms;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace RiskSolver.Tests
+{
+    static class ServiceSettings
+    {
+        /// <summary>The port of this machine where RemoteServiceTests starts the modelling service. Reading it first
+        /// records the add-in's machine settings as an installer would, before the add-in loads and reads them: the
+        /// remote addresses point at that port, the examples folder at the one the build fills beside the tests.</summary>
+        internal static readonly int Port = Record();
+
+        static int Record()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            using (var key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\TeldazoSystems\AnalyticSolverPlatform\17.0"))
+            {
+                foreach (string name in new[] { "AnalyticSolverAddinDomain", "AnalyticSolverDomain", "RasonDomain", "RasonServerDomain" })
+                    key.SetValue(name, "http://127.0.0.1:" + port);
+                key.SetValue("UpdateDomain", "http://127.0.0.1:" + port + "/");
+                key.SetValue("ExamplesDir", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Examples"));
+            }
+            return port;
+        }
+    }
+
+    // The add-in's jobs that call the remote modelling service, against the local stand-in (stubs/ModelService) started
+    // here on a free port of 127.0.0.1; the add-in's address settings point at it as an installer would set them.
+    [Collection("add-in host")]
+    public class RemoteServiceTests : IDisposable
+    {
+        static readonly string s_folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+        static readonly ModelService.Server s_service;
+
+        static RemoteServiceTests()
+        {
+            Directory.CreateDirectory(Path.Combine(s_folder, "update"));
+            s_service = new ModelService.Server(ServiceSettings.Port, s_folder);
+            s_service.Start();
+        }
+
+        readonly ExcelStandIn.Application _excel = new ExcelStandIn.Application();
+        readonly Form _main = new Form { Text = "Spreadsheet" };
+        readonly RS.RSInterface _rs;
+        readonly string _path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xlsx");
+
+        public RemoteServiceTests()
+        {
+            _main.Show();
+            _excel.Hwnd = (long)_main.Handle;
+            // Data/Plan.xlsx: make chairs (B2) and tables (C2) for 15 and 25 in 40 hours, at most 6 chairs.
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Plan.xlsx"), _path);
+            _excel.Workbooks.Open(_path);
+            _rs = AddinHost.Program.Load(_excel);
+        }
+
+        public void Dispose()
+        {
+            _rs.Term();
+            _main.Close();
+            File.Delete(_path);
+        }
+
+        object Cell(string address) { return _excel.ActiveSheet.get_Range(address, Type.Missing).Value2; }
+
+        [Fact]
+        public void GetRasonModelGivesTheWorkbooksModel()
+        {
+            JObject model = JObject.Parse(_rs.GetRasonModel("token", false));
+            Assert.Equal("maximize", (string)model["objective"]["Plan_B7"]["type"]);
+            Assert.Equal(40, (double)model["data"]["Plan_B6"]["value"]);
+        }
+
+        [Fact]
+        public void RunOnRasonServerLoadsTheServersSolution()
+        {
+            // Awaited as the host awaits it, with the message loop running for its continuations.
+            var run = _rs.RunOnRasonServer("token", "", 0, 0, "");
+            while (!run.IsCompleted) Application.DoEvents();
+            // 15 x + 25 y with 2 x + 5 y <= 40 and x <= 6: x = 6, y = 5.6, profit 230.
+            Assert.Equal(6, (double)Cell("B2"), 6);
+            Assert.Equal(5.6, (double)Cell("C2"), 6);
+            Assert.Equal(230, (double)Cell("B7"), 6);
+            Assert.Empty(Directory.GetFiles(s_folder));
+        }
+
+        [Fact]
+        public void UpdateCheckAndDefaultsComeFromTheService()
+        {
+            File.WriteAllText(Path.Combine(s_folder, "update", "defaults.txt"), "{\"ParameterAnalysis\": 5000}");
+            Assert.Equal(5000, _rs.getMaxDefault());
+            // The published version against the add-in's own: the same major and minor, or not.
+            string version = typeof(RS.RSInterface).Assembly.GetName().Version.ToString();
+            File.WriteAllText(Path.Combine(s_folder, "update", "RSP.txt"), "v" + version.Substring(0, 4) + "9.9.9");
+            Assert.Equal(1, _rs.UpdateProduct_OnAction());
+            File.WriteAllText(Path.Combine(s_folder, "update", "RSP.txt"), "v99.9.9.9");
+            Assert.Equal(2, _rs.UpdateProduct_OnAction());
+        }
+    }
+}
