@@ -158,7 +158,7 @@ namespace RiskSolver.Tests
             Assert.True(AddinWindowOpen());
         }
         /// <summary>Acts as the user on the add-in's window of that class once it is open (a modal one included).</summary>
-        static void AsUser(string strForm, Action<Form> act)
+        internal static void AsUser(string strForm, Action<Form> act)
         {
             Timer user = new Timer { Interval = 100 };
             user.Tick += (s, e) =>

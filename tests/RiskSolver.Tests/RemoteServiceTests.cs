@@ -73,6 +73,15 @@ namespace RiskSolver.Tests
 
         object Cell(string address) { return _excel.ActiveSheet.get_Range(address, Type.Missing).Value2; }
 
+        /// <summary>Awaits a job as the host does, with the message loop running for its continuations.</summary>
+        static void Await(System.Threading.Tasks.Task job)
+        {
+            while (!job.IsCompleted) Application.DoEvents();
+            job.GetAwaiter().GetResult();
+        }
+
+        const string Mix = "{\"modelName\":\"Mix\",\"variables\":{\"x\":{\"lower\":0,\"upper\":4}},\"objective\":{\"f\":{\"type\":\"maximize\",\"formula\":\"3*x\"}}}";
+
         [Fact]
         public void GetRasonModelGivesTheWorkbooksModel()
         {
@@ -84,14 +93,13 @@ namespace RiskSolver.Tests
         [Fact]
         public void RunOnRasonServerLoadsTheServersSolution()
         {
-            // Awaited as the host awaits it, with the message loop running for its continuations.
-            var run = _rs.RunOnRasonServer("token", "", 0, 0, "");
-            while (!run.IsCompleted) Application.DoEvents();
+            Await(_rs.RunOnRasonServer("token", "", 0, 0, ""));
             // 15 x + 25 y with 2 x + 5 y <= 40 and x <= 6: x = 6, y = 5.6, profit 230.
             Assert.Equal(6, (double)Cell("B2"), 6);
             Assert.Equal(5.6, (double)Cell("C2"), 6);
             Assert.Equal(230, (double)Cell("B7"), 6);
-            Assert.Empty(Directory.GetFiles(s_folder));
+            // The model sent to the service is removed there once its solution is in.
+            Assert.False(File.Exists(Path.Combine(s_folder, Path.GetFileNameWithoutExtension(_path) + ".xlsx")));
         }
 
         [Fact]
@@ -105,6 +113,28 @@ namespace RiskSolver.Tests
             Assert.Equal(1, _rs.UpdateProduct_OnAction());
             File.WriteAllText(Path.Combine(s_folder, "update", "RSP.txt"), "v99.9.9.9");
             Assert.Equal(2, _rs.UpdateProduct_OnAction());
+        }
+    
+        [Fact]
+        public void CreateModelAsyncStoresTheModelHeldInTheCells()
+        {
+            _excel.ActiveSheet.get_Range("E1", Type.Missing).Value2 = Mix.Substring(0, 40);
+            _excel.ActiveSheet.get_Range("E2", Type.Missing).Value2 = Mix.Substring(40);
+            Await(_rs.CreateModelAsync("Mix", "Plan!E1:E2", "token", false, ""));
+            Assert.Equal(Mix, File.ReadAllText(Path.Combine(s_folder, "Mix.json")));
+        }
+
+        [Fact]
+        public void UploadModeltoRasonStoresTheModelWithItsData()
+        {
+            string model = Path.Combine(Path.GetTempPath(), "Mix.json");
+            File.WriteAllText(model, Mix);
+            File.WriteAllText(Path.ChangeExtension(model, ".csv"), "x\n1\n");
+            // The model is stored before the sign-in to open it in the editor, which reports in a box here.
+            HostJobsTests.AsUser("MessageBoxForm", box => box.Close());
+            _rs.UploadModeltoRason(model, "token", "Mix", true);
+            Assert.Equal(Mix, File.ReadAllText(Path.Combine(s_folder, "Mix.json")));
+            Assert.Equal("x\n1\n", File.ReadAllText(Path.Combine(s_folder, "Mix.csv")));
         }
     }
 }

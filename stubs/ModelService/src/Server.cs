@@ -148,7 +148,7 @@ namespace ModelService
         static void RequireToken(HttpListenerRequest request)
         {
             string authorization = request.Headers["Authorization"] ?? string.Empty;
-            if (!authorization.StartsWith("Bearer ", StringComparison.Ordinal) || authorization.Substring(7).Trim().Length == 0)
+            if (!authorization.StartsWith("Bearer ", StringComparison.OrdinalIgnoreCase) || authorization.Substring(7).Trim().Length == 0)
             {
                 throw new ServiceException(HttpStatusCode.Unauthorized, "A bearer token is required.");
             }
