@@ -17,6 +17,7 @@
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
+#include <sys/stat.h>
 #include <unistd.h>
 
 typedef intptr_t HANDLE;
@@ -227,25 +228,29 @@ HANDLE GetProcAddress(HANDLE module, const char *name) { return 0; }
 
 /* ------------------------------------------------------------ shell32 */
 
-/* The user's known folders under the home folder, as UTF-16 text the caller frees. */
-int32_t SHGetKnownFolderPath(const uint32_t *id, uint32_t flags, HANDLE token, uint16_t **path)
+/* The user's known folders under the home folder (made when missing, as a desktop has them), as UTF-16
+ * text the caller frees. The project declares this function with PreserveSig = false and a string result;
+ * Mono ignores PreserveSig for a platform call and takes the string as the function's own return value, with
+ * no out parameter, so that is how it is given here; an unknown folder gives no string. */
+uint16_t *SHGetKnownFolderPath(const uint32_t *id, uint32_t flags, HANDLE token)
 {
 	static const struct { uint32_t id; const char *name; } known[] = {
 		{ 0xFDD39AD0, "Documents" }, { 0x374DE290, "Downloads" }, { 0x4BD8D571, "Music" },
 		{ 0x33E28130, "Pictures" }, { 0x4C5C32FF, "Saved Games" } };
 	const char *home = getenv("HOME");
 	size_t i, j;
-	*path = NULL;
 	for (i = 0; i < sizeof known / sizeof known[0]; i++)
 		if (known[i].id == id[0] && home) {
 			char text[4096];
+			uint16_t *path;
 			snprintf(text, sizeof text, "%s/%s", home, known[i].name);
-			*path = malloc((strlen(text) + 1) * 2);
+			mkdir(text, 0755);
+			path = malloc((strlen(text) + 1) * 2);
 			for (j = 0; j <= strlen(text); j++)
-				(*path)[j] = (unsigned char)text[j];
-			return 0;
+				path[j] = (unsigned char)text[j];
+			return path;
 		}
-	return (int32_t)0x80070002; /* the file is not found */
+	return NULL;
 }
 
 /* ------------------------------------------------------------ iphlpapi, ntdll */

@@ -62,6 +62,8 @@ namespace RiskSolver.Tests
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Plan.xlsx"), _path);
             _excel.Workbooks.Open(_path);
             _rs = AddinHost.Program.Load(_excel);
+            // As in the host, the jobs' continuations come back to the thread of the windows.
+            System.Threading.SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
         }
 
         public void Dispose()
@@ -135,6 +137,57 @@ namespace RiskSolver.Tests
             _rs.UploadModeltoRason(model, "token", "Mix", true);
             Assert.Equal(Mix, File.ReadAllText(Path.Combine(s_folder, "Mix.json")));
             Assert.Equal("x\n1\n", File.ReadAllText(Path.Combine(s_folder, "Mix.csv")));
+        }
+    
+        [Fact]
+        public void ExamplesAreOpenedAndDownloadedFromTheService()
+        {
+            string examples = Path.Combine(s_folder, "v21.5", "common", "webaddins", "CommonApp", "Examples");
+            Directory.CreateDirectory(examples);
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Examples", "Examples.book"), Path.Combine(examples, "Inventory.book"), true);
+            _rs.openExample("Inventory.book");
+            Assert.Equal("Inventory.book", _excel.ActiveWorkbook.Name);
+
+            string downloaded = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Downloads", "Inventory.book");
+            File.Delete(downloaded);
+            bool told = false;
+            HostJobsTests.AsUser("MessageBoxForm", box => { told = true; box.Close(); });
+            _rs.downloadZip("Inventory.book");
+            for (int i = 0; i < 1000 && !told; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(10); }
+            Assert.Equal(File.ReadAllText(Path.Combine(examples, "Inventory.book")), File.ReadAllText(downloaded));
+            File.Delete(downloaded);
+        }
+    
+        [Fact]
+        public void TableauAddinWritesTheExtensionWithTheModelFilledIn()
+        {
+            string bin = AppDomain.CurrentDomain.BaseDirectory, output = Path.Combine(s_folder, "out");
+            foreach (string file in Directory.GetFiles(Path.Combine(bin, "TableauExtension"), "*", SearchOption.AllDirectories))
+            {
+                string copy = Path.Combine(s_folder, file.Substring(bin.Length).TrimStart('/'));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy, true);
+            }
+            string model = Path.Combine(s_folder, "Mix.rason");
+            File.WriteAllText(model, Mix);
+            HostJobsTests.AsUser("MessageBoxForm", box => box.Close());
+            Await(_rs.TableauAddin(model, output, "customer", bin, ""));
+            string script = File.ReadAllText(Path.Combine(output, "solver.js"));
+            Assert.Contains("var model = {", script);
+            Assert.Contains("\"upper\": 4", script);
+            Assert.Contains("var optimization = true;", script);
+            Assert.Contains("var domain = \"http://127.0.0.1:" + ServiceSettings.Port + "\";", script);
+            Assert.True(File.Exists(Path.Combine(output, "Extensions", "solver.trex")));
+
+            // A fitted model: its target and features come from the service.
+            File.WriteAllText(Path.Combine(s_folder, "Houses.json"), "{\"modelName\":\"Houses\",\"estimator\":{\"e\":{\"type\":\"regression\"}}," +
+                "\"datasets\":{\"d\":{\"targetCol\":\"Price\",\"selectedCols\":[\"Area\",\"Rooms\",\"Price\"]}}," +
+                "\"actions\":{\"a\":{\"action\":\"fit\",\"estimator\":\"e\",\"data\":\"d\"}}}");
+            HostJobsTests.AsUser("MessageBoxForm", box => box.Close());
+            Await(_rs.TableauAddin("", output, "customer", bin, "Houses", true));
+            script = File.ReadAllText(Path.Combine(output, "solver.js"));
+            Assert.Contains("var target = \"Price\";", script);
+            Assert.Contains("var columns = [\"Area\",\"Rooms\"];", script);
         }
     }
 }

@@ -228,9 +228,17 @@ namespace ExcelStandIn
             }
         }
 
-        /// <summary>Opens a workbook file (see BookFile) and makes it the active workbook.</summary>
+        /// <summary>Opens a workbook file (see BookFile), or one at a web address as the spreadsheet does, through a
+        /// local copy, and makes it the active workbook.</summary>
         public Workbook Open(string Filename, params object[] options)
         {
+            if (Filename.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || Filename.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
+            {
+                string local = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), Path.GetFileName(Uri.UnescapeDataString(new Uri(Filename).AbsolutePath)));
+                Directory.CreateDirectory(Path.GetDirectoryName(local));
+                using (var web = new System.Net.WebClient()) web.DownloadFile(Filename, local);
+                Filename = local;
+            }
             Workbook wb = BookFile.Load(_app, Path.GetFullPath(Filename));
             _app.Books.Add(wb);
             _app.Active = wb;

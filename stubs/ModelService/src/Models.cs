@@ -259,13 +259,30 @@ namespace ModelService
             return new JObject { { "id", name }, { "deleted", true } };
         }
 
+        /// <summary>
+        /// GET /Templates/Tableau/{file}: the current dashboard extension templates, from the add-in's
+        /// TableauExtension folder put in the model folder: solver2050.js is its solver.js and
+        /// Solver.txt its Extensions/solver.trex.
+        /// </summary>
+        object TableauTemplate(HttpListenerRequest request, Match match)
+        {
+            string file = match.Groups["file"].Value;
+            file = file == "solver2050.js" ? "solver.js" : file == "Solver.txt" ? Path.Combine("Extensions", "solver.trex") : file;
+            return FileReply(Path.Combine("TableauExtension", file));
+        }
+
         /// <summary>GET of any other path: the file of that path in the model folder.</summary>
         object StaticFile(HttpListenerRequest request, Match match)
         {
-            string file = Path.GetFullPath(Path.Combine(modelDir, Uri.UnescapeDataString(match.Groups["path"].Value)));
+            return FileReply(Uri.UnescapeDataString(match.Groups["path"].Value));
+        }
+
+        Reply FileReply(string relative)
+        {
+            string file = Path.GetFullPath(Path.Combine(modelDir, relative));
             if (!file.StartsWith(Path.GetFullPath(modelDir), StringComparison.Ordinal) || !File.Exists(file))
             {
-                throw new ServiceException(HttpStatusCode.NotFound, "No file " + request.Url.AbsolutePath);
+                throw new ServiceException(HttpStatusCode.NotFound, "No file " + relative);
             }
             return new Reply { ContentType = "application/octet-stream", Body = File.ReadAllBytes(file) };
         }

@@ -68,6 +68,7 @@ namespace ModelService
             Add("POST", @"^/api/model/(?<name>[^/]+)/stop$", Stop);
             Add("GET", @"^/api/model/(?<name>[^/]+)/result$", Result);
             Add("DELETE", @"^/api/model/(?<name>[^/]+)$", DeleteModel);
+            Add("GET", @"^/Templates/Tableau/(?<file>[^/]+)$", TableauTemplate);
             Add("GET", @"^/(?!api/)(?<path>.+)$", StaticFile);
         }
 
