@@ -158,7 +158,7 @@ namespace RiskSolver.Tests
             Assert.True(AddinWindowOpen());
         }
         /// <summary>Acts as the user on the add-in's window of that class once it is open (a modal one included).</summary>
-        internal static void AsUser(string strForm, Action<Form> act)
+        internal static Timer AsUser(string strForm, Action<Form> act)
         {
             Timer user = new Timer { Interval = 100 };
             user.Tick += (s, e) =>
@@ -169,6 +169,7 @@ namespace RiskSolver.Tests
                 act(form);
             };
             user.Start();
+            return user;
         }
 
         static System.Collections.Generic.IEnumerable<Control> All(Control c)
@@ -176,7 +177,7 @@ namespace RiskSolver.Tests
             return c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
         }
 
-        static void Click(Form form, string strText)
+        internal static void Click(Form form, string strText)
         {
             All(form).OfType<Button>().First(b => b.Text == strText).PerformClick();
         }
@@ -233,6 +234,20 @@ namespace RiskSolver.Tests
             // The examples folder is in the add-in's settings (ServiceSettings).
             _rs.Examples_OnAction();
             Assert.Equal("Examples.book", _excel.ActiveWorkbook.Name);
+        }
+    
+        [Fact]
+        public void CertifiedDistributionsRefreshFromThePsiCertifyCells()
+        {
+            _excel.ActiveSheet.get_Range("B1", Type.Missing).Formula = "=PsiNormal(100,10,PsiCertify(\"Demand2027\",100,\"Demand next year\"))";
+            string box = null;
+            Timer user = AsUser("MessageBoxForm", f => { box = f.Text; f.Close(); });
+            _rs.CertifiedDist_Refresh();
+            user.Stop();
+            Assert.Null(box);
+            _rs.SimButton_Action();
+            JObject o = (JObject)JObject.Parse(_rs.Output_GetData("{\"cell\":\"Model!B5\"}"))["simResults"]["0"]["outputs"]["'Model'!$B$5"];
+            Assert.InRange((double)o["statistics"]["mean"], 206.67, 226.67);
         }
     }
 }

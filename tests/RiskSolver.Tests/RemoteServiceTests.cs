@@ -189,5 +189,27 @@ namespace RiskSolver.Tests
             Assert.Contains("var target = \"Price\";", script);
             Assert.Contains("var columns = [\"Area\",\"Rooms\"];", script);
         }
+    
+        [Fact]
+        public void TestConnectionFindsTheServerAtItsAddressAndPort()
+        {
+            string answer = null;
+            HostJobsTests.AsUser("SolverServers", manager =>
+            {
+                HostJobsTests.AsUser("FrmAddEditServer", server =>
+                {
+                    ((RadioButton)server.Controls.Find("rbSDK", true)[0]).Checked = true;
+                    server.Controls.Find("tbAddress", true)[0].Text = "127.0.0.1";
+                    server.Controls.Find("tbPort", true)[0].Text = ServiceSettings.Port.ToString();
+                    HostJobsTests.Click(server, "Test Connection");
+                    answer = server.Controls.Find("tbConnect", true)[0].Text;
+                    HostJobsTests.Click(server, "Cancel");
+                });
+                HostJobsTests.Click(manager, "Add...");
+                HostJobsTests.Click(manager, "Close");
+            });
+            _rs.SolverServerManager();
+            Assert.StartsWith("Success", answer);
+        }
     }
 }
