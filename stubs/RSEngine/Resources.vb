@@ -497,19 +497,27 @@ Namespace RSEngine
             Return If(m.Success, m.Groups(1).Value, "")
         End Function
 
-        ''' <summary>The workbook's defined name that refers to exactly this cell, else "".</summary>
+        ''' <summary>The workbook's defined name that refers to exactly this range, else the address as given. An address
+        ''' without a sheet is on the active sheet, or on the sheet given to GetRangeName2.</summary>
         Public Function GetRangeName(strRange As String) As String
-            Dim c = CellOf(strRange)
-            If c Is Nothing Then Return ""
-            Dim ws As Object = c.Worksheet
-            Dim target As String = Key(CStr(ws.Name) & "!" & ColumnName(CInt(c.Column)) & CInt(c.Row))
-            For Each n As Object In ws.Parent.Names
-                Try
-                    If Key(CStr(n.RefersTo).TrimStart("="c)) = target Then Return CStr(n.Name)
-                Catch
-                End Try
-            Next
-            Return ""
+            Return GetRangeName2(strRange, Nothing)
+        End Function
+
+        Public Function GetRangeName2(strRange As String, wksActive As Object) As String
+            Try
+                Dim r As Object = Application.get_Range(If(wksActive Is Nothing OrElse strRange.Contains("!"), strRange,
+                    "'" & CStr(wksActive.Name).Replace("'", "''") & "'!" & strRange))
+                Dim ws As Object = r.Worksheet
+                Dim target As String = Key(CStr(ws.Name) & "!" & CStr(r.get_Address(False, False)))
+                For Each n As Object In ws.Parent.Names
+                    Try
+                        If Key(CStr(n.RefersTo).TrimStart("="c)) = target Then Return CStr(n.Name)
+                    Catch
+                    End Try
+                Next
+            Catch ex As Exception When TypeOf ex Is ArgumentException OrElse TypeOf ex Is MissingMemberException
+            End Try
+            Return strRange
         End Function
 
         ' The worksheet functions.

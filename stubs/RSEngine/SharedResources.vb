@@ -34,13 +34,13 @@ Namespace RSEngine
             End Get
         End Property
 
-        ''' <summary>The defined name referring to the range, else "".</summary>
+        ''' <summary>The defined name referring to the range, else the address (see Resources.GetRangeName).</summary>
         Public Function GetRangeName(strRange As String) As String
             Return _engine.GetRangeName(strRange)
         End Function
 
         Public Function GetRangeName2(strRange As String, wksActive As Object) As String
-            Return _engine.GetRangeName(strRange)
+            Return _engine.GetRangeName2(strRange, wksActive)
         End Function
 
         ''' <summary>Brings the spreadsheet's main window to the front, so cells can be picked on it.</summary>

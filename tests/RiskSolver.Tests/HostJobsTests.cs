@@ -249,5 +249,16 @@ namespace RiskSolver.Tests
             JObject o = (JObject)JObject.Parse(_rs.Output_GetData("{\"cell\":\"Model!B5\"}"))["simResults"]["0"]["outputs"]["'Model'!$B$5"];
             Assert.InRange((double)o["statistics"]["mean"], 206.67, 226.67);
         }
+    
+        [Fact]
+        public void ModelActionOpensTheModelWindow()
+        {
+            _rs.Model_Action();
+            // Open while the user has not left it, however late the window system activates it.
+            for (int i = 0; i < 25; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(20); }
+            Form model = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "frmSimModel" && f.Visible);
+            Assert.NotNull(model);
+            model.Close();
+        }
     }
 }

@@ -74,6 +74,12 @@ namespace RiskSolver.SimModel
 		/// When it falls to zero, TimerSelect_Tick closes the window.
 		/// </summary>
 		private int _nActivated = 0;
+		/// <summary>
+		/// Set once this form has been activated. Where the window system activates a shown form
+		/// only after the timer's first tick (X11 under Mono, and never without a window
+		/// manager), the window is not closed for inactivity before that.
+		/// </summary>
+		private bool _bWasActivated;
 		private frmSimModelPreview _frmPreview;
 		/// <summary>
 		/// Tick counter that throttles the hover check. It climbs from 0 to 10 on ten ticks, and
@@ -788,6 +794,7 @@ namespace RiskSolver.SimModel
 		{
 			base.OnActivated(e);
 			_nActivated++;
+			_bWasActivated = true;
 			if (_frmPreview.Visible)
 			{
 				_frmPreview.Visible = false;
@@ -992,7 +999,7 @@ namespace RiskSolver.SimModel
 		{
 			// Zero means neither this form nor the preview is active. The window closes and Excel
 			// gets focus back.
-			if (_nActivated == 0)
+			if (_nActivated == 0 && _bWasActivated)
 			{
 				if (_This != null)
 				{
