@@ -170,6 +170,20 @@ Namespace RSEngine
             _storage(name) = value
         End Sub
 
+        ''' <summary>The string kept under the name; Nothing when none is.</summary>
+        Public Function getStorage(name As String) As String
+            Dim value As String = Nothing
+            _storage.TryGetValue(name, value)
+            Return value
+        End Function
+
+        ''' <summary>Forgets the string kept under the name, and gives it (Nothing when none was kept).</summary>
+        Public Function deleteStorage(name As String) As String
+            Dim value = getStorage(name)
+            _storage.Remove(name)
+            Return value
+        End Function
+
         ' Settings.
 
         ''' <summary>0: no product; this stand-in is none of the licensed products.</summary>
