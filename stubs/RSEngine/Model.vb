@@ -72,8 +72,22 @@ Namespace RSEngine
         Friend ModelParams As New Dictionary(Of String, Double)(StringComparer.OrdinalIgnoreCase)
         ''' <summary>-10 not run yet, 0 complete, 6 stopped by the user, 999 failed.</summary>
         Friend SimulateStatus As Integer = -10
-        Friend Simulated As Boolean
-        Friend Trials As New Dictionary(Of String, Double())
+        ''' <summary>The trials of each simulation run (several when the cluster ran one per PsiSimParam value), and
+        ''' the one shown now.</summary>
+        Friend SimTrials As New List(Of Dictionary(Of String, Double()))
+        Friend SimIndex As Integer
+
+        Friend ReadOnly Property Simulated As Boolean
+            Get
+                Return SimTrials.Count > 0
+            End Get
+        End Property
+
+        Friend ReadOnly Property Trials As Dictionary(Of String, Double())
+            Get
+                Return SimTrials(Math.Min(SimIndex, SimTrials.Count - 1))
+            End Get
+        End Property
 
         ''' <summary>Reads every formula of every worksheet of the workbook.</summary>
         Friend Sub Scan()
@@ -615,13 +629,14 @@ Namespace RSEngine
             End Set
         End Property
 
-        ''' <summary>This engine runs one simulation per model; index 0 is the only one.</summary>
+        ''' <summary>The simulation whose trials are shown, among those run.</summary>
         Public Property SimulationIndex As Integer
             Get
-                Return 0
+                Return _p.WbModel.SimIndex
             End Get
             Set(value As Integer)
-                If value <> 0 Then Throw New ArgumentOutOfRangeException("SimulationIndex")
+                If value < 0 OrElse value >= Math.Max(1, _p.WbModel.SimTrials.Count) Then Throw New ArgumentOutOfRangeException("SimulationIndex")
+                _p.WbModel.SimIndex = value
             End Set
         End Property
 
@@ -662,6 +677,29 @@ Namespace RSEngine
                 Return _p.WbModel.SimulateStatus
             End Get
         End Property
+
+        ''' <summary>Loads the result files of a cluster run (their paths separated by ';'): each file holds one run's
+        ''' trials, and they become the simulations of the workbook they name, in order.</summary>
+        Public Sub Load(FileName As String)
+            Dim runs As New List(Of Dictionary(Of String, Double()))
+            Dim model As WorkbookModel = Nothing
+            For Each file In FileName.Split(";"c).Where(Function(f) f <> "")
+                Dim doc = Xml.Linq.XElement.Load(file)
+                If model Is Nothing Then model = _p.Root.ModelOfBook(doc.Attribute("workbook").Value)
+                Dim trials As New Dictionary(Of String, Double())
+                For Each t In doc.Elements("trials")
+                    trials(t.Attribute("key").Value) = t.Value.Split({" "c}, StringSplitOptions.RemoveEmptyEntries).
+                        Select(Function(v) Double.Parse(v, Globalization.CultureInfo.InvariantCulture)).ToArray()
+                Next
+                runs.Add(trials)
+            Next
+            If model Is Nothing Then Throw New InvalidOperationException("No open workbook is the one these results are of.")
+            model.Scan()
+            model.SimTrials = runs
+            model.SimIndex = 0
+            model.NumSimulations = runs.Count
+            model.SimulateStatus = 0
+        End Sub
 
         Public Sub Simulate(SimType As Integer, Index As Integer)
             If SimType <> 0 Then Throw New NotSupportedException("Only local simulation is supported.")
@@ -719,9 +757,9 @@ Namespace RSEngine
             End Get
         End Property
 
+        ''' <summary>The solver; it loads cluster results into a problem not initialised from a workbook too.</summary>
         Public ReadOnly Property Solver As Solver
             Get
-                NeedInit()
                 If _solver Is Nothing Then _solver = New Solver(Me)
                 Return _solver
             End Get

@@ -18,7 +18,7 @@ Namespace RSEngine
             _text.ScrollBars = ScrollBars.Both
             _text.WordWrap = True
             _text.Dock = DockStyle.Fill
-            _text.Text = handler & "(" & request & ")" & Environment.NewLine & Environment.NewLine & reply
+            _text.Text = handler & "(" & request & ")" & System.Environment.NewLine & System.Environment.NewLine & reply
             Controls.Add(_text)
         End Sub
     End Class

@@ -119,7 +119,7 @@ Namespace RSEngine
         End Function
 
         Public Function CreateRiskUtils() As Object
-            Return New RiskUtils()
+            Return New RiskUtils(Me)
         End Function
 
         Public Function CreateEventListener() As Object
@@ -193,12 +193,16 @@ Namespace RSEngine
             End Get
         End Property
 
-        ''' <summary>This engine runs every trial here: it has no compute cluster.</summary>
+        ''' <summary>Whether cluster runs are offered: the Enabled value of the cluster settings (see Environment).</summary>
         Public ReadOnly Property IsClusterEnabled As Boolean
             Get
-                Return False
+                Return Environment.Enabled
             End Get
         End Property
+
+        Public Function CreateEnvironment() As Object
+            Return New Environment()
+        End Function
 
         ''' <summary>The examples workbook, in the examples folder the add-in finds (the ExamplesDir setting): the same
         ''' one for optimization and simulation.</summary>
@@ -309,6 +313,14 @@ Namespace RSEngine
 
         ' Simulation results.
 
+        ''' <summary>The model of the open workbook of that name, Nothing when none is open.</summary>
+        Friend Function ModelOfBook(name As String) As WorkbookModel
+            For Each wb As Object In Application.Workbooks
+                If String.Compare(CStr(wb.Name), name, True) = 0 Then Return ModelOf(wb)
+            Next
+            Return Nothing
+        End Function
+
         Friend Function ModelOf(wb As Object) As WorkbookModel
             Dim name As String = CStr(wb.Name).ToLowerInvariant()
             Dim m As WorkbookModel = Nothing
@@ -320,33 +332,37 @@ Namespace RSEngine
             Return m
         End Function
 
-        Private Function Simulated(o As Object) As Boolean
+        ''' <summary>The model of a problem or a workbook when it has simulation results, else Nothing.</summary>
+        Private Function SimulatedModel(o As Object) As WorkbookModel
             Dim p = TryCast(o, Problem)
-            If p IsNot Nothing Then Return p.WbModel IsNot Nothing AndAlso p.WbModel.Simulated
+            If p IsNot Nothing Then Return If(p.WbModel IsNot Nothing AndAlso p.WbModel.Simulated, p.WbModel, Nothing)
             Dim m As WorkbookModel = Nothing
-            Return o IsNot Nothing AndAlso _models.TryGetValue(CStr(o.Name).ToLowerInvariant(), m) AndAlso m.Simulated
+            Return If(o IsNot Nothing AndAlso _models.TryGetValue(CStr(o.Name).ToLowerInvariant(), m) AndAlso m.Simulated, m, Nothing)
         End Function
 
         Public Function SimPerformed(Workbook As Object) As Boolean
-            Return Simulated(Workbook)
+            Return SimulatedModel(Workbook) IsNot Nothing
         End Function
 
         ''' <summary>The simulation shown now, counted from 1; 0 when none has run.</summary>
         Public ReadOnly Property GetCurrentSim(Workbook As Object) As Integer
             Get
-                Return If(Simulated(Workbook), 1, 0)
+                Dim m = SimulatedModel(Workbook)
+                Return If(m Is Nothing, 0, m.SimIndex + 1)
             End Get
         End Property
 
         Public ReadOnly Property GetNumExecutedSim(Workbook As Object) As Integer
             Get
-                Return If(Simulated(Workbook), 1, 0)
+                Dim m = SimulatedModel(Workbook)
+                Return If(m Is Nothing, 0, m.SimTrials.Count)
             End Get
         End Property
 
         ''' <summary>Indices of the simulations run, for a problem or a workbook.</summary>
         Public Function ExecutedSims(o As Object) As Integer()
-            Return If(Simulated(o), New Integer() {0}, New Integer() {})
+            Dim m = SimulatedModel(o)
+            Return If(m Is Nothing, New Integer() {}, Enumerable.Range(0, m.SimTrials.Count).ToArray())
         End Function
 
         ''' <summary>Whether the engine shows a status for a failed simulation (it shows none).</summary>
@@ -382,8 +398,8 @@ Namespace RSEngine
                         trials(Key(o.Address))(t) = If(TypeOf v Is Double, CDbl(v), Double.NaN)
                     Next
                 Next
-                model.Trials = trials
-                model.Simulated = True
+                model.SimTrials = New List(Of Dictionary(Of String, Double())) From {trials}
+                model.SimIndex = 0
                 LastError = ""
                 Return 0
             Catch ex As Exception
@@ -584,6 +600,8 @@ Namespace RSEngine
                         Return New ControlArg(name, New Integer() {}, New Double() {})
                     Case "psioptparam"
                         Return OptParam(args, caller)
+                    Case "psisimparam"
+                        Return SimParam(args)
                 End Select
                 For Each kv In StatisticsProperty.Names
                     If String.Compare(kv.Value, name, True) = 0 Then Return Statistic(kv.Key, args)
@@ -604,6 +622,27 @@ Namespace RSEngine
                 Return If(t(1) < 2, lo, lo + (hi - lo) * t(0) / (t(1) - 1))
             End If
             Return Arg(args, 2, lo)
+        End Function
+
+        ''' <summary>The simulation a run of several is computing (0 outside such a run), which picks each PsiSimParam's
+        ''' value; a cluster's compute node sets it for the run it computes.</summary>
+        Public Property CurrentSim As Integer
+
+        ''' <summary>PsiSimParam(values): the value of the simulation being computed, in the order of the values given
+        ''' (numbers or the cells of ranges); the last one past their end.</summary>
+        Private Function SimParam(args As Object()) As Object
+            Dim values As New List(Of Double)
+            For Each a In args
+                If TypeOf a Is Double OrElse TypeOf a Is String OrElse TypeOf a Is Boolean OrElse a Is Nothing Then
+                    values.Add(ToNumber(a))
+                Else
+                    For Each c As Object In a.Cells
+                        values.Add(ToNumber(c))
+                    Next
+                End If
+            Next
+            If values.Count = 0 Then Return ErrValue
+            Return values(Math.Min(CurrentSim, values.Count - 1))
         End Function
 
         Private Shared Function Arg(args As Object(), i As Integer, dflt As Double) As Double
@@ -712,6 +751,17 @@ Namespace RSEngine
         ''' <summary>The spreadsheet stand-in draws no grid: its cells are taken as 64 by 20 pixels laid from the top left
         ''' of its main window's client area.</summary>
         Private Const CellWidth As Integer = 64, CellHeight As Integer = 20
+
+        Private ReadOnly _engine As Resources
+
+        Friend Sub New(engine As Resources)
+            _engine = engine
+        End Sub
+
+        ''' <summary>A line of the engine's output (a cluster run's progress): shown on the spreadsheet's status bar.</summary>
+        Public Sub WriteOutput(strOutput As String)
+            _engine.SetStatusBar(strOutput.Trim(), 0)
+        End Sub
 
         Private Shared Function MainWindow(Application As Object) As System.Windows.Forms.Control
             Return System.Windows.Forms.Control.FromHandle(New IntPtr(CLng(Application.Hwnd)))
