@@ -376,29 +376,36 @@ Namespace RSEngine
             If _simulating Then LastError = "A simulation is already running." : Return 999
             _simulating = True
             Dim app As Object = model.Workbook.Application
+            Dim runOf As Integer = CurrentSim
             Try
                 Dim n As Integer = model.NumTrials
-                Dim trials As New Dictionary(Of String, Double())
-                For Each i In model.Inputs : trials(i.TrialKey) = New Double(n - 1) {} : Next
-                For Each o In model.Outputs : trials(Key(o.Address)) = New Double(n - 1) {} : Next
                 ' The settings' random seed, when one is set, makes the run repeatable.
                 Dim seed As Double
                 model.EngineParams.TryGetValue("RandomSeed", seed)
                 _sim = New SimRun With {.Model = model, .Rnd = If(seed > 0, New Random(CInt(seed)), New Random())}
-                For t = 0 To n - 1
-                    _sim.Counters.Clear()
-                    _sim.Draws.Clear()
-                    app.Calculate()
-                    For Each i In model.Inputs
-                        Dim v As Double
-                        trials(i.TrialKey)(t) = If(_sim.Draws.TryGetValue(i.TrialKey, v), v, Double.NaN)
+                ' Several simulations to run (the settings' number) run one after another, each with its PsiSimParam values.
+                Dim runs As New List(Of Dictionary(Of String, Double()))
+                For s = 0 To Math.Max(1, model.NumSimulations) - 1
+                    If model.NumSimulations > 1 Then CurrentSim = s
+                    Dim trials As New Dictionary(Of String, Double())
+                    For Each i In model.Inputs : trials(i.TrialKey) = New Double(n - 1) {} : Next
+                    For Each o In model.Outputs : trials(Key(o.Address)) = New Double(n - 1) {} : Next
+                    For t = 0 To n - 1
+                        _sim.Counters.Clear()
+                        _sim.Draws.Clear()
+                        app.Calculate()
+                        For Each i In model.Inputs
+                            Dim v As Double
+                            trials(i.TrialKey)(t) = If(_sim.Draws.TryGetValue(i.TrialKey, v), v, Double.NaN)
+                        Next
+                        For Each o In model.Outputs
+                            Dim v As Object = o.Cell.Value2
+                            trials(Key(o.Address))(t) = If(TypeOf v Is Double, CDbl(v), Double.NaN)
+                        Next
                     Next
-                    For Each o In model.Outputs
-                        Dim v As Object = o.Cell.Value2
-                        trials(Key(o.Address))(t) = If(TypeOf v Is Double, CDbl(v), Double.NaN)
-                    Next
+                    runs.Add(trials)
                 Next
-                model.SimTrials = New List(Of Dictionary(Of String, Double())) From {trials}
+                model.SimTrials = runs
                 model.SimIndex = 0
                 LastError = ""
                 Return 0
@@ -407,6 +414,7 @@ Namespace RSEngine
                 Return 999
             Finally
                 _sim = Nothing
+                CurrentSim = runOf
                 ' One more recalculation outside the simulation shows the base values and the statistics.
                 Try
                     app.Calculate()

@@ -195,12 +195,13 @@ namespace RiskSolver.Tests
         }
 
         [Fact]
-        public void SettingsKeepTheTrialsForTheNextSimulation()
+        public void SettingsKeepTheTrialsAndSimulationsForTheNextRun()
         {
             Action<Form, int> trials = (dlg, n) =>
             {
                 ((NumericUpDown)dlg.Controls.Find("nudTrials", true)[0]).Value = n;
                 ((NumericUpDown)dlg.Controls.Find("nudTrialShow", true)[0]).Value = n;
+                ((NumericUpDown)dlg.Controls.Find("nudSims", true)[0]).Value = 2;
                 Click(dlg, "OK");
             };
             AsUser("ModelParams", dlg => trials(dlg, 500));
@@ -210,8 +211,9 @@ namespace RiskSolver.Tests
             _rs.Settings_Action();
             Assert.Equal(500, shown);
             _rs.SimButton_Action();
-            JObject o = (JObject)JObject.Parse(_rs.Output_GetData("{\"cell\":\"Model!B5\"}"))["simResults"]["0"]["outputs"]["'Model'!$B$5"];
-            Assert.Equal(500, ((JArray)o["trialValues"]).Count);
+            JObject sims = (JObject)JObject.Parse(_rs.Output_GetData("{\"cell\":\"Model!B5\"}"))["simResults"];
+            Assert.Equal(2, (int)sims["numSimulations"]);
+            Assert.Equal(500, ((JArray)sims["1"]["outputs"]["'Model'!$B$5"]["trialValues"]).Count);
         }
 
         [Fact]
