@@ -536,9 +536,10 @@ Namespace RSEngine
             End Get
         End Property
 
+        ''' <summary>The number of correlation matrices among the model's inputs.</summary>
         Public ReadOnly Property NumCorrelations As Integer
             Get
-                Return 0
+                Return Correlations.Groups(_p.WbModel, _p.WbModel.Workbook.Application).Count
             End Get
         End Property
 

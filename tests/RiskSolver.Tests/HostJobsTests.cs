@@ -282,5 +282,34 @@ namespace RiskSolver.Tests
             Assert.Contains("Sim #", (string)_excel.StatusBar);
             Directory.Delete(share, true);
         }
+    
+        /// <summary>Spearman's rank correlation of the two inputs' trials in the last simulation.</summary>
+        double InputsRankCorrelation()
+        {
+            JObject series = (JObject)JObject.Parse(_rs.Overlay_GetData("{\"ids\":[\"i:'Model'!$B$1\",\"i:'Model'!$B$2\"]}"))["series"];
+            double[] a = series["i:'Model'!$B$1"]["trials"].Select(v => (double)v).ToArray();
+            double[] b = series["i:'Model'!$B$2"]["trials"].Select(v => (double)v).ToArray();
+            Func<double[], double[]> ranks = x => x.Select(v => (double)x.Count(w => w < v)).ToArray();
+            double[] ra = ranks(a), rb = ranks(b);
+            double ma = ra.Average(), mb = rb.Average();
+            return ra.Zip(rb, (p, q) => (p - ma) * (q - mb)).Sum() / Math.Sqrt(ra.Sum(p => (p - ma) * (p - ma)) * rb.Sum(q => (q - mb) * (q - mb)));
+        }
+
+        [Fact]
+        public void CorrelationMatrixGivesItsRankCorrelationWhileCorrelationsAreUsed()
+        {
+            Assert.Equal("", _rs.Correlations_Save("{\"key\":\"\",\"type\":0,\"name\":\"\",\"location\":\"Model!D1\",\"writeNames\":false," +
+                "\"archType\":0,\"reflect\":0,\"param\":0,\"vars\":[\"'Model'!$B$1\",\"'Model'!$B$2\"],\"values\":[[1,0.8],[0.8,1]]}"));
+            Assert.Contains("PsiCorrMatrix", Formula("B2"));
+            _rs.SimButton_Action();
+            Assert.InRange(InputsRankCorrelation(), 0.75, 0.85);
+            // Simulation is on (interactive): the next recalculation simulates again.
+            _rs.UseCorrs_OnAction(false);
+            _excel.Calculate();
+            Assert.InRange(InputsRankCorrelation(), -0.1, 0.1);
+            JObject matrix = (JObject)JObject.Parse(_rs.Correlations_GetData(""))["matrices"][0];
+            Assert.Equal("", _rs.Correlations_Delete("{\"key\":\"" + (string)matrix["key"] + "\"}"));
+            Assert.Equal("=PsiTriangular(4,5,7)", Formula("B2"));
+        }
     }
 }
