@@ -163,6 +163,10 @@ Namespace RSEngine
             Return New ProblemLimits(If(Application Is Nothing OrElse Application.ActiveWorkbook Is Nothing, Nothing, ModelOf(Application.ActiveWorkbook)))
         End Function
 
+        Public Function CreateScanParams() As Object
+            Return New ScanParams(Me)
+        End Function
+
         Public Function CreateSolverItemProps() As Object
             Return New SolverItemProps(Me)
         End Function
@@ -629,7 +633,7 @@ Namespace RSEngine
                         Return New ControlArg(name, {6}, {Arg(args, 0, Double.NaN)})
                     Case "psiname", "psilock", "psicertify", "psicorrmatrix"
                         Return New ControlArg(name, New Integer() {}, New Double() {})
-                    Case "psioptparam"
+                    Case "psioptparam", "psisenparam"
                         Return OptParam(args, caller)
                     Case "psisimparam"
                         Return SimParam(args)

@@ -311,5 +311,17 @@ namespace RiskSolver.Tests
             Assert.Equal("", _rs.Correlations_Delete("{\"key\":\"" + (string)matrix["key"] + "\"}"));
             Assert.Equal("=PsiTriangular(4,5,7)", Formula("B2"));
         }
+    
+        [Fact]
+        public void IdentifyFindsTheConstantsDrivingACellAndMakesAChosenOneAParameter()
+        {
+            JArray rows = (JArray)JObject.Parse(_rs.Identify_Get("{\"cell\":\"Model!B5\",\"kind\":3,\"percent\":10}"))["rows"];
+            // Profit = Demand * (Price - Unit cost) - Fixed cost at the means: 216.67; Price 9 -/+ 10% moves it to 126.67 and 306.67.
+            Assert.Equal(new[] { "'Model'!$B$3", "'Model'!$B$4" }, rows.Select(r => (string)r["addr"]));
+            Assert.Equal(126.67, (double)rows[0]["low"], 2);
+            Assert.Equal(306.67, (double)rows[0]["high"], 2);
+            Assert.Equal("{\"ok\":true}", _rs.Identify_Apply("{\"rows\":[{\"i\":0,\"on\":true,\"lower\":8,\"upper\":10}]}"));
+            Assert.Equal("=PsiSenParam(8,10,9)", Formula("B3"));
+        }
     }
 }
