@@ -601,17 +601,6 @@ Namespace RSEngine
             Return ToNumber(o.Value2)
         End Function
 
-        Private Function TrialsOfCell(o As Object) As Double()
-            Dim addr As String = OfCell(o)
-            For Each m In _models.Values
-                If Not m.Simulated Then Continue For
-                Dim t = m.TrialsOf(Key(addr))
-                If t Is Nothing Then t = m.TrialsOf(Key(addr) & "#0")
-                If t IsNot Nothing Then Return t
-            Next
-            Return Nothing
-        End Function
-
         ''' <summary>Value of a worksheet function this engine supplies; Nothing for a name it does not know.
         ''' Reference arguments come as the spreadsheet's range objects, other arguments as values.</summary>
         Public Function CallFunction(name As String, args As Object(), caller As Object) As Object
@@ -725,7 +714,7 @@ Namespace RSEngine
         ''' <summary>A statistic of the last simulation's trials of the referenced cell; #N/A before a simulation.</summary>
         Private Function Statistic(type As Integer, args As Object()) As Object
             If _sim IsNot Nothing OrElse args.Length = 0 Then Return ErrNA
-            Dim t = TrialsOfCell(args(0))
+            Dim t = TrialsAt(OfCell(args(0)))
             If t Is Nothing Then Return ErrNA
             Dim s As New Statistics(t)
             Select Case type
