@@ -96,7 +96,7 @@ Namespace RSEngine
         }
 
         Friend Function ByType(typeId As Integer) As DistInfo
-            For Each d In All
+            For Each d In All.Concat({Metalog.Info})
                 If d.TypeId = typeId Then Return d
             Next
             Return Nothing
@@ -224,6 +224,7 @@ Namespace RSEngine
         ''' <summary>Smallest x with BaseCdf(x) >= p: by bisection for continuous distributions, by stepping through
         ''' the integers for discrete ones.</summary>
         Private Function BaseInv(p As Double) As Double
+            If TypeOf Base Is Metalog Then Return DirectCast(Base, Metalog).Quantile(p)
             Dim lo As Double = BaseMin(), hi As Double = BaseMax()
             If p <= 0 Then Return lo
             If p >= 1 Then Return hi
@@ -246,14 +247,23 @@ Namespace RSEngine
             Return k
         End Function
 
+        ' The base distribution's mean and variance; NaN where it has none (Cauchy).
         Private Function Mean0() As Double
-            If Info.Continuous Then Return DirectCast(Base, MD.IContinuousDistribution).Mean
-            Return DirectCast(Base, MD.IDiscreteDistribution).Mean
+            Try
+                If Info.Continuous Then Return DirectCast(Base, MD.IContinuousDistribution).Mean
+                Return DirectCast(Base, MD.IDiscreteDistribution).Mean
+            Catch ex As NotSupportedException
+                Return Double.NaN
+            End Try
         End Function
 
         Private Function Var0() As Double
-            If Info.Continuous Then Return DirectCast(Base, MD.IContinuousDistribution).Variance
-            Return DirectCast(Base, MD.IDiscreteDistribution).Variance
+            Try
+                If Info.Continuous Then Return DirectCast(Base, MD.IContinuousDistribution).Variance
+                Return DirectCast(Base, MD.IDiscreteDistribution).Variance
+            Catch ex As NotSupportedException
+                Return Double.NaN
+            End Try
         End Function
 
         ' The distribution with its control parameters.

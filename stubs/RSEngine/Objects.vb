@@ -273,16 +273,51 @@ Namespace RSEngine
             End Get
         End Property
 
+        ''' <summary>A fit's density, cumulative and inverse are those before its shift (ControlParams(0)).</summary>
         Public Function PDF(X As Double) As Double
-            Return State.Pdf(X)
+            Return State.Pdf(X + FitShift)
         End Function
 
         Public Function CDF(X As Double) As Double
-            Return State.Cdf(X)
+            Return State.Cdf(X + FitShift)
         End Function
 
         Public Function CDFInv(F As Double) As Double
-            Return State.Inverse(F)
+            Return State.Inverse(F) - FitShift
+        End Function
+
+        Private ReadOnly Property FitShift As Double
+            Get
+                Return If(Sample Is Nothing, 0, State.Shift)
+            End Get
+        End Property
+
+        ' Fitting (see Fitting.vb): the sample, whether it is tested for independence, and a fit's goodness.
+
+        Friend Sample As Double()
+        Private _sampleTest As Boolean
+
+        Public Sub InitSample(SampleOrSize As Object, Optional SampleTest As Boolean = False, Optional Occur As Object = Nothing)
+            Sample = CType(SampleOrSize, Double())
+            _sampleTest = SampleTest
+        End Sub
+
+        Public Property FitStatistic As Double = Double.NaN
+        Public Property FitLimit As Double = Double.NaN
+        ''' <summary>With the sample tested, its lag-1 autocorrelation; else NaN.</summary>
+        Public Property IndepTest As Double = Double.NaN
+
+        Public Function AutoFitAll(Continuous As Boolean, SortType As Integer, Shift As Boolean) As Object
+            Dim col = Fitting.AutoFitAll(Sample, Continuous, Shift, If(_sampleTest, Fitting.Autocorrelation(Sample), Double.NaN))
+            col.Sort(SortType)
+            Return col
+        End Function
+
+        Public Function FitMetalogDistAll(Sample As Double(), Probs As Double(), Rank As Integer, lb As Double, ub As Double,
+                                          Continuous As Boolean, SortType As Integer, Shift As Boolean, IndepTest As Boolean) As Object
+            Dim col = Fitting.FitMetalogAll(Sample, Probs, Rank, lb, ub, If(IndepTest, Fitting.Autocorrelation(Sample), Double.NaN))
+            col.Sort(SortType)
+            Return col
         End Function
 
         Public Sub ComputeBounds(Type As Integer, Lower As Double, Upper As Double, ByRef CalcLower As Double, ByRef CalcUpper As Double)

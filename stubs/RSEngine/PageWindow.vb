@@ -18,7 +18,9 @@ Namespace RSEngine
             _text.ScrollBars = ScrollBars.Both
             _text.WordWrap = True
             _text.Dock = DockStyle.Fill
-            _text.Text = handler & "(" & request & ")" & System.Environment.NewLine & System.Environment.NewLine & reply
+            ' The window's text box lays out long text slowly: a long reply shows its start.
+            _text.Text = handler & "(" & request & ")" & System.Environment.NewLine & System.Environment.NewLine &
+                If(reply.Length > 20000, reply.Substring(0, 20000) & " ...", reply)
             Controls.Add(_text)
         End Sub
     End Class

@@ -769,6 +769,29 @@ Namespace RSEngine
         Public Function ShowOverlayPage(strChart As String) As Boolean
             Return Page("Overlay", "Overlay_GetList", "{}")
         End Function
+
+        ''' <summary>Opens one of the add-in's pages by its file name: its query's values are the request of the page's
+        ''' handler (the name before .html, then _Get; UncertainOutput's is Output_GetData).</summary>
+        Public Function ShowWebPage(strPage As String, nWidth As Integer, nHeight As Integer) As Boolean
+            Dim parts = strPage.Split({"?"c}, 2)
+            Dim name = IO.Path.GetFileNameWithoutExtension(parts(0))
+            Dim request = "{" & String.Join(",", If(parts.Length > 1, parts(1), "").Split({"&"c}, StringSplitOptions.RemoveEmptyEntries).
+                Select(Function(kv) kv.Split({"="c}, 2)).Select(Function(kv) JsonString(kv(0)) & ":" & JsonString(Uri.UnescapeDataString(If(kv.Length > 1, kv(1), ""))))) & "}"
+            Return Page(name, If(name = "UncertainOutput", "Output_GetData", name & "_Get"), request)
+        End Function
+
+        ''' <summary>The engine's fit options page, accepted as it opens: it keeps for the add-in the options it shows,
+        ''' those kept from the last time, else all families ranked by AIC, 3 metalog terms unbounded, no shift and no
+        ''' sample test; an input's data is the selection.</summary>
+        Public Sub ShowFitDialog(bOutput As Boolean, bDiscrete As Boolean)
+            Dim defaults = {"distType", "both", "shiftedDist", "false", "sampleTest", "false", "goodness", "aic", "probabilitiesLoc", "",
+                            "lowerBound", "", "upperBound", "", "boundsFlags", "0001", "terms", "3"}
+            For i = 0 To defaults.Length - 1 Step 2
+                If getStorage(defaults(i)) Is Nothing Then setStorage(defaults(i), defaults(i + 1))
+            Next
+            setStorage("dataType", If(bDiscrete, "discrete", "continuous"))
+            setStorage("dataLoc", If(bOutput, "", CStr(Application.Selection.get_Address(True, True, 1, True))))
+        End Sub
     End Class
 
     ''' <summary>Engine utilities.</summary>

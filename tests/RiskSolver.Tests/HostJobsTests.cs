@@ -323,5 +323,20 @@ namespace RiskSolver.Tests
             Assert.Equal("{\"ok\":true}", _rs.Identify_Apply("{\"rows\":[{\"i\":0,\"on\":true,\"lower\":8,\"upper\":10}]}"));
             Assert.Equal("=PsiSenParam(8,10,9)", Formula("B3"));
         }
+
+        [Fact]
+        public void FitRanksTheDistributionsFittedToAnOutputsTrials()
+        {
+            _rs.SimButton_Action();
+            double mean = (double)JObject.Parse(_rs.Output_GetData("{\"cell\":\"Model!B5\"}"))["simResults"]["0"]["outputs"]["'Model'!$B$5"]["statistics"]["mean"];
+            _excel.ActiveSheet.get_Range("B5", Type.Missing).Select();
+            _rs.Fit_Action(false);
+            JProperty[] fits = ((JObject)JObject.Parse(_rs.FitResults_Get("{}"))["data"]).Properties().ToArray();
+            double[] aic = fits.Select(p => (double)p.Value["fitstatistic"]).ToArray();
+            Assert.True(aic.Length > 5 && aic.Zip(aic.Skip(1), (a, b) => a <= b).All(x => x));
+            // The normal fit takes the trials' mean (maximum likelihood).
+            Assert.Equal(mean, (double)fits.First(p => (string)p.Value["name"] == "Normal").Value["mean"], 6);
+            Assert.Equal("{\"close\":true}", _rs.FitResults_ShowOnOutput("{\"indices\":[0]}"));
+        }
     }
 }
