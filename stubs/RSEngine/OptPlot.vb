@@ -31,9 +31,7 @@ Namespace RSEngine
 
         Public ReadOnly Property NumOpts As Integer
             Get
-                If VaryIndependent Then Return MajorAxis * MinorAxis
-                If ParamSensitivity Then Return MajorAxis * Parameters.Length
-                Return MajorAxis
+                Return RunCount(VaryIndependent, ParamSensitivity, Parameters.Length, MajorAxis, MinorAxis)
             End Get
         End Property
 
@@ -52,20 +50,6 @@ Namespace RSEngine
             End Get
         End Property
 
-        ''' <summary>The tick and tick count of each varied parameter cell (by its key) in run k.</summary>
-        Private Function Ticks(k As Integer, params As String()) As Dictionary(Of String, Integer())
-            Dim d As New Dictionary(Of String, Integer())
-            If VaryIndependent Then
-                d(params(0)) = {k \ MinorAxis, MajorAxis}
-                d(params(1)) = {k Mod MinorAxis, MinorAxis}
-            ElseIf ParamSensitivity Then
-                d(params(k \ MajorAxis)) = {k Mod MajorAxis, MajorAxis}
-            Else
-                For Each p In params : d(p) = {k, MajorAxis} : Next
-            End If
-            Return d
-        End Function
-
         Public Sub Optimize()
             Dim wb As Object = Model.Parent
             For Each nm As Object In wb.Names
@@ -82,20 +66,27 @@ Namespace RSEngine
             Dim cols As Integer = If(VaryIndependent, MinorAxis, MajorAxis)
             Dim v(rows * cols - 1) As Double
             Dim status(n - 1) As Integer
+            ' The monitored cells of the worksheet's model keep their value in each optimization.
+            Dim monitored = MonitorValuesCollection.Ranges(Model, 7).SelectMany(Function(r) CType(app.get_Range(r).Cells, IEnumerable).Cast(Of Object)()).
+                GroupBy(Function(c) Key(OfCell(c))).ToDictionary(Function(g) g.Key, Function(g) g.First())
+            Dim optValues = monitored.Keys.ToDictionary(Function(k) k, Function(k) New Double(n - 1) {})
             _OptValue = 0 : _Stopped = False
+            _rows.Clear()
             Try
                 For k = 0 To n - 1
                     If OptEvaluator IsNot Nothing Then
                         Dim reply As Integer = CInt(OptEvaluator.PerformOpt(k))
                         If reply <> 0 Then _OptValue = reply : _Stopped = True : Exit For
                     End If
-                    _engine.OptTicks = Ticks(k, params)
+                    _engine.OptTicks = Ticks(k, params, VaryIndependent, ParamSensitivity, MajorAxis, MinorAxis)
                     app.Calculate()
+                    _rows.Add(ValuesAt(_engine, app, Parameters, _engine.OptTicks).Concat(cells.Select(AddressOf ValueOf)).ToArray())
                     If VaryIndependent OrElse ParamSensitivity Then
                         v(k) = ValueOf(cells(0))
                     Else
                         For i = 0 To cells.Length - 1 : v(i * cols + k) = ValueOf(cells(i)) : Next
                     End If
+                    For Each kv In monitored : optValues(kv.Key)(k) = ValueOf(kv.Value) : Next
                 Next
             Finally
                 _engine.OptTicks = Nothing
@@ -103,6 +94,16 @@ Namespace RSEngine
             End Try
             _values = New DoubleMatrix(rows, cols, v)
             _results = status
+            _engine.OptValues = optValues
+            _engine.OptStatus = status
+        End Sub
+
+        ''' <summary>Per optimization run, the parameters' values and the result cells' values.</summary>
+        Private ReadOnly _rows As New List(Of Double())
+
+        ''' <summary>The report of the last batch, on a new sheet of the model's workbook (see ParamAnalysis.vb).</summary>
+        Public Sub DoReport()
+            WriteReport(_engine, Model.Parent, "Parameter Analysis", Parameters.Concat(ResultCells), _rows)
         End Sub
 
         Private Shared Function ValueOf(cell As Object) As Double

@@ -45,7 +45,8 @@ Namespace RSEngine
         Private _sim As SimRun
         Private _simulating As Boolean
         Private _servers As SolverServerCollection
-        ''' <summary>In a run of an OptPlot, the tick and tick count of each varied parameter cell, by address.</summary>
+        ''' <summary>In a run of a batch (OptPlot, SimPlot, a sensitivity sweep), the tick and tick count of each varied
+        ''' parameter cell, by address.</summary>
         Friend OptTicks As Dictionary(Of String, Integer())
         Friend Listener As EventListener
 
@@ -161,6 +162,35 @@ Namespace RSEngine
         ''' <summary>The sizes of the active workbook's problem.</summary>
         Public Function CreateProblemLimits() As Object
             Return New ProblemLimits(If(Application Is Nothing OrElse Application.ActiveWorkbook Is Nothing, Nothing, ModelOf(Application.ActiveWorkbook)))
+        End Function
+
+        ''' <summary>The values of the monitored cells in each optimization of the last batch (by cell key), and each
+        ''' optimization's status.</summary>
+        Friend OptValues As New Dictionary(Of String, Double())
+        Friend OptStatus As Integer()
+
+        Public Function CreateMonitorValuesCollection() As Object
+            Return New MonitorValuesCollection(Me)
+        End Function
+
+        Public Function CreateFunctionPlot() As Object
+            Return New FunctionPlot(Me)
+        End Function
+
+        Public Function CreateParameter() As Object
+            Return New Parameter(Me)
+        End Function
+
+        Public Function CreateSimPlot() As Object
+            Return New SimPlot(Me)
+        End Function
+
+        Public Function CreateSenValuesFinder() As Object
+            Return New SenValuesFinder(Me)
+        End Function
+
+        Public Function CreateSensitivityAnalysis() As Object
+            Return New SensitivityAnalysis(Me)
         End Function
 
         Public Function CreateScanParams() As Object
@@ -625,7 +655,7 @@ Namespace RSEngine
                     Case "psioptparam", "psisenparam"
                         Return OptParam(args, caller)
                     Case "psisimparam"
-                        Return SimParam(args)
+                        Return SimParam(args, caller)
                 End Select
                 For Each kv In StatisticsProperty.Names
                     If String.Compare(kv.Value, name, True) = 0 Then Return Statistic(kv.Key, args)
@@ -641,6 +671,7 @@ Namespace RSEngine
         Private Function OptParam(args As Object(), caller As Object) As Object
             Dim lo As Double = Arg(args, 0, Double.NaN), hi As Double = Arg(args, 1, Double.NaN)
             If Double.IsNaN(lo) OrElse Double.IsNaN(hi) OrElse lo > hi Then Return ErrNum
+            If caller IsNot Nothing Then ParamValues(Key(OfCell(caller))) = Function(n) Enumerable.Range(0, n).Select(Function(k) If(n < 2, lo, lo + (hi - lo) * k / (n - 1))).ToArray()
             Dim t As Integer() = Nothing
             If OptTicks IsNot Nothing AndAlso caller IsNot Nothing AndAlso OptTicks.TryGetValue(Key(OfCell(caller)), t) Then
                 Return If(t(1) < 2, lo, lo + (hi - lo) * t(0) / (t(1) - 1))
@@ -652,9 +683,13 @@ Namespace RSEngine
         ''' value; a cluster's compute node sets it for the run it computes.</summary>
         Public Property CurrentSim As Integer
 
-        ''' <summary>PsiSimParam(values): the value of the simulation being computed, in the order of the values given
-        ''' (numbers or the cells of ranges); the last one past their end.</summary>
-        Private Function SimParam(args As Object()) As Object
+        ''' <summary>By parameter cell (key), its values over a run of n ticks, as its last calculation gave them.</summary>
+        Friend ReadOnly ParamValues As New Dictionary(Of String, Func(Of Integer, Double()))
+
+        ''' <summary>PsiSimParam(values): the value of the simulation being computed (in a run of a SimPlot that varies
+        ''' its cell, of its tick), in the order of the values given (numbers or the cells of ranges); the last one past
+        ''' their end.</summary>
+        Private Function SimParam(args As Object(), caller As Object) As Object
             Dim values As New List(Of Double)
             For Each a In args
                 If TypeOf a Is Double OrElse TypeOf a Is String OrElse TypeOf a Is Boolean OrElse a Is Nothing Then
@@ -666,7 +701,12 @@ Namespace RSEngine
                 End If
             Next
             If values.Count = 0 Then Return ErrValue
-            Return values(Math.Min(CurrentSim, values.Count - 1))
+            Dim index As Integer = CurrentSim, t As Integer() = Nothing
+            If caller IsNot Nothing Then
+                ParamValues(Key(OfCell(caller))) = Function(n) Enumerable.Range(0, n).Select(Function(k) values(Math.Min(k, values.Count - 1))).ToArray()
+                If OptTicks IsNot Nothing AndAlso OptTicks.TryGetValue(Key(OfCell(caller)), t) Then index = t(0)
+            End If
+            Return values(Math.Min(index, values.Count - 1))
         End Function
 
         Private Shared Function Arg(args As Object(), i As Integer, dflt As Double) As Double
@@ -766,7 +806,14 @@ Namespace RSEngine
             Page("Uncertain Function - " & strAddress, "Output_GetData", "{""cell"":" & JsonString(strAddress) & "}")
         End Sub
 
+        ''' <summary>Opens the chart page of the key: a parameter analysis (param, optparam, senparam), the optimization
+        ''' monitor (optmon), a cube chart (&cube=1), else the overlay of outputs.</summary>
         Public Function ShowOverlayPage(strChart As String) As Boolean
+            Dim chart = strChart.Split("&"c)(0)
+            Dim kind = If(chart = "param", "sim", If(chart = "optparam", "opt", If(chart = "senparam", "sen", Nothing)))
+            If kind IsNot Nothing Then Return Page("Parameter Analysis", "ParamAnalysis_List", "{""kind"":""" & kind & """}")
+            If chart = "optmon" Then Return Page("Monitor", "Monitor_List", "{}")
+            If strChart.Contains("&cube=1") Then Return Page("Cube", "CubeAnalysis_List", "{}")
             Return Page("Overlay", "Overlay_GetList", "{}")
         End Function
 

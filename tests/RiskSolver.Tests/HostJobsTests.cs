@@ -338,5 +338,51 @@ namespace RiskSolver.Tests
             Assert.Equal(mean, (double)fits.First(p => (string)p.Value["name"] == "Normal").Value["mean"], 6);
             Assert.Equal("{\"close\":true}", _rs.FitResults_ShowOnOutput("{\"indices\":[0]}"));
         }
+
+        void Set(string cell, string formula) { _excel.ActiveSheet.get_Range(cell, Type.Missing).Formula = formula; }
+
+        void Name(string name, string refersTo) { _excel.ActiveWorkbook.Names.Add("Model!" + name, refersTo); }
+
+        static double[] Row(JToken values) { return values[0].Select(v => (double)v).ToArray(); }
+
+        [Fact]
+        public void ParameterAnalysesRunOnceForEachValueOfTheParameters()
+        {
+            // Profit = Demand * (Price - Unit cost) - Fixed cost, 366.67 - Fixed cost at the means.
+            Set("B3", "=PsiSimParam(8,10)");
+            Set("B4", "=PsiSenParam(100,200,150)");
+            _excel.Calculate();
+            string sim = _rs.ParamAnalysis_Run("{\"kind\":\"sim\",\"id\":\"o:Model!$B$5\",\"params\":[\"Model!$B$3\"],\"major\":2,\"stats\":[{\"key\":\"mean\"}]}");
+            double[] means = Row(JObject.Parse(sim)["values"]["mean"]);
+            Assert.InRange(means[0], 116.67 - 12, 116.67 + 12);
+            Assert.InRange(means[1], 316.67 - 12, 316.67 + 12);
+            Assert.Equal(2, (int)JObject.Parse(_rs.Output_GetData("{\"cell\":\"Model!B5\"}"))["simResults"]["numSimulations"]);
+            string sen = _rs.ParamAnalysis_Run("{\"kind\":\"sen\",\"results\":[\"Model!$B$5\"],\"params\":[\"Model!$B$4\"],\"major\":3}");
+            Assert.Equal(new[] { 166.67, 116.67, 66.67 }, Row(JObject.Parse(sen)["values"]["Model!$B$5"]).Select(v => Math.Round(v, 2)));
+            Assert.Equal("{\"ok\":true}", _rs.ParamAnalysis_Report("{\"kind\":\"sen\",\"results\":[\"Model!$B$5\"],\"params\":[\"Model!$B$4\"],\"major\":3,\"sheet\":\"Report\"}"));
+            Assert.Equal(66.67, (double)_excel.ActiveWorkbook.Worksheets["Report"].get_Range("B6", Type.Missing).Value2, 2);
+        }
+
+        [Fact]
+        public void OptimizationsOfAParameterAreMonitoredAndAVariablePlotMovesTheVariable()
+        {
+            Set("B4", "=PsiOptParam(100,200)");
+            Name("solver_opt", "=Model!$B$5");
+            _excel.Calculate();
+            _rs.ParamAnalysis_Run("{\"kind\":\"opt\",\"results\":[\"Model!$B$5\"],\"params\":[\"Model!$B$4\"],\"major\":2}");
+            JObject series = (JObject)JObject.Parse(_rs.Monitor_Data("{\"ids\":[\"Model!$B$5\"]}"))["series"]["Model!$B$5"];
+            Assert.Equal(new[] { 266.67, 166.67 }, series["values"].Select(v => Math.Round((double)v, 2)));
+            // Price a decision variable at most 12: the profit along it from 6 to 12.
+            Name("solver_adj", "=Model!$B$3");
+            Name("solver_num", "=1");
+            Name("solver_lhs1", "=Model!$B$3");
+            Name("solver_rel1", "=1");
+            Name("solver_rhs1", "=12");
+            JObject v = JObject.Parse(_rs.VarPlot_Vars("{\"cell\":\"Model!B5\"}"));
+            Assert.Equal(12.0, (double)v["vars"][0]["hi"]);
+            JArray plot = (JArray)JObject.Parse(_rs.VarPlot_Generate("{\"cell\":\"Model!B5\",\"mode\":\"one\",\"vars\":[0],\"ranges\":[[6,12]],\"numPoints\":3}"))["data"]["'Model'!$B$5"];
+            Assert.Equal(new[] { -33.33, 266.67, 566.67 }, plot.Select(p => Math.Round((double)p["y"], 2)));
+            Assert.Equal(9.0, (double)_excel.ActiveSheet.get_Range("B3", Type.Missing).Value2);
+        }
     }
 }
