@@ -117,7 +117,7 @@ Namespace RSEngine
         Public Property NumTicks As Integer = 2
 
         Public Sub Init(Range As Object)
-            _cell = CStr(Range)
+            _cell = OfCell(_engine.Application.get_Range(CStr(Range)))
         End Sub
 
         Public Sub Parse()

@@ -364,6 +364,22 @@ namespace RiskSolver.Tests
         }
 
         [Fact]
+        public void CubeGivesAResultOverAParameterDimension()
+        {
+            Set("B4", "=PsiSenParam(100,200)");
+            _excel.Calculate();
+            _excel.ActiveSheet.get_Range("B5", Type.Missing).Select();
+            _rs.CubeOutput();
+            Assert.Contains("PsiCubeOutput", Formula("B5"));
+            JObject list = JObject.Parse(_rs.CubeAnalysis_List("{\"kind\":\"sen\"}"));
+            string dim = (string)list["dims"][0]["id"], result = (string)list["results"][0]["id"];
+            double[] v = Row(JObject.Parse(_rs.CubeAnalysis_Data("{\"kind\":\"sen\",\"results\":[\"" + result + "\"],\"dims\":[\"" + dim + "\"]}"))["values"][result]);
+            Assert.Equal(11, v.Length);
+            Assert.Equal(266.67, v[0], 2);
+            Assert.Equal(166.67, v[10], 2);
+        }
+
+        [Fact]
         public void OptimizationsOfAParameterAreMonitoredAndAVariablePlotMovesTheVariable()
         {
             Set("B4", "=PsiOptParam(100,200)");
