@@ -208,6 +208,20 @@ Namespace RSEngine
             End Get
         End Property
 
+        ''' <summary>The value that repeats most when some do, else the middle of the fullest of the square root of n
+        ''' equal bins from the least to the greatest trial.</summary>
+        Public ReadOnly Property Mode As DoubleBufferRO
+            Get
+                Dim x = Need()
+                Dim top = x.GroupBy(Function(d) d).OrderByDescending(Function(g) g.Count()).First()
+                If top.Count() > 1 Then Return One(top.Key)
+                Dim bins = Math.Max(1, CInt(Math.Sqrt(x.Length))), w = (x(x.Length - 1) - x(0)) / bins
+                If w = 0 Then Return One(x(0))
+                Dim fullest = x.GroupBy(Function(d) Math.Min(bins - 1, CInt(Math.Floor((d - x(0)) / w)))).OrderByDescending(Function(g) g.Count()).First().Key
+                Return One(x(0) + (fullest + 0.5) * w)
+            End Get
+        End Property
+
         Public ReadOnly Property StdDev As DoubleBufferRO
             Get
                 Return One(Math.Sqrt(VarianceValue))
@@ -414,6 +428,13 @@ Namespace RSEngine
         Public ReadOnly Property FunctionType As Integer
             Get
                 Return 2
+            End Get
+        End Property
+
+        ''' <summary>Whether the function is a bound on a variable: an output is not.</summary>
+        Public ReadOnly Property IsVarBound As Boolean
+            Get
+                Return False
             End Get
         End Property
 

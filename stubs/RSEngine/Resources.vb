@@ -472,10 +472,12 @@ Namespace RSEngine
                 Next
                 model.SimTrials = runs
                 model.SimIndex = 0
+                model.SimulateStatus = 0
                 LastError = ""
                 Return 0
             Catch ex As Exception
                 LastError = ex.Message
+                model.SimulateStatus = 999
                 Return 999
             Finally
                 _sim = Nothing

@@ -28,6 +28,7 @@ namespace RiskSolver.Tests
                 foreach (string name in new[] { "AnalyticSolverAddinDomain", "AnalyticSolverDomain", "RasonDomain", "RasonServerDomain" })
                     key.SetValue(name, "http://127.0.0.1:" + port);
                 key.SetValue("UpdateDomain", "http://127.0.0.1:" + port + "/");
+                key.SetValue("DatasetsUri", "http://127.0.0.1:" + port + "/v1.0/myorg/datasets");
                 key.SetValue("ExamplesDir", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Examples"));
             }
             return port;
@@ -210,6 +211,28 @@ namespace RiskSolver.Tests
             });
             _rs.SolverServerManager();
             Assert.StartsWith("Success", answer);
+        }
+
+        [Fact]
+        public void ExportSimPowerBIPutsTheSimulationInADatasetOfTheService()
+        {
+            // The sign-in stand-in signs the user in; the add-in then takes its token from its cache.
+            string token = SignIn.Program.Issue("user@example.org");
+            Assert.Equal(token, _rs.GetMsftAccessToken(""));
+            string book = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".book");
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Profit.book"), book);
+            _excel.Workbooks.Open(book);
+            _rs.SimButton_Action();
+            double mean = (double)JObject.Parse(_rs.Output_GetData("{\"cell\":\"Model!B5\"}"))["simResults"]["0"]["outputs"]["'Model'!$B$5"]["statistics"]["mean"];
+            HostJobsTests.AsUser("frmDataSets", dlg => { dlg.Controls.Find("txtDataSet", true)[0].Text = "Profit run"; HostJobsTests.Click(dlg, "OK"); });
+            HostJobsTests.AsUser("MessageBoxForm", box => box.Close());
+            Await(_rs.ExportSimPowerBI());
+            JObject dataset = Directory.GetFiles(Path.Combine(s_folder, "datasets")).Select(f => JObject.Parse(File.ReadAllText(f))).Single(d => (string)d["name"] == "Profit run");
+            JArray stats = (JArray)dataset["tables"].Single(t => (string)t["name"] == "OutputStatistics")["rows"];
+            Assert.Equal(mean, (double)stats[0]["Mean"], 6);
+            _rs.ClearTeamsLoginCache();
+            Assert.False(File.Exists(SignIn.Program.CachePath));
+            File.Delete(book);
         }
     }
 }

@@ -69,6 +69,10 @@ namespace ModelService
             Add("GET", @"^/api/model/(?<name>[^/]+)/result$", Result);
             Add("DELETE", @"^/api/model/(?<name>[^/]+)$", DeleteModel);
             Add("GET", @"^/Templates/Tableau/(?<file>[^/]+)$", TableauTemplate);
+            Add("GET", DatasetsPath + "$", ListDatasets);
+            Add("POST", DatasetsPath + "$", CreateDataset);
+            Add("POST", DatasetsPath + @"/(?<id>[^/]+)/tables/(?<table>[^/]+)/rows$", TableRows);
+            Add("DELETE", DatasetsPath + @"/(?<id>[^/]+)/tables/(?<table>[^/]+)/rows$", TableRows);
             Add("GET", @"^/(?!api/)(?<path>.+)$", StaticFile);
         }
 
@@ -112,7 +116,7 @@ namespace ModelService
                 Match match = null;
                 var route = routes.FirstOrDefault(r => r.Method == context.Request.HttpMethod && (match = r.Path.Match(path)).Success);
                 if (route == null) { throw new ServiceException(HttpStatusCode.NotFound, "No endpoint " + context.Request.HttpMethod + " " + path); }
-                if (path.StartsWith("/api/", StringComparison.Ordinal)) { RequireToken(context.Request); }
+                if (path.StartsWith("/api/", StringComparison.Ordinal) || path.StartsWith("/v1.0/", StringComparison.Ordinal)) { RequireToken(context.Request); }
                 object result = route.Handler(context.Request, match);
                 reply = result as Reply ?? Json(HttpStatusCode.OK, (JToken)result);
             }
