@@ -72,6 +72,7 @@ Namespace RSEngine
         Friend ModelParams As New Dictionary(Of String, Double)(StringComparer.OrdinalIgnoreCase)
         ''' <summary>-10 not run yet, 0 complete, 6 stopped by the user, 999 failed.</summary>
         Friend SimulateStatus As Integer = -10
+        Friend OptIndex As Integer
         ''' <summary>The trials of each simulation run (several when the cluster ran one per PsiSimParam value), and
         ''' the one shown now.</summary>
         Friend SimTrials As New List(Of Dictionary(Of String, Double()))
@@ -545,9 +546,10 @@ Namespace RSEngine
             End Get
         End Property
 
+        ''' <summary>Count of the functions of a type (0 all, 2 uncertain, 4 objective, 8 constraint).</summary>
         Public ReadOnly Property NumFunctions(FcnType As Integer) As Integer
             Get
-                Return If(FcnType = 0 OrElse FcnType = 2, _p.Fcns.Count, 0)
+                Return If(FcnType = 0 OrElse FcnType = 2, _p.Fcns.Count, 0) + _p.OptFcns.Where(Function(f) FcnType = 0 OrElse f.FunctionType = FcnType).Count()
             End Get
         End Property
 
@@ -570,9 +572,9 @@ Namespace RSEngine
             End Get
         End Property
 
-        Public ReadOnly Property IndexFunction(Index As Integer) As [Function]
+        Public ReadOnly Property IndexFunction(Index As Integer) As Object
             Get
-                Return _p.Fcns(Index)
+                Return If(Index < _p.Fcns.Count, _p.Fcns(Index), CObj(_p.OptFcns(Index - _p.Fcns.Count)))
             End Get
         End Property
 
@@ -662,18 +664,29 @@ Namespace RSEngine
             End Set
         End Property
 
+        ''' <summary>The optimizations of the last batch (OptPlot) when it ran on this workbook, else none.</summary>
         Public ReadOnly Property NumOptimizations As Integer
             Get
-                Return 0
+                Return If(_p.Root.OptModel Is _p.WbModel AndAlso _p.Root.OptStatus IsNot Nothing, _p.Root.OptStatus.Length, 0)
             End Get
         End Property
 
+        ''' <summary>The optimization whose results the model's optimization functions give.</summary>
         Public Property OptimizationIndex As Integer
             Get
-                Return 0
+                Return _p.WbModel.OptIndex
             End Get
             Set(value As Integer)
+                If value < 0 OrElse value >= Math.Max(1, NumOptimizations) Then Throw New ArgumentOutOfRangeException("OptimizationIndex")
+                _p.WbModel.OptIndex = value
             End Set
+        End Property
+
+        ''' <summary>The status of that optimization (0: optimal); -10 before any.</summary>
+        Public ReadOnly Property OptimizeStatus As Integer
+            Get
+                Return If(NumOptimizations = 0, -10, _p.Root.OptStatus(Math.Min(OptimizationIndex, NumOptimizations - 1)))
+            End Get
         End Property
 
         Public Property NumTrials As Integer
@@ -737,6 +750,9 @@ Namespace RSEngine
         Friend WbModel As WorkbookModel
         Friend Vars As New List(Of Variable)
         Friend Fcns As New List(Of [Function])
+        ''' <summary>Initialised from a worksheet: its optimization model's functions, after the uncertain ones.</summary>
+        Friend OptFcns As New List(Of OptFunction)
+        Private _sheet As Object
         Private _solver As Solver
         Private _model As Model
 
@@ -751,6 +767,7 @@ Namespace RSEngine
                 Dim sheets As Object = wb.Worksheets
             Catch ex As MissingMemberException
                 wb = wkb.Parent
+                _sheet = wkb
             End Try
             WbModel = Root.ModelOf(wb)
             WbModel.Scan()
@@ -766,6 +783,7 @@ Namespace RSEngine
             For i = 0 To WbModel.Outputs.Count - 1
                 Fcns.Add(New [Function](WbModel, WbModel.Outputs(i), i))
             Next
+            OptFcns = If(_sheet Is Nothing, New List(Of OptFunction), OptFunction.OfSheet(Me, _sheet))
         End Sub
 
         Private Sub NeedInit()

@@ -123,3 +123,134 @@ Namespace RSEngine
     End Class
 
 End Namespace
+
+Namespace RSEngine
+
+    ''' <summary>A function of a worksheet's optimization model, its objective (type 4) or the cells of a constraint
+    ''' (8), with its value in each optimization of the last batch (OptPlot) on its workbook. This engine has no
+    ''' optimizer, so it computes no dual values (NaN).</summary>
+    Public Class OptFunction
+        Private ReadOnly _p As Problem
+        Private ReadOnly _lower As Double, _upper As Double
+
+        Friend Sub New(p As Problem, cell As Object, type As Integer, lower As Double, upper As Double)
+            _p = p : Name = OfCell(cell) : FunctionType = type : _lower = lower : _upper = upper
+        End Sub
+
+        Public ReadOnly Property Name As String
+        Public ReadOnly Property FunctionType As Integer
+        Public ReadOnly Property IsVarBound As Boolean = False
+
+        ''' <summary>Its value in the problem's optimization (Solver.OptimizationIndex).</summary>
+        Private ReadOnly Property Value As Double
+            Get
+                Dim v As Double() = Nothing
+                If _p.Solver.NumOptimizations = 0 OrElse Not _p.Root.OptValues.TryGetValue(Key(Name), v) Then Return Double.NaN
+                Return v(_p.Solver.OptimizationIndex)
+            End Get
+        End Property
+
+        Public ReadOnly Property FinalValue As Object
+            Get
+                Return New DoubleBufferRO({Value})
+            End Get
+        End Property
+
+        Public ReadOnly Property LowerBound As Object
+            Get
+                Return New VariantBuffer(New Object() {_lower})
+            End Get
+        End Property
+
+        Public ReadOnly Property UpperBound As Object
+            Get
+                Return New VariantBuffer(New Object() {_upper})
+            End Get
+        End Property
+
+        ''' <summary>The distance of the value from its nearer bound, and 1 when that is 0 (binding), else 0.</summary>
+        Public ReadOnly Property Slack As Object
+            Get
+                Return New DoubleBufferRO({Math.Min(Math.Abs(Value - _lower), Math.Abs(_upper - Value))})
+            End Get
+        End Property
+
+        Public ReadOnly Property Binding As Object
+            Get
+                Return New DoubleBufferRO({If(Math.Min(Math.Abs(Value - _lower), Math.Abs(_upper - Value)) < 0.000000001, 1.0, 0.0)})
+            End Get
+        End Property
+
+        Public ReadOnly Property DualValue As Object
+            Get
+                Return New DoubleBufferRO({Double.NaN})
+            End Get
+        End Property
+
+        Public ReadOnly Property DualUpper As Object
+            Get
+                Return DualValue
+            End Get
+        End Property
+
+        Public ReadOnly Property DualLower As Object
+            Get
+                Return DualValue
+            End Get
+        End Property
+
+        ''' <summary>The objective and the constraints' cells of the worksheet: bounds from each constraint's relation (1
+        ''' &lt;=, 2 =, 3 &gt;=) and right-hand side (a number or a cell), +-1e30 where there is none.</summary>
+        Friend Shared Function OfSheet(p As Problem, sheet As Object) As List(Of OptFunction)
+            Dim l As New List(Of OptFunction)
+            Dim app As Object = sheet.Application
+            For Each r In MonitorValuesCollection.Ranges(sheet, 4)
+                For Each c As Object In app.get_Range(r).Cells : l.Add(New OptFunction(p, c, 4, DistCatalog.MINF, DistCatalog.PINF)) : Next
+            Next
+            Dim name = Function(s As String)
+                           Try
+                               Return CStr(sheet.Names.Item(s).RefersTo).TrimStart("="c).Trim()
+                           Catch ex As ArgumentException
+                               Return Nothing
+                           End Try
+                       End Function
+            Dim num As Integer
+            Integer.TryParse(If(name("solver_num"), "0"), num)
+            For k = 1 To num
+                Dim lhs = name("solver_lhs" & k), rhs = name("solver_rhs" & k), rel = name("solver_rel" & k)
+                If lhs Is Nothing Then Continue For
+                Dim v As Double
+                If Not Double.TryParse(rhs, Globalization.NumberStyles.Float, Globalization.CultureInfo.InvariantCulture, v) Then
+                    Dim o As Object = app.get_Range(rhs).get_Item(1, 1).Value2
+                    v = If(TypeOf o Is Double, CDbl(o), Double.NaN)
+                End If
+                For Each c As Object In app.get_Range(lhs).Cells
+                    l.Add(New OptFunction(p, c, 8, If(rel = "3" OrElse rel = "2", v, DistCatalog.MINF), If(rel = "1" OrElse rel = "2", v, DistCatalog.PINF)))
+                Next
+            Next
+            Return l
+        End Function
+    End Class
+
+    ''' <summary>Values of any kind, read as numbers.</summary>
+    Public Class VariantBuffer
+        Private ReadOnly _values As Object()
+
+        Friend Sub New(values As Object())
+            _values = values
+        End Sub
+
+        Default Public ReadOnly Property Item(Index As Integer) As Object
+            Get
+                Return _values(Index)
+            End Get
+        End Property
+
+        Public ReadOnly Property AsDouble(Index As Integer) As Double
+            Get
+                Return CDbl(_values(Index))
+            End Get
+        End Property
+    End Class
+
+End Namespace

@@ -96,6 +96,8 @@ Namespace RSEngine
             _results = status
             _engine.OptValues = optValues
             _engine.OptStatus = status
+            _engine.OptModel = _engine.ModelOf(wb)
+            _engine.OptModel.OptIndex = 0
         End Sub
 
         ''' <summary>Per optimization run, the parameters' values and the result cells' values.</summary>

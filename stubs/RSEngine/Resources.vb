@@ -176,6 +176,7 @@ Namespace RSEngine
         ''' optimization's status.</summary>
         Friend OptValues As New Dictionary(Of String, Double())
         Friend OptStatus As Integer()
+        Friend OptModel As WorkbookModel
 
         Public Function CreateMonitorValuesCollection() As Object
             Return New MonitorValuesCollection(Me)

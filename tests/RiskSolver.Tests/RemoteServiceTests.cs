@@ -214,7 +214,7 @@ namespace RiskSolver.Tests
         }
 
         [Fact]
-        public void ExportSimPowerBIPutsTheSimulationInADatasetOfTheService()
+        public void DashboardExportsPutTheLastRunsInDatasetsOfTheService()
         {
             // The sign-in stand-in signs the user in; the add-in then takes its token from its cache.
             string token = SignIn.Program.Issue("user@example.org");
@@ -230,6 +230,16 @@ namespace RiskSolver.Tests
             JObject dataset = Directory.GetFiles(Path.Combine(s_folder, "datasets")).Select(f => JObject.Parse(File.ReadAllText(f))).Single(d => (string)d["name"] == "Profit run");
             JArray stats = (JArray)dataset["tables"].Single(t => (string)t["name"] == "OutputStatistics")["rows"];
             Assert.Equal(mean, (double)stats[0]["Mean"], 6);
+            // Two optimizations of the profit (its objective) over the fixed cost, then their export.
+            _excel.ActiveSheet.get_Range("B4", Type.Missing).Formula = "=PsiOptParam(100,200)";
+            _excel.ActiveWorkbook.Names.Add("Model!solver_opt", "=Model!$B$5");
+            _rs.ParamAnalysis_Run("{\"kind\":\"opt\",\"results\":[\"Model!$B$5\"],\"params\":[\"Model!$B$4\"],\"major\":2}");
+            HostJobsTests.AsUser("frmDataSets", dlg => { dlg.Controls.Find("txtDataSet", true)[0].Text = "Profit plan"; HostJobsTests.Click(dlg, "OK"); });
+            HostJobsTests.AsUser("MessageBoxForm", box => box.Close());
+            Await(_rs.ExportOptPowerBI());
+            dataset = Directory.GetFiles(Path.Combine(s_folder, "datasets")).Select(f => JObject.Parse(File.ReadAllText(f))).Single(d => (string)d["name"] == "Profit plan");
+            JArray objective = (JArray)dataset["tables"].Single(t => (string)t["name"] == "Objective")["rows"];
+            Assert.Equal(new[] { 266.67, 166.67 }, objective.Select(r => Math.Round((double)r["Value"], 2)));
             _rs.ClearTeamsLoginCache();
             Assert.False(File.Exists(SignIn.Program.CachePath));
             File.Delete(book);
