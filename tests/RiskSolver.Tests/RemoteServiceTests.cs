@@ -244,5 +244,40 @@ namespace RiskSolver.Tests
             Assert.False(File.Exists(SignIn.Program.CachePath));
             File.Delete(book);
         }
+
+        [Fact]
+        public void InputDialogExportsAModelIntoTheRunningReportDesignersEngine()
+        {
+            // The report designer stand-in opens a report, with its engine in a workspace under a root of this test's.
+            Environment.SetEnvironmentVariable("ANALYSIS_WORKSPACES", Path.Combine(s_folder, "workspaces"));
+            string designer = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../stubs/PowerBiDesktop/bin/PBIDesktop"));
+            var report = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(designer, "\"" + Path.Combine(s_folder, "Plan.pbix") + "\"")
+                { UseShellExecute = false, RedirectStandardOutput = true });
+            try
+            {
+                string data = report.StandardOutput.ReadLine();
+                for (int i = 0; i < 100 && !File.Exists(Path.Combine(data, "msmdsrv.port.txt")); i++) System.Threading.Thread.Sleep(50);
+                using (var dlg = new RS.PowerBi.InputDialog(Mix, "user@example.org", "u1", "Mix"))
+                {
+                    string listed = null;
+                    HostJobsTests.AsUser("InputDialog", f => { var list = All(f).OfType<ComboBox>().First(); listed = list.Text; HostJobsTests.Click(f, "OK"); });
+                    Assert.Equal(DialogResult.OK, dlg.ShowDialog());
+                    Assert.Equal(Path.Combine(s_folder, "Plan.pbix"), listed);
+                }
+                // The model's annotations, its content among them, are saved in the engine's database.
+                string database = File.ReadAllText(Path.Combine(data, "database.json"));
+                Assert.Contains("RasonModelContent", database);
+                Assert.Contains("3*x", database);
+            }
+            finally
+            {
+                report.Kill();
+            }
+        }
+
+        static System.Collections.Generic.IEnumerable<Control> All(Control c)
+        {
+            return c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
+        }
     }
 }
