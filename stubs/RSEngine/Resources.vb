@@ -35,7 +35,7 @@ Namespace RSEngine
         Friend Forced As New Dictionary(Of String, Double())
     End Class
 
-    Public Class Resources
+    Partial Public Class Resources
         ' Error values as the spreadsheet's object model gives them.
         Friend Const ErrNA As Integer = -2146826246
         Friend Const ErrValue As Integer = -2146826273

@@ -29,6 +29,7 @@ namespace RiskSolver.Tests
                     key.SetValue(name, "http://127.0.0.1:" + port);
                 key.SetValue("UpdateDomain", "http://127.0.0.1:" + port + "/");
                 key.SetValue("DatasetsUri", "http://127.0.0.1:" + port + "/v1.0/myorg/datasets");
+                key.SetValue("GraphDomain", "http://127.0.0.1:" + port + "/");
                 key.SetValue("ExamplesDir", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Examples"));
             }
             return port;
@@ -242,6 +243,28 @@ namespace RiskSolver.Tests
             Assert.Equal(new[] { 266.67, 166.67 }, objective.Select(r => Math.Round((double)r["Value"], 2)));
             _rs.ClearTeamsLoginCache();
             Assert.False(File.Exists(SignIn.Program.CachePath));
+            File.Delete(book);
+        }
+
+        [Fact]
+        public void MessageTeamsPostsTheWorkbooksCellsAndReportToAChannel()
+        {
+            File.WriteAllText(Path.Combine(s_folder, "teams.json"), "{\"value\":[{\"id\":\"t1\",\"displayName\":\"Planning\",\"channels\":[{\"id\":\"c1\",\"displayName\":\"General\"}]}]}");
+            SignIn.Program.Issue("user@example.org");
+            string book = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".book");
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Profit.book"), book);
+            _excel.Workbooks.Open(book);
+            _rs.SimButton_Action();
+            bool sent = false;
+            HostJobsTests.AsUser("MessageBoxForm", box => { sent = true; box.Close(); });
+            Await(_rs.MessageTeams(true));
+            for (int i = 0; i < 500 && !sent; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(20); }
+            JObject message = (JObject)JArray.Parse(File.ReadAllText(Path.Combine(s_folder, "teams", "t1", "c1", "messages.json"))).Last;
+            Assert.Contains("<td>Model!$B$5</td>", (string)message["body"]["content"]);
+            string report = Path.GetFileNameWithoutExtension(book) + ".xlsx";
+            Assert.Equal(report, (string)message["attachments"][0]["name"]);
+            Assert.True(File.Exists(Path.Combine(s_folder, "teams", "t1", "General", report)));
+            _rs.ClearTeamsLoginCache();
             File.Delete(book);
         }
 

@@ -69,6 +69,13 @@ namespace ModelService
             Add("GET", @"^/api/model/(?<name>[^/]+)/result$", Result);
             Add("DELETE", @"^/api/model/(?<name>[^/]+)$", DeleteModel);
             Add("GET", @"^/Templates/Tableau/(?<file>[^/]+)$", TableauTemplate);
+            Add("GET", @"^/v1\.0/me/joinedTeams$", JoinedTeams);
+            Add("GET", @"^/v1\.0/teams/(?<team>[^/]+)/channels$", TeamChannels);
+            Add("GET", @"^/v1\.0/teams/(?<team>[^/]+)/channels/(?<channel>[^/]+)/filesFolder$", FilesFolder);
+            Add("POST", @"^/v1\.0/teams/(?<team>[^/]+)/channels/(?<channel>[^/]+)/messages$", PostMessage);
+            Add("POST", @"^/v1\.0/drives/(?<drive>[^/]+)/items/root:/(?<path>.+):/createUploadSession$", CreateUploadSession);
+            Add("PUT", @"^/upload/(?<drive>[^/]+)/(?<path>.+)$", Upload);
+            Add("POST", @"^/api/datautil/0/TeamsReport$", TeamsReport);
             Add("GET", DatasetsPath + "$", ListDatasets);
             Add("POST", DatasetsPath + "$", CreateDataset);
             Add("POST", DatasetsPath + @"/(?<id>[^/]+)/tables/(?<table>[^/]+)/rows$", TableRows);
