@@ -1,9 +1,8 @@
-' Part of the engine stand-in: the result cube. A workbook's parametric dimensions are its parameter cells: a
-' PsiSimParam cell is active in simulation, its values those given (the simulation of index s takes its value s,
-' the last one past their end); PsiOptParam and PsiSenParam cells are active in optimization and sensitivity, over
-' DimPoints values from lower to upper. A cube gives a result cell over one or two dimensions: in simulation the mean of
-' its trials in the simulation that has those values (none when no simulation has them); otherwise its value
-' recalculated with the parameters at those values. The cube outputs are the cells calling PsiCubeOutput.
+' Part of the engine stand-in: the result cube. A workbook's parametric dimensions are its PsiOptParam and PsiSenParam
+' cells, active in optimization and in sensitivity analysis, over DimPoints values from lower to upper (none is active
+' in simulation: PsiSimParam cells vary from one simulation to the next, not within one). A cube gives a result cell
+' over one or two dimensions, recalculated with the parameters at those values. The cube outputs are the cells calling
+' PsiCubeOutput.
 Imports System.Text.RegularExpressions
 
 Namespace RSEngine
@@ -20,8 +19,8 @@ Namespace RSEngine
             _dims.Clear()
             For Each ws As Object In wkb.Worksheets
                 For Each c As Object In ws.UsedRange.Cells
-                    Dim m = If(CBool(c.HasFormula), Regex.Match(CStr(c.Formula), "(?<![A-Za-z0-9_.])Psi(Sim|Opt|Sen)Param\s*\(", RegexOptions.IgnoreCase), Match.Empty)
-                    If m.Success Then _dims.Add(New SolverDimension(_engine, wkb, c, m.Groups(1).Value.ToLowerInvariant(), _dims.Count))
+                    Dim m = If(CBool(c.HasFormula), Regex.Match(CStr(c.Formula), "(?<![A-Za-z0-9_.])Psi(Opt|Sen)Param\s*\(", RegexOptions.IgnoreCase), Match.Empty)
+                    If m.Success Then _dims.Add(New SolverDimension(_engine, c, m.Groups(1).Value.ToLowerInvariant(), _dims.Count))
                 Next
             Next
         End Sub
@@ -45,18 +44,16 @@ Namespace RSEngine
         ''' <summary>The values of an optimization or sensitivity parameter's dimension.</summary>
         Friend Const DimPoints As Integer = 11
         Private ReadOnly _engine As Resources
-        Private ReadOnly _wb As Object
         Private ReadOnly _kind As String
         Private ReadOnly _values As Double()
-        Private _selected As Integer
 
-        Friend Sub New(engine As Resources, wb As Object, cell As Object, kind As String, position As Integer)
-            _engine = engine : _wb = wb : _kind = kind : Me.Position = position
+        Friend Sub New(engine As Resources, cell As Object, kind As String, position As Integer)
+            _engine = engine : _kind = kind : Me.Position = position
             Address = OfCell(cell)
             Formula = CStr(cell.Formula)
             Name = engine.GetRangeName(Address)
             Dim f As Func(Of Integer, Double()) = Nothing
-            _values = If(engine.ParamValues.TryGetValue(Key(Address), f), f(If(kind = "sim", 0, DimPoints)), New Double() {})
+            _values = If(engine.ParamValues.TryGetValue(Key(Address), f), f(DimPoints), New Double() {})
         End Sub
 
         Public ReadOnly Property Address As String
@@ -72,11 +69,7 @@ Namespace RSEngine
             End Get
         End Property
 
-        Public ReadOnly Property ActiveInSim As Boolean
-            Get
-                Return _kind = "sim"
-            End Get
-        End Property
+        Public ReadOnly Property ActiveInSim As Boolean = False
         Public ReadOnly Property ActiveInOpt As Boolean
             Get
                 Return _kind = "opt"
@@ -100,19 +93,7 @@ Namespace RSEngine
             End Get
         End Property
 
-        ''' <summary>A simulation parameter's selected value is that of the workbook's simulation shown: selecting one
-        ''' shows the simulation that has it.</summary>
         Public Property SelectedIndex As Integer
-            Get
-                Dim m = _engine.ModelOf(_wb)
-                Return If(ActiveInSim AndAlso m.Simulated, Math.Min(m.SimIndex, ValuesCount - 1), _selected)
-            End Get
-            Set(value As Integer)
-                _selected = value
-                Dim m = _engine.ModelOf(_wb)
-                If ActiveInSim AndAlso m.Simulated AndAlso value < m.SimTrials.Count Then m.SimIndex = value
-            End Set
-        End Property
 
         Public ReadOnly Property SelectedValue As Object
             Get
@@ -154,7 +135,7 @@ Namespace RSEngine
         End Property
     End Class
 
-    ''' <summary>A result cell over one or two dimensions (CubeType 2 simulation, 1 sensitivity, 3 optimization).</summary>
+    ''' <summary>A result cell over one or two dimensions.</summary>
     Public Class SolverCube
         Private ReadOnly _engine As Resources
         Private _dims As SolverDimension()
@@ -182,32 +163,19 @@ Namespace RSEngine
             Dim v(n0 - 1, n1 - 1) As Double
             Dim cell = Range.get_Item(1, 1)
             Dim app As Object = _engine.Application
-            If CubeType = 2 Then
-                Dim m = _engine.ModelOf(Range.Worksheet.Parent)
+            Try
                 For i = 0 To n0 - 1
                     For j = 0 To n1 - 1
-                        Dim at = {i, j}
-                        Dim s = Enumerable.Range(0, If(m.Simulated, m.SimTrials.Count, 0)).
-                            Where(Function(k) _dims.Select(Function(d, x) Math.Min(k, d.ValuesCount - 1) = at(x)).All(Function(b) b)).DefaultIfEmpty(-1).First()
-                        Dim t As Double() = Nothing
-                        v(i, j) = If(s >= 0 AndAlso m.SimTrials(s).TryGetValue(Key(OfCell(cell)), t), New Statistics(t).MeanValue, Double.NaN)
+                        _engine.OptTicks = New Dictionary(Of String, Integer()) From {{_dims(0).ParamKey, {i, n0}}}
+                        If _dims.Length > 1 Then _engine.OptTicks(_dims(1).ParamKey) = {j, n1}
+                        app.Calculate()
+                        v(i, j) = If(TypeOf cell.Value2 Is Double, CDbl(cell.Value2), Double.NaN)
                     Next
                 Next
-            Else
-                Try
-                    For i = 0 To n0 - 1
-                        For j = 0 To n1 - 1
-                            _engine.OptTicks = New Dictionary(Of String, Integer()) From {{_dims(0).ParamKey, {i, n0}}}
-                            If _dims.Length > 1 Then _engine.OptTicks(_dims(1).ParamKey) = {j, n1}
-                            app.Calculate()
-                            v(i, j) = If(TypeOf cell.Value2 Is Double, CDbl(cell.Value2), Double.NaN)
-                        Next
-                    Next
-                Finally
-                    _engine.OptTicks = Nothing
-                    app.Calculate()
-                End Try
-            End If
+            Finally
+                _engine.OptTicks = Nothing
+                app.Calculate()
+            End Try
             _values = v
         End Sub
 
