@@ -14,15 +14,18 @@ Namespace RSEngine
 
         Public Property UseLastOptimizationValues As Boolean = True
 
+        ''' <summary>What a worksheet's name (a solver name) refers to, without its '='; Nothing when it has none.</summary>
+        Friend Shared Function SheetName(sheet As Object, name As String) As String
+            Try
+                Return CStr(sheet.Names.Item(name).RefersTo).TrimStart("="c).Trim()
+            Catch ex As ArgumentException
+                Return Nothing
+            End Try
+        End Function
+
         ''' <summary>The worksheet's names of a kind's cells, one range each.</summary>
         Friend Shared Function Ranges(Worksheet As Object, kind As Integer) As List(Of String)
-            Dim name = Function(s As String)
-                           Try
-                               Return CStr(Worksheet.Names.Item(s).RefersTo).TrimStart("="c).Trim()
-                           Catch ex As ArgumentException
-                               Return Nothing
-                           End Try
-                       End Function
+            Dim name = Function(s As String) SheetName(Worksheet, s)
             Dim l As New List(Of String)
             If (kind And 1) <> 0 AndAlso name("solver_adj") IsNot Nothing Then l.AddRange(name("solver_adj").Split(","c).Select(Function(s) s.Trim()))
             If (kind And 2) <> 0 Then
@@ -131,10 +134,10 @@ Namespace RSEngine
     ''' optimizer, so it computes no dual values (NaN).</summary>
     Public Class OptFunction
         Private ReadOnly _p As Problem
-        Private ReadOnly _lower As Double, _upper As Double
+        Friend ReadOnly Lower As Double, Upper As Double
 
         Friend Sub New(p As Problem, cell As Object, type As Integer, lower As Double, upper As Double)
-            _p = p : Name = OfCell(cell) : FunctionType = type : _lower = lower : _upper = upper
+            _p = p : Name = OfCell(cell) : FunctionType = type : Me.Lower = lower : Me.Upper = upper
         End Sub
 
         Public ReadOnly Property Name As String
@@ -158,26 +161,26 @@ Namespace RSEngine
 
         Public ReadOnly Property LowerBound As Object
             Get
-                Return New VariantBuffer(New Object() {_lower})
+                Return New VariantBuffer(New Object() {Lower})
             End Get
         End Property
 
         Public ReadOnly Property UpperBound As Object
             Get
-                Return New VariantBuffer(New Object() {_upper})
+                Return New VariantBuffer(New Object() {Upper})
             End Get
         End Property
 
         ''' <summary>The distance of the value from its nearer bound, and 1 when that is 0 (binding), else 0.</summary>
         Public ReadOnly Property Slack As Object
             Get
-                Return New DoubleBufferRO({Math.Min(Math.Abs(Value - _lower), Math.Abs(_upper - Value))})
+                Return New DoubleBufferRO({Math.Min(Math.Abs(Value - Lower), Math.Abs(Upper - Value))})
             End Get
         End Property
 
         Public ReadOnly Property Binding As Object
             Get
-                Return New DoubleBufferRO({If(Math.Min(Math.Abs(Value - _lower), Math.Abs(_upper - Value)) < 0.000000001, 1.0, 0.0)})
+                Return New DoubleBufferRO({If(Math.Min(Math.Abs(Value - Lower), Math.Abs(Upper - Value)) < 0.000000001, 1.0, 0.0)})
             End Get
         End Property
 
@@ -207,13 +210,7 @@ Namespace RSEngine
             For Each r In MonitorValuesCollection.Ranges(sheet, 4)
                 For Each c As Object In app.get_Range(r).Cells : l.Add(New OptFunction(p, c, 4, DistCatalog.MINF, DistCatalog.PINF)) : Next
             Next
-            Dim name = Function(s As String)
-                           Try
-                               Return CStr(sheet.Names.Item(s).RefersTo).TrimStart("="c).Trim()
-                           Catch ex As ArgumentException
-                               Return Nothing
-                           End Try
-                       End Function
+            Dim name = Function(s As String) MonitorValuesCollection.SheetName(sheet, s)
             Dim num As Integer
             Integer.TryParse(If(name("solver_num"), "0"), num)
             For k = 1 To num

@@ -60,11 +60,7 @@ Namespace RSEngine
         End Property
 
         Private Function Name(strName As String) As String
-            Try
-                Return CStr(_sheet.Names.Item(strName).RefersTo).TrimStart("="c).Trim()
-            Catch ex As ArgumentException
-                Return Nothing
-            End Try
+            Return MonitorValuesCollection.SheetName(_sheet, strName)
         End Function
 
         ''' <summary>The areas of the solver_adj name.</summary>
@@ -88,29 +84,10 @@ Namespace RSEngine
 
         Private Sub Bounds(vars As List(Of Object), lo As Double(), hi As Double())
             Dim keys = vars.Select(Function(c) Key(OfCell(c))).ToList()
-            Dim app As Object = _sheet.Application
-            Dim num As Integer
-            Integer.TryParse(If(Name("solver_num"), "0"), num)
-            For k = 1 To num
-                Dim lhs = Name("solver_lhs" & k), rhs = Name("solver_rhs" & k), rel = Name("solver_rel" & k)
-                If lhs Is Nothing OrElse rhs Is Nothing Then Continue For
-                Dim v As Double
-                If Not Double.TryParse(rhs, Globalization.NumberStyles.Float, Globalization.CultureInfo.InvariantCulture, v) Then
-                    Dim o As Object
-                    Try
-                        o = app.get_Range(rhs).get_Item(1, 1).Value2
-                    Catch ex As ArgumentException
-                        Continue For
-                    End Try
-                    If Not TypeOf o Is Double Then Continue For
-                    v = CDbl(o)
-                End If
-                For Each c As Object In app.get_Range(lhs).Cells
-                    Dim i = keys.IndexOf(Key(OfCell(c)))
-                    If i < 0 Then Continue For
-                    If rel = "1" OrElse rel = "2" Then hi(i) = Math.Min(hi(i), v)
-                    If rel = "3" OrElse rel = "2" Then lo(i) = Math.Max(lo(i), v)
-                Next
+            For Each f In RSEngine.OptFunction.OfSheet(Nothing, _sheet).Where(Function(x) x.FunctionType = 8 AndAlso Not Double.IsNaN(x.Lower + x.Upper))
+                Dim i = keys.IndexOf(Key(f.Name))
+                If i < 0 Then Continue For
+                lo(i) = Math.Max(lo(i), f.Lower) : hi(i) = Math.Min(hi(i), f.Upper)
             Next
             For i = 0 To lo.Length - 1
                 If lo(i) <= -Inf AndAlso Name("solver_neg") <> "2" Then lo(i) = 0
