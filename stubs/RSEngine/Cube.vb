@@ -17,11 +17,9 @@ Namespace RSEngine
 
         Public Sub Init(wkb As Object)
             _dims.Clear()
-            For Each ws As Object In wkb.Worksheets
-                For Each c As Object In ws.UsedRange.Cells
-                    Dim m = If(CBool(c.HasFormula), Regex.Match(CStr(c.Formula), "(?<![A-Za-z0-9_.])Psi(Opt|Sen)Param\s*\(", RegexOptions.IgnoreCase), Match.Empty)
-                    If m.Success Then _dims.Add(New SolverDimension(_engine, c, m.Groups(1).Value.ToLowerInvariant(), _dims.Count))
-                Next
+            For Each c In CellsCalling(wkb, {"PsiOptParam", "PsiSenParam"})
+                Dim m = Regex.Match(CStr(c.Formula), "(?<![A-Za-z0-9_.])Psi(Opt|Sen)Param\s*\(", RegexOptions.IgnoreCase)
+                _dims.Add(New SolverDimension(_engine, c, m.Groups(1).Value.ToLowerInvariant(), _dims.Count))
             Next
         End Sub
 
@@ -113,12 +111,8 @@ Namespace RSEngine
 
         Public Sub Init(wkb As Object)
             _cubes.Clear()
-            For Each ws As Object In wkb.Worksheets
-                For Each c As Object In ws.UsedRange.Cells
-                    If CBool(c.HasFormula) AndAlso Regex.IsMatch(CStr(c.Formula), "(?<![A-Za-z0-9_.])PsiCubeOutput\s*\(", RegexOptions.IgnoreCase) Then
-                        _cubes.Add(New SolverCube(_engine) With {.Range = c, .Index = _cubes.Count})
-                    End If
-                Next
+            For Each c In CellsCalling(wkb, {"PsiCubeOutput"})
+                _cubes.Add(New SolverCube(_engine) With {.Range = c, .Index = _cubes.Count})
             Next
         End Sub
 
