@@ -280,8 +280,9 @@ Namespace RSEngine
         End Sub
 
         ''' <summary>Loads a solution a server sent (its result as XML text) into the active workbook: each variable
-        ''' named by a range of the workbook gets its final values, in the range's cells in order. Gives the
-        ''' solution's status.</summary>
+        ''' named by a range of the workbook gets its final values, in the range's cells in order; a simulation's
+        ''' trials of each function (its cells' in order) become the workbook's simulation, as a cluster run's result
+        ''' files do (see Solver.Load), its uncertain cells keeping their formulas. Gives the solution's status.</summary>
         Public Function LoadSolutionFile(name As String) As String
             Dim result = Xml.Linq.XElement.Parse(name)
             If result.Attribute("error") IsNot Nothing Then Throw New InvalidOperationException(result.Attribute("error").Value)
@@ -299,6 +300,23 @@ Namespace RSEngine
                     i += 1
                 Next
             Next
+            Dim trials As New Dictionary(Of String, Double())
+            For Each t In result.Elements("trials")
+                Dim cells = CType(Application.get_Range(t.Attribute("name").Value).Cells, IEnumerable).Cast(Of Object)().ToList()
+                Dim values = t.Value.Split({" "c}, StringSplitOptions.RemoveEmptyEntries).Select(Function(x) Double.Parse(x, Globalization.CultureInfo.InvariantCulture)).ToArray()
+                Dim n As Integer = values.Length \ cells.Count
+                For i = 0 To cells.Count - 1
+                    trials(Key(OfCell(cells(i)))) = values.Skip(i * n).Take(n).ToArray()
+                Next
+            Next
+            If trials.Count > 0 Then
+                Dim model = ModelOf(Application.ActiveWorkbook)
+                model.Scan()
+                model.SimTrials = New List(Of Dictionary(Of String, Double())) From {trials}
+                model.SimIndex = 0
+                model.NumSimulations = 1
+                model.SimulateStatus = 0
+            End If
             Application.Calculate()
             Return If(result.Attribute("status")?.Value, "")
         End Function

@@ -1,6 +1,7 @@
 // Stands in for the native solver engine's flat function layer (Module1) that 007_SolverPlatform
-// calls with its unmanaged pointers. Functions that can fail return an API error code (0 for
-// success, else a SolverPlatform APIerr value) and leave the message for Error_Text.
+// calls with its unmanaged pointers (and the model service stand-in, for a simulation's trials).
+// Functions that can fail return an API error code (0 for success, else a SolverPlatform APIerr
+// value) and leave the message for Error_Text.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -248,6 +249,19 @@ public static unsafe class Module1
 		{
 			if (item.Percentiles == null)
 				throw new EngineException(21, "There are no percentiles for " + item.Name + ": simulate first.");
+		});
+	}
+
+	/// <summary>The trials of the last simulation, one array per cell (the managed API gives only their statistics; the
+	/// model service's result of a simulation carries them).</summary>
+	public static int Problem_ItemTrials(CProblem* p, bool bFunction, int nItem, out double[][] a)
+	{
+		ModelItem item = Items(p, bFunction)[nItem];
+		a = item.Trials;
+		return Call(delegate
+		{
+			if (item.Trials == null)
+				throw new EngineException(21, "There are no trials for " + item.Name + ": simulate first.");
 		});
 	}
 

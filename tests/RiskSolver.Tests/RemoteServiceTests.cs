@@ -107,6 +107,25 @@ namespace RiskSolver.Tests
         }
 
         [Fact]
+        public void RunOnRasonServerLoadsASimulationsOutputs()
+        {
+            // Data/Risk.xlsx: demand =PsiNormal(100,10) and price =PsiUniform(8,12); the outputs are the revenue (B3)
+            // and the revenue less 800 (B5).
+            string book = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xlsx");
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Risk.xlsx"), book);
+            _excel.Workbooks.Open(book);
+            HostJobsTests.AsUser("MessageBoxForm", box => HostJobsTests.Click(box, "Yes"));
+            Await(_rs.RunOnRasonServer("token", "", 0, 1, ""));
+            // The server's trials are the workbook's simulation: means near 100 * 10 and 1000 - 800.
+            foreach (var output in new[] { Tuple.Create(3, 1000.0), Tuple.Create(5, 200.0) })
+                Assert.InRange((double)JObject.Parse(_rs.Output_GetData("{\"cell\":\"Risk!B" + output.Item1 + "\"}"))["simResults"]["0"]["outputs"]
+                    ["'Risk'!$B$" + output.Item1]["statistics"]["mean"], output.Item2 - 20, output.Item2 + 20);
+            Assert.Equal("", _excel.StatusBar);
+            Assert.False(File.Exists(Path.Combine(s_folder, Path.GetFileName(book))));
+            File.Delete(book);
+        }
+
+        [Fact]
         public void UpdateCheckAndDefaultsComeFromTheService()
         {
             File.WriteAllText(Path.Combine(s_folder, "update", "defaults.txt"), "{\"ParameterAnalysis\": 5000}");

@@ -2,13 +2,15 @@
  * Part of the modelling service stand-in: the model store and its jobs. A model is put as a RASON
  * file ({name}.json) or a workbook ({name}.xlsx, the spreadsheet stand-in's format) with its data
  * files, in the model folder; solving it runs the managed solver API (007) on the stored file on a
- * thread of its own, and its result lists each variable's and function's final values.
+ * thread of its own, and its result lists each variable's and function's final values (a simulation's:
+ * its functions' trials).
  */
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -174,7 +176,8 @@ namespace ModelService
                 {
                     problem.Load(file, File_Format.rsFF_MODEL);
                     string status;
-                    if (problem.Model.Params["OptModel"].Value == 1)
+                    bool optimized = problem.Model.Params["OptModel"].Value == 1;
+                    if (optimized)
                     {
                         problem.Solver.Optimize();
                         status = problem.Solver.OptimizeStatusText;
@@ -184,9 +187,10 @@ namespace ModelService
                         problem.Solver.Simulate();
                         status = problem.Solver.SimulateStatusText;
                     }
-                    // Each variable's and function's final values, by kind and name.
+                    // An optimization gives each variable's and function's final values, by kind and name; a simulation
+                    // its functions' trials (its uncertain variables have no final value).
                     var values = new List<Tuple<string, string, double[]>>();
-                    for (int i = 0; i < problem.Variables.Count; i++)
+                    for (int i = 0; optimized && i < problem.Variables.Count; i++)
                     {
                         Variable v = problem.Variables[i];
                         values.Add(Tuple.Create("variable", v.Name, Enumerable.Range(0, v.Size).Select(k => v.FinalValue[k]).ToArray()));
@@ -194,7 +198,8 @@ namespace ModelService
                     for (int i = 0; i < problem.Functions.Count; i++)
                     {
                         Function f = problem.Functions[i];
-                        values.Add(Tuple.Create("function", f.Name, Enumerable.Range(0, f.Size).Select(k => f.FinalValue[k]).ToArray()));
+                        values.Add(optimized ? Tuple.Create("function", f.Name, Enumerable.Range(0, f.Size).Select(k => f.FinalValue[k]).ToArray())
+                            : Tuple.Create("trials", f.Name, Trials(problem, i)));
                     }
                     job.Result = job.Xml
                         ? new XElement("result", new XAttribute("model", name), new XAttribute("status", status),
@@ -202,7 +207,8 @@ namespace ModelService
                                 string.Join(" ", t.Item3.Select(x => x.ToString("R", System.Globalization.CultureInfo.InvariantCulture)))))).ToString()
                         : new JObject { { "model", name }, { "status", status },
                             { "variables", new JObject(values.Where(t => t.Item1 == "variable").Select(t => new JProperty(t.Item2, new JArray(t.Item3)))) },
-                            { "functions", new JObject(values.Where(t => t.Item1 == "function").Select(t => new JProperty(t.Item2, new JArray(t.Item3)))) } }.ToString(Formatting.None);
+                            { "functions", new JObject(values.Where(t => t.Item1 == "function").Select(t => new JProperty(t.Item2, new JArray(t.Item3)))) },
+                            { "trials", new JObject(values.Where(t => t.Item1 == "trials").Select(t => new JProperty(t.Item2, new JArray(t.Item3)))) } }.ToString(Formatting.None);
                     job.Message = status;
                 }
                 job.Status = "Complete";
@@ -214,6 +220,15 @@ namespace ModelService
                     : new JObject { { "model", name }, { "error", e.Message } }.ToString(Formatting.None);
                 job.Status = "Complete";
             }
+        }
+
+        /// <summary>The trials a function's cells took in the simulation, cell after cell: the managed API gives only their
+        /// statistics, so they are read from the engine under it, through the problem's native object.</summary>
+        static unsafe double[] Trials(Problem problem, int function)
+        {
+            var native = (CProblem*)Pointer.Unbox(typeof(Problem).GetMethod("InternalObject", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(problem, null));
+            if (Module1.Problem_ItemTrials(native, true, function, out double[][] trials) != 0) { throw new InvalidOperationException(Module1.Error_Text()); }
+            return trials.SelectMany(t => t.Take(problem.Solver.NumTrials)).ToArray();
         }
 
         Job JobOf(Match match)
