@@ -96,7 +96,7 @@ namespace ModelService
 
         /// <summary>
         /// POST /api/datautil/0/GetRasonModel?sheetName=..&amp;modelName=..: the RASON model of the
-        /// workbook sent as the form's file.
+        /// workbook sent as the form's file, named modelName.
         /// </summary>
         object GetRasonModel(HttpListenerRequest request, Match match)
         {
@@ -113,6 +113,7 @@ namespace ModelService
                 using (var problem = new Problem())
                 {
                     Load(problem, file);
+                    problem.Name = Path.GetFileNameWithoutExtension(file);
                     problem.Save(rason, File_Format.JSON);
                 }
                 return JObject.Parse(File.ReadAllText(rason));
