@@ -21,7 +21,8 @@ namespace ModelService
     public partial class Server
     {
         /// <summary>
-        /// An error reply: the status code and the message sent back as {"error": message}.
+        /// An error reply: the status code and the message sent back as {"error": message}, or as the
+        /// chat service's own {"error": {"code", "message"}} by its endpoints.
         /// </summary>
         public class ServiceException : Exception
         {
@@ -34,6 +35,7 @@ namespace ModelService
             public string Method;
             public Regex Path;
             public Func<HttpListenerRequest, Match, object> Handler;
+            public bool Chat;
         }
 
         /// <summary>
@@ -69,13 +71,13 @@ namespace ModelService
             Add("GET", @"^/api/model/(?<name>[^/]+)/result$", Result);
             Add("DELETE", @"^/api/model/(?<name>[^/]+)$", DeleteModel);
             Add("GET", @"^/Templates/Tableau/(?<file>[^/]+)$", TableauTemplate);
-            Add("GET", @"^/v1\.0/me/joinedTeams$", JoinedTeams);
-            Add("GET", @"^/v1\.0/teams/(?<team>[^/]+)/channels$", TeamChannels);
-            Add("GET", @"^/v1\.0/teams/(?<team>[^/]+)/channels/(?<channel>[^/]+)/filesFolder$", FilesFolder);
-            Add("POST", @"^/v1\.0/teams/(?<team>[^/]+)/channels/(?<channel>[^/]+)/messages$", PostMessage);
-            Add("POST", @"^/v1\.0/drives/(?<drive>[^/]+)/items/root:/(?<path>.+):/createUploadSession$", CreateUploadSession);
-            Add("PUT", @"^/upload/(?<drive>[^/]+)/(?<path>.+)$", Upload);
-            Add("POST", @"^/api/datautil/0/TeamsReport$", TeamsReport);
+            Add("GET", @"^/v1\.0/me/joinedTeams$", JoinedTeams, true);
+            Add("GET", @"^/v1\.0/teams/(?<team>[^/]+)/channels$", TeamChannels, true);
+            Add("GET", @"^/v1\.0/teams/(?<team>[^/]+)/channels/(?<channel>[^/]+)/filesFolder$", FilesFolder, true);
+            Add("POST", @"^/v1\.0/teams/(?<team>[^/]+)/channels/(?<channel>[^/]+)/messages$", PostMessage, true);
+            Add("POST", @"^/v1\.0/drives/(?<drive>[^/]+)/items/root:/(?<path>.+):/createUploadSession$", CreateUploadSession, true);
+            Add("PUT", @"^/upload/(?<drive>[^/]+)/(?<path>.+)$", Upload, true);
+            Add("POST", @"^/api/datautil/0/TeamsReport$", TeamsReport, true);
             Add("GET", DatasetsPath + "$", ListDatasets);
             Add("POST", DatasetsPath + "$", CreateDataset);
             Add("POST", DatasetsPath + @"/(?<id>[^/]+)/tables/(?<table>[^/]+)/rows$", TableRows);
@@ -83,9 +85,9 @@ namespace ModelService
             Add("GET", @"^/(?!api/)(?<path>.+)$", StaticFile);
         }
 
-        void Add(string method, string path, Func<HttpListenerRequest, Match, object> handler)
+        void Add(string method, string path, Func<HttpListenerRequest, Match, object> handler, bool chat = false)
         {
-            routes.Add(new Route { Method = method, Path = new Regex(path), Handler = handler });
+            routes.Add(new Route { Method = method, Path = new Regex(path), Handler = handler, Chat = chat });
         }
 
         public void Start()
@@ -117,11 +119,12 @@ namespace ModelService
         void Answer(HttpListenerContext context)
         {
             Reply reply;
+            Route route = null;
             try
             {
                 string path = context.Request.Url.AbsolutePath;
                 Match match = null;
-                var route = routes.FirstOrDefault(r => r.Method == context.Request.HttpMethod && (match = r.Path.Match(path)).Success);
+                route = routes.FirstOrDefault(r => r.Method == context.Request.HttpMethod && (match = r.Path.Match(path)).Success);
                 if (route == null) { throw new ServiceException(HttpStatusCode.NotFound, "No endpoint " + context.Request.HttpMethod + " " + path); }
                 if (path.StartsWith("/api/", StringComparison.Ordinal) || path.StartsWith("/v1.0/", StringComparison.Ordinal)) { RequireToken(context.Request); }
                 object result = route.Handler(context.Request, match);
@@ -129,11 +132,11 @@ namespace ModelService
             }
             catch (ServiceException e)
             {
-                reply = Json(e.Status, new JObject { { "error", e.Message } });
+                reply = Json(e.Status, Error(route, e.Status, e.Message));
             }
             catch (Exception e)
             {
-                reply = Json(HttpStatusCode.InternalServerError, new JObject { { "error", e.Message } });
+                reply = Json(HttpStatusCode.InternalServerError, Error(route, HttpStatusCode.InternalServerError, e.Message));
             }
 
             // A client that has gone away, or a reply that cannot be written, ends this request only.
@@ -150,6 +153,12 @@ namespace ModelService
             {
                 context.Response.Abort();
             }
+        }
+
+        /// <summary>An error's body: {"error": message}, or by the chat service's endpoints its own shape.</summary>
+        static JObject Error(Route route, HttpStatusCode status, string message)
+        {
+            return new JObject { { "error", route != null && route.Chat ? new JObject { { "code", status.ToString() }, { "message", message } } : (JToken)message } };
         }
 
         static Reply Json(HttpStatusCode status, JToken body)
