@@ -130,7 +130,9 @@ namespace RiskSolver.Tests
         {
             File.WriteAllText(Path.Combine(s_folder, "update", "defaults.txt"), "{\"ParameterAnalysis\": 5000}");
             Assert.Equal(5000, _rs.getMaxDefault());
-            // The published version against the add-in's own: the same major and minor, or not.
+            // The published version against the add-in's own (27.0.0.0): the same, the same major and minor, or not.
+            File.WriteAllText(Path.Combine(s_folder, "update", "RSP.txt"), "V27.0.0.0");
+            Assert.Equal(0, _rs.UpdateProduct_OnAction());
             string version = typeof(RS.RSInterface).Assembly.GetName().Version.ToString();
             File.WriteAllText(Path.Combine(s_folder, "update", "RSP.txt"), "v" + version.Substring(0, 4) + "9.9.9");
             Assert.Equal(1, _rs.UpdateProduct_OnAction());
