@@ -1930,12 +1930,7 @@ namespace RiskSolver
 				// opened instead. Other errors appear in a box and still return true.
 				if (!System.IO.File.Exists(strDoc))
 					return false;
-				int ind = strDoc.LastIndexOf('\\');
-				String strName = "";
-				if (ind >= 0)
-					strName = strDoc.Substring(ind + 1);
-				else
-					strName = strDoc;
+				String strName = System.IO.Path.GetFileName(strDoc);
 				try
 				{
 					Global.ActivateWorkbook(Application.Workbooks[strName]);
