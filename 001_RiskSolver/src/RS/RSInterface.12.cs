@@ -592,7 +592,7 @@ namespace RS
         // uses a similar file-cache approach, also without encryption. For encryption though, .NET
         // provides us with free DPAPI (Data Protection API). Java needs a more complicated API -
         // search for "JASYPT" to learn about it.
-        public static string CacheFilePath { get; private set; } = null;
+        public static string CacheFilePath { get; private set; } = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Contoso Software", ".msalcache.bin3");
         private static readonly object FileLock = new object();
 
         public static void BeforeAccessNotification(TokenCacheNotificationArgs args)
