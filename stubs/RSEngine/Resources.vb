@@ -520,12 +520,14 @@ Namespace RSEngine
             Return sb.ToString()
         End Function
 
-        ''' <summary>The external addresses of the output cells of the open workbook of that name.</summary>
+        ''' <summary>The external addresses of the output cells of the open workbook of that name; Nothing when it
+        ''' has no outputs.</summary>
         Public Function GetAllOutpus(Workbook As String) As String()
             For Each wb As Object In Application.Workbooks
                 If String.Equals(CStr(wb.Name), Workbook, StringComparison.OrdinalIgnoreCase) Then
                     Dim m = ModelOf(wb)
                     m.Scan()
+                    If m.Outputs.Count = 0 Then Return Nothing
                     Return m.Outputs.Select(Function(o) o.Address).ToArray()
                 End If
             Next
