@@ -868,6 +868,12 @@ Namespace RSEngine
             _engine = engine
         End Sub
 
+        ''' <summary>The licence's trial period: this stand-in holds no purchased licence and answers as a trial licence
+        ''' does, 15 (under 30); Refresh has nothing to read again.</summary>
+        Public Function TrialPeriod(Refresh As Boolean) As Integer
+            Return 15
+        End Function
+
         ''' <summary>A line of the engine's output (a cluster run's progress): shown on the spreadsheet's status bar.</summary>
         Public Sub WriteOutput(strOutput As String)
             _engine.SetStatusBar(strOutput.Trim(), 0)
