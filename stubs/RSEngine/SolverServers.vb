@@ -1,6 +1,7 @@
 ' Stands in for the native engine's Solver Server objects that the add-in reaches by name (RSE/SolverServers.cs):
 ' one server's connection settings, and the list of configured servers with the default one, kept for the current
-' user in the registry, so every change made through the list is there the next time the engine starts.
+' user in the registry, so every change made through the list is there the next time the engine starts; with it the
+' certificates registered for this machine, by server address and port, so any object for that server reads them.
 Imports Microsoft.Win32
 
 Namespace RSEngine
@@ -9,7 +10,6 @@ Namespace RSEngine
     Public Class SolverServer
         Friend _name As String = "", _address As String = "", _userId As String = "", _token As String = ""
         Friend _port As Integer, _type As Integer, _pollingInterval As Integer, _promptUser As Integer
-        Friend _certificate As String = ""
         Friend _index As Integer = -1
         ''' <summary>The list holding this server; a change to a listed server is saved with the list.</summary>
         Friend _owner As SolverServerCollection
@@ -96,10 +96,13 @@ Namespace RSEngine
             End Get
         End Property
 
-        ''' <summary>The client certificate registered for this machine on the server; "" when none is.</summary>
+        ''' <summary>The certificates registered for this machine, a value per server address and port.</summary>
+        Private Const CertificatesKey As String = "HKEY_CURRENT_USER\Software\TeldazoSystems\AnalyticSolverPlatform\SolverCertificates"
+
+        ''' <summary>The client certificate registered for this machine on the server at Address:Port; "" when none is.</summary>
         Public ReadOnly Property Certificate As String
             Get
-                Return _certificate
+                Return CStr(If(Registry.GetValue(CertificatesKey, _address & ":" & _port, ""), ""))
             End Get
         End Property
 
@@ -117,12 +120,12 @@ Namespace RSEngine
         Public Sub Ping()
             Using answer = Ask("GET", "/", Nothing)
                 _service = New SolverService(If(answer.Server = "", _address, answer.Server), answer.ProtocolVersion.Major,
-                                             CInt(answer.StatusCode) & " " & answer.StatusDescription, _certificate <> "")
+                                             CInt(answer.StatusCode) & " " & answer.StatusDescription, Certificate <> "")
             End Using
         End Sub
 
         ''' <summary>Sends the user's id, the certificate's name and its days to the server; a certificate it accepts is
-        ''' kept for this machine, and any other answer is reported.</summary>
+        ''' kept for this machine and this server's address and port, and any other answer is reported.</summary>
         Public Sub CertRegister(strUID As String, strPWD As String, strName As String, nDays As Integer)
             Dim body As String = "{""userId"":" & Resources.JsonString(strUID) & ",""name"":" & Resources.JsonString(strName) & ",""days"":" & nDays & "}"
             Using answer = Ask("POST", "/certificates", body)
@@ -132,7 +135,7 @@ Namespace RSEngine
                     End Using
                 End If
             End Using
-            _certificate = strName : Changed()
+            Registry.SetValue(CertificatesKey, _address & ":" & _port, strName)
         End Sub
 
         Private Function Ask(method As String, path As String, body As String) As Net.HttpWebResponse
@@ -250,8 +253,7 @@ Namespace RSEngine
                             ._name = CStr(k.GetValue("Name", "")), ._address = CStr(k.GetValue("Address", "")),
                             ._userId = CStr(k.GetValue("UserId", "")), ._token = CStr(k.GetValue("Token", "")),
                             ._port = CInt(k.GetValue("Port", 0)), ._type = CInt(k.GetValue("Type", 0)),
-                            ._pollingInterval = CInt(k.GetValue("PollingInterval", 0)), ._promptUser = CInt(k.GetValue("PromptUser", 0)),
-                            ._certificate = CStr(k.GetValue("Certificate", ""))})
+                            ._pollingInterval = CInt(k.GetValue("PollingInterval", 0)), ._promptUser = CInt(k.GetValue("PromptUser", 0))})
                     End Using
                 Next
                 _default = CInt(key.GetValue("Default", -1))
@@ -272,7 +274,6 @@ Namespace RSEngine
                         k.SetValue("UserId", If(s.UserId, "")) : k.SetValue("Token", If(s.Token, ""))
                         k.SetValue("Port", s.Port) : k.SetValue("Type", s.Type)
                         k.SetValue("PollingInterval", s.PollingInterval) : k.SetValue("PromptUser", s.PromptUser)
-                        k.SetValue("Certificate", s.Certificate)
                     End Using
                 Next
             End Using
