@@ -605,7 +605,7 @@ Namespace RSEngine
             Return If(m.Success, m.Groups(1).Value, "")
         End Function
 
-        ''' <summary>The workbook's defined name that refers to exactly this range, else the address as given. An address
+        ''' <summary>The workbook's visible defined name that refers to exactly this range, else the address as given. An address
         ''' without a sheet is on the active sheet, or on the sheet given to GetRangeName2.</summary>
         Public Function GetRangeName(strRange As String) As String
             Return GetRangeName2(strRange, Nothing)
@@ -619,7 +619,7 @@ Namespace RSEngine
                 Dim target As String = Key(CStr(ws.Name) & "!" & CStr(r.get_Address(False, False)))
                 For Each n As Object In ws.Parent.Names
                     Try
-                        If Key(CStr(n.RefersTo).TrimStart("="c)) = target Then Return CStr(n.Name)
+                        If CBool(n.Visible) AndAlso Key(CStr(n.RefersTo).TrimStart("="c)) = target Then Return CStr(n.Name)
                     Catch
                     End Try
                 Next

@@ -4,7 +4,7 @@
 //   A1<TAB>=PsiNormal(10,2)     a cell: a formula, a number, TRUE/FALSE, or text ('text keeps a number-like text)
 //   format<TAB>A1<TAB>0.00      a cell's number format
 //   comment<TAB>A1<TAB>text     a cell's comment
-//   name<TAB>Rate<TAB>=Sheet1!$A$1      a defined name (Sheet1!Rate for a sheet-level name)
+//   name<TAB>Rate<TAB>=Sheet1!$A$1      a defined name (Sheet1!Rate for a sheet-level name; a fourth field hidden hides it)
 //   active<TAB>Sheet1<TAB>A1    the active sheet and its selection
 // Lines starting with '#' and empty lines are ignored.
 using System;
