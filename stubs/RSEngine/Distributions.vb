@@ -137,8 +137,9 @@ Namespace RSEngine
                 If _base Is Nothing Then
                     If Info Is Nothing Then Throw New InvalidOperationException("The distribution has no type.")
                     If Params.Length < Info.ParamNames.Length Then Throw New ArgumentException("The distribution needs " & Info.ParamNames.Length & " parameters.")
+                    ' A parameter whose default is NaN (a metalog's bound) may be left out.
                     For i = 0 To Info.ParamNames.Length - 1
-                        If Double.IsNaN(Params(i)) OrElse Params(i) < Info.ParamLower(i) OrElse Params(i) > Info.ParamUpper(i) Then
+                        If Double.IsNaN(Params(i)) AndAlso Not Double.IsNaN(Info.Defaults(i)) OrElse Params(i) < Info.ParamLower(i) OrElse Params(i) > Info.ParamUpper(i) Then
                             Throw New ArgumentException("Parameter " & Info.ParamNames(i) & " is out of range.")
                         End If
                     Next

@@ -122,7 +122,7 @@ Namespace RSEngine
                 Dim a = basis.QR().Solve(Vector(Of Double).Build.DenseOfArray(z)).ToArray()
                 Dim mt As New Metalog(a, lb, ub)
                 If Not mt.Feasible Then Continue For
-                Dim p = a.Concat({lb, ub}).ToArray()
+                Dim p = {lb, ub}.Concat(a).ToArray()
                 col.Items.Add(New Distribution With {.State = New DistState(Metalog.Info, p), .Sample = x, .IndepTest = indep})
             Next
             Return col
@@ -175,10 +175,11 @@ Namespace RSEngine
     Friend Class Metalog
         Implements MD.IContinuousDistribution
 
-        ''' <summary>The catalogue row of fitted metalogs: parameters a1 to ak, then the lower and upper bounds (NaN for
-        ''' none). Only fits have it: it is no worksheet function of this engine.</summary>
-        Friend Shared ReadOnly Info As New DistInfo(59, "Metalog", True, {"a1", "a2"}, {0, 1, Double.NaN, Double.NaN}, {Double.NegativeInfinity, Double.NegativeInfinity},
-            {Double.PositiveInfinity, Double.PositiveInfinity}, Function(p) New Metalog(p.Take(p.Length - 2).ToArray(), p(p.Length - 2), p(p.Length - 1)))
+        ''' <summary>The catalogue row of fitted metalogs: its parameters are the lower and upper bounds (NaN for none), then the
+        ''' coefficients a1 to ak, as PsiMetalog takes them. Only fits have it: it is no worksheet function of this engine.</summary>
+        Friend Shared ReadOnly Info As New DistInfo(59, "Metalog", True, {"lowerBound", "upperBound", "aCoefficients"}, {Double.NaN, Double.NaN, 0, 1},
+            {Double.NegativeInfinity, Double.NegativeInfinity, Double.NegativeInfinity}, {Double.PositiveInfinity, Double.PositiveInfinity, Double.PositiveInfinity},
+            Function(p) New Metalog(p.Skip(2).ToArray(), p(0), p(1)))
 
         Private ReadOnly _a As Double(), _lb As Double, _ub As Double
 
