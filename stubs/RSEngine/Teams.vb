@@ -1,12 +1,16 @@
-' Part of the engine stand-in: its Message Teams page. The page here is a plain window with no script, sent as it opens:
-' to the first channel of the first team the add-in listed (storage teamsInfo), it posts the cells the add-in lists for
-' the workbook (SimTeamsCells once it has simulation results, else TeamsCells; the checked ones, else all), each with its
+' Part of the engine stand-in: its Message Teams page. The page here has no window, and is sent as it opens: to the
+' first channel of the first team the add-in listed (storage teamsInfo), it posts the cells the add-in lists for the
+' workbook (SimTeamsCells once it has simulation results, else TeamsCells; the checked ones, else all), each with its
 ' value (the mean of its last simulation's trials where it has trials): with useReport as a report workbook
 ' (SendTeamsReport, which the model service builds from {"title", "rows": [[name, value], ...]}), else as a message
-' (SendTeamsMessage). No page takes the add-in's posts (PostToXlmPage answers False), so the add-in posts itself.
+' (SendTeamsMessage), through the page when the add-in asks for it (storage teamsPagePost). The page stays open until
+' the add-in closes it (teamsClose); meanwhile it performs the add-in's posts (teamsPost) as the page's script does.
 Namespace RSEngine
 
     Partial Public Class Resources
+
+        ''' <summary>Whether the Message Teams page is open.</summary>
+        Private _teamsPage As Boolean
 
         Public Function ShowMessageTeamsDialog() As String
             Dim team = CType(Newtonsoft.Json.Linq.JArray.Parse(If(getStorage("teamsInfo"), "[]")), IEnumerable(Of Object)).
@@ -26,18 +30,52 @@ Namespace RSEngine
             Dim html = Function(r As Newtonsoft.Json.Linq.JArray) "<tr><td>" & Net.WebUtility.HtmlEncode(CStr(r(0))) & "</td><td>" & Net.WebUtility.HtmlEncode(CStr(r(1))) & "</td></tr>"
             Dim content = "<p>" & Net.WebUtility.HtmlEncode(CStr(wb.Name)) & "</p><table>" & String.Concat(rows.Select(html)) & "</table>"
             Dim spec As New Newtonsoft.Json.Linq.JObject From {{"teamId", team("id")}, {"channelId", channel("id")}, {"channelName", channel("name")},
-                {"msgData", New Newtonsoft.Json.Linq.JObject From {{"content", content}, {"pagePost", False}}}}
+                {"msgData", New Newtonsoft.Json.Linq.JObject From {{"content", content}, {"pagePost", getStorage("teamsPagePost") = "1"}}}}
+            _teamsPage = True
             If getStorage("useReport") = "true" Then
                 Dim data As New Newtonsoft.Json.Linq.JObject From {{"title", CStr(wb.Name)}, {"rows", New Newtonsoft.Json.Linq.JArray(rows)}}
                 CallByName(AddIn, "SendTeamsReport", CallType.Method, spec.ToString(), data.ToString(), getStorage("teamsAccessToken"), IO.Path.GetFileNameWithoutExtension(CStr(wb.Name)))
             Else
                 CallByName(AddIn, "SendTeamsMessage", CallType.Method, spec.ToString(), Nothing, Nothing)
             End If
+            While _teamsPage
+                Windows.Forms.Application.DoEvents()
+                Threading.Thread.Sleep(20)
+            End While
             Return ""
         End Function
 
+        ''' <summary>The add-in's requests to the open page (False when none is open): teamsPost is posted to its url with
+        ''' its token and body, and the answer handed to the add-in's TeamsPosted as {"ok", "status", "body"};
+        ''' teamsClose closes the page.</summary>
         Public Function PostToXlmPage(json As String) As Boolean
-            Return False
+            If Not _teamsPage Then Return False
+            Dim msg = Newtonsoft.Json.Linq.JObject.Parse(json)
+            Select Case CStr(msg("func"))
+                Case "teamsClose"
+                    _teamsPage = False
+                Case "teamsPost"
+                    Dim request = DirectCast(Net.WebRequest.Create(CStr(msg("url"))), Net.HttpWebRequest)
+                    request.Method = "POST"
+                    request.ContentType = "application/json"
+                    request.Headers("Authorization") = "Bearer " & CStr(msg("token"))
+                    Dim bytes = Text.Encoding.UTF8.GetBytes(CStr(msg("body")))
+                    Using w = request.GetRequestStream()
+                        w.Write(bytes, 0, bytes.Length)
+                    End Using
+                    Dim answer As Net.HttpWebResponse
+                    Try
+                        answer = DirectCast(request.GetResponse(), Net.HttpWebResponse)
+                    Catch ex As Net.WebException When ex.Response IsNot Nothing
+                        answer = DirectCast(ex.Response, Net.HttpWebResponse)
+                    End Try
+                    Dim status As Integer = CInt(answer.StatusCode)
+                    Using r As New IO.StreamReader(answer.GetResponseStream())
+                        Dim reply As New Newtonsoft.Json.Linq.JObject From {{"ok", status < 300}, {"status", status}, {"body", r.ReadToEnd()}}
+                        CallByName(AddIn, "TeamsPosted", CallType.Method, reply.ToString())
+                    End Using
+            End Select
+            Return True
         End Function
     End Class
 
