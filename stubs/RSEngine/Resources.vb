@@ -538,12 +538,14 @@ Namespace RSEngine
             Return sb.ToString()
         End Function
 
-        ''' <summary>The external addresses of the output cells of the open workbook of that name.</summary>
+        ''' <summary>The external addresses of the output cells of the open workbook of that name; Nothing when it
+        ''' has no outputs.</summary>
         Public Function GetAllOutpus(Workbook As String) As String()
             For Each wb As Object In Application.Workbooks
                 If String.Equals(CStr(wb.Name), Workbook, StringComparison.OrdinalIgnoreCase) Then
                     Dim m = ModelOf(wb)
                     m.Scan()
+                    If m.Outputs.Count = 0 Then Return Nothing
                     Return m.Outputs.Select(Function(o) o.Address).ToArray()
                 End If
             Next
@@ -621,7 +623,7 @@ Namespace RSEngine
             Return If(m.Success, m.Groups(1).Value, "")
         End Function
 
-        ''' <summary>The workbook's defined name that refers to exactly this range, else the address as given. An address
+        ''' <summary>The workbook's visible defined name that refers to exactly this range, else the address as given. An address
         ''' without a sheet is on the active sheet, or on the sheet given to GetRangeName2.</summary>
         Public Function GetRangeName(strRange As String) As String
             Return GetRangeName2(strRange, Nothing)
@@ -635,7 +637,7 @@ Namespace RSEngine
                 Dim target As String = Key(CStr(ws.Name) & "!" & CStr(r.get_Address(False, False)))
                 For Each n As Object In ws.Parent.Names
                     Try
-                        If Key(CStr(n.RefersTo).TrimStart("="c)) = target Then Return CStr(n.Name)
+                        If CBool(n.Visible) AndAlso Key(CStr(n.RefersTo).TrimStart("="c)) = target Then Return CStr(n.Name)
                     Catch
                     End Try
                 Next
@@ -883,6 +885,12 @@ Namespace RSEngine
         Friend Sub New(engine As Resources)
             _engine = engine
         End Sub
+
+        ''' <summary>The licence's trial period: this stand-in holds no purchased licence and answers as a trial licence
+        ''' does, 15 (under 30); Refresh has nothing to read again.</summary>
+        Public Function TrialPeriod(Refresh As Boolean) As Integer
+            Return 15
+        End Function
 
         ''' <summary>A line of the engine's output (a cluster run's progress): shown on the spreadsheet's status bar.</summary>
         Public Sub WriteOutput(strOutput As String)
