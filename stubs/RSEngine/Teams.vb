@@ -29,9 +29,9 @@ Namespace RSEngine
                                      End Function).ToList()
             Dim html = Function(r As Newtonsoft.Json.Linq.JArray) "<tr><td>" & Net.WebUtility.HtmlEncode(CStr(r(0))) & "</td><td>" & Net.WebUtility.HtmlEncode(CStr(r(1))) & "</td></tr>"
             Dim content = "<p>" & Net.WebUtility.HtmlEncode(CStr(wb.Name)) & "</p><table>" & String.Concat(rows.Select(html)) & "</table>"
+            _teamsPage = getStorage("teamsPagePost") = "1"
             Dim spec As New Newtonsoft.Json.Linq.JObject From {{"teamId", team("id")}, {"channelId", channel("id")}, {"channelName", channel("name")},
-                {"msgData", New Newtonsoft.Json.Linq.JObject From {{"content", content}, {"pagePost", getStorage("teamsPagePost") = "1"}}}}
-            _teamsPage = True
+                {"msgData", New Newtonsoft.Json.Linq.JObject From {{"content", content}, {"pagePost", _teamsPage}}}}
             If getStorage("useReport") = "true" Then
                 Dim data As New Newtonsoft.Json.Linq.JObject From {{"title", CStr(wb.Name)}, {"rows", New Newtonsoft.Json.Linq.JArray(rows)}}
                 CallByName(AddIn, "SendTeamsReport", CallType.Method, spec.ToString(), data.ToString(), getStorage("teamsAccessToken"), IO.Path.GetFileNameWithoutExtension(CStr(wb.Name)))
