@@ -626,6 +626,12 @@ Namespace RSEngine
             Return strRange
         End Function
 
+        ''' <summary>Sets the formula of the cells at the address, written in the user's formula language (the
+        ''' stand-in spreadsheet's only one).</summary>
+        Public Sub setLocalFormula(pAddress As String, pFormula As String)
+            Application.get_Range(pAddress).Formula = pFormula
+        End Sub
+
         ' The worksheet functions.
 
         Private Shared Function ToNumber(o As Object) As Double

@@ -195,6 +195,19 @@ namespace RiskSolver.Tests
         }
 
         [Fact]
+        public void DefineOutputRefCellWritesTheMarkerIntoTheCellTyped()
+        {
+            _excel.ActiveSheet.get_Range("B6", Type.Missing).Select();
+            AsUser("FrmSelectRange", prompt =>
+            {
+                prompt.Controls.OfType<TextBox>().First().Text = "D6";
+                Click(prompt, "OK");
+            });
+            _rs.DefineOutputRefCell();
+            Assert.Equal("=PsiOutput(B6)", Formula("D6"));
+        }
+
+        [Fact]
         public void SettingsKeepTheTrialsAndSimulationsForTheNextRun()
         {
             Action<Form, int> trials = (dlg, n) =>
