@@ -877,7 +877,7 @@ Namespace RSEngine
             _engine.SetStatusBar(strOutput.Trim(), 0)
         End Sub
 
-        Private Shared Function MainWindow(Application As Object) As System.Windows.Forms.Control
+        Friend Shared Function MainWindow(Application As Object) As System.Windows.Forms.Control
             Return System.Windows.Forms.Control.FromHandle(New IntPtr(CLng(Application.Hwnd)))
         End Function
 

@@ -1,15 +1,20 @@
 ' Stands in for the native engine's shared resources object (Resources.CreateSharedResources) through which the
 ' cell-reference controls (005's Teldazo.Controls.Globals) reach the spreadsheet: its application, version and main
-' window, range names, and the registration of the control that takes the cells picked on the sheet.
+' window, range names, and the registration of the control that takes the cells picked on the sheet: while one is
+' registered, a left click on the spreadsheet's main window reaches it as the button-down and button-up messages.
 Namespace RSEngine
 
     Public Class SharedResources
-        Private ReadOnly _engine As Resources
+        ''' <summary>The engine the spreadsheet was last joined to: the controls keep the first shared resources object
+        ''' of the process (Globals.Current), and each session of the host joins a new engine.</summary>
+        Private Shared _engine As Resources
         ''' <summary>The control taking the cells picked on the sheet now (its message interface), Nothing when none,
-        ''' and whether it is modal. The spreadsheet stand-in has no sheet window whose mouse messages could be sent to
-        ''' it, so it is only kept.</summary>
+        ''' and whether it is modal.</summary>
         Private _refEdit As Object
         Private _modal As Boolean
+        ''' <summary>The cell under the button-down being handed to the control, Nothing outside one.</summary>
+        Private _cell As Object
+        Private Const WM_LBUTTONDOWN As Integer = &H201, WM_LBUTTONUP As Integer = &H202, MK_LBUTTON As Integer = 1
 
         Friend Sub New(engine As Resources)
             _engine = engine
@@ -51,8 +56,37 @@ Namespace RSEngine
             If f IsNot Nothing Then f.Focus()
         End Sub
 
+        ''' <summary>Registers the control; the spreadsheet's main window then hands it its left clicks, also when a
+        ''' modal dialog of the add-in had disabled it.</summary>
         Public Sub ConfigRefEdit(callback As Object)
             _refEdit = callback
+            Dim main = RiskUtils.MainWindow(_engine.Application)
+            If main Is Nothing Then Return
+            RemoveHandler main.MouseDown, AddressOf SheetMouseDown
+            RemoveHandler main.MouseUp, AddressOf SheetMouseUp
+            AddHandler main.MouseDown, AddressOf SheetMouseDown
+            AddHandler main.MouseUp, AddressOf SheetMouseUp
+            main.Enabled = True
+        End Sub
+
+        ''' <summary>A left button down on the main window, to the registered control as that message (with the button
+        ''' held and the point in the window); the cell under it is the one DefaultWinProc selects meanwhile.</summary>
+        Private Sub SheetMouseDown(sender As Object, e As Windows.Forms.MouseEventArgs)
+            If _refEdit Is Nothing OrElse e.Button <> Windows.Forms.MouseButtons.Left Then Return
+            Dim p = CType(sender, Windows.Forms.Control).PointToScreen(e.Location), row As Integer, col As Integer
+            Call New RiskUtils(_engine).MousePointToRowCol(_engine.Application, p.X, p.Y, row, col)
+            _cell = If(row > 0, _engine.Application.ActiveSheet.Cells.get_Item(row, col), Nothing)
+            Try
+                _refEdit.WkbMsgHandler(WM_LBUTTONDOWN, MK_LBUTTON, (e.Y << 16) Or (e.X And &HFFFF))
+            Finally
+                _cell = Nothing
+            End Try
+        End Sub
+
+        ''' <summary>A left button up on the main window, to the registered control as that message.</summary>
+        Private Sub SheetMouseUp(sender As Object, e As Windows.Forms.MouseEventArgs)
+            If _refEdit Is Nothing OrElse e.Button <> Windows.Forms.MouseButtons.Left Then Return
+            _refEdit.WkbMsgHandler(WM_LBUTTONUP, 0, (e.Y << 16) Or (e.X And &HFFFF))
         End Sub
 
         Public Sub RefEditSetModalState(bModalState As Boolean)
@@ -74,9 +108,10 @@ Namespace RSEngine
             End Set
         End Property
 
-        ''' <summary>The spreadsheet's own handling of the sheet message being processed: the stand-in's sheet has no
-        ''' window messages, so there is nothing to do (0).</summary>
+        ''' <summary>The spreadsheet's own handling of the sheet message being processed: a left button down on a cell
+        ''' selects it. Gives 0.</summary>
         Public Function DefaultWinProc() As Integer
+            If _cell IsNot Nothing Then _cell.Select()
             Return 0
         End Function
 

@@ -208,6 +208,21 @@ namespace RiskSolver.Tests
         }
 
         [Fact]
+        public void APickOnTheSheetEndsTheBalloonPromptWithItsAddress()
+        {
+            _excel.ActiveSheet.get_Range("B2", Type.Missing).Select();
+            // As a user would: a left click on the spreadsheet's window at C4 (cells of 64 by 20 pixels).
+            AsUser("RefEditRangeForm", prompt =>
+            {
+                var proc = typeof(Form).GetMethod("WndProc", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                IntPtr point = (IntPtr)((3 * 20 + 10) << 16 | (2 * 64 + 10));
+                proc.Invoke(_main, new object[] { Message.Create(_main.Handle, 0x201, (IntPtr)1, point) });
+                proc.Invoke(_main, new object[] { Message.Create(_main.Handle, 0x202, IntPtr.Zero, point) });
+            });
+            Assert.EndsWith("]Model!$C$4", _rs.BallonSelectRange("Pick a cell", 1, 120, 16));
+        }
+
+        [Fact]
         public void SettingsKeepTheTrialsAndSimulationsForTheNextRun()
         {
             Action<Form, int> trials = (dlg, n) =>
