@@ -1,8 +1,8 @@
-// Stands in for the spreadsheet's native loader of the add-in (001): opens a workbook in the spreadsheet stand-in,
-// creates the engine stand-in's root and RS.RSInterface, calls Init(application, resource), calls the RSInterface
-// methods named on the command line one after another, as a user's sequence of commands in one session, prints
-// what each returns (a Task is awaited while the message loop runs), runs the message loop while a window of the
-// add-in is open, then calls Term.
+// Stands in for the spreadsheet's native loader of the add-in (001): shows the spreadsheet's main window (the
+// foreground window), opens a workbook in the spreadsheet stand-in, creates the engine stand-in's root and
+// RS.RSInterface, calls Init(application, resource), calls the RSInterface methods named on the command line one
+// after another, as a user's sequence of commands in one session, prints what each returns (a Task is awaited while
+// the message loop runs), runs the message loop while a window of the add-in is open, then calls Term.
 //   AddinHost <workbook> [<method> [<argument> ...]] [-- <method> [<argument> ...]] ...
 //   (arguments: strings, numbers, true/false, addresses for a range; a ref/out parameter without an argument takes its
 //   default)
@@ -22,6 +22,9 @@ namespace AddinHost
     {
         static ExcelStandIn.Application s_excel;
 
+        [System.Runtime.InteropServices.DllImport("user32.dll")]
+        static extern bool SetForegroundWindow(IntPtr hWnd);
+
         [STAThread]
         public static int Main(string[] args)
         {
@@ -33,6 +36,8 @@ namespace AddinHost
             ExcelStandIn.Application excel = new ExcelStandIn.Application();
             Form main = new Form { Text = "Spreadsheet" };
             main.Show();
+            // Shown and activated, the spreadsheet's window is the foreground window, as on the real system.
+            SetForegroundWindow(main.Handle);
             excel.Hwnd = (long)main.Handle;
             excel.Workbooks.Open(Path.GetFullPath(args[0]));
             RS.RSInterface rs = Load(excel);
