@@ -263,20 +263,37 @@ Namespace RSEngine
             Return New CertifiedDistCollection(CertifiedDists)
         End Function
 
-        ' Output of a run on a server: while it runs the status bar says so; this engine has no Stop key of its own, so a
-        ' stop is never pressed.
+        ' Output of a run on a server: while it runs the status bar says so, and Esc pressed on the spreadsheet's main
+        ' window stops it (IsStopPressed, until ResetStop).
 
         Public Sub StartOutput()
             SetStatusBar("Running...", 0)
+            Dim main = RiskUtils.MainWindow(Application)
+            If main Is Nothing Then Return
+            RemoveHandler main.KeyDown, AddressOf StopKey
+            AddHandler main.KeyDown, AddressOf StopKey
         End Sub
 
         Public Sub FinishOutput()
             SetStatusBar("", 0)
+            Dim main = RiskUtils.MainWindow(Application)
+            If main IsNot Nothing Then RemoveHandler main.KeyDown, AddressOf StopKey
         End Sub
 
-        Public ReadOnly Property IsStopPressed As Boolean = False
+        Private Sub StopKey(sender As Object, e As System.Windows.Forms.KeyEventArgs)
+            If e.KeyCode = System.Windows.Forms.Keys.Escape Then _stopPressed = True
+        End Sub
+
+        Private _stopPressed As Boolean
+
+        Public ReadOnly Property IsStopPressed As Boolean
+            Get
+                Return _stopPressed
+            End Get
+        End Property
 
         Public Sub ResetStop()
+            _stopPressed = False
         End Sub
 
         ''' <summary>Loads a solution a server sent (its result as XML text) into the active workbook: each variable
