@@ -1,7 +1,8 @@
 ' Stands in for the native engine's shared resources object (Resources.CreateSharedResources) through which the
 ' cell-reference controls (005's Teldazo.Controls.Globals) reach the spreadsheet: its application, version and main
 ' window, range names, and the registration of the control that takes the cells picked on the sheet: while one is
-' registered, a left click on the spreadsheet's main window reaches it as the button-down and button-up messages.
+' registered, a left click on the spreadsheet's main window reaches it as the button-down and button-up messages,
+' after the window API stand-in has handed them to the thread's mouse hooks.
 Namespace RSEngine
 
     Public Class SharedResources
@@ -69,11 +70,18 @@ Namespace RSEngine
             main.Enabled = True
         End Sub
 
-        ''' <summary>A left button down on the main window, to the registered control as that message (with the button
-        ''' held and the point in the window); the cell under it is the one DefaultWinProc selects meanwhile.</summary>
+        ''' <summary>The window API stand-in's own function that hands it a mouse message on a window (the point on the
+        ''' screen), for the thread's mouse hooks (a picker's balloon ends on the button-up).</summary>
+        Private Declare Sub MouseMessage Lib "user32" (hwnd As IntPtr, message As Integer, x As Integer, y As Integer)
+
+        ''' <summary>A left button down on the main window, to the mouse hooks and then to the registered control as that
+        ''' message (with the button held and the point in the window); the cell under it is the one DefaultWinProc
+        ''' selects meanwhile.</summary>
         Private Sub SheetMouseDown(sender As Object, e As Windows.Forms.MouseEventArgs)
-            If _refEdit Is Nothing OrElse e.Button <> Windows.Forms.MouseButtons.Left Then Return
+            If e.Button <> Windows.Forms.MouseButtons.Left Then Return
             Dim p = CType(sender, Windows.Forms.Control).PointToScreen(e.Location), row As Integer, col As Integer
+            MouseMessage(CType(sender, Windows.Forms.Control).Handle, WM_LBUTTONDOWN, p.X, p.Y)
+            If _refEdit Is Nothing Then Return
             Call New RiskUtils(_engine).MousePointToRowCol(_engine.Application, p.X, p.Y, row, col)
             _cell = If(row > 0, _engine.Application.ActiveSheet.Cells.get_Item(row, col), Nothing)
             Try
@@ -83,9 +91,13 @@ Namespace RSEngine
             End Try
         End Sub
 
-        ''' <summary>A left button up on the main window, to the registered control as that message.</summary>
+        ''' <summary>A left button up on the main window, to the mouse hooks and then to the registered control as that
+        ''' message.</summary>
         Private Sub SheetMouseUp(sender As Object, e As Windows.Forms.MouseEventArgs)
-            If _refEdit Is Nothing OrElse e.Button <> Windows.Forms.MouseButtons.Left Then Return
+            If e.Button <> Windows.Forms.MouseButtons.Left Then Return
+            Dim p = CType(sender, Windows.Forms.Control).PointToScreen(e.Location)
+            MouseMessage(CType(sender, Windows.Forms.Control).Handle, WM_LBUTTONUP, p.X, p.Y)
+            If _refEdit Is Nothing Then Return
             _refEdit.WkbMsgHandler(WM_LBUTTONUP, 0, (e.Y << 16) Or (e.X And &HFFFF))
         End Sub
 

@@ -1,9 +1,10 @@
 /*
  * Stands in for the operating system's window and shell API (user32, kernel32, shell32, dwmapi,
  * iphlpapi, ntdll), which these machines lack: exactly the functions that the project declares
- * through DllImport, with their declared signatures. The build compiles this file once and puts
- * it beside every program and test as libuser32.so, libkernel32.so, libshell32.so, libdwmapi.so,
- * libiphlpapi.so and libntdll.so, the names Mono probes for those DLLs in the assembly's folder.
+ * through DllImport, with their declared signatures, and one of its own that hands it the mouse
+ * (MouseMessage). The build compiles this file once and puts it beside every program and test as
+ * libuser32.so, libkernel32.so, libshell32.so, libdwmapi.so, libiphlpapi.so and libntdll.so, the
+ * names Mono probes for those DLLs in the assembly's folder.
  *
  * Each function does the plain thing that lets its caller go on. State the caller reads back is
  * kept: window and class longs, scroll ranges and positions, disabled windows, the foreground
@@ -25,8 +26,9 @@ typedef int32_t BOOL;
 
 /* ------------------------------------------------------------ kept state */
 
-/* One value kept for a window: a window long, a class long, an enabled flag or a scroll bar. */
-typedef struct Kept { HANDLE hwnd; int kind, index; int32_t v[5]; struct Kept *next; } Kept;
+/* One value kept for a window: a window long, a class long, an enabled flag or a scroll bar; or a hook (its type,
+ * and its procedure in p). */
+typedef struct Kept { HANDLE hwnd; int kind, index; int32_t v[5]; void *p; struct Kept *next; } Kept;
 enum { K_LONG, K_CLASS, K_DISABLED, K_SCROLL, K_HOOK };
 
 static Kept *s_kept;
@@ -205,8 +207,28 @@ typedef HANDLE (*HookProc)(int32_t code, HANDLE wParam, HANDLE lParam);
 HANDLE SetWindowsHookEx(int32_t type, HookProc fn, HANDLE module, int32_t thread)
 {
 	HANDLE h = ++s_nextHandle;
-	swap(h, K_HOOK, 0, type);
+	pthread_mutex_lock(&s_lock);
+	Kept *k = find(h, K_HOOK, 0, 1);
+	k->v[0] = type; k->p = (void *)fn;
+	pthread_mutex_unlock(&s_lock);
 	return h;
+}
+
+/* No Windows function: the mouse belongs to Mono's toolkit, so the window that gets a mouse message tells it here
+ * (the point on the screen), and it goes to the mouse hooks (WH_MOUSE) as the system hands it to them first. */
+void MouseMessage(HANDLE hwnd, int32_t message, int32_t x, int32_t y)
+{
+	struct { int32_t x, y; HANDLE hwnd; int32_t hitTest; HANDLE extraInfo; } info = { x, y, hwnd, 1 /* HTCLIENT */, 0 };
+	HookProc hooks[16];
+	int n = 0, i;
+	Kept *k;
+	pthread_mutex_lock(&s_lock);
+	for (k = s_kept; k && n < 16; k = k->next)
+		if (k->kind == K_HOOK && k->v[0] == 7 /* WH_MOUSE */)
+			hooks[n++] = (HookProc)k->p;
+	pthread_mutex_unlock(&s_lock);
+	for (i = 0; i < n; i++) /* the hook set last first */
+		hooks[i](0 /* HC_ACTION */, message, (HANDLE)&info);
 }
 
 int32_t UnhookWindowsHookEx(HANDLE hook)
