@@ -102,6 +102,15 @@ Namespace RSEngine
             End Get
         End Property
 
+        ''' <summary>Takes runs computed elsewhere (a cluster's result files, a server's result) as its simulations.</summary>
+        Friend Sub LoadRuns(runs As List(Of Dictionary(Of String, Double())))
+            Scan()
+            SimTrials = runs
+            SimIndex = 0
+            NumSimulations = runs.Count
+            SimulateStatus = 0
+        End Sub
+
         ''' <summary>Reads every formula of every worksheet of the workbook.</summary>
         Friend Sub Scan()
             Inputs.Clear()
@@ -741,11 +750,7 @@ Namespace RSEngine
                 runs.Add(trials)
             Next
             If model Is Nothing Then Throw New InvalidOperationException("No open workbook is the one these results are of.")
-            model.Scan()
-            model.SimTrials = runs
-            model.SimIndex = 0
-            model.NumSimulations = runs.Count
-            model.SimulateStatus = 0
+            model.LoadRuns(runs)
         End Sub
 
         Public Sub Simulate(SimType As Integer, Index As Integer)

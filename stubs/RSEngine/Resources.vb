@@ -326,14 +326,7 @@ Namespace RSEngine
                     trials(Key(OfCell(cells(i)))) = values.Skip(i * n).Take(n).ToArray()
                 Next
             Next
-            If trials.Count > 0 Then
-                Dim model = ModelOf(Application.ActiveWorkbook)
-                model.Scan()
-                model.SimTrials = New List(Of Dictionary(Of String, Double())) From {trials}
-                model.SimIndex = 0
-                model.NumSimulations = 1
-                model.SimulateStatus = 0
-            End If
+            If trials.Count > 0 Then ModelOf(Application.ActiveWorkbook).LoadRuns(New List(Of Dictionary(Of String, Double())) From {trials})
             Application.Calculate()
             Return If(result.Attribute("status")?.Value, "")
         End Function
