@@ -95,15 +95,20 @@ Namespace RSEngine
                 Function(p) New MD.NegativeBinomial(p(0), p(1)))
         }
 
+        ''' <summary>The distributions a formula may call: the catalogue's and the metalog.</summary>
+        Friend Function Callable() As IEnumerable(Of DistInfo)
+            Return All.Concat({Metalog.Info})
+        End Function
+
         Friend Function ByType(typeId As Integer) As DistInfo
-            For Each d In All.Concat({Metalog.Info})
+            For Each d In Callable()
                 If d.TypeId = typeId Then Return d
             Next
             Return Nothing
         End Function
 
         Friend Function ByName(fcnName As String) As DistInfo
-            For Each d In All
+            For Each d In Callable()
                 If String.Compare(d.FcnName, fcnName, True) = 0 Then Return d
             Next
             Return Nothing

@@ -175,8 +175,8 @@ Namespace RSEngine
     Friend Class Metalog
         Implements MD.IContinuousDistribution
 
-        ''' <summary>The catalogue row of fitted metalogs: its parameters are the lower and upper bounds (NaN for none), then the
-        ''' coefficients a1 to ak, as PsiMetalog takes them. Only fits have it: it is no worksheet function of this engine.</summary>
+        ''' <summary>The catalogue row of the metalog: its parameters are the lower and upper bounds (NaN for none), then the
+        ''' coefficients a1 to ak, as PsiMetalog takes them (the coefficients as one array or range).</summary>
         Friend Shared ReadOnly Info As New DistInfo(59, "Metalog", True, {"lowerBound", "upperBound", "aCoefficients"}, {Double.NaN, Double.NaN, 0, 1},
             {Double.NegativeInfinity, Double.NegativeInfinity, Double.NegativeInfinity}, {Double.PositiveInfinity, Double.PositiveInfinity, Double.PositiveInfinity},
             Function(p) New Metalog(p.Skip(2).ToArray(), p(0), p(1)))

@@ -115,7 +115,7 @@ Namespace RSEngine
         Friend Sub Scan()
             Inputs.Clear()
             Outputs.Clear()
-            Dim pattern As String = "(?<![A-Za-z0-9_.])(" & String.Join("|", DistCatalog.All.Select(Function(d) d.FcnName).ToArray()) & ")\s*\("
+            Dim pattern As String = "(?<![A-Za-z0-9_.])(" & String.Join("|", DistCatalog.Callable().Select(Function(d) d.FcnName).Concat({"PsiSip", "PsiResample"}).ToArray()) & ")\s*\("
             For Each ws As Object In Workbook.Worksheets
                 For Each c As Object In ws.UsedRange.Cells
                     If Not CBool(c.HasFormula) Then Continue For
@@ -133,9 +133,10 @@ Namespace RSEngine
             Next
         End Sub
 
-        Friend Function TrialsOf(trialKey As String) As Double()
+        ''' <summary>The trials at the key in the simulation shown, or in the one given (from 0); Nothing when there are none.</summary>
+        Friend Function TrialsOf(trialKey As String, Optional sim As Integer = -1) As Double()
             Dim t As Double() = Nothing
-            If Simulated AndAlso Trials.TryGetValue(trialKey, t) Then Return t
+            If Simulated AndAlso sim < SimTrials.Count AndAlso If(sim < 0, Trials, SimTrials(sim)).TryGetValue(trialKey, t) Then Return t
             Return Nothing
         End Function
     End Class

@@ -576,16 +576,16 @@ Namespace RSEngine
             Return Nothing
         End Function
 
-        ''' <summary>The trials of the last simulation at a cell, an input's or an output's (the workbook part of the
-        ''' address may be left out); Nothing when there are none.</summary>
-        Friend Function TrialsAt(address As String) As Double()
+        ''' <summary>The trials at a cell in the simulation shown, or in the one given (from 0), an input's or an output's (the
+        ''' workbook part of the address may be left out); Nothing when there are none.</summary>
+        Friend Function TrialsAt(address As String, Optional sim As Integer = -1) As Double()
             Dim same = Function(a As String) Key(a) = Key(address) OrElse Key(a).EndsWith("]" & Key(address))
             For Each m In _models.Values
                 For Each o In m.Outputs
-                    If same(o.Address) Then Return m.TrialsOf(Key(o.Address))
+                    If same(o.Address) Then Return m.TrialsOf(Key(o.Address), sim)
                 Next
                 For Each i In m.Inputs
-                    If same(i.Address) Then Return m.TrialsOf(i.TrialKey)
+                    If same(i.Address) Then Return m.TrialsOf(i.TrialKey, sim)
                 Next
             Next
             Return Nothing
@@ -678,6 +678,13 @@ Namespace RSEngine
             Return ToNumber(o.Value2)
         End Function
 
+        ''' <summary>The numbers of an argument: an array's items, a range's cells, else its one value.</summary>
+        Private Shared Function Numbers(a As Object) As IEnumerable(Of Double)
+            If TypeOf a Is Array Then Return CType(a, Array).Cast(Of Object)().Select(AddressOf ToNumber).ToList()
+            If a Is Nothing OrElse TypeOf a Is Double OrElse TypeOf a Is String OrElse TypeOf a Is Boolean OrElse TypeOf a Is Integer Then Return {ToNumber(a)}
+            Return CType(a.Cells, IEnumerable).Cast(Of Object)().Select(AddressOf ToNumber).ToList()
+        End Function
+
         ''' <summary>Value of a worksheet function this engine supplies; Nothing for a name it does not know.
         ''' Reference arguments come as the spreadsheet's range objects, other arguments as values.</summary>
         Public Function CallFunction(name As String, args As Object(), caller As Object) As Object
@@ -686,7 +693,11 @@ Namespace RSEngine
                 If info IsNot Nothing Then Return Distribution(info, args, caller)
                 Select Case name.ToLowerInvariant()
                     Case "psioutput", "psiinput", "psicubeoutput"
-                        Return 0.0
+                        ' A reference-cell marker takes the value of the cell it refers to; the in-cell form adds nothing.
+                        If args.Length = 0 OrElse TypeOf args(0) Is ControlArg OrElse TypeOf args(0) Is Reflection.Missing Then Return 0.0
+                        Return ToNumber(args(0))
+                    Case "psisip", "psiresample"
+                        Return SampleData(name, args, caller)
                     Case "psitruncate"
                         Return New ControlArg(name, {1, 2}, {Arg(args, 0, MINF), Arg(args, 1, PINF)})
                     Case "psicensor"
@@ -738,16 +749,7 @@ Namespace RSEngine
         ''' its cell, of its tick), in the order of the values given (numbers or the cells of ranges); the last one past
         ''' their end.</summary>
         Private Function SimParam(args As Object(), caller As Object) As Object
-            Dim values As New List(Of Double)
-            For Each a In args
-                If TypeOf a Is Double OrElse TypeOf a Is String OrElse TypeOf a Is Boolean OrElse a Is Nothing Then
-                    values.Add(ToNumber(a))
-                Else
-                    For Each c As Object In a.Cells
-                        values.Add(ToNumber(c))
-                    Next
-                End If
-            Next
+            Dim values = args.SelectMany(AddressOf Numbers).ToList()
             If values.Count = 0 Then Return ErrValue
             Dim index As Integer = CurrentSim, t As Integer() = Nothing
             If caller IsNot Nothing Then
@@ -772,38 +774,57 @@ Namespace RSEngine
                 Dim c = TryCast(a, ControlArg)
                 If c IsNot Nothing Then
                     For j = 0 To c.Positions.Length - 1 : st.Controls(c.Positions(j)) = c.Values(j) : Next
+                ElseIf TypeOf a Is Reflection.Missing Then
+                    p.Add(Double.NaN)
                 ElseIf p.Count < info.ParamNames.Length Then
-                    p.Add(ToNumber(a))
+                    ' The last parameter takes every number of an array or range (a metalog's coefficients).
+                    p.AddRange(If(p.Count = info.ParamNames.Length - 1, Numbers(a), {ToNumber(a)}))
                 End If
             Next
             While p.Count < info.ParamNames.Length : p.Add(Double.NaN) : End While
             st.Params = p.ToArray()
             If Not st.ArgsValid Then Return ErrNum
-            If _sim IsNot Nothing AndAlso caller IsNot Nothing Then
-                Dim addr As String = Key(OfCell(caller))
-                Dim n As Integer = 0
-                _sim.Counters.TryGetValue(addr, n)
-                _sim.Counters(addr) = n + 1
-                Dim rnd As Random = _sim.Rnd
-                If st.Controls(3) <> 0 Then
-                    If Not _sim.Seeded.TryGetValue(addr & "#" & n, rnd) Then
-                        rnd = New Random(CInt(st.Controls(3)))
-                        _sim.Seeded(addr & "#" & n) = rnd
-                    End If
-                End If
-                Dim forced As Double() = Nothing
-                Dim v As Double = If(_sim.Forced.TryGetValue(addr & "#" & n, forced), forced(_sim.Trial), st.Sample(rnd))
-                _sim.Draws(addr & "#" & n) = v
-                Return v
-            End If
+            If _sim IsNot Nothing AndAlso caller IsNot Nothing Then Return Draw(caller, st.Controls(3), AddressOf st.Sample)
             If Not Double.IsNaN(st.Controls(6)) Then Return st.Controls(6)
             Return st.Moments()(0)
         End Function
 
-        ''' <summary>A statistic of the last simulation's trials of the referenced cell; #N/A before a simulation.</summary>
+        ''' <summary>The value of the caller's next uncertain call in the simulation trial, kept as the trial's draw: the
+        ''' value forced for the trial, else a sample (from a random source of its own when seeded).</summary>
+        Private Function Draw(caller As Object, seed As Double, sample As Func(Of Random, Double)) As Double
+            Dim addr As String = Key(OfCell(caller))
+            Dim n As Integer = 0
+            _sim.Counters.TryGetValue(addr, n)
+            _sim.Counters(addr) = n + 1
+            Dim rnd As Random = _sim.Rnd
+            If seed <> 0 Then
+                If Not _sim.Seeded.TryGetValue(addr & "#" & n, rnd) Then
+                    rnd = New Random(CInt(seed))
+                    _sim.Seeded(addr & "#" & n) = rnd
+                End If
+            End If
+            Dim forced As Double() = Nothing
+            Dim v As Double = If(_sim.Forced.TryGetValue(addr & "#" & n, forced), forced(_sim.Trial), sample(rnd))
+            _sim.Draws(addr & "#" & n) = v
+            Return v
+        End Function
+
+        ''' <summary>PsiSip(values) and PsiResample(values): in a simulation trial the values in order, trial by trial
+        ''' (PsiSip), or one of them at random, each equally likely (PsiResample); otherwise their mean.</summary>
+        Private Function SampleData(name As String, args As Object(), caller As Object) As Object
+            Dim values = args.Take(1).SelectMany(AddressOf Numbers).ToArray()
+            If values.Length = 0 Then Return ErrValue
+            If _sim Is Nothing OrElse caller Is Nothing Then Return values.Average()
+            Dim sip As Boolean = String.Compare(name, "PsiSip", True) = 0
+            Return Draw(caller, 0, Function(rnd) values(If(sip, _sim.Trial Mod values.Length, rnd.Next(values.Length))))
+        End Function
+
+        ''' <summary>A statistic of the trials of the referenced cell in the simulation shown, or in the one of the index
+        ''' (from 1) that follows the statistic's own arguments; #N/A before a simulation.</summary>
         Private Function Statistic(type As Integer, args As Object()) As Object
             If _sim IsNot Nothing OrElse args.Length = 0 Then Return ErrNA
-            Dim t = TrialsAt(OfCell(args(0)))
+            Dim at As Integer = If({6, 10, 13, 14, 19}.Contains(type), 2, 1)
+            Dim t = TrialsAt(OfCell(args(0)), If(args.Length > at, CInt(Arg(args, at, 1)) - 1, -1))
             If t Is Nothing Then Return ErrNA
             Dim s As New Statistics(t)
             Select Case type

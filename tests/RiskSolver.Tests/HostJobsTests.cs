@@ -195,7 +195,7 @@ namespace RiskSolver.Tests
         }
 
         [Fact]
-        public void DefineOutputRefCellWritesTheMarkerIntoTheCellTyped()
+        public void DefineOutputRefCellWritesTheMarkerWhoseTrialsAreTheCellsOwn()
         {
             _excel.ActiveSheet.get_Range("B6", Type.Missing).Select();
             AsUser("FrmSelectRange", prompt =>
@@ -205,6 +205,11 @@ namespace RiskSolver.Tests
             });
             _rs.DefineOutputRefCell();
             Assert.Equal("=PsiOutput(B6)", Formula("D6"));
+            // B6 = 9 - Unit cost, which lies between 4 and 7 with mean 16/3: B6's mean is 11/3.
+            _rs.SimButton_Action();
+            double[] trials = JObject.Parse(_rs.Output_GetData("{\"cell\":\"Model!D6\"}"))["simResults"]["0"]["outputs"]["'Model'!$D$6"]["trialValues"].ToObject<double[]>();
+            Assert.All(trials, t => Assert.InRange(t, 2, 5));
+            Assert.InRange(trials.Average(), 3.5, 3.85);
         }
 
         [Fact]

@@ -19,16 +19,16 @@ namespace ExcelStandIn
         internal void OnSelectionChange(Worksheet sheet, Range target) { SheetSelectionChange?.Invoke(sheet, target); }
         readonly AddIns _addIns = new AddIns();
 
-        /// <summary>The range of an address or name; a number, with or without a sheet prefix, is a value and gives
-        /// no range.</summary>
+        /// <summary>The range of an address or name; a number or nothing (a blank argument), with or without a sheet
+        /// prefix, is a value and gives no range.</summary>
         [IndexerName("_Default")]
         public Xl.Range this[object Cell1, object Cell2 = null]
         {
             get
             {
-                string s = Cell1 as string;
+                string s = Cell1 as string, rest = s?.Substring(s.LastIndexOf('!') + 1);
                 double d;
-                if (s != null && double.TryParse(s.Substring(s.LastIndexOf('!') + 1), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out d)) return null;
+                if (s != null && (rest.Trim() == "" || double.TryParse(rest, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out d))) return null;
                 return RangeOf(Cell1, Cell2);
             }
         }
