@@ -263,27 +263,23 @@ Namespace RSEngine
             Return New CertifiedDistCollection(CertifiedDists)
         End Function
 
-        ' Output of a run on a server: while it runs the status bar says so, and Esc pressed on the spreadsheet's main
-        ' window stops it (IsStopPressed, until ResetStop).
+        ' Output of a run on a server: while it runs the status bar says so, and Esc pressed in any window of the
+        ' process (or with none focused) stops it (IsStopPressed, until ResetStop).
 
         Public Sub StartOutput()
             SetStatusBar("Running...", 0)
-            Dim main = RiskUtils.MainWindow(Application)
-            If main Is Nothing Then Return
-            RemoveHandler main.KeyDown, AddressOf StopKey
-            AddHandler main.KeyDown, AddressOf StopKey
+            If _stopKey IsNot Nothing Then Return
+            _stopKey = New KeyFilter(Sub(key, up) If key = System.Windows.Forms.Keys.Escape AndAlso Not up Then _stopPressed = True)
+            System.Windows.Forms.Application.AddMessageFilter(_stopKey)
         End Sub
 
         Public Sub FinishOutput()
             SetStatusBar("", 0)
-            Dim main = RiskUtils.MainWindow(Application)
-            If main IsNot Nothing Then RemoveHandler main.KeyDown, AddressOf StopKey
+            If _stopKey IsNot Nothing Then System.Windows.Forms.Application.RemoveMessageFilter(_stopKey)
+            _stopKey = Nothing
         End Sub
 
-        Private Sub StopKey(sender As Object, e As System.Windows.Forms.KeyEventArgs)
-            If e.KeyCode = System.Windows.Forms.Keys.Escape Then _stopPressed = True
-        End Sub
-
+        Private _stopKey As KeyFilter
         Private _stopPressed As Boolean
 
         Public ReadOnly Property IsStopPressed As Boolean

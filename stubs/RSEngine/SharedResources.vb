@@ -2,7 +2,8 @@
 ' cell-reference controls (005's Teldazo.Controls.Globals) reach the spreadsheet: its application, version and main
 ' window, range names, and the registration of the control that takes the cells picked on the sheet: while one is
 ' registered, a left click on the spreadsheet's main window reaches it as the button-down and button-up messages,
-' after the window API stand-in has handed them to the thread's mouse hooks.
+' after the window API stand-in has handed them to the thread's mouse hooks, and the keys the thread gets go to its
+' keyboard hooks.
 Namespace RSEngine
 
     Public Class SharedResources
@@ -13,6 +14,7 @@ Namespace RSEngine
         ''' and whether it is modal.</summary>
         Private _refEdit As Object
         Private _modal As Boolean
+        Private _keys As KeyFilter
         ''' <summary>The cell under the button-down being handed to the control, Nothing outside one.</summary>
         Private _cell As Object
         Private Const WM_LBUTTONDOWN As Integer = &H201, WM_LBUTTONUP As Integer = &H202, MK_LBUTTON As Integer = 1
@@ -58,9 +60,14 @@ Namespace RSEngine
         End Sub
 
         ''' <summary>Registers the control; the spreadsheet's main window then hands it its left clicks, also when a
-        ''' modal dialog of the add-in had disabled it.</summary>
+        ''' modal dialog of the add-in had disabled it, and the keys go to the keyboard hooks (a picker's balloon ends on
+        ''' one).</summary>
         Public Sub ConfigRefEdit(callback As Object)
             _refEdit = callback
+            If _keys Is Nothing Then
+                _keys = New KeyFilter(Sub(key, up) KeyMessage(key, If(up, 1, 0)))
+                Windows.Forms.Application.AddMessageFilter(_keys)
+            End If
             Dim main = RiskUtils.MainWindow(_engine.Application)
             If main Is Nothing Then Return
             RemoveHandler main.MouseDown, AddressOf SheetMouseDown
@@ -73,6 +80,10 @@ Namespace RSEngine
         ''' <summary>The window API stand-in's own function that hands it a mouse message on a window (the point on the
         ''' screen), for the thread's mouse hooks (a picker's balloon ends on the button-up).</summary>
         Private Declare Sub MouseMessage Lib "user32" (hwnd As IntPtr, message As Integer, x As Integer, y As Integer)
+
+        ''' <summary>The window API stand-in's own function that hands it a key going down or up, for the thread's
+        ''' keyboard hooks.</summary>
+        Private Declare Sub KeyMessage Lib "user32" (key As Integer, up As Integer)
 
         ''' <summary>A left button down on the main window, to the mouse hooks and then to the registered control as that
         ''' message (with the button held and the point in the window); the cell under it is the one DefaultWinProc
@@ -108,6 +119,8 @@ Namespace RSEngine
         Public Sub ClearRefEdit()
             _refEdit = Nothing
             _modal = False
+            If _keys IsNot Nothing Then Windows.Forms.Application.RemoveMessageFilter(_keys)
+            _keys = Nothing
         End Sub
 
         ''' <summary>The engine's StopMenu flag (see Resources).</summary>
@@ -121,15 +134,40 @@ Namespace RSEngine
         End Property
 
         ''' <summary>The spreadsheet's own handling of the sheet message being processed: a left button down on a cell
-        ''' selects it. Gives 0.</summary>
+        ''' selects it, and a drag from there goes on until the button is up (the spreadsheet stand-in selecting the
+        ''' cells to the one under the pointer). Gives 0.</summary>
         Public Function DefaultWinProc() As Integer
-            If _cell IsNot Nothing Then _cell.Select()
+            Dim cell = _cell
+            If cell Is Nothing Then Return 0
+            _cell = Nothing
+            cell.Select()
+            While (Windows.Forms.Control.MouseButtons And Windows.Forms.MouseButtons.Left) <> 0
+                Windows.Forms.Application.DoEvents()
+                Threading.Thread.Sleep(10)
+            End While
             Return 0
         End Function
 
         ''' <summary>Leaves cell editing; the stand-in edits no cell in place, so there is nothing to leave.</summary>
         Public Sub CancelFormulaEdit()
         End Sub
+    End Class
+
+    ''' <summary>Sees the keys that any window of the thread gets (the key messages its message loop takes), as the
+    ''' system's hooks do, and tells them: the virtual key and whether it goes up.</summary>
+    Friend Class KeyFilter
+        Implements Windows.Forms.IMessageFilter
+        Private ReadOnly _onKey As Action(Of Integer, Boolean)
+        Private Const WM_KEYDOWN As Integer = &H100, WM_KEYUP As Integer = &H101
+
+        Friend Sub New(onKey As Action(Of Integer, Boolean))
+            _onKey = onKey
+        End Sub
+
+        Public Function PreFilterMessage(ByRef m As Windows.Forms.Message) As Boolean Implements Windows.Forms.IMessageFilter.PreFilterMessage
+            If m.Msg = WM_KEYDOWN OrElse m.Msg = WM_KEYUP Then _onKey(CInt(m.WParam), m.Msg = WM_KEYUP)
+            Return False
+        End Function
     End Class
 
 End Namespace

@@ -1,8 +1,8 @@
 /*
  * Stands in for the operating system's window and shell API (user32, kernel32, shell32, dwmapi,
  * iphlpapi, ntdll), which these machines lack: exactly the functions that the project declares
- * through DllImport, with their declared signatures, and one of its own that hands it the mouse
- * (MouseMessage). The build compiles this file once and puts it beside every program and test as
+ * through DllImport, with their declared signatures, and two of its own that hand it the mouse and
+ * the keyboard (MouseMessage, KeyMessage). The build compiles this file once and puts it beside every program and test as
  * libuser32.so, libkernel32.so, libshell32.so, libdwmapi.so, libiphlpapi.so and libntdll.so, the
  * names Mono probes for those DLLs in the assembly's folder.
  *
@@ -214,21 +214,35 @@ HANDLE SetWindowsHookEx(int32_t type, HookProc fn, HANDLE module, int32_t thread
 	return h;
 }
 
-/* No Windows function: the mouse belongs to Mono's toolkit, so the window that gets a mouse message tells it here
- * (the point on the screen), and it goes to the mouse hooks (WH_MOUSE) as the system hands it to them first. */
-void MouseMessage(HANDLE hwnd, int32_t message, int32_t x, int32_t y)
+/* A message to the hooks of a type, as the system hands it to them first: the hook set last first. */
+static void CallHooks(int32_t type, HANDLE wParam, HANDLE lParam)
 {
-	struct { int32_t x, y; HANDLE hwnd; int32_t hitTest; HANDLE extraInfo; } info = { x, y, hwnd, 1 /* HTCLIENT */, 0 };
 	HookProc hooks[16];
 	int n = 0, i;
 	Kept *k;
 	pthread_mutex_lock(&s_lock);
 	for (k = s_kept; k && n < 16; k = k->next)
-		if (k->kind == K_HOOK && k->v[0] == 7 /* WH_MOUSE */)
+		if (k->kind == K_HOOK && k->v[0] == type)
 			hooks[n++] = (HookProc)k->p;
 	pthread_mutex_unlock(&s_lock);
-	for (i = 0; i < n; i++) /* the hook set last first */
-		hooks[i](0 /* HC_ACTION */, message, (HANDLE)&info);
+	for (i = 0; i < n; i++)
+		hooks[i](0 /* HC_ACTION */, wParam, lParam);
+}
+
+/* No Windows function: the mouse belongs to Mono's toolkit, so the window that gets a mouse message tells it here
+ * (the point on the screen), and it goes to the mouse hooks (WH_MOUSE). */
+void MouseMessage(HANDLE hwnd, int32_t message, int32_t x, int32_t y)
+{
+	struct { int32_t x, y; HANDLE hwnd; int32_t hitTest; HANDLE extraInfo; } info = { x, y, hwnd, 1 /* HTCLIENT */, 0 };
+	CallHooks(7 /* WH_MOUSE */, message, (HANDLE)&info);
+}
+
+/* No Windows function either: the keyboard too belongs to Mono's toolkit, so a key that the thread gets (its virtual
+ * key, going down or up) is told here and goes to the keyboard hooks (WH_KEYBOARD); lParam holds a repeat count of 1
+ * and, for a key going up, the previous-state and transition bits. */
+void KeyMessage(int32_t key, int32_t up)
+{
+	CallHooks(2 /* WH_KEYBOARD */, key, up ? (HANDLE)0xC0000001u : 1);
 }
 
 int32_t UnhookWindowsHookEx(HANDLE hook)

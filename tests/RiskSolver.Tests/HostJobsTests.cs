@@ -194,6 +194,29 @@ namespace RiskSolver.Tests
             Assert.EndsWith("]Model!$B$2", _rs.SelectRange("=B1", "Pick a cell"));
         }
 
+        /// <summary>A left click on the spreadsheet's window at a cell (cells of 64 by 20 pixels), as a user's.</summary>
+        void ClickSheet(int row, int column)
+        {
+            var proc = typeof(Form).GetMethod("WndProc", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            IntPtr point = (IntPtr)(((row - 1) * 20 + 10) << 16 | ((column - 1) * 64 + 10));
+            proc.Invoke(_main, new object[] { Message.Create(_main.Handle, 0x201, (IntPtr)1, point) });
+            proc.Invoke(_main, new object[] { Message.Create(_main.Handle, 0x202, IntPtr.Zero, point) });
+        }
+
+        [Fact]
+        public void AClickOnTheSheetFillsTheRangePrompt()
+        {
+            string box = null;
+            AsUser("FrmSelectRange", prompt =>
+            {
+                ClickSheet(3, 4);
+                box = prompt.Controls.OfType<TextBox>().First().Text;
+                Click(prompt, "Cancel");
+            });
+            _rs.SelectRange("=B1", "Pick a cell");
+            Assert.Equal("$D$3", box);
+        }
+
         [Fact]
         public void DefineOutputRefCellWritesTheMarkerWhoseTrialsAreTheCellsOwn()
         {
@@ -217,13 +240,7 @@ namespace RiskSolver.Tests
         {
             _excel.ActiveSheet.get_Range("B2", Type.Missing).Select();
             // As a user would: a left click on the spreadsheet's window at C4 (cells of 64 by 20 pixels).
-            AsUser("RefEditRangeForm", prompt =>
-            {
-                var proc = typeof(Form).GetMethod("WndProc", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-                IntPtr point = (IntPtr)((3 * 20 + 10) << 16 | (2 * 64 + 10));
-                proc.Invoke(_main, new object[] { Message.Create(_main.Handle, 0x201, (IntPtr)1, point) });
-                proc.Invoke(_main, new object[] { Message.Create(_main.Handle, 0x202, IntPtr.Zero, point) });
-            });
+            AsUser("RefEditRangeForm", prompt => ClickSheet(4, 3));
             Assert.EndsWith("]Model!$C$4", _rs.BallonSelectRange("Pick a cell", 1, 120, 16));
         }
 

@@ -28,11 +28,12 @@ namespace Teldazo.UI
       refSelStyleFlags = 7,
       /// <summary>
       /// Styles named by the forms and grid cells, in terms of the flags above: a plain or
-      /// single-area pick, a pick that may add areas, and a single cell.
+      /// single-area pick, a pick that may add areas, and an A1 address of the area picked (a
+      /// cell or a data range).
       /// </summary>
       Normal = refAreaSel,
       xlMergeSingleArea = refAreaSel,
       xlMergeMultiArea = refMultiAreasSel,
-      A1 = refSingleCellSel
+      A1 = refAreaSel
   };
 }

@@ -7,6 +7,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using Forms = System.Windows.Forms;
 using Xl = Microsoft.Office.Interop.Excel;
 
 namespace ExcelStandIn
@@ -66,8 +67,41 @@ namespace ExcelStandIn
         public string Version { get { return "16.0"; } }
 
         /// <summary>Handle of the application's main window: the stand-in has none of its own, so the host that
-        /// shows one sets it.</summary>
-        public long Hwnd { get; set; }
+        /// shows one sets it. On that window, its grid of cells of 64 by 20 pixels from the top left of the client area
+        /// (as the engine's RiskUtils lays it), a left click selects the cell under it, and a drag the cells from there
+        /// to the one under the pointer.</summary>
+        public long Hwnd
+        {
+            get { return _hwnd; }
+            set
+            {
+                _hwnd = value;
+                Forms.Control main = Forms.Control.FromHandle(new IntPtr(value));
+                if (main == null) return;
+                main.MouseDown += (s, e) => { _dragFrom = e.Button == Forms.MouseButtons.Left ? CellAt(main, e.Location) : null; _dragTo = null; Drag(main, e); };
+                main.MouseMove += (s, e) => Drag(main, e);
+                main.MouseUp += (s, e) => { Drag(main, e); _dragFrom = null; };
+            }
+        }
+        long _hwnd;
+        const int CellWidth = 64, CellHeight = 20;
+        Area? _dragFrom, _dragTo;
+
+        /// <summary>The cell of the main window's grid at a point of its client area; null off the window.</summary>
+        Area? CellAt(Forms.Control main, System.Drawing.Point p)
+        {
+            if (!main.ClientRectangle.Contains(p) || ActiveSheet == null) return null;
+            return new Area(p.Y / CellHeight + 1, p.X / CellWidth + 1, p.Y / CellHeight + 1, p.X / CellWidth + 1);
+        }
+
+        /// <summary>Selects the cells from the one under the button-down to the one under the pointer, when they change.</summary>
+        void Drag(Forms.Control main, Forms.MouseEventArgs e)
+        {
+            Area? to = CellAt(main, e.Location) ?? _dragTo;
+            if (_dragFrom == null || to == null || _dragTo != null && to.Value.Equals(_dragTo.Value)) return;
+            _dragTo = to;
+            new Range(ActiveSheet, new Area(_dragFrom.Value.R1, _dragFrom.Value.C1, to.Value.R1, to.Value.C1)).Select();
+        }
 
         /// <summary>Separators and other regional settings: 3 decimal separator, 5 list separator.</summary>
         public string get_International(object Index)
