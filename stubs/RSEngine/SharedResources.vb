@@ -15,8 +15,8 @@ Namespace RSEngine
         Private _refEdit As Object
         Private _modal As Boolean
         Private _keys As KeyFilter
-        ''' <summary>The cell under the button-down being handed to the control, Nothing outside one.</summary>
-        Private _cell As Object
+        ''' <summary>Whether a button-down is being handed to the control.</summary>
+        Private _buttonDown As Boolean
         Private Const WM_LBUTTONDOWN As Integer = &H201, WM_LBUTTONUP As Integer = &H202, MK_LBUTTON As Integer = 1
 
         Friend Sub New(engine As Resources)
@@ -86,19 +86,18 @@ Namespace RSEngine
         Private Declare Sub KeyMessage Lib "user32" (key As Integer, up As Integer)
 
         ''' <summary>A left button down on the main window, to the mouse hooks and then to the registered control as that
-        ''' message (with the button held and the point in the window); the cell under it is the one DefaultWinProc
-        ''' selects meanwhile.</summary>
+        ''' message (with the button held and the point in the window); the spreadsheet stand-in has selected the cell
+        ''' under it.</summary>
         Private Sub SheetMouseDown(sender As Object, e As Windows.Forms.MouseEventArgs)
             If e.Button <> Windows.Forms.MouseButtons.Left Then Return
-            Dim p = CType(sender, Windows.Forms.Control).PointToScreen(e.Location), row As Integer, col As Integer
+            Dim p = CType(sender, Windows.Forms.Control).PointToScreen(e.Location)
             MouseMessage(CType(sender, Windows.Forms.Control).Handle, WM_LBUTTONDOWN, p.X, p.Y)
             If _refEdit Is Nothing Then Return
-            Call New RiskUtils(_engine).MousePointToRowCol(_engine.Application, p.X, p.Y, row, col)
-            _cell = If(row > 0, _engine.Application.ActiveSheet.Cells.get_Item(row, col), Nothing)
+            _buttonDown = True
             Try
                 _refEdit.WkbMsgHandler(WM_LBUTTONDOWN, MK_LBUTTON, (e.Y << 16) Or (e.X And &HFFFF))
             Finally
-                _cell = Nothing
+                _buttonDown = False
             End Try
         End Sub
 
@@ -133,14 +132,12 @@ Namespace RSEngine
             End Set
         End Property
 
-        ''' <summary>The spreadsheet's own handling of the sheet message being processed: a left button down on a cell
-        ''' selects it, and a drag from there goes on until the button is up (the spreadsheet stand-in selecting the
-        ''' cells to the one under the pointer). Gives 0.</summary>
+        ''' <summary>The spreadsheet's own handling of the sheet message being processed: a drag from a left button down
+        ''' goes on until the button is up (the spreadsheet stand-in selecting the cells from the one under the button-down
+        ''' to the one under the pointer). Gives 0.</summary>
         Public Function DefaultWinProc() As Integer
-            Dim cell = _cell
-            If cell Is Nothing Then Return 0
-            _cell = Nothing
-            cell.Select()
+            If Not _buttonDown Then Return 0
+            _buttonDown = False
             While (Windows.Forms.Control.MouseButtons And Windows.Forms.MouseButtons.Left) <> 0
                 Windows.Forms.Application.DoEvents()
                 Threading.Thread.Sleep(10)
