@@ -34,7 +34,8 @@ namespace AddinHost
                 return 2;
             }
             ExcelStandIn.Application excel = new ExcelStandIn.Application();
-            Form main = new Form { Text = "Spreadsheet" };
+            // As large as a spreadsheet's main window: the screen's working area.
+            Form main = new Form { Text = "Spreadsheet", StartPosition = FormStartPosition.Manual, Bounds = Screen.PrimaryScreen.WorkingArea };
             main.Show();
             // Shown and activated, the spreadsheet's window is the foreground window, as on the real system.
             SetForegroundWindow(main.Handle);

@@ -8,11 +8,12 @@
  *
  * Each function does the plain thing that lets its caller go on. State the caller reads back is
  * kept: window and class longs, scroll ranges and positions, disabled windows, the foreground
- * window last set, registered hooks. Windows themselves belong to Mono's own toolkit, which this
- * library cannot see, so a query about one answers as the system does for an unknown handle:
- * FALSE, a zero rectangle, no child or sibling windows, no class name.
+ * window last set, registered hooks. Windows themselves belong to Mono's own toolkit: GetWindowRect
+ * asks the X server it draws on, and any other query about one answers as the system does for an
+ * unknown handle: FALSE, a zero rectangle, no child or sibling windows, no class name.
  */
 #include <dirent.h>
+#include <dlfcn.h>
 #include <pthread.h>
 #include <stdint.h>
 #include <stdio.h>
@@ -100,7 +101,49 @@ BOOL WaitMessage(void) { usleep(10000); return 1; }
 typedef struct { int32_t left, top, right, bottom; } RECT;
 typedef struct { int32_t x, y, width, height; } RECTANGLE;
 
-BOOL GetWindowRect(HANDLE hwnd, RECT *rc) { memset(rc, 0, sizeof *rc); return 0; }
+/* A window's place on the screen, as the X server that Mono's toolkit draws on answers it: under Mono a handle of
+ * the process's windows is the X window it draws. The server is asked through libxcb, loaded when first needed,
+ * whose calls answer an unknown window with an error rather than ending the process. */
+typedef struct { uint32_t sequence; } XcbCookie;
+typedef struct { uint8_t type, depth; uint16_t sequence; uint32_t length, root; int16_t x, y; uint16_t width, height; } XcbGeometry;
+typedef struct { uint8_t type, sameScreen; uint16_t sequence; uint32_t length, child; int16_t x, y; } XcbPoint;
+static void *s_xcb, *(*s_geometryReply)(void *, XcbCookie, void **), *(*s_pointReply)(void *, XcbCookie, void **);
+static XcbCookie (*s_geometry)(void *, uint32_t), (*s_translate)(void *, uint32_t, uint32_t, int16_t, int16_t);
+
+BOOL GetWindowRect(HANDLE hwnd, RECT *rc)
+{
+	XcbGeometry *g = 0;
+	XcbPoint *at = 0;
+	void *error = 0;
+	memset(rc, 0, sizeof *rc);
+	pthread_mutex_lock(&s_lock);
+	if (!s_xcb) {
+		void *lib = dlopen("libxcb.so.1", RTLD_NOW), *(*connect)(const char *, int *);
+		if (lib && (connect = dlsym(lib, "xcb_connect")) && (s_xcb = connect(0, 0))
+				&& ((int (*)(void *))dlsym(lib, "xcb_connection_has_error"))(s_xcb))
+			s_xcb = 0;
+		if (s_xcb) {
+			s_geometry = dlsym(lib, "xcb_get_geometry");
+			s_geometryReply = dlsym(lib, "xcb_get_geometry_reply");
+			s_translate = dlsym(lib, "xcb_translate_coordinates");
+			s_pointReply = dlsym(lib, "xcb_translate_coordinates_reply");
+		}
+	}
+	if (s_xcb && hwnd > 0 && hwnd <= 0xffffffff
+			&& (g = s_geometryReply(s_xcb, s_geometry(s_xcb, (uint32_t)hwnd), &error)))
+		at = s_pointReply(s_xcb, s_translate(s_xcb, (uint32_t)hwnd, g->root, 0, 0), &error);
+	pthread_mutex_unlock(&s_lock);
+	if (at) {
+		rc->left = at->x;
+		rc->top = at->y;
+		rc->right = at->x + g->width;
+		rc->bottom = at->y + g->height;
+	}
+	free(g);
+	free(at);
+	free(error);
+	return at != 0;
+}
 BOOL GetClientRect(HANDLE hwnd, void *rc) { memset(rc, 0, sizeof(RECT)); return 0; }
 int32_t GetClassName(HANDLE hwnd, char *name, int32_t max) { if (max > 0) name[0] = 0; return 0; }
 HANDLE GetParent(HANDLE hwnd) { return 0; }

@@ -194,6 +194,21 @@ namespace RiskSolver.Tests
             Assert.EndsWith("]Model!$B$2", _rs.SelectRange("=B1", "Pick a cell"));
         }
 
+        [Fact]
+        public void TheRangePromptOpensCentredOnTheSpreadsheetsWindow()
+        {
+            System.Drawing.Rectangle prompt = System.Drawing.Rectangle.Empty;
+            AsUser("FrmSelectRange", form =>
+            {
+                prompt = form.Bounds;
+                Click(form, "Cancel");
+            });
+            _rs.SelectRange("=B1", "Pick a cell");
+            System.Drawing.Rectangle main = _main.Bounds;
+            Assert.InRange(prompt.X + prompt.Width / 2, main.X + main.Width / 2 - 1, main.X + main.Width / 2 + 1);
+            Assert.InRange(prompt.Y + prompt.Height / 2, main.Y + main.Height / 2 - 1, main.Y + main.Height / 2 + 1);
+        }
+
         /// <summary>A left click on the spreadsheet's window at a cell (cells of 64 by 20 pixels), as a user's.</summary>
         void ClickSheet(int row, int column)
         {
