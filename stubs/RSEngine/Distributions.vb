@@ -95,9 +95,9 @@ Namespace RSEngine
                 Function(p) New MD.NegativeBinomial(p(0), p(1)))
         }
 
-        ''' <summary>The distributions a formula may call: the catalogue's and the metalog.</summary>
+        ''' <summary>The distributions a formula may call: the catalogue's, the metalog and those of sample data.</summary>
         Friend Function Callable() As IEnumerable(Of DistInfo)
-            Return All.Concat({Metalog.Info})
+            Return All.Concat({Metalog.Info}).Concat(SampleValues.Infos)
         End Function
 
         Friend Function ByType(typeId As Integer) As DistInfo
@@ -154,6 +154,13 @@ Namespace RSEngine
             End Get
         End Property
 
+        ''' <summary>The base distribution when it is sample data's, else Nothing.</summary>
+        Private ReadOnly Property Data As SampleValues
+            Get
+                Return TryCast(Base, SampleValues)
+            End Get
+        End Property
+
         Friend ReadOnly Property ArgsValid As Boolean
             Get
                 Try
@@ -206,22 +213,26 @@ Namespace RSEngine
         Private Function BaseCdf(x As Double) As Double
             If Double.IsPositiveInfinity(x) Then Return 1
             If Double.IsNegativeInfinity(x) Then Return 0
+            If Data IsNot Nothing Then Return Data.Cdf(x)
             If Info.Continuous Then Return DirectCast(Base, MD.IContinuousDistribution).CumulativeDistribution(x)
             Return DirectCast(Base, MD.IDiscreteDistribution).CumulativeDistribution(x)
         End Function
 
         Private Function BasePdf(x As Double) As Double
+            If Data IsNot Nothing Then Return Data.Mass(x)
             If Info.Continuous Then Return DirectCast(Base, MD.IContinuousDistribution).Density(x)
             If x <> Math.Floor(x) Then Return 0
             Return DirectCast(Base, MD.IDiscreteDistribution).Probability(CInt(Math.Max(Math.Min(x, Integer.MaxValue), Integer.MinValue)))
         End Function
 
         Private Function BaseMin() As Double
+            If Data IsNot Nothing Then Return Data.Values.First()
             If Info.Continuous Then Return DirectCast(Base, MD.IContinuousDistribution).Minimum
             Return DirectCast(Base, MD.IDiscreteDistribution).Minimum
         End Function
 
         Private Function BaseMax() As Double
+            If Data IsNot Nothing Then Return Data.Values.Last()
             If Info.Continuous Then Return DirectCast(Base, MD.IContinuousDistribution).Maximum
             Dim m As Integer = DirectCast(Base, MD.IDiscreteDistribution).Maximum
             Return If(m = Integer.MaxValue, Double.PositiveInfinity, m)
@@ -231,6 +242,7 @@ Namespace RSEngine
         ''' the integers for discrete ones.</summary>
         Private Function BaseInv(p As Double) As Double
             If TypeOf Base Is Metalog Then Return DirectCast(Base, Metalog).Quantile(p)
+            If Data IsNot Nothing Then Return Data.Quantile(p)
             Dim lo As Double = BaseMin(), hi As Double = BaseMax()
             If p <= 0 Then Return lo
             If p >= 1 Then Return hi
@@ -255,6 +267,7 @@ Namespace RSEngine
 
         ' The base distribution's mean and variance; NaN where it has none (Cauchy).
         Private Function Mean0() As Double
+            If Data IsNot Nothing Then Return Data.Values.Average()
             Try
                 If Info.Continuous Then Return DirectCast(Base, MD.IContinuousDistribution).Mean
                 Return DirectCast(Base, MD.IDiscreteDistribution).Mean
@@ -264,6 +277,7 @@ Namespace RSEngine
         End Function
 
         Private Function Var0() As Double
+            If Data IsNot Nothing Then Dim m As Double = Mean0() : Return Data.Values.Average(Function(v) (v - m) ^ 2)
             Try
                 If Info.Continuous Then Return DirectCast(Base, MD.IContinuousDistribution).Variance
                 Return DirectCast(Base, MD.IDiscreteDistribution).Variance
@@ -322,7 +336,7 @@ Namespace RSEngine
             If _moments IsNot Nothing Then Return _moments
             Dim m1 As Double = 0, m2 As Double = 0, m3 As Double = 0, m4 As Double = 0
             Dim xs As New List(Of Double), ws As New List(Of Double)
-            If Info.Continuous Then
+            If Info.Continuous OrElse Data IsNot Nothing Then
                 Const N As Integer = 4000
                 For i = 0 To N - 1
                     xs.Add(Inverse((i + 0.5) / N)) : ws.Add(1.0 / N)
@@ -349,7 +363,13 @@ Namespace RSEngine
         Friend ReadOnly Property Mode As Double
             Get
                 Dim m As Double
-                If Info.Continuous Then m = DirectCast(Base, MD.IContinuousDistribution).Mode Else m = DirectCast(Base, MD.IDiscreteDistribution).Mode
+                If Data IsNot Nothing Then
+                    m = Data.Values.GroupBy(Function(v) v).OrderByDescending(Function(g) g.Count()).First().Key
+                ElseIf Info.Continuous Then
+                    m = DirectCast(Base, MD.IContinuousDistribution).Mode
+                Else
+                    m = DirectCast(Base, MD.IDiscreteDistribution).Mode
+                End If
                 m += Shift
                 Return Math.Min(Math.Max(m, LowerBound), UpperBound)
             End Get
@@ -380,6 +400,35 @@ Namespace RSEngine
                 _moments = Nothing
             End Try
         End Sub
+    End Class
+
+    ''' <summary>The distribution of sample data (PsiSip, PsiResample): the data's values, each equally likely.</summary>
+    Friend Class SampleValues
+        ''' <summary>The catalogue rows of PsiSip and PsiResample: their one parameter takes every value of the data.</summary>
+        Friend Shared ReadOnly Infos As DistInfo() = {
+            New DistInfo(55, "Sip", False, {"Data"}, {Double.NaN}, {Double.NegativeInfinity}, {Double.PositiveInfinity}, Function(p) New SampleValues(p)),
+            New DistInfo(44, "Resample", False, {"Data"}, {Double.NaN}, {Double.NegativeInfinity}, {Double.PositiveInfinity}, Function(p) New SampleValues(p))}
+
+        ''' <summary>The values in ascending order.</summary>
+        Friend ReadOnly Values As Double()
+
+        Friend Sub New(values As Double())
+            If values.Any(AddressOf Double.IsNaN) Then Throw New ArgumentException("The data are not all numbers.")
+            Me.Values = values.OrderBy(Function(v) v).ToArray()
+        End Sub
+
+        Friend Function Cdf(x As Double) As Double
+            Return Values.Count(Function(v) v <= x) / CDbl(Values.Length)
+        End Function
+
+        Friend Function Mass(x As Double) As Double
+            Return Values.Count(Function(v) v = x) / CDbl(Values.Length)
+        End Function
+
+        ''' <summary>The least value whose cumulative probability reaches p.</summary>
+        Friend Function Quantile(p As Double) As Double
+            Return Values(Math.Max(0, Math.Min(Values.Length, CInt(Math.Ceiling(p * Values.Length))) - 1))
+        End Function
     End Class
 
 End Namespace

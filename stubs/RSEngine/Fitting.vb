@@ -176,10 +176,15 @@ Namespace RSEngine
         Implements MD.IContinuousDistribution
 
         ''' <summary>The catalogue row of the metalog: its parameters are the lower and upper bounds (NaN for none), then the
-        ''' coefficients a1 to ak, as PsiMetalog takes them (the coefficients as one array or range).</summary>
+        ''' coefficients a1 to ak, as PsiMetalog takes them (the coefficients as one array or range). Parameters whose
+        ''' quantile does not rise everywhere (bounds in the wrong order, a falling series, one coefficient) are not valid.</summary>
         Friend Shared ReadOnly Info As New DistInfo(59, "Metalog", True, {"lowerBound", "upperBound", "aCoefficients"}, {Double.NaN, Double.NaN, 0, 1},
             {Double.NegativeInfinity, Double.NegativeInfinity, Double.NegativeInfinity}, {Double.PositiveInfinity, Double.PositiveInfinity, Double.PositiveInfinity},
-            Function(p) New Metalog(p.Skip(2).ToArray(), p(0), p(1)))
+            Function(p)
+                Dim m As New Metalog(p.Skip(2).ToArray(), p(0), p(1))
+                If Not m.Feasible Then Throw New ArgumentException("The metalog's quantile does not rise everywhere.")
+                Return m
+            End Function)
 
         Private ReadOnly _a As Double(), _lb As Double, _ub As Double
 
@@ -232,7 +237,7 @@ Namespace RSEngine
             If Double.IsNaN(_lb) AndAlso Double.IsNaN(_ub) Then Return m
             If Double.IsNaN(_ub) Then Return _lb + Math.Exp(m)
             If Double.IsNaN(_lb) Then Return _ub - Math.Exp(-m)
-            Return (_lb + _ub * Math.Exp(m)) / (1 + Math.Exp(m))
+            Return Math.Max(_lb, Math.Min(_ub, (_lb + _ub * Math.Exp(m)) / (1 + Math.Exp(m))))
         End Function
 
         ''' <summary>The slope of the quantile at y: the inverse of the density there.</summary>

@@ -1,7 +1,8 @@
 ' Stands in for the native engine's simulation model: Problem, Model, Solver, Variable, Function, Statistics and
 ' their collections, and the ParamsFinder that lists a workbook's parameter cells. Problem.RSInit reads a workbook through the spreadsheet's object model (by late binding, as the
 ' native engine reads it through COM) and finds its uncertain inputs (each call of a distribution function in a cell
-' formula is one variable) and its outputs (cells whose formula calls PsiOutput). Solver.Simulate recalculates the
+' formula is one variable, and so is each cell whose formula calls PsiInput) and its outputs (cells whose formula calls
+' PsiOutput). Solver.Simulate recalculates the
 ' workbook once per trial, the distribution functions drawing their values through the engine (see Resources.vb),
 ' and keeps every trial of every input and output with the workbook's model, where later Problems find them.
 Imports System.Text.RegularExpressions
@@ -51,7 +52,8 @@ Namespace RSEngine
         End Function
     End Module
 
-    ''' <summary>One input of a model: a distribution call, the n-th in its cell's formula.</summary>
+    ''' <summary>One input of a model: a distribution call, the n-th in its cell's formula, or a cell whose formula
+    ''' calls PsiInput (Occurrence -1), whose trials are the cell's values.</summary>
     Friend Class ModelInput
         Friend Address As String
         Friend Cell As Object
@@ -59,7 +61,7 @@ Namespace RSEngine
         Friend FcnName As String
         Friend ReadOnly Property TrialKey As String
             Get
-                Return Key(Address) & "#" & Occurrence
+                Return Key(Address) & If(Occurrence < 0, "", "#" & Occurrence)
             End Get
         End Property
     End Class
@@ -115,7 +117,7 @@ Namespace RSEngine
         Friend Sub Scan()
             Inputs.Clear()
             Outputs.Clear()
-            Dim pattern As String = "(?<![A-Za-z0-9_.])(" & String.Join("|", DistCatalog.Callable().Select(Function(d) d.FcnName).Concat({"PsiSip", "PsiResample"}).ToArray()) & ")\s*\("
+            Dim pattern As String = "(?<![A-Za-z0-9_.])(" & String.Join("|", DistCatalog.Callable().Select(Function(d) d.FcnName).ToArray()) & ")\s*\("
             For Each ws As Object In Workbook.Worksheets
                 For Each c As Object In ws.UsedRange.Cells
                     If Not CBool(c.HasFormula) Then Continue For
@@ -126,6 +128,9 @@ Namespace RSEngine
                         Inputs.Add(New ModelInput With {.Address = addr, .Cell = c, .Occurrence = n, .FcnName = m.Groups(1).Value})
                         n += 1
                     Next
+                    If Regex.IsMatch(f, "(?<![A-Za-z0-9_.])PsiInput\s*\(", RegexOptions.IgnoreCase) Then
+                        Inputs.Add(New ModelInput With {.Address = addr, .Cell = c, .Occurrence = -1, .FcnName = "PsiInput"})
+                    End If
                     If Regex.IsMatch(f, "(?<![A-Za-z0-9_.])PsiOutput\s*\(", RegexOptions.IgnoreCase) Then
                         Outputs.Add(New ModelOutput With {.Address = addr, .Cell = c})
                     End If
@@ -736,7 +741,7 @@ Namespace RSEngine
         End Property
 
         ''' <summary>Loads the result files of a cluster run (their paths separated by ';'): each file holds one run's
-        ''' trials, and they become the simulations of the workbook they name, in order.</summary>
+        ''' trials, and they become the simulations of the workbook they name, in order, and the workbook is recalculated.</summary>
         Public Sub Load(FileName As String)
             Dim runs As New List(Of Dictionary(Of String, Double()))
             Dim model As WorkbookModel = Nothing
@@ -752,6 +757,8 @@ Namespace RSEngine
             Next
             If model Is Nothing Then Throw New InvalidOperationException("No open workbook is the one these results are of.")
             model.LoadRuns(runs)
+            ' The statistic cells show the runs' statistics.
+            model.Workbook.Application.Calculate()
         End Sub
 
         Public Sub Simulate(SimType As Integer, Index As Integer)

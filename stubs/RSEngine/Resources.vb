@@ -440,13 +440,19 @@ Namespace RSEngine
             Return If(m Is Nothing, New Integer() {}, Enumerable.Range(0, m.SimTrials.Count).ToArray())
         End Function
 
-        ''' <summary>Whether the engine shows a status for a failed simulation (it shows none).</summary>
+        ''' <summary>Shows the user why the last simulation failed; False: there is nothing to retry.</summary>
         Public Function ProcessSimStatus(prob As Object) As Boolean
+            ShowSimError()
             Return False
         End Function
 
+        Private Sub ShowSimError()
+            System.Windows.Forms.MessageBox.Show("The simulation failed: " & LastError, AppTitle,
+                System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error)
+        End Sub
+
         ''' <summary>Runs the simulation of a workbook's model: one recalculation per trial, keeping the value drawn by
-        ''' every distribution call and the value of every output cell. 0 when complete, 999 when it failed.</summary>
+        ''' every distribution call and the value of every PsiInput and output cell. 0 when complete, 999 when it failed.</summary>
         Friend Function RunSimulation(model As WorkbookModel) As Integer
             If _simulating Then LastError = "A simulation is already running." : Return 999
             _simulating = True
@@ -465,6 +471,7 @@ Namespace RSEngine
                     Dim trials As New Dictionary(Of String, Double())
                     For Each i In model.Inputs : trials(i.TrialKey) = New Double(n - 1) {} : Next
                     For Each o In model.Outputs : trials(Key(o.Address)) = New Double(n - 1) {} : Next
+                    Dim valueOf = Function(cell As Object) If(TypeOf cell.Value2 Is Double, CDbl(cell.Value2), Double.NaN)
                     Dim runTrials = Sub()
                                         For t = 0 To n - 1
                                             _sim.Trial = t
@@ -473,11 +480,10 @@ Namespace RSEngine
                                             app.Calculate()
                                             For Each i In model.Inputs
                                                 Dim v As Double
-                                                trials(i.TrialKey)(t) = If(_sim.Draws.TryGetValue(i.TrialKey, v), v, Double.NaN)
+                                                trials(i.TrialKey)(t) = If(i.Occurrence < 0, valueOf(i.Cell), If(_sim.Draws.TryGetValue(i.TrialKey, v), v, Double.NaN))
                                             Next
                                             For Each o In model.Outputs
-                                                Dim v As Object = o.Cell.Value2
-                                                trials(Key(o.Address))(t) = If(TypeOf v Is Double, CDbl(v), Double.NaN)
+                                                trials(Key(o.Address))(t) = valueOf(o.Cell)
                                             Next
                                         Next
                                     End Sub
@@ -525,8 +531,9 @@ Namespace RSEngine
             If _simulating OrElse Not SimulationEnabled OrElse Listener Is Nothing OrElse Not Listener.Attached OrElse Workbook Is Nothing Then Return
             Dim m = ModelOf(Workbook)
             m.Scan()
-            If m.Inputs.Count > 0 Then RunSimulation(m)
+            If m.Inputs.Count > 0 AndAlso RunSimulation(m) <> 0 Then ShowSimError()
         End Sub
+
 
         ''' <summary>The cells of a workbook that hold its outputs (or its inputs), one line per cell: sheet, left, top,
         ''' right and bottom, separated by tabs.</summary>
@@ -686,14 +693,14 @@ Namespace RSEngine
         Public Function CallFunction(name As String, args As Object(), caller As Object) As Object
             Try
                 Dim info = ByName(name)
+                If SampleValues.Infos.Contains(info) Then Return SampleData(name, args, caller)
                 If info IsNot Nothing Then Return Distribution(info, args, caller)
                 Select Case name.ToLowerInvariant()
                     Case "psioutput", "psiinput", "psicubeoutput"
                         ' A reference-cell marker takes the value of the cell it refers to; the in-cell form adds nothing.
                         If args.Length = 0 OrElse TypeOf args(0) Is ControlArg OrElse TypeOf args(0) Is Reflection.Missing Then Return 0.0
                         Return ToNumber(args(0))
-                    Case "psisip", "psiresample"
-                        Return SampleData(name, args, caller)
+
                     Case "psitruncate"
                         Return New ControlArg(name, {1, 2}, {Arg(args, 0, MINF), Arg(args, 1, PINF)})
                     Case "psicensor"

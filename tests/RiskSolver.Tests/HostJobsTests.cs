@@ -63,6 +63,10 @@ namespace RiskSolver.Tests
             _excel.ActiveSheet.get_Range("B3", Type.Missing).Select();
             _rs.DefineInputInCell();
             Assert.Equal("= 9 + PsiInput()", Formula("B3"));
+            // The marked cell is then an input of the model, listed with its distributions.
+            JArray inputs = (JArray)JObject.Parse(_rs.Overlay_GetList("{}"))["inputs"];
+            Assert.Contains("'Model'!$B$3", inputs.Select(i => (string)i["id"]));
+
         }
 
         [Fact]
