@@ -113,6 +113,11 @@ Namespace RSEngine
             SimulateStatus = 0
         End Sub
 
+        ''' <summary>The numbers of an element of a result (a cluster run's file, a server's solution), separated by spaces.</summary>
+        Friend Shared Function ValuesOf(text As String) As Double()
+            Return text.Split({" "c}, StringSplitOptions.RemoveEmptyEntries).Select(Function(v) Double.Parse(v, Globalization.CultureInfo.InvariantCulture)).ToArray()
+        End Function
+
         ''' <summary>Reads every formula of every worksheet of the workbook.</summary>
         Friend Sub Scan()
             Inputs.Clear()
@@ -750,8 +755,7 @@ Namespace RSEngine
                 If model Is Nothing Then model = _p.Root.ModelOfBook(doc.Attribute("workbook").Value)
                 Dim trials As New Dictionary(Of String, Double())
                 For Each t In doc.Elements("trials")
-                    trials(t.Attribute("key").Value) = t.Value.Split({" "c}, StringSplitOptions.RemoveEmptyEntries).
-                        Select(Function(v) Double.Parse(v, Globalization.CultureInfo.InvariantCulture)).ToArray()
+                    trials(t.Attribute("key").Value) = WorkbookModel.ValuesOf(t.Value)
                 Next
                 runs.Add(trials)
             Next

@@ -462,9 +462,14 @@ Namespace RSEngine
 
         Public ReadOnly Property NumParams As Integer
             Get
-                Return If(_type = 6 OrElse _type = 10 OrElse _type = 13 OrElse _type = 14 OrElse _type = 19, 1, 0)
+                Return ParamCount(_type)
             End Get
         End Property
+
+        ''' <summary>The arguments of a statistic of that type after its cell: 1 for a percentile, target or confidence.</summary>
+        Friend Shared Function ParamCount(type As Integer) As Integer
+            Return If(type = 6 OrElse type = 10 OrElse type = 13 OrElse type = 14 OrElse type = 19, 1, 0)
+        End Function
     End Class
 
 End Namespace

@@ -306,17 +306,17 @@ Namespace RSEngine
                 Catch ex As Exception
                     Continue For
                 End Try
-                Dim values = v.Value.Split({" "c}, StringSplitOptions.RemoveEmptyEntries)
+                Dim values = WorkbookModel.ValuesOf(v.Value)
                 Dim i As Integer = 0
                 For Each c As Object In range.Cells
-                    If i < values.Length Then c.Value2 = Double.Parse(values(i), Globalization.CultureInfo.InvariantCulture)
+                    If i < values.Length Then c.Value2 = values(i)
                     i += 1
                 Next
             Next
             Dim trials As New Dictionary(Of String, Double())
             For Each t In result.Elements("trials")
                 Dim cells = CType(Application.get_Range(t.Attribute("name").Value).Cells, IEnumerable).Cast(Of Object)().ToList()
-                Dim values = t.Value.Split({" "c}, StringSplitOptions.RemoveEmptyEntries).Select(Function(x) Double.Parse(x, Globalization.CultureInfo.InvariantCulture)).ToArray()
+                Dim values = WorkbookModel.ValuesOf(t.Value)
                 Dim n As Integer = values.Length \ cells.Count
                 For i = 0 To cells.Count - 1
                     trials(Key(OfCell(cells(i)))) = values.Skip(i * n).Take(n).ToArray()
@@ -534,7 +534,6 @@ Namespace RSEngine
             If m.Inputs.Count > 0 AndAlso RunSimulation(m) <> 0 Then ShowSimError()
         End Sub
 
-
         ''' <summary>The cells of a workbook that hold its outputs (or its inputs), one line per cell: sheet, left, top,
         ''' right and bottom, separated by tabs.</summary>
         Public Function PsiCells(wkb As Object, bOutputs As Boolean) As String
@@ -700,7 +699,6 @@ Namespace RSEngine
                         ' A reference-cell marker takes the value of the cell it refers to; the in-cell form adds nothing.
                         If args.Length = 0 OrElse TypeOf args(0) Is ControlArg OrElse TypeOf args(0) Is Reflection.Missing Then Return 0.0
                         Return ToNumber(args(0))
-
                     Case "psitruncate"
                         Return New ControlArg(name, {1, 2}, {Arg(args, 0, MINF), Arg(args, 1, PINF)})
                     Case "psicensor"
@@ -826,7 +824,7 @@ Namespace RSEngine
         ''' (from 1) that follows the statistic's own arguments; #N/A before a simulation.</summary>
         Private Function Statistic(type As Integer, args As Object()) As Object
             If _sim IsNot Nothing OrElse args.Length = 0 Then Return ErrNA
-            Dim at As Integer = If({6, 10, 13, 14, 19}.Contains(type), 2, 1)
+            Dim at As Integer = 1 + StatisticsProperty.ParamCount(type)
             Dim t = TrialsAt(OfCell(args(0)), If(args.Length > at, CInt(Arg(args, at, 1)) - 1, -1))
             If t Is Nothing Then Return ErrNA
             Dim s As New Statistics(t)
