@@ -210,15 +210,17 @@ Namespace RSEngine
 
         ' Base distribution (before shift, truncation and censoring).
 
+        ' Outside its support a distribution's cumulative probability is 0 below and 1 above, and its density 0.
         Private Function BaseCdf(x As Double) As Double
-            If Double.IsPositiveInfinity(x) Then Return 1
-            If Double.IsNegativeInfinity(x) Then Return 0
+            If Double.IsPositiveInfinity(x) OrElse x >= BaseMax() Then Return 1
+            If Double.IsNegativeInfinity(x) OrElse x < BaseMin() Then Return 0
             If Data IsNot Nothing Then Return Data.Cdf(x)
             If Info.Continuous Then Return DirectCast(Base, MD.IContinuousDistribution).CumulativeDistribution(x)
             Return DirectCast(Base, MD.IDiscreteDistribution).CumulativeDistribution(x)
         End Function
 
         Private Function BasePdf(x As Double) As Double
+            If x < BaseMin() OrElse x > BaseMax() Then Return 0
             If Data IsNot Nothing Then Return Data.Mass(x)
             If Info.Continuous Then Return DirectCast(Base, MD.IContinuousDistribution).Density(x)
             If x <> Math.Floor(x) Then Return 0

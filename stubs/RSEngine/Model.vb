@@ -1,10 +1,11 @@
 ' Stands in for the native engine's simulation model: Problem, Model, Solver, Variable, Function, Statistics and
-' their collections, and the ParamsFinder that lists a workbook's parameter cells. Problem.RSInit reads a workbook through the spreadsheet's object model (by late binding, as the
-' native engine reads it through COM) and finds its uncertain inputs (each call of a distribution function in a cell
-' formula is one variable, and so is each cell whose formula calls PsiInput) and its outputs (cells whose formula calls
-' PsiOutput). Solver.Simulate recalculates the
-' workbook once per trial, the distribution functions drawing their values through the engine (see Resources.vb),
-' and keeps every trial of every input and output with the workbook's model, where later Problems find them.
+' their collections, and the ParamsFinder that lists a workbook's parameter cells. Problem.RSInit reads a workbook
+' through the spreadsheet's object model (by late binding, as the native engine reads it through COM) and finds its
+' uncertain inputs (each call of a distribution function in a cell formula is one variable, and so is each cell whose
+' formula calls PsiInput and no distribution function) and its outputs (cells whose formula calls PsiOutput).
+' Solver.Simulate recalculates the workbook once per trial, the distribution functions drawing their values through
+' the engine (see Resources.vb), and keeps every trial of every input and output with the workbook's model, where later
+' Problems find them.
 Imports System.Text.RegularExpressions
 
 Namespace RSEngine
@@ -133,7 +134,7 @@ Namespace RSEngine
                         Inputs.Add(New ModelInput With {.Address = addr, .Cell = c, .Occurrence = n, .FcnName = m.Groups(1).Value})
                         n += 1
                     Next
-                    If Regex.IsMatch(f, "(?<![A-Za-z0-9_.])PsiInput\s*\(", RegexOptions.IgnoreCase) Then
+                    If n = 0 AndAlso Regex.IsMatch(f, "(?<![A-Za-z0-9_.])PsiInput\s*\(", RegexOptions.IgnoreCase) Then
                         Inputs.Add(New ModelInput With {.Address = addr, .Cell = c, .Occurrence = -1, .FcnName = "PsiInput"})
                     End If
                     If Regex.IsMatch(f, "(?<![A-Za-z0-9_.])PsiOutput\s*\(", RegexOptions.IgnoreCase) Then

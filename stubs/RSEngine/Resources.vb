@@ -295,10 +295,15 @@ Namespace RSEngine
         ''' <summary>Loads a solution a server sent (its result as XML text) into the active workbook: each variable
         ''' named by a range of the workbook gets its final values, in the range's cells in order; a simulation's
         ''' trials of each function (its cells' in order) become the workbook's simulation, as a cluster run's result
-        ''' files do (see Solver.Load), its uncertain cells keeping their formulas. Gives the solution's status.</summary>
+        ''' files do (see Solver.Load), its uncertain cells keeping their formulas. Gives the solution's status; a
+        ''' result the server refused (its error) is shown to the user and loads nothing.</summary>
         Public Function LoadSolutionFile(name As String) As String
             Dim result = Xml.Linq.XElement.Parse(name)
-            If result.Attribute("error") IsNot Nothing Then Throw New InvalidOperationException(result.Attribute("error").Value)
+            If result.Attribute("error") IsNot Nothing Then
+                System.Windows.Forms.MessageBox.Show(result.Attribute("error").Value, AppTitle,
+                    System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error)
+                Return ""
+            End If
             For Each v In result.Elements("variable")
                 Dim range As Object
                 Try

@@ -66,7 +66,6 @@ namespace RiskSolver.Tests
             // The marked cell is then an input of the model, listed with its distributions.
             JArray inputs = (JArray)JObject.Parse(_rs.Overlay_GetList("{}"))["inputs"];
             Assert.Contains("'Model'!$B$3", inputs.Select(i => (string)i["id"]));
-
         }
 
         [Fact]
@@ -98,6 +97,18 @@ namespace RiskSolver.Tests
             Assert.Equal(9, (double)d["maximum"], 6);
             // The cell keeps its own formula until the page saves.
             Assert.Equal("=PsiTriangular(4,5,7)", Formula("B2"));
+        }
+
+        [Fact]
+        public void InputPageOfAGammaGivesItsChart()
+        {
+            // The chart starts below the distribution's support, where its probabilities are 0.
+            string box = null;
+            Timer user = AsUser("MessageBoxForm", f => { box = f.Text; f.Close(); });
+            JObject d = (JObject)JObject.Parse(_rs.InputPage_Evaluate("{\"address\":\"Model!B2\",\"formula\":\"=PsiGamma(2,10)\"}"))["distData"];
+            user.Stop();
+            Assert.Null(box);
+            Assert.Contains(d["pdf"], v => (double)v > 0);
         }
 
         [Fact]
