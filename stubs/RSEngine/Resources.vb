@@ -300,8 +300,7 @@ Namespace RSEngine
         Public Function LoadSolutionFile(name As String) As String
             Dim result = Xml.Linq.XElement.Parse(name)
             If result.Attribute("error") IsNot Nothing Then
-                System.Windows.Forms.MessageBox.Show(result.Attribute("error").Value, AppTitle,
-                    System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error)
+                ShowError(result.Attribute("error").Value)
                 Return ""
             End If
             For Each v In result.Elements("variable")
@@ -452,7 +451,12 @@ Namespace RSEngine
         End Function
 
         Private Sub ShowSimError()
-            System.Windows.Forms.MessageBox.Show("The simulation failed: " & LastError, AppTitle,
+            ShowError("The simulation failed: " & LastError)
+        End Sub
+
+        ''' <summary>Shows the user an error of the engine or of a server, in a box with the add-in's title.</summary>
+        Private Sub ShowError(text As String)
+            System.Windows.Forms.MessageBox.Show(text, AppTitle,
                 System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error)
         End Sub
 
