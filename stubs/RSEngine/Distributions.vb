@@ -210,10 +210,11 @@ Namespace RSEngine
 
         ' Base distribution (before shift, truncation and censoring).
 
-        ' Outside its support a distribution's cumulative probability is 0 below and 1 above, and its density 0.
+        ' Outside its support a distribution's cumulative probability is 0 below and 1 above, and its density 0; at the
+        ' ends of its support they are their limits there (a discrete distribution keeps its mass at its minimum).
         Private Function BaseCdf(x As Double) As Double
             If Double.IsPositiveInfinity(x) OrElse x >= BaseMax() Then Return 1
-            If Double.IsNegativeInfinity(x) OrElse x < BaseMin() Then Return 0
+            If Double.IsNegativeInfinity(x) OrElse x < BaseMin() OrElse (x = BaseMin() AndAlso Info.Continuous) Then Return 0
             If Data IsNot Nothing Then Return Data.Cdf(x)
             If Info.Continuous Then Return DirectCast(Base, MD.IContinuousDistribution).CumulativeDistribution(x)
             Return DirectCast(Base, MD.IDiscreteDistribution).CumulativeDistribution(x)
@@ -222,7 +223,13 @@ Namespace RSEngine
         Private Function BasePdf(x As Double) As Double
             If x < BaseMin() OrElse x > BaseMax() Then Return 0
             If Data IsNot Nothing Then Return Data.Mass(x)
-            If Info.Continuous Then Return DirectCast(Base, MD.IContinuousDistribution).Density(x)
+            If Info.Continuous Then
+                Dim d As Double = DirectCast(Base, MD.IContinuousDistribution).Density(x)
+                ' Where the density's formula gives 0/0 at an end, its limit from inside.
+                If Double.IsNaN(d) AndAlso x = BaseMin() Then Return BasePdf(MathNet.Numerics.Precision.Increment(x))
+                If Double.IsNaN(d) AndAlso x = BaseMax() Then Return BasePdf(MathNet.Numerics.Precision.Decrement(x))
+                Return d
+            End If
             If x <> Math.Floor(x) Then Return 0
             Return DirectCast(Base, MD.IDiscreteDistribution).Probability(CInt(Math.Max(Math.Min(x, Integer.MaxValue), Integer.MinValue)))
         End Function
@@ -358,7 +365,9 @@ Namespace RSEngine
                 m2 += ws(i) * u * u : m3 += ws(i) * u * u * u : m4 += ws(i) * u * u * u * u
             Next
             If Not HasCut AndAlso Not HasCensor Then m2 = Var0()
-            _moments = New Double() {m1, m2, m3 / Math.Pow(m2, 1.5), m4 / (m2 * m2)}
+            ' Where the variance is infinite, skewness and kurtosis do not exist.
+            Dim finite As Boolean = Not Double.IsInfinity(m2)
+            _moments = New Double() {m1, m2, If(finite, m3 / Math.Pow(m2, 1.5), Double.NaN), If(finite, m4 / (m2 * m2), Double.NaN)}
             Return _moments
         End Function
 

@@ -341,6 +341,59 @@ Namespace RSEngine
             Return New Double() {t * Math.Sqrt(VarianceValue / n)}
         End Function
 
+        ''' <summary>Half-width of the confidence interval of the standard deviation (chi-square).</summary>
+        Public Function StdDevCI(Confidence As Double) As Double()
+            Dim n = Need().Length
+            If n < 2 Then Return New Double() {Double.NaN}
+            Dim a = (1 - Confidence) / 2, s2 = (n - 1) * VarianceValue
+            Dim chi = Function(p As Double) MathNet.Numerics.Distributions.ChiSquared.InvCDF(n - 1, p)
+            Return New Double() {(Math.Sqrt(s2 / chi(a)) - Math.Sqrt(s2 / chi(1 - a))) / 2}
+        End Function
+
+        ''' <summary>The mean of the trials' parts above 0 (the gain) and below 0 (the loss, as an amount).</summary>
+        Private ReadOnly Property GainValue As Double
+            Get
+                Return Need().Average(Function(d) Math.Max(d, 0))
+            End Get
+        End Property
+
+        Private ReadOnly Property LossValue As Double
+            Get
+                Return Need().Average(Function(d) Math.Max(-d, 0))
+            End Get
+        End Property
+
+        Public ReadOnly Property ExpGain As DoubleBufferRO
+            Get
+                Return One(GainValue)
+            End Get
+        End Property
+
+        Public ReadOnly Property ExpLoss As DoubleBufferRO
+            Get
+                Return One(LossValue)
+            End Get
+        End Property
+
+        ''' <summary>The expected gain, the expected loss and the mean, each over the sum of the expected gain and loss.</summary>
+        Public ReadOnly Property ExpGainRatio As DoubleBufferRO
+            Get
+                Return One(GainValue / (GainValue + LossValue))
+            End Get
+        End Property
+
+        Public ReadOnly Property ExpLossRatio As DoubleBufferRO
+            Get
+                Return One(LossValue / (GainValue + LossValue))
+            End Get
+        End Property
+
+        Public ReadOnly Property ExpValMargin As DoubleBufferRO
+            Get
+                Return One(MeanValue / (GainValue + LossValue))
+            End Get
+        End Property
+
         ''' <summary>Share of the trials at or below the target value.</summary>
         Public Function Target(TargetValue As Double) As Double()
             Dim x = Need()
@@ -358,6 +411,29 @@ Namespace RSEngine
                 r(p - 1) = PercentileValue(p / 100.0)
             Next
             Return r
+        End Function
+
+        ''' <summary>The number of bins the trials support: as many as their distinct values when these are no more than
+        ''' the square root of their count (discrete), else that square root.</summary>
+        Friend Function NumBins(ByRef discrete As Boolean) As Integer
+            Dim root = CInt(Math.Sqrt(_x.Length)), distinct = _x.Distinct().Count()
+            discrete = distinct <= root
+            Return If(discrete, distinct, root)
+        End Function
+
+        ''' <summary>The counts of the trials in n equal bins from the least to the greatest (running totals for type 1,
+        ''' totals from the right for type 2).</summary>
+        Friend Function Frequency(type As Integer, n As Integer) As Double()
+            Dim x = Need(), width As Double = (x(x.Length - 1) - x(0)) / n
+            Dim counts(n - 1) As Double
+            For Each d In x
+                counts(If(width > 0, Math.Min(n - 1, CInt(Math.Floor((d - x(0)) / width))), 0)) += 1
+            Next
+            For i = 1 To n - 1
+                If type = 1 Then counts(i) += counts(i - 1)
+                If type = 2 Then counts(n - 1 - i) += counts(n - i)
+            Next
+            Return counts
         End Function
     End Class
 
@@ -409,6 +485,13 @@ Namespace RSEngine
                 Return New DoubleMatrix(1, 99, New Statistics(TrialValues).Percentiles())
             End Get
         End Property
+
+        ''' <summary>The frequencies of the trials in as many equal bins as BinBoundary gives (FrequencyType 0 per bin, 1
+        ''' running totals, 2 totals from the right), as one row.</summary>
+        Public Function GetFrequency(FrequencyType As Integer, BinBoundary As Object) As DoubleMatrix
+            Dim f = New Statistics(TrialValues).Frequency(FrequencyType, CInt(BinBoundary))
+            Return New DoubleMatrix(1, f.Length, f)
+        End Function
     End Class
 
     ''' <summary>An uncertain variable: one distribution call in a cell.</summary>
@@ -477,7 +560,6 @@ Namespace RSEngine
                 Return Model.TrialsOf(Key(Output.Address))
             End Get
         End Property
-
 
         Public Function GetSensitivity(SenType As Integer) As DoubleMatrix
             Return GetSensitivity(SenType, Model.Inputs.Count)

@@ -429,10 +429,11 @@ Namespace RSEngine
 
         ' Statistic type numbers, as the add-in numbers them, with the function names this engine answers.
         Friend Shared ReadOnly Names As New Dictionary(Of Integer, String) From {
-            {1, "PsiKurtosis"}, {2, "PsiMax"}, {3, "PsiMean"}, {4, "PsiMin"}, {6, "PsiPercentile"}, {7, "PsiRange"},
+            {1, "PsiKurtosis"}, {2, "PsiMax"}, {3, "PsiMean"}, {4, "PsiMin"}, {5, "PsiMode"}, {6, "PsiPercentile"}, {7, "PsiRange"},
             {8, "PsiSkewness"}, {9, "PsiStdDev"}, {10, "PsiTarget"}, {11, "PsiVariance"}, {12, "PsiAbsDev"},
-            {13, "PsiBVar"}, {14, "PsiCVaR"}, {16, "PsiSemiVar"}, {15, "PsiSemiDev"}, {19, "PsiMeanCI"},
-            {27, "PsiMedian"}, {28, "PsiStdErr"}, {31, "PsiCount"}}
+            {13, "PsiBVar"}, {14, "PsiCVaR"}, {16, "PsiSemiVar"}, {15, "PsiSemiDev"}, {19, "PsiMeanCI"}, {20, "PsiStdDevCI"},
+            {27, "PsiMedian"}, {28, "PsiStdErr"}, {31, "PsiCount"}, {32, "PsiExpGain"}, {33, "PsiExpGainRatio"},
+            {34, "PsiExpLoss"}, {35, "PsiExpLossRatio"}, {36, "PsiExpValMargin"}}
 
         Public Sub Init(Val As Integer)
             StatType = Val
@@ -468,7 +469,7 @@ Namespace RSEngine
 
         ''' <summary>The arguments of a statistic of that type after its cell: 1 for a percentile, target or confidence.</summary>
         Friend Shared Function ParamCount(type As Integer) As Integer
-            Return If(type = 6 OrElse type = 10 OrElse type = 13 OrElse type = 14 OrElse type = 19, 1, 0)
+            Return If(type = 6 OrElse type = 10 OrElse type = 13 OrElse type = 14 OrElse type = 19 OrElse type = 20, 1, 0)
         End Function
     End Class
 

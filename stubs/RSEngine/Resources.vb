@@ -608,15 +608,7 @@ Namespace RSEngine
         Public Function GetFrequencyChartForAnOutput(strOutCellAddress As String, nSim As Integer, nFreqType As Integer, nNumPoints As Integer, nMaxHeight As Integer) As Integer()
             Dim t As Double() = TrialsAt(strOutCellAddress)
             If t Is Nothing OrElse t.Length = 0 OrElse nNumPoints < 1 Then Return Nothing
-            Dim lo As Double = t.Min(), width As Double = (t.Max() - lo) / nNumPoints
-            Dim counts(nNumPoints - 1) As Double
-            For Each x In t
-                counts(If(width > 0, Math.Min(nNumPoints - 1, CInt(Math.Floor((x - lo) / width))), 0)) += 1
-            Next
-            For i = 1 To nNumPoints - 1
-                If nFreqType = 1 Then counts(i) += counts(i - 1)
-                If nFreqType = 2 Then counts(nNumPoints - 1 - i) += counts(nNumPoints - i)
-            Next
+            Dim counts = New Statistics(t).Frequency(nFreqType, nNumPoints)
             Dim top As Double = counts.Max()
             Return counts.Select(Function(c) CInt(Math.Round(c * nMaxHeight / top))).ToArray()
         End Function
@@ -842,6 +834,7 @@ Namespace RSEngine
                 Case 2 : Return s.Maximum(0)
                 Case 3 : Return s.Mean(0)
                 Case 4 : Return s.Minimum(0)
+                Case 5 : Return s.Mode(0)
                 Case 6 : Return s.PercentileValue(Arg(args, 1, 0.5))
                 Case 7 : Return s.Maximum(0) - s.Minimum(0)
                 Case 8 : Return s.Skewness(0)
@@ -854,9 +847,15 @@ Namespace RSEngine
                 Case 15 : Return s.SemiDeviation()(0)
                 Case 16 : Return s.SemiVariance()(0)
                 Case 19 : Return s.MeanCI(Arg(args, 1, 0.95))(0)
+                Case 20 : Return s.StdDevCI(Arg(args, 1, 0.95))(0)
                 Case 27 : Return s.Median(0)
                 Case 28 : Return s.StdErr(0)
                 Case 31 : Return CDbl(s.NumValues)
+                Case 32 : Return s.ExpGain(0)
+                Case 33 : Return s.ExpGainRatio(0)
+                Case 34 : Return s.ExpLoss(0)
+                Case 35 : Return s.ExpLossRatio(0)
+                Case 36 : Return s.ExpValMargin(0)
             End Select
             Return ErrNA
         End Function
@@ -963,6 +962,12 @@ Namespace RSEngine
             Dim p = main.PointToClient(New Drawing.Point(X, Y))
             If Not main.ClientRectangle.Contains(p) Then Return
             Row = p.Y \ CellHeight + 1 : Column = p.X \ CellWidth + 1
+        End Sub
+
+        ''' <summary>The number of bins the trials of an uncertain variable or function support, and whether they are
+        ''' discrete; nFDiscrete (2) leaves that to the trials.</summary>
+        Public Sub FindNumBins(Data As Object, nFDiscrete As Integer, ByRef Value As Integer, ByRef Discrete As Boolean)
+            Value = CType(Data, UncertainItem).Statistics.NumBins(Discrete)
         End Sub
 
         ''' <summary>The cells of the problem's workbook whose formulas call a statistic function (PsiMean, ...), by

@@ -136,6 +136,30 @@ namespace RiskSolver.Tests
         }
 
         [Fact]
+        public void OutputPageStatisticsIncludeTheExpectedGainAndLossOfTheTrials()
+        {
+            // A fixed cost of 300 leaves Profit below 0 in some trials.
+            Set("B4", "300");
+            _rs.SimButton_Action();
+            JObject o = (JObject)JObject.Parse(_rs.Output_GetData("{\"cell\":\"Model!B5\"}"))["simResults"]["0"]["outputs"]["'Model'!$B$5"];
+            double[] t = o["trialValues"].Select(v => (double)v).ToArray();
+            Assert.Equal(t.Average(v => Math.Max(v, 0)), (double)o["statistics"]["expectedgain"], 6);
+            Assert.Equal(t.Average(v => Math.Max(-v, 0)), (double)o["statistics"]["expectedloss"], 6);
+        }
+
+        [Fact]
+        public void AnOutputCellsPreviewAfterASimulationHasItsBars()
+        {
+            _rs.SimButton_Action();
+            // As the idle tick previews the cell under the pointer.
+            using (var preview = new RiskSolver.SimModel.frmSimModelPreview(true))
+            {
+                Assert.True(preview.SetOutputFormula(_excel.ActiveSheet.get_Range("B5", Type.Missing)));
+                Assert.True(preview.Chart.Series.Length > 1);
+            }
+        }
+
+        [Fact]
         public void FindCompareItemsListsTheModelsInputs()
         {
             JArray items = (JArray)JObject.Parse(_rs.InOutPage_FindCompareItems("{\"text\":\"B\"}"))["items"];
