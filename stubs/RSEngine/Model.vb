@@ -251,7 +251,7 @@ Namespace RSEngine
                 If top.Count() > 1 Then Return One(top.Key)
                 Dim bins = Math.Max(1, CInt(Math.Sqrt(x.Length))), w = (x(x.Length - 1) - x(0)) / bins
                 If w = 0 Then Return One(x(0))
-                Dim fullest = x.GroupBy(Function(d) Math.Min(bins - 1, CInt(Math.Floor((d - x(0)) / w)))).OrderByDescending(Function(g) g.Count()).First().Key
+                Dim counts = Frequency(0, bins), fullest = Array.IndexOf(counts, counts.Max())
                 Return One(x(0) + (fullest + 0.5) * w)
             End Get
         End Property
