@@ -339,13 +339,19 @@ Namespace RSEngine
         End Property
 
         ''' <summary>Mean, variance, skewness and kurtosis. Without truncation or censoring the base distribution's
-        ''' own mean and variance are used; the rest, and everything when bounds apply, is integrated over the
-        ''' quantile function (4000 equal probability steps) or, for discrete distributions, summed over the support.</summary>
+        ''' own mean and variance are used. The rest, and everything when bounds apply, is integrated over the density
+        ''' between the bounds with the censored mass at each end; for metalogs and sample data over the quantile
+        ''' function (4000 equal probability steps), and for discrete distributions it is summed over the support.</summary>
         Friend Function Moments() As Double()
             If _moments IsNot Nothing Then Return _moments
-            Dim m1 As Double = 0, m2 As Double = 0, m3 As Double = 0, m4 As Double = 0
             Dim xs As New List(Of Double), ws As New List(Of Double)
-            If Info.Continuous OrElse Data IsNot Nothing Then
+            Dim lo As Double = LowerBound, hi As Double = UpperBound
+            Dim integrate As Boolean = Info.Continuous AndAlso Data Is Nothing AndAlso Not TypeOf Base Is Metalog
+            If integrate Then
+                Dim wLo As Double = Cdf(lo), wHi As Double = 1 - (BaseCdf(hi - Shift) - CutLowP()) / (CutHighP() - CutLowP())
+                If wLo > 0 Then xs.Add(lo) : ws.Add(wLo)
+                If wHi > 0 Then xs.Add(hi) : ws.Add(wHi)
+            ElseIf Info.Continuous OrElse Data IsNot Nothing Then
                 Const N As Integer = 4000
                 For i = 0 To N - 1
                     xs.Add(Inverse((i + 0.5) / N)) : ws.Add(1.0 / N)
@@ -358,16 +364,19 @@ Namespace RSEngine
                     k += 1
                 End While
             End If
-            For i = 0 To xs.Count - 1 : m1 += ws(i) * xs(i) : Next
-            If Not HasCut AndAlso Not HasCensor Then m1 = Mean0() + Shift
-            For i = 0 To xs.Count - 1
-                Dim u As Double = xs(i) - m1
-                m2 += ws(i) * u * u : m3 += ws(i) * u * u * u : m4 += ws(i) * u * u * u * u
-            Next
-            If Not HasCut AndAlso Not HasCensor Then m2 = Var0()
-            ' Where the variance is infinite, skewness and kurtosis do not exist.
-            Dim finite As Boolean = Not Double.IsInfinity(m2)
-            _moments = New Double() {m1, m2, If(finite, m3 / Math.Pow(m2, 1.5), Double.NaN), If(finite, m4 / (m2 * m2), Double.NaN)}
+            ' The k-th moment about c. It does not exist where the density of an open tail falls no faster than |x|^-(k+1).
+            Dim moment = Function(k As Integer, c As Double) As Double
+                             Dim s As Double = 0
+                             For i = 0 To xs.Count - 1 : s += ws(i) * (xs(i) - c) ^ k : Next
+                             If Not integrate Then Return s
+                             For Each x In {1.0E+20, -1.0E+20}
+                                 If Double.IsInfinity(If(x > 0, hi, lo)) AndAlso 1.0E+20 ^ (k + 1) * Pdf(x * 1.0E+20) > Pdf(x) / 2 Then Return Double.NaN
+                             Next
+                             Return s + MathNet.Numerics.Integrate.GaussKronrod(Function(x) (x - c) ^ k * Pdf(x), lo, hi, 0.0000000001, 15, 15)
+                         End Function
+            Dim m1 As Double = If(HasCut OrElse HasCensor, moment(1, 0), Mean0() + Shift)
+            Dim m2 As Double = If(HasCut OrElse HasCensor, moment(2, m1), Var0())
+            _moments = New Double() {m1, m2, moment(3, m1) / Math.Pow(m2, 1.5), moment(4, m1) / (m2 * m2)}
             Return _moments
         End Function
 

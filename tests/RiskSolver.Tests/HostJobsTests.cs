@@ -112,6 +112,17 @@ namespace RiskSolver.Tests
         }
 
         [Fact]
+        public void InputPageGivesTheSkewnessAndKurtosisOfTheWholeTailAndNoneThatDoNotExist()
+        {
+            JObject d = (JObject)JObject.Parse(_rs.InputPage_Evaluate("{\"address\":\"Model!B2\",\"formula\":\"=PsiExponential(5)\"}"))["distData"];
+            Assert.Equal(2, (double)d["skewness"], 4);
+            Assert.Equal(9, (double)d["kurtosis"], 4);
+            d = (JObject)JObject.Parse(_rs.InputPage_Evaluate("{\"address\":\"Model!B2\",\"formula\":\"=PsiStudent(3)\"}"))["distData"];
+            Assert.Equal(JTokenType.Null, d["skewness"].Type);
+            Assert.Equal(JTokenType.Null, d["kurtosis"].Type);
+        }
+
+        [Fact]
         public void InputPageSaveWritesTheFormula()
         {
             Assert.Equal("", _rs.InputPage_Save("{\"address\":\"Model!B1\",\"formula\":\"PsiNormal(120,15)\"}"));
