@@ -348,7 +348,7 @@ Namespace RSEngine
             Dim lo As Double = LowerBound, hi As Double = UpperBound
             Dim integrate As Boolean = Info.Continuous AndAlso Data Is Nothing AndAlso Not TypeOf Base Is Metalog
             If integrate Then
-                Dim wLo As Double = Cdf(lo), wHi As Double = 1 - (BaseCdf(hi - Shift) - CutLowP()) / (CutHighP() - CutLowP())
+                Dim wLo As Double = Cdf(lo), wHi As Double = 1 - Cdf(MathNet.Numerics.Precision.Decrement(hi))
                 If wLo > 0 Then xs.Add(lo) : ws.Add(wLo)
                 If wHi > 0 Then xs.Add(hi) : ws.Add(wHi)
             ElseIf Info.Continuous OrElse Data IsNot Nothing Then
