@@ -85,7 +85,7 @@ namespace PowerBIExtensionMethods
             {
                 if (prop.PropertyType == typeof(DateTime))
                 {
-                    result[prop.Name] = ((DateTime)prop.GetValue(listObj, null)).ToString(_dateFormat);
+                    result[prop.Name] = ((DateTime)prop.GetValue(listObj, null)).ToString(_dateFormat, DateTimeFormatInfo.InvariantInfo);
 
                 }
                 else
