@@ -491,7 +491,7 @@ namespace RS
             }
 
             httpClient.DefaultRequestHeaders.Add("Authorization", "Bearer " + accessToken);
-            StringContent body = new StringContent(@"{""item"":{""@microsoft.graph.conflictBehavior"":""replace""}}", Encoding.UTF8, "application/json");
+            StringContent body = new StringContent(@"{""item"":{""@microsoft.graph.conflictBehavior"":""fail""}}", Encoding.UTF8, "application/json");
             var sessionMessage = await httpClient.PostAsync(url, body);
             var sessionMessageBody = await sessionMessage.Content.ReadAsStringAsync();
 
