@@ -102,7 +102,7 @@ namespace RS
             for (int i = 1; i <= range.Cells.Count; i++) jsonString += range.Cells[i, 1].Value2;
 
             // Create model on server
-            Task<Tuple<HttpStatusCode, string>> postTask = Upload(RasonServerDomain + "/api/model/" + modelName, "", Encoding.ASCII.GetBytes(jsonString), token, "dummy.xml", "application/xml");
+            Task<Tuple<HttpStatusCode, string>> postTask = Upload(RasonServerDomain + "/api/model/" + modelName, "", Encoding.UTF8.GetBytes(jsonString), token, "dummy.xml", "application/xml");
             Tuple<HttpStatusCode, string> response = await postTask;
 
             // Did we get a good response?
