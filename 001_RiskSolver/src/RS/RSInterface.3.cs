@@ -12,6 +12,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using System.Windows.Forms;
 using Newtonsoft.Json.Linq;
 using Microsoft.Office.Interop.Excel;
@@ -405,13 +406,13 @@ namespace RS
                           }
 
                           // Braces are trimmed and the text is split on commas, so {1.5,0.2,0.1}
-                          // becomes three doubles. double.Parse uses the current culture, and a
+                          // becomes three doubles. double.Parse uses the invariant culture, and a
                           // non-number throws into the outer catch.
                           string[] split = listParams[2].ToString().Trim(new char[] { '{' }).Trim(new char[] { '}' }).Split(',');
                           JArray array = new JArray();
                           for (int i = 0; i < split.Length; i++)
                           {
-                              array.Add(double.Parse(split[i]));
+                              array.Add(double.Parse(split[i], CultureInfo.InvariantCulture));
                           }
                           arguments.Add("aCoefficients", array);
 
@@ -466,7 +467,7 @@ namespace RS
                           JArray array = new JArray();
                           for (int i = 0; i < split.Length; i++)
                           {
-                              array.Add(double.Parse(split[i]));
+                              array.Add(double.Parse(split[i], CultureInfo.InvariantCulture));
                           }
                           arguments.Add("aCoefficients", array);
 
@@ -638,7 +639,7 @@ namespace RS
                               JArray sipValues = new JArray();
                               for (int i = 0; i < split.Length; i++)
                               {
-                                  sipValues.Add(double.Parse(split[i]));
+                                  sipValues.Add(double.Parse(split[i], CultureInfo.InvariantCulture));
                               }
                               sipArray.Add("type", "array");
                               sipArray.Add("value", sipValues);
