@@ -155,18 +155,20 @@ namespace RS
                 if (wbk.FileFormat != Excel.XlFileFormat.xlOpenXMLWorkbook && wbk.FileFormat != Excel.XlFileFormat.xlOpenXMLWorkbookMacroEnabled)
                 {
                     string secondFilename = "";
+                    bool oldDisplayAlerts = RiskSolver.Global.Application.DisplayAlerts;
+                    Excel._Workbook tempWbk = null;
                     try
                     {
-                        bool oldDisplayAlerts = RiskSolver.Global.Application.DisplayAlerts;
                         // Path.GetTempFileName has already created filename as an empty file, so
                         // alerts are turned off to let SaveAs overwrite it without prompting the
                         // user.
                         RiskSolver.Global.Application.DisplayAlerts = false;
                         secondFilename = Path.GetTempFileName();
                         ((Excel._Workbook)RiskSolver.Global.Application.ActiveWorkbook).SaveCopyAs(secondFilename);
-                        Excel._Workbook tempWbk = (Excel._Workbook)RiskSolver.Global.Application.Workbooks.Open(secondFilename);
+                        tempWbk = (Excel._Workbook)RiskSolver.Global.Application.Workbooks.Open(secondFilename);
                         tempWbk.SaveAs(filename, Excel.XlFileFormat.xlOpenXMLWorkbook, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Excel.XlSaveAsAccessMode.xlNoChange, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
                         tempWbk.Close();
+                        tempWbk = null;
                         File.Delete(secondFilename);
                         // Opening the temporary copy made it the active workbook; activating wbk
                         // hands focus back to the user's workbook.
@@ -175,6 +177,20 @@ namespace RS
                     }
                     catch (Exception ex)
                     {
+                        if (tempWbk != null)
+                        {
+                            try { tempWbk.Close(false); wbk.Activate(); } catch (Exception) { }
+                        }
+                        RiskSolver.Global.Application.DisplayAlerts = oldDisplayAlerts;
+                        try
+                        {
+                            if (!string.IsNullOrEmpty(secondFilename))
+                            {
+                                File.Delete(secondFilename);
+                            }
+                            File.Delete(filename);
+                        }
+                        catch (Exception) { }
                         RiskSolver.Global.ShowError("Unable to save model as an OpenXMLWorkbook to '" + secondFilename + "' and '" + filename + "'. " + ex?.ToString());
                         return "";
                     }
@@ -399,9 +415,9 @@ namespace RS
 
                 try
                 {
-                    // The loop ends only when the job reports Complete or an exception reaches the
-                    // outer catch; failed status requests and unparseable replies show a message
-                    // and retry after the next delay.
+                    // The loop ends when the job reports Complete, a status request returns an
+                    // error code, or an exception reaches the outer catch; failed status sends and
+                    // unparseable replies show a message and retry after the next delay.
                     bool complete = false;
 
                     while (!complete)
@@ -429,6 +445,14 @@ namespace RS
                         }
 
                         var resultStatus = await responseStatus.Content.ReadAsStringAsync();
+
+                        if (!responseStatus.IsSuccessStatusCode)
+                        {
+                            RiskSolver.Global.ShowError(responseStatus.ReasonPhrase + " " + resultStatus);
+                            RiskSolver.Global.ResourceLocator.FinishOutput();
+                            RiskSolver.Global.ResourceLocator.SetStatusBar("");
+                            return;
+                        }
 
                         // An empty status body produces no action, and the loop simply waits and
                         // asks again.
@@ -533,7 +557,12 @@ namespace RS
 
                                 resultStatus = await responseStatus.Content.ReadAsStringAsync();
 
-                                if (promptUser == 1) //prompt user to load solution
+                                if (!responseStatus.IsSuccessStatusCode)
+                                {
+                                    RiskSolver.Global.ShowError(responseStatus.ReasonPhrase + " " + resultStatus);
+                                    RiskSolver.Global.ResourceLocator.SetStatusBar("");
+                                }
+                                else if (promptUser == 1) //prompt user to load solution
                                 {
                                     if (RiskSolver.Global.Box("The server has finished solving your model.\n\n" +
                                         "Do you want to load the solution into the workbook? If you choose No, the solution is discarded.", RiskSolver.Global.AppData.Title, MessageBoxButtons.YesNo,
@@ -578,8 +607,11 @@ namespace RS
                         }
                     }
                 }
-                catch(Exception)
+                catch(Exception ex)
                 {
+                    RiskSolver.Global.ShowError("Unable to complete the solve on the Server. " + ex.Message);
+                    RiskSolver.Global.ResourceLocator.SetStatusBar("");
+                    RiskSolver.Global.ResourceLocator.FinishOutput();
                 }
             }
         }
