@@ -319,6 +319,9 @@ namespace RS
                 foreach (var task in tasks)
                 {
                     var msg = task.Result;
+                    // A failed download keeps the copied local template in place.
+                    if (!msg.IsSuccessStatusCode)
+                        continue;
                     var url = msg.RequestMessage.RequestUri.ToString();
                     // Each response is matched back to its target by its request URL, so
                     // RequestUri.ToString() must reproduce the dictionary key exactly.
