@@ -225,7 +225,7 @@ namespace RS
 									{
 										// The array formula must be cleared before single cells of
 										// the array can be written.
-										cel.FormulaArray = "";
+										cel.CurrentArray.ClearContents();
 									}
 									try
 									{
