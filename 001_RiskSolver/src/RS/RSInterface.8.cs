@@ -211,7 +211,7 @@ namespace RS
                 {
                     // Thaw the frozen cells - put their formulas from their comments
                     // in the formulas, and delete the comments
-                    double v = Double.Parse(Global.Application.Version);
+                    double v = Double.Parse(Global.Application.Version, System.Globalization.CultureInfo.InvariantCulture);
                     // Screen updating stays off through the write pass and is restored to its
                     // saved value at the end.
                     Global.Application.ScreenUpdating = false;
@@ -384,6 +384,8 @@ namespace RS
             // only the name is URL-encoded.
             var request = new HttpRequestMessage(HttpMethod.Get, $"{AnalyticSolverAddinDomain}{appVersionPath}{examplesFolder}{HttpUtility.UrlEncode(workbook)}");
 
+            try
+            {
             // The request is waited on synchronously; only the body read is awaited.
             HttpResponseMessage response = httpClient.SendAsync(request).Result;
             if (response.IsSuccessStatusCode)
@@ -399,6 +401,12 @@ namespace RS
             else
                 Global.Box("Failed to download the examples. " + response.ReasonPhrase, 
                     Global.AppData.Title, MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1);
+            }
+            catch (Exception exc)
+            {
+                Global.Box("Failed to download the examples. " + exc.Message,
+                    Global.AppData.Title, MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1);
+            }
         }
 
         /// <summary>
