@@ -513,9 +513,10 @@ namespace RiskSolver.ExcelAddin
                 }
             }
             // categoricalFeaturesNames lists every cat_cols entry unfiltered, so the target and
-            // "Record ID" are not removed here, unlike in selectedCols. cat_cols must be present
-            // at this point, because the loop does not check for null.
+            // "Record ID" are not removed here, unlike in selectedCols. A missing cat_cols gives
+            // an empty list.
             JArray input_cols = new JArray();
+            if (input["params"]["cat_cols"] != null)
             foreach (JToken i in input["params"]["cat_cols"])
             {
                 input_cols.Add(i["varName"]);
@@ -615,12 +616,15 @@ namespace RiskSolver.ExcelAddin
             eval1.Add("bestSubsets");
             eval1.Add("bestSubsetsDetails");
             // Each partition's transform action is added when that partition's range string is
-            // non-empty. It is keyed as the model name plus trainingScore, validationScore or
+            // non-empty or its row count is above zero. It is keyed as the model name plus
+            // trainingScore, validationScore or
             // testScore.
             if (rds)
             {
-                if (input["params"]["trainingDataRange"] != null
+                if ((input["params"]["trainingDataRange"] != null
                     && !string.IsNullOrEmpty(input["params"]["trainingDataRange"].ToString()))
+                    || (input["params"]["train_rows"] != null
+                        && input["params"]["train_rows"].ToObject<int>() > 0))
                 {
                     JObject varr3 = new JObject();
                     varr3.Add("data", "myTrainData");
@@ -629,8 +633,10 @@ namespace RiskSolver.ExcelAddin
                     varr3.Add("evaluations", eval1);
                     varr1.Add(modelname + "trainingScore", varr3);
                 }
-                if (input["params"]["validationDataRange"] != null
+                if ((input["params"]["validationDataRange"] != null
                     && !string.IsNullOrEmpty(input["params"]["validationDataRange"].ToString()))
+                    || (input["params"]["validation_rows"] != null
+                        && input["params"]["validation_rows"].ToObject<int>() > 0))
                 {
                     JObject varr3 = new JObject();
                     varr3.Add("data", "myValidData");
@@ -639,8 +645,10 @@ namespace RiskSolver.ExcelAddin
                     varr3.Add("evaluations", eval1);
                     varr1.Add(modelname + "validationScore", varr3);
                 }
-                if (input["params"]["testDataRange"] != null
+                if ((input["params"]["testDataRange"] != null
                     && !string.IsNullOrEmpty(input["params"]["testDataRange"].ToString()))
+                    || (input["params"]["test_rows"] != null
+                        && input["params"]["test_rows"].ToObject<int>() > 0))
                 {
                     JObject varr3 = new JObject();
                     varr3.Add("data", "myTestData");
