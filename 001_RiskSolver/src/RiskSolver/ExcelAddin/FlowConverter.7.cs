@@ -65,16 +65,16 @@ namespace RiskSolver.ExcelAddin
                     }
                 }
                 // The rename works on the raw text, not on the parsed tree. Each flowid is
-                // replaced wherever it appears, so the "source" and "target" fields of connections
+                // replaced wherever it appears as a whole quoted string, so the "source" and "target" fields of connections
                 // and the flowid fields change together, and the links stay consistent.
                 foreach (KeyValuePair<string, int> nodeMapping in nodeMappings)
                 {
                     string niceNodeName = niceName(nodeMapping.Key, nodeMapping.Value);
                     // An earlier replacement can change the text, so the check runs against the
                     // current text. If a flowid no longer appears, it is left alone.
-                    if (flow.Contains(nodeMapping.Key))
+                    if (flow.Contains("\"" + nodeMapping.Key + "\""))
                     {
-                        flow = flow.Replace(nodeMapping.Key, niceNodeName);
+                        flow = flow.Replace("\"" + nodeMapping.Key + "\"", "\"" + niceNodeName + "\"");
                     }
                 }
                 // Parsing again means all later lookups see the new names. jFlow and jNodes from
@@ -849,7 +849,7 @@ namespace RiskSolver.ExcelAddin
                                                     && !string.IsNullOrEmpty(subnode["params"]["fsParams"]["fsMethod"].ToString()))
                                         {
                                             var sparams = new JObject();
-                                            if (results.ContainsKey(node["flowid"].ToString()))
+                                            if (results.ContainsKey(key))
                                             {
                                                 sparams = (JObject)results[key].DeepClone();
                                             }
@@ -862,7 +862,7 @@ namespace RiskSolver.ExcelAddin
                                     if (subnode["funcId"].ToString() == "601" && subnode["params"]["displayParams"]["showCVAModel"] != null && subnode["params"]["displayParams"]["showCVAModel"].ToObject<bool>())
                                     {
                                         var sparams = new JObject();
-                                        if (results.ContainsKey(node["flowid"].ToString()))
+                                        if (results.ContainsKey(key))
                                         {
                                             sparams = (JObject)results[key].DeepClone();
                                         }
