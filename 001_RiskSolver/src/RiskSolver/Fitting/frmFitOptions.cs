@@ -430,6 +430,7 @@ namespace RiskSolver.Fitting
                 {
                     Global.Box(Global.ExcelMainWindow, "No distribution fits the sample data.\n\nTry a larger sample, or check the data for errors and text values.", Text, MessageBoxButtons.OK, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1);
                     _fitConsumer.OnFitClosed();
+                    _fitConsumer = null;
                     return null;
                 }
                 DistributionCollection dc = null;
@@ -473,6 +474,7 @@ namespace RiskSolver.Fitting
                         Global.Box(Global.ExcelMainWindow, "No distribution fits the sample data.\n\nTry a larger sample, or check the data for errors and text values.", Text, MessageBoxButtons.OK, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1);
                     dc.Dispose();
                     _fitConsumer.OnFitClosed();
+                    _fitConsumer = null;
                     return null;
                 }
                 dc.Sort(ucFitOpt.SortType);
