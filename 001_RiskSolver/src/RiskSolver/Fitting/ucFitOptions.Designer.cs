@@ -199,7 +199,7 @@ namespace RiskSolver.Fitting
             // 
             // rbAICc
             // 
-            this.rbAICc.Checked = true;
+            this.rbAICc.Checked = false;
             this.rbAICc.Location = new System.Drawing.Point(20, 34);
             this.rbAICc.Name = "rbAICc";
             this.rbAICc.Size = new System.Drawing.Size(158, 24);
