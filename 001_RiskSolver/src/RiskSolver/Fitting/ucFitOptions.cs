@@ -78,6 +78,7 @@ namespace RiskSolver.Fitting
             _range = range;
             _sampleIsCont = sampleIsCont;
             _sigLevel = sigLevel;
+            cbApplyShift.Checked = shift;
             ShowData();
         }
 
