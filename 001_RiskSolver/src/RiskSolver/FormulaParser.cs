@@ -303,6 +303,8 @@ namespace RiskSolver
                         strBuild.Remove(0, 1);
                     _left = strBuild.ToString();
                 }
+                else
+                    _left = string.Empty;
                 // numFixed is how many leading positional parameters this distribution takes;
                 // these always come before any option call in the rebuilt pattern.
                 numFixed = _dp.NumParams;
@@ -557,6 +559,8 @@ namespace RiskSolver
                     strBuild.Append(_formula.Substring(startPos + endPos + 1));
                     _right = _formula.Substring(startPos + endPos + 1);
                 }
+                else
+                    _right = string.Empty;
                 _pattern = strBuild.ToString();
                 return true;
             }
