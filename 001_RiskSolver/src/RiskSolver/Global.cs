@@ -324,7 +324,7 @@ namespace RiskSolver
 				// NaN marks "not read yet"; the version string is parsed on first use and cached,
 				// so "16.0" becomes 16.
 				if (Double.IsNaN(_thisGlobal._fExcelAppVer))
-					_thisGlobal._fExcelAppVer = Double.Parse(Application.Version);
+					_thisGlobal._fExcelAppVer = Double.Parse(Application.Version, System.Globalization.CultureInfo.InvariantCulture);
 				return _thisGlobal._fExcelAppVer; 	
 			}
 		}
@@ -555,9 +555,9 @@ namespace RiskSolver
 			try
 			{
 				Object result = Application.Evaluate(strFormula);
-				// One specific error code returned as an int is reported as NaN's text; every
-				// other result uses its own ToString.
-				if (result is int && (int)result == unchecked((int)0x800a07ed))
+				// An error code returned as an int is reported as NaN's text; every other result
+				// uses its own ToString.
+				if (result is int && IsOLEError((int)result))
 				{
 					Double err = Double.NaN;
 					return err.ToString();
