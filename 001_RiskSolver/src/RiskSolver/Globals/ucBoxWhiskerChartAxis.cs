@@ -1,6 +1,6 @@
 /*
  * Holds a single title text box for the box-and-whisker chart, filled from the chart in LoadParams
- * and reporting each edit back as the CTitle property. The two validators get infinity strings as
+ * and reporting each edit back as the CAxLab property. The two validators get infinity strings as
  * initial values in the constructor and take no other part here.
  */
 using System;
@@ -165,7 +165,7 @@ namespace RiskSolver.Globals
 		    // from being sent back to the chart.
 		    if (_bInLoad)
                 return;
-			OnChartPropChange(new ChartPropChangeData("CTitle", txtChartTitle.Text));
+			OnChartPropChange(new ChartPropChangeData("CAxLab", txtChartTitle.Text));
         }
 
     }
