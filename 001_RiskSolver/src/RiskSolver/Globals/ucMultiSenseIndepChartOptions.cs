@@ -132,7 +132,7 @@ namespace RiskSolver.Globals
 		{
 			if (_bInLoad) return;
 
-			OnChartPropChange(new ChartPropChangeData("CTitle", txtChartTitle.Text));
+			OnChartPropChange(new ChartPropChangeData("CAxLab", txtChartTitle.Text));
 		}
 
 		private void txtScaleMin_Validated(object sender, EventArgs e)
@@ -149,7 +149,7 @@ namespace RiskSolver.Globals
 		{
 			if (_bInLoad) return;
 
-			OnChartPropChange(new ChartPropChangeData("CYTit", txtAxisTitle.Text));
+			OnChartPropChange(new ChartPropChangeData("CRAxLa", txtAxisTitle.Text));
 		}
 
 		private void chkFixYValues_CheckedChanged(object sender, EventArgs e)
