@@ -371,8 +371,8 @@ namespace RiskSolver.Globals
             if (_bInLoad)
                 return;
             
-            // Reports every edit as a change, so the chart title follows the user's typing.
-            OnChartPropChange(new ChartPropChangeData("CTitle", this.txtChartTitle.Text));
+            // Reports every edit as a change, so the axis label follows the user's typing.
+            OnChartPropChange(new ChartPropChangeData("CAxLab", this.txtChartTitle.Text));
         }
 
         private void txtScaleMin_Validated(object sender, EventArgs e)
@@ -388,7 +388,7 @@ namespace RiskSolver.Globals
             if (_bInLoad)
                 return;            
             // Reports the Y-axis label on every edit, in the same way as the title box.
-            OnChartPropChange(new ChartPropChangeData("CYTit", this.txtAxisTitle.Text));
+            OnChartPropChange(new ChartPropChangeData("CRAxLa", this.txtAxisTitle.Text));
         }
 
         private void chkFixYValues_CheckedChanged(object sender, EventArgs e)
