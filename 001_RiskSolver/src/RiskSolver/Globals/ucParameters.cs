@@ -64,7 +64,12 @@ namespace RiskSolver.Globals
                 _items.Repos(0, 0, this.Width, this.Height);
                 _items.Visible = true;
             }
-            catch { }
+            catch
+            {
+                if (_items != null)
+                    _items.Dispose();
+                _items = null;
+            }
         }
 
         protected override void OnResize(EventArgs e)
