@@ -445,6 +445,11 @@ namespace RiskSolver.Globals
             txtScaleMin.Text = GetChartProp("CAxScMi").ToString();
             txtScaleMax.Text = GetChartProp("CAxScMa").ToString();
 
+            bool bAuto = (bool)GetChartProp("CAxScAu");
+            rbAuto.Checked = bAuto;
+            rbManual.Checked = !bAuto;
+            chkFixYValues.Checked = (bool)GetChartProp("CAxFxSc");
+
             SelectNumFormat((NumberFormat)GetChartProp("CAxNFor"));
             // NumericUpDown accepts only 0 to 30 here; a stored value outside that range throws.
             nudDecPlaces.Value = (int)GetChartProp("CAxDPla");
