@@ -363,7 +363,7 @@ namespace RiskSolver.InOutWeb
                 jObject4["data"] = jObject;
                 // A one-row array of arrays holding the thinned, sorted chart sample, not the raw
                 // sample.
-                jObject4["sampleData"] = new JArray(new JArray((Array)d));
+                jObject4["sampleData"] = new JArray((object)new JArray((Array)d));
                 jObject4["sampleSize"] = _sample.Length;
                 jObject4["boundsFlags"] = _strFlags ?? "";
                 jObject4["lowerBound"] = _strLower ?? "";
