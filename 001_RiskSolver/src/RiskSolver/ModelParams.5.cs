@@ -231,6 +231,24 @@ namespace RiskSolver
 
                     if (s.IndexOf(p.PlaceHolder) < 0)
                     {
+                        int wix = s.IndexOf(p.Function);
+                        int ws;
+                        int wl;
+
+                        // A wrapper already present in the given template takes the placeholder
+                        // inside its argument list, keeping list order.
+                        if (wix >= 0 && func != p.Function && FindPars(s, wix, out ws, out wl))
+                        {
+                            if (i > 0 && _params[i - 1].Function == p.Function)
+                            {
+                                sb.Insert(ws + wl, P_DELIM_SP + p.PlaceHolder);
+                            }
+                            else
+                            {
+                                sb.Insert(ws, p.PlaceHolder + P_DELIM_SP);
+                            }
+                            continue;
+                        }
                         // A different wrapper is still open, so it is closed before the next one
                         // starts; this keeps wrappers as siblings, as in PsiShift(...),
                         // PsiSeed(...).
@@ -259,8 +277,8 @@ namespace RiskSolver
                     int dl = P_DELIM_SP.Length;
 
                     // FindPars reports the argument list after the wrapper name; a wrapper it
-                    // cannot parse is left in place.
-                    if (fix >= 0 && FindPars(s, fix, out start, out len))
+                    // cannot parse, or one that another changed entry still uses, is left in place.
+                    if (fix >= 0 && !_params.Any(q => q != p && q.Function == p.Function && q.Dirty) && FindPars(s, fix, out start, out len))
                     {
                         // Without dropping the separator, removing the call from F(x, PsiShift(s))
                         // would leave F(x, ) behind.
@@ -510,7 +528,7 @@ namespace RiskSolver
             _params.Clear();
             _paramsD.Clear();
 
-            if (_d != null)
+            if (_d != null && !_extDist && _d != d)
             {
                 _d.Dispose();
                 _d = null;
@@ -754,6 +772,10 @@ namespace RiskSolver
                 {
                     ret = false;
                 }
+                else
+                {
+                    ret = true;
+                }
             }
             else
             {
@@ -821,7 +843,6 @@ namespace RiskSolver
                         double.TryParse(_paramsD[_dp.ControlParamNames[PSI_TRUNCATE_IX + 3]].Value, out val1);
                         ret = (val >= _domainLB && val <= _domainUB && val > val1);
                     }
-                    ret = true;
                 }
             }
             return ret;
@@ -1048,7 +1069,7 @@ namespace RiskSolver
                     else if (func == PSI_TRUNCATE)
                     {
                         // A truncation or censor value that fails the same check as in ValidateP
-                        // is replaced by the upper end of the domain range. With a range of 0 to
+                        // is replaced by the matching end of the domain range. With a range of 0 to
                         // 10 and lower text 2, a proposed upper bound of 15 comes back as 10.
                         if (name == _dp.ControlParamNames[PSI_TRUNCATE_IX])
                         {
@@ -1057,7 +1078,7 @@ namespace RiskSolver
 
                             if (!(val >= _domainLB && val <= _domainUB && val < val1))
                             {
-                                ret = _domainUB.ToString("r");
+                                ret = _domainLB.ToString("r");
                             }
                         }
                         else
@@ -1079,7 +1100,7 @@ namespace RiskSolver
 
                             if (!(val >= _domainLB && val <= _domainUB && val < val1))
                             {
-                                ret = _domainUB.ToString("r");
+                                ret = _domainLB.ToString("r");
                             }
                         }
                         else
