@@ -573,7 +573,8 @@ namespace RiskSolver.MultipleItemsReport
                             // Pads the last partial row of the range with empty cells.
                             for (; nCurColEmpty != 0 && nCurColEmpty < _nColumnsCount; nCurColEmpty++)
                                 this[irow, nCurColEmpty + 1] = new GridCell();
-                            irow++;
+                            if (nCurColEmpty != 0)
+                                irow++;
                             nCurColEmpty = 0;
                         }
                         else
