@@ -67,7 +67,7 @@ namespace RiskSolver.RSE
             // From here on the cache owns d: a later get re-attaches d itself, and Dispose
             // disposes it.
             _Matrices[nKey] = d;
-            if (dm != null) dm.Dispose();
+            if (dm != null && !ReferenceEquals(dm, d)) dm.Dispose();
         }
         internal DoubleMatrix this[Function_Type FcnType]
         {
@@ -151,7 +151,7 @@ namespace RiskSolver.RSE
             }
             SetProperty("AllGradDepend", (int)FcnType, (int)VarType, d.ComClass);
             _Matrices[nKey] = d;
-            if (dm != null) dm.Dispose();
+            if (dm != null && !ReferenceEquals(dm, d)) dm.Dispose();
         }
         internal DependMatrix this[Function_Type FcnType]
         {
@@ -239,7 +239,7 @@ namespace RiskSolver.RSE
             }
             SetProperty("FcnQuadratic", (int)FcnType, nIndex, (int)VarType, d.ComClass);
             _Matrices[nKey] = d;
-            if (dm != null) dm.Dispose();
+            if (dm != null && !ReferenceEquals(dm, d)) dm.Dispose();
         }
         internal DoubleMatrix this[Function_Type FcnType, int Index]
         {
@@ -328,7 +328,7 @@ namespace RiskSolver.RSE
             // and the old one disposed.
             SetProperty("FcnHessDepend", (int)FcnType, nIndex, (int)VarType, d.ComClass);
             _Matrices[nKey] = d;
-            if (dm != null) dm.Dispose();
+            if (dm != null && !ReferenceEquals(dm, d)) dm.Dispose();
         }
         internal DependMatrix this[Function_Type FcnType, int Index]
         {
