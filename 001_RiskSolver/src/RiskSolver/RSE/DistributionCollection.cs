@@ -17,6 +17,10 @@ namespace RiskSolver.RSE
         /// Holds one cached wrapper per engine item, with null for items not yet read.
         /// </summary>
         private List<Distribution> _Distributions = new List<Distribution>();
+        /// <summary>
+        /// Holds wrappers handed out before a Merge or Sort; they are disposed with the collection.
+        /// </summary>
+        private List<Distribution> _RetiredDistributions = new List<Distribution>();
 
         internal DistributionCollection(object comClass) : base(comClass) { }
         internal int Count { get { return (int)GetProperty("Count"); } }
@@ -45,15 +49,22 @@ namespace RiskSolver.RSE
         }
         /// <summary>
         /// Passes the other collection's raw engine object rather than its wrapper. Merge and Sort
-        /// act on the engine collection, and wrappers already cached here keep their slots.
+        /// act on the engine collection, and the cache is rebuilt on the next read.
         /// </summary>
         internal void Merge(DistributionCollection col)
         {
             Function("Merge", col._comClass);
+            ResetCache();
         }
         internal void Sort(DistFit_SortType nSortType)
         {
             Function("Sort", (int)nSortType);
+            ResetCache();
+        }
+        private void ResetCache()
+        {
+            _RetiredDistributions.AddRange(_Distributions);
+            _Distributions.Clear();
         }
         /// <summary>
         /// Disposes the cached wrappers from last to first, skipping slots that were never read,
@@ -66,6 +77,11 @@ namespace RiskSolver.RSE
                 if (_Distributions[i] != null) _Distributions[i].Dispose();
             }
             _Distributions.Clear();
+            for (int i = _RetiredDistributions.Count - 1; i >= 0; i--)
+            {
+                if (_RetiredDistributions[i] != null) _RetiredDistributions[i].Dispose();
+            }
+            _RetiredDistributions.Clear();
             base.Dispose();
         }
     }
