@@ -739,6 +739,7 @@ namespace RiskSolver.RSE
 	internal class EngineCollection : RSEObject
 	{
 		private List<Engine> _Engines = new List<Engine>();
+		private List<Engine> _StaleEngines = new List<Engine>();
 		#region EngineCollection: Constructors and Destructors
 		
 		internal EngineCollection( Object comClass ) : base ( comClass )
@@ -792,22 +793,35 @@ namespace RiskSolver.RSE
 
 		internal Int32 Add( Engine eng )
 		{
-			return (Int32) this.Function( "Add", eng.ComClass );
+			Int32 result = (Int32) this.Function( "Add", eng.ComClass );
+			ResetEngines( );
+			return result;
+		}
+
+		private void ResetEngines()
+		{
+			foreach( Engine cached in _Engines )
+				if ( cached != null )
+					_StaleEngines.Add( cached );
+			_Engines.Clear( );
 		}
 		
 		internal void Insert( Int32 Index, Engine eng )
 		{
 			Procedure( "Insert", Index, eng.ComClass );
+			ResetEngines( );
 		}
 		
 		internal void Clear()
 		{
 			Procedure( "Clear" );
+			ResetEngines( );
 		}
 		
 		internal void Remove( Object Index )
 		{
 			Procedure( "Remove", Index );
+			ResetEngines( );
 		}
 		
 		public override void Dispose() 
@@ -816,6 +830,9 @@ namespace RiskSolver.RSE
 				if ( eng != null )
 					eng.Dispose( );
 			_Engines.Clear( );
+			foreach( Engine eng in _StaleEngines )
+				eng.Dispose( );
+			_StaleEngines.Clear( );
 			base.Dispose();
 		}
 		#endregion
