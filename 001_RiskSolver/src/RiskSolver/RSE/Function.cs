@@ -274,7 +274,7 @@ namespace RiskSolver.RSE
 
         internal object GetCorrelation(int FcnIndex)
         {
-            return Function("GetCorrelation");
+            return Function("GetCorrelation", FcnIndex);
         }
 
         internal DoubleMatrix GetFrequency(Frequency_Type FrequencyType, object BinBoundary)
