@@ -94,7 +94,7 @@ namespace RiskSolver.RSE
         {
             get
             {
-                return Color.FromArgb((int)GetProperty("BkColor"));
+                return ColorTranslator.FromWin32((int)GetProperty("BkColor"));
             }
             set
             {
