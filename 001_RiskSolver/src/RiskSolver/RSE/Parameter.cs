@@ -135,10 +135,10 @@ namespace RiskSolver.RSE
             }
             set
             {
-                // The old matrix is disposed and the field is cleared before the engine call, so
-                // if SetProperty throws the field is null rather than pointing at a disposed
-                // wrapper.
-                if (_AllValues != null) _AllValues.Dispose();
+                // The old matrix, unless it is the one being assigned, is disposed and the field is
+                // cleared before the engine call, so if SetProperty throws the field is null rather
+                // than pointing at a disposed wrapper.
+                if (_AllValues != null && !ReferenceEquals(_AllValues, value)) _AllValues.Dispose();
                 _AllValues = null;
                 SetProperty("AllValues", value.ComClass);
                 // From here the caller's matrix is owned by this parameter and is disposed in
