@@ -945,15 +945,18 @@ namespace RiskSolver.RSE
 
 		internal Solver this[object Index]
 		{
-			// Every read creates a new Solver. Its key is the engine's Index, not the argument.
-			// For example, reading this[0] twice gives two wrappers for one solver, and the first
-			// is disposed by the second read, so later calls on it throw NullReferenceException.
+			// Every read fetches the solver again. Its key is the engine's Index, not the argument.
+			// For example, reading this[0] twice re-attaches the cached wrapper to the newly read
+			// COM value and returns it, so earlier references to it stay usable.
 			get
 			{
 				Solver item = new Solver(GetProperty("Item", Index));
 				int key = item.Index;
 				if (_Solvers.ContainsKey(key))
-					_Solvers[key].Dispose();
+				{
+					_Solvers[key].Attach(item.Detach());
+					return _Solvers[key];
+				}
 				_Solvers[key] = item;
 				return item;
 			}
@@ -970,7 +973,7 @@ namespace RiskSolver.RSE
 		}
 		internal void Insert(int Index, Solver Val)
 		{
-			Procedure("Insert", (object)Index, (object)Val);
+			Procedure("Insert", (object)Index, Val.ComClass);
 		}
 		internal void Clear()
 		{
