@@ -43,11 +43,12 @@ namespace RiskSolver.ScatterPlotsReport
 				// drops below 1. From 1, scrolling up gives 1.1 and enlarges the font by 1.1,
 				// while scrolling down clamps back to 1 and leaves the font unchanged.
 				float scale = (e.Delta > 0) ? 1.1f : 1/1.1f;
+				double oldZoom = _zoomFactor;
 				_zoomFactor *= scale;
 				_zoomFactor = Math.Max(1, _zoomFactor);
-				if (_zoomFactor > 1)
+				if (_zoomFactor != oldZoom)
 				{
-					Font = new Font(Font.FontFamily, Font.Size * scale, Font.Style);
+					Font = new Font(Font.FontFamily, (float)(Font.Size * _zoomFactor / oldZoom), Font.Style);
 				}
 			}
 		}
