@@ -36,7 +36,7 @@ namespace RiskSolver.ScatterPlotsReport
 			catch (Exception x)
 			{
 				RiskSolver.Global.ShowError(x);
-				return true;
+				return false;
 			}
 			finally
 			{
