@@ -431,7 +431,7 @@ namespace RiskSolver.SimModel
                     // dictionary hands back the sheet names.
                     string key = "WKSID_" + k.ToString();
                     xml += @"<menu id=""" + key
-                        + @""" label =""" + str
+                        + @""" label =""" + System.Security.SecurityElement.Escape(str)
                         + @"""> 
 ";
                     // Each sheet rescans the whole list, so matrices keep their parse order inside
@@ -493,13 +493,14 @@ namespace RiskSolver.SimModel
         public bool ParseCorrelations()
         {
             bool old_scr_update = Global.Application.ScreenUpdating;
+            Excel.Worksheet last_worksheet = null;
+            ParseStart();
             try
             {
                 // The sheet active before the search is reactivated at the end, because each
                 // worksheet is activated in turn during the search.
-                Excel.Worksheet last_worksheet = (Excel.Worksheet)Global.Application.ActiveSheet;
+                last_worksheet = (Excel.Worksheet)Global.Application.ActiveSheet;
                 Global.Application.ScreenUpdating = false;
-                ParseStart();
                 foreach (Excel._Worksheet worksheet in _Workbook.Worksheets)
                 {
                     worksheet.Activate();
@@ -530,14 +531,28 @@ namespace RiskSolver.SimModel
                         range = worksheet.Cells.FindNext(range);
                     }
                 }
-                last_worksheet.Activate();
             }
-            catch { }
+            catch (Exception e)
+            {
+                _ParseErrors.Add("Error while searching worksheets: " + e.Message);
+            }
             finally
             {
                 // Screen updating is restored even if the search throws; such exceptions are
-                // swallowed, and ParseEnd below still builds matrices from whatever was collected.
+                // recorded as parse errors, and ParseEnd below still builds matrices from whatever
+                // was collected.
                 Global.Application.ScreenUpdating = old_scr_update;                
+                if (last_worksheet != null)
+                {
+                    try
+                    {
+                        last_worksheet.Activate();
+                    }
+                    catch (Exception e)
+                    {
+                        _ParseErrors.Add("Error while searching worksheets: " + e.Message);
+                    }
+                }
             }
             return ParseEnd();
         }
