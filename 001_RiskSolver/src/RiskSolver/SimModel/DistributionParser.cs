@@ -1003,8 +1003,7 @@ namespace RiskSolver.SimModel
                     arrParamIsFunc.Add(false);
                     arrDistParams1.Add(new DistributionParser());
                 }
-                else
-                    for (int i = 0; i < arrDistParams.Count; ++i)
+                for (int i = 0; i < arrDistParams.Count; ++i)
                     {
                         arrDist.Add(GetControlParamDefValue(3).ToString());
                         arrLower.Add(Double.NegativeInfinity);
