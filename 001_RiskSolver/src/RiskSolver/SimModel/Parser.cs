@@ -850,6 +850,7 @@ namespace RiskSolver.SimModel
                     }                 
                     
 
+                    return true;
                 }
                 else if (strFunction == "psishift")
                 {
@@ -1112,8 +1113,8 @@ namespace RiskSolver.SimModel
                     {   double[] arrValues = null;
                         try
                         {   Excel.Range rngData = Global.Application.Range[_listParams[0]];
-                            // Cells are read in order; blank cells and text that is not a number
-                            // become 0.
+                            // Cells are read in order; blank cells and other text that is not a
+                            // number become 0, and a cell holding encoded samples supplies the values.
                             double[] arrData = new double[rngData.Cells.Count];
                             for (int i = 0; i < arrData.Length; i++)
                             {   object val = rngData.Cells[i + 1].Value2;
@@ -1136,7 +1137,8 @@ namespace RiskSolver.SimModel
                                 else
                                     arrData[i] = 0.0;
                             }
-                            arrValues = arrData;
+                            if (arrValues == null)
+                                arrValues = arrData;
                         }
                         catch
                         {
@@ -1172,9 +1174,16 @@ namespace RiskSolver.SimModel
                         _listControlParams.Add(((double)dist.ControlParams[i]).ToString());
                     }
 
+                    bool bParamsOk = true;
                     for (int i = 0; i < _listFunction.Count; i++)
-                        if (!AddDistParam(_listParams[i], _listFunction[i], arrDistParams, arrControlParams, _listControlParams))
-                            strFormula = strFormula.Substring(nIndex + 3);
+                        if (!AddDistParam(_listParams[i], _listFunction[i], arrDistParams, arrControlParams, _listControlParams) && !_listFunction[i])
+                        {   bParamsOk = false;
+                            break;
+                        }
+                    if (!bParamsOk)
+                    {   strFormula = strFormula.Substring(nIndex + 3);
+                        continue;
+                    }
 
                      // Positional form. The parameter count is the number of values collected,
                      // which can exceed the argument count when a range or array contributes
