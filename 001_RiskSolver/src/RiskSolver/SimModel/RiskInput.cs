@@ -347,7 +347,7 @@ namespace RiskSolver.SimModel
 
 				if (HasChildren)
 				{
-					strMenu = "<menu id=\"RangeID\" label =\"" + strName + "\"> \r\n";
+					strMenu = "<menu id=\"RangeID" + Guid.NewGuid().ToString("N") + "\" label =\"" + strName + "\"> \r\n";
 					for (int i = 0; i < Children.Collection.Count; i++)
 					{
 						strMenu += Children.Collection[i].MenuXML;
