@@ -144,7 +144,14 @@ namespace RiskSolver.SimModel
 					cbEx.ItemsEx[nAdded].Indent = 1;
 					dWksh[strWorksheet] = nAdded;
 				}
-				Collection[n].PopulateCombo(cbEx, dWksh[strWorksheet]);
+				int nHead = dWksh[strWorksheet];
+				int nBefore = cbEx.ItemsEx.Count;
+				Collection[n].PopulateCombo(cbEx, nHead);
+				int nShift = cbEx.ItemsEx.Count - nBefore;
+				foreach (string strKey in new List<string>(dWksh.Keys))
+				{
+					if (dWksh[strKey] > nHead) dWksh[strKey] += nShift;
+				}
 			}
 		}
 
