@@ -154,7 +154,8 @@ namespace RiskSolver.SimModel
                 string name = _range.get_Address(true, true, Excel.XlReferenceStyle.xlA1, false);
                 if (HasChildren)
                 {
-                    strXML = "<menu id=\"RangeID\" label =\"" + name + "\"> \r\n";
+                    strXML = "<menu id=\"RangeID" + _range.Worksheet.Index + "_" + name.Replace('$', '_').Replace(':', '_').Replace(',', '_') +
+                            "\" label =\"" + name + "\"> \r\n";
                     for (int i = 0; i < Children.Collection.Count; i++)
                     {
                         strXML += Children.Collection[i].MenuXML;
