@@ -106,7 +106,7 @@ namespace RiskSolver.SimModel
                     // only create a worksheet menu if there is more than one worksheet
                     if (nWorksheets > 1)
                     {
-                        strXML += "<menu id=\"" + strID + "\" label =\"" + strWorkSheet + "\"> \r\n";
+                        strXML += "<menu id=\"" + strID + "\" label =\"" + System.Security.SecurityElement.Escape(strWorkSheet) + "\"> \r\n";
                     }
                     // The outputs are rescanned for every sheet, so each output appears exactly
                     // once, under its own sheet's group.
