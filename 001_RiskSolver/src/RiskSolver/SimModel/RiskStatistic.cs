@@ -65,8 +65,8 @@ namespace RiskSolver.SimModel
 
         /// <summary>
         /// Names are lowercased once so FindStat can match a lowercased formula whatever the casing
-        /// on either side. Order matters, because FindStat scans from the end and later entries win
-        /// when a formula holds several.
+        /// on either side. FindStat returns the leftmost call when a formula holds several, whatever
+        /// the order of entries here.
         /// </summary>
         static private string[] _arrStats = { "PsiAbsDev".ToLower(), "PsiBVar".ToLower(), "PsiCTrials".ToLower(), "PsiCoeffVar".ToLower(),
                 "PsiCorrelation".ToLower(), "PSICurrentSim".ToLower(), "PSICurrentTrial".ToLower(), "PsiCurrentOpt".ToLower(), "PsiCVaR".ToLower(),
@@ -88,21 +88,21 @@ namespace RiskSolver.SimModel
             nStatIndex = -1;
             str = str.ToLower();
             int nIndex;
-            // Returns the first name found in this backward scan, not the leftmost call: for
-            // "=PsiMean(A1)+PsiCount(B1)", PsiCount (entry 35) is checked before PsiMean (entry
-            // 18), giving position 13 and nStatIndex 35.
+            int nFound = -1;
+            // Returns the leftmost call: for "=PsiMean(A1)+PsiCount(B1)", PsiMean (entry 18) at
+            // position 1 wins over PsiCount (entry 35) at position 13.
             for (int ix=_arrStats.Length-1; ix>=0; ix--)
             {
                 // Requiring the parenthesis keeps psisemidev from matching inside psisemidev2( and
                 // psimeanci from matching inside psimeancib(.
                 nIndex = str.IndexOf(_arrStats[ix] + "(");
-                if (nIndex >= 0)
+                if (nIndex >= 0 && (nFound < 0 || nIndex < nFound))
                 {
                     nStatIndex = ix;
-                    return nIndex;
+                    nFound = nIndex;
                 }
             }
-            return -1;
+            return nFound;
         }
 
         /// <summary>
@@ -207,7 +207,6 @@ namespace RiskSolver.SimModel
             _parser.CurIndex = 0;
             int nStatIndex;
             int nIndex = FindStat(strFormula, out nStatIndex);
-            int nIndexBase = 0;
             // Each pass cuts the formula at the next match, parses that call, then cuts past it.
             // listParams is shared across passes, so the parameters of every statistic in the
             // formula accumulate, while strFunction ends as the name from the last pass.
@@ -217,17 +216,17 @@ namespace RiskSolver.SimModel
                 List<bool> listSpaces = new List<bool>();
                 List<int> listLinks = new List<int>();
                 List<int> listLength = new List<int>();
-                // nIndexBase totals the characters cut from the front so far and is subtracted
-                // from the end of the last link below.
-                nIndexBase += nIndex;
-                _parser.ParseFunction(strFormula, 0, out strFunction, listParams, listSpaces, listLinks, listLength);
+                List<string> listPass = new List<string>();
+                _parser.CurIndex = 0;
+                _parser.ParseFunction(strFormula, 0, out strFunction, listPass, listSpaces, listLinks, listLength);
+                listParams.AddRange(listPass);
 
                 int nEnd = strFunction.Length;
                 // With no links the cut skips only the function name; otherwise it lands one past
                 // the last link's position plus length, so the next FindStat searches only what
                 // follows.
                 if (listLinks.Count > 0)
-                    nEnd = listLinks[listLinks.Count - 1] + listLength[listLength.Count - 1] - nIndexBase+1;
+                    nEnd = listLinks[listLinks.Count - 1] + listLength[listLength.Count - 1] + 1;
                 strFormula = strFormula.Substring( nEnd);
                 nIndex = FindStat(strFormula, out nStatIndex);
             }
@@ -319,11 +318,10 @@ namespace RiskSolver.SimModel
                             continue;
                         dMap[strRange] = true;
                     }
-                    // A cell with no formula makes the constructor throw, and the empty catch ends
-                    // the whole load silently. Because _Statistics is already non-null, later
-                    // expansions return early, the statistics gathered so far are never added to
-                    // the tree, and the placeholder remains.
-                    _Statistics.Add(new RiskStatistic(rangeChild));
+                    // A cell with no formula makes the constructor throw; that cell is skipped so
+                    // the other statistics are still added to the tree.
+                    try { _Statistics.Add(new RiskStatistic(rangeChild)); }
+                    catch (System.ApplicationException) { }
                 }
                 for (int ix = 0; ix < _Statistics.Count; ix++)
                     _Statistics[ix].PopulateTreeView(tnThis);
