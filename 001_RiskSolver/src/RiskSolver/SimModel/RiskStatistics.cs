@@ -108,7 +108,7 @@ namespace RiskSolver.SimModel
 					// with one sheet they sit directly in the outer menu.
 					if(count>1)
 					{
-						strMenu += "<menu id=\"" + idStat + "\" label =\"" + f +"\"> \r\n";
+						strMenu += "<menu id=\"" + idStat + "\" label =\"" + System.Security.SecurityElement.Escape(f) +"\"> \r\n";
 					}
 					for (int i=0; i<Collection.Count; i++)
 					{
