@@ -272,6 +272,7 @@ namespace RiskSolver.SolverServers
 					if (
 						_solverServer.Name == containerName.Text 
 						&& _solverServer.Token == containerToken.Text 
+						&& _solverServer.UserId == containerUserId.Text 
 						&& _solverServer.Address == containerAddress.Text 
 						&& _solverServer.Port == int.Parse(containerPort.Text) 
 						&& _solverServer.PromptUser == (containerPrompt.Checked ? 1 : 0) 
