@@ -523,7 +523,8 @@ namespace RiskSolver.UI.Charts
         protected override void OnPaint(PaintEventArgs e)
         {
             var br = System.Drawing.Brushes.LightGray;
-            e.Graphics.FillRectangle(br, new Rectangle());
+            e.Graphics.FillRectangle(br, ClientRectangle);
+            base.OnPaint(e);
         }
 
         /// <summary>
