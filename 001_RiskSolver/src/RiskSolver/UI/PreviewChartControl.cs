@@ -338,13 +338,13 @@ namespace RiskSolver.UI
 					{
 						if (xs[i - 1] != xs[i])
 							nCount++;
-						// Each cut index that was found is replaced by the truncated integer x
-						// value of the first sample after it.
-						if (!double.IsNegativeInfinity(fLowerCut))
+						// Each cut index that was found is replaced by the bar index of the first
+						// sample after it; a lower cut at bin 0 means no truncation.
+						if (!double.IsNegativeInfinity(fLowerCut) && fLowerCut > 0)
 						{
 							if (i > fLowerCut && !bFound0)
 							{
-								fLowerCut = (int)xs[i];
+								fLowerCut = nCount - 1;
 								bFound0 = true;
 							}
 						}
@@ -352,7 +352,7 @@ namespace RiskSolver.UI
 						{
 							if (i > fUpperCut && !bFound1)
 							{
-								fUpperCut = (int)xs[i];
+								fUpperCut = nCount - 1;
 								bFound1 = true;
 							}
 						}
@@ -428,8 +428,8 @@ namespace RiskSolver.UI
 					{
 						if (fMode > 1000 * d.PDF(d.CDFInv(fPercent)))
 						{
-							fUB = Math.Min(fLB, d.CDFInv(fPercent));
-							fLB = Math.Max(fUB, d.CDFInv(1 - fPercent));
+							fUB = Math.Min(fUB, d.CDFInv(fPercent));
+							fLB = Math.Max(fLB, d.CDFInv(1 - fPercent));
 							break;
 						}
 					}
