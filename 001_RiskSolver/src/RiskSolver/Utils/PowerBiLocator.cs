@@ -65,9 +65,17 @@ namespace RiskSolver.Utils
                 if (string.IsNullOrEmpty(workspacePath))
                     continue;
 
-                // A port file whose text does not parse throws here, and nothing in this method
-                // catches it, so one bad file ends the whole scan.
-                int port = ReadPortFromWorkspace(workspacePath);
+                // A port file that cannot be read or whose text does not parse throws here; that
+                // engine is skipped and the scan goes on.
+                int port;
+                try
+                {
+                    port = ReadPortFromWorkspace(workspacePath);
+                }
+                catch (Exception)
+                {
+                    continue;
+                }
                 if (port <= 0)
                     continue;
 
