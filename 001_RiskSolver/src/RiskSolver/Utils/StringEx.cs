@@ -28,15 +28,15 @@ namespace RiskSolver.Utils {
 			i=0;
 			if(IsInteger(str)){
 				// Parses again as an int under the current culture; digits beyond the int range
-				// pass the check above but make int.Parse throw OverflowException.
-				i = int.Parse(str);
-				return true;
+				// pass the check above and give false here.
+				return int.TryParse(str, out i);
 			}
 			return false;
 		}
 		public static int TryParseInt(string str, int defaultValue){
-			if(IsInteger(str)){
-				return int.Parse(str);
+			int i;
+			if(IsInteger(str) && int.TryParse(str, out i)){
+				return i;
 			}
 			return defaultValue;
 		}
