@@ -154,7 +154,16 @@ namespace RSPClusterClient
                     // 
                     // Extract the response from the return value. 
                     //
-                    WorkItem workitem = WorkItem.Deserialize(response.Result.CalculateResult);
+                    WorkItem workitem;
+                    try
+                    {
+                        workitem = WorkItem.Deserialize(response.Result.CalculateResult);
+                    }
+                    catch
+                    {
+                        if (receivedResponses == numRuns) evt.Set();
+                        throw;
+                    }
 
                     //
                     // Grab the number of the completed run and its status
@@ -174,7 +183,7 @@ namespace RSPClusterClient
                 
                     // A nonzero notifier return ends the wait early, e.g. with 10 runs and a stop
                     // returned on the 3rd response, the wait ends after 3 responses.
-                    if (receivedResponses == sentRequests || stopNow)
+                    if (receivedResponses == numRuns || stopNow)
                     {
                         evt.Set();
                     }
@@ -257,8 +266,17 @@ namespace RSPClusterClient
                     // 
                     // Extract the number of the completed run and its status from the return value. 
                     //
-                    int runNum = response.Result.SolveWorkbookResult.runNum;
-                    int runStatus = response.Result.SolveWorkbookResult.runStatus;
+                    int runNum, runStatus;
+                    try
+                    {
+                        runNum = response.Result.SolveWorkbookResult.runNum;
+                        runStatus = response.Result.SolveWorkbookResult.runStatus;
+                    }
+                    catch
+                    {
+                        if (receivedResponses == numRuns) evt.Set();
+                        throw;
+                    }
 
                     //
                     // For every arriving response, respond to the progress notifier.
@@ -267,7 +285,7 @@ namespace RSPClusterClient
 
                     stopNow = (0 == notifier.ClusterProgress(runNum, runStatus)) ? false : true;
                 
-                    if (receivedResponses == sentRequests || stopNow)
+                    if (receivedResponses == numRuns || stopNow)
                     {
                         evt.Set();
                     }
