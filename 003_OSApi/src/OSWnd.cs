@@ -190,7 +190,8 @@ public class OSWnd {
 	public static Size AdjustCtrlSize(Control c, Size size, bool bMenu) {
 		Rectangle rc = new Rectangle(0, 0, size.Width, size.Height);
 		AdjustCtrlRect(c, ref rc, bMenu);
-		return rc.Size;
+		// The native call fills the fields as left, top, right and bottom.
+		return new Size(rc.Width - rc.X, rc.Height - rc.Y);
 	}
 
 	public static bool AdjustCtrlRect(Control c, ref Rectangle rcClient, bool bMenu) {
@@ -330,6 +331,8 @@ public class OSWnd {
 	/// uncovers is invalidated so it gets repainted.
 	/// </summary>
 	public static int ScrollWindow(Control ctrl, int dx, int dy, Rectangle rcScroll) {
+		// The native call reads the fields as left, top, right and bottom.
+		rcScroll = new Rectangle(rcScroll.X, rcScroll.Y, rcScroll.Right, rcScroll.Bottom);
 		return WinAPI.ScrollWindowEx(ctrl.Handle, dx, dy, 0, 
 			ref rcScroll, 0, 
 			0, WinAPI.SW.SCROLLCHILDREN | WinAPI.SW.INVALIDATE);		
