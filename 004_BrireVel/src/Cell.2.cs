@@ -268,7 +268,7 @@ namespace BrireVel
 			public virtual bool SupportsStringConversion() {
 				// && binds tighter than ||, so bool always counts as supported; any other type
 				// needs a converter that works in both directions.
-				return (m_Converter.CanConvertFrom(typeof(string)) && m_Converter.CanConvertTo(typeof(string)) || DataType == typeof(bool));
+				return (m_Converter != null && m_Converter.CanConvertFrom(typeof(string)) && m_Converter.CanConvertTo(typeof(string)) || DataType == typeof(bool));
 			}
 		
 			/// <summary>
