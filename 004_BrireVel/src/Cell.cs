@@ -8,6 +8,7 @@
  * and again after each of its validations.
  */
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Windows.Forms;
 using OSApi;
@@ -37,6 +38,7 @@ namespace BrireVel
 		private CellVisualProperties m_SharedVisualProperties = CellVisualProperties.Default;
 		private string m_strToolTip = "";
 		private MenuCollection m_ContextMenuItems = new MenuCollection();
+		private List<Cell> m_BindingSourceCells = new List<Cell>();
 		#endregion
 
 		#region constructors
@@ -107,6 +109,11 @@ namespace BrireVel
 		{
 			if (disposing)
 			{
+				foreach (Cell source in m_BindingSourceCells)
+				{
+					source.Validated -= BindingCell_Validated;
+				}
+				m_BindingSourceCells.Clear();
 				m_Value = null;
 				m_Tag = null;
 				m_SharedCellFormatter = null;
@@ -303,6 +310,7 @@ namespace BrireVel
 		public override void TakeValueFromCell(CellAbstract cell)
 		{
 			((Cell)cell).Validated += BindingCell_Validated;
+			m_BindingSourceCells.Add((Cell)cell);
 			// Runs the handler once right away so this cell matches the source before any later
 			// validation; the event arguments carry the source value and this cell's current
 			// value.
