@@ -29,7 +29,7 @@ namespace BrireVel
 		/// <summary>
 		/// Editable when any key pressed (Editable also when F2 pressed and cell double-clicked)
 		/// </summary>
-		AnyKey = 9,
+		AnyKey = 11,
 		/// <summary>
 		/// Editable when cell is clicked but only if cell is already focused.
 		/// </summary>
