@@ -856,7 +856,7 @@ namespace BrireVel
 		/// <param name="arrCells">Array of <see cref="CellAbstract"/> to be set in <paramref name="nColumn"/>.</param>
 		protected virtual void SetColumn(int nColumn, CellAbstract[] arrCells)
 		{
-			int nMax = Math.Min(Columns.Count, arrCells.Length);
+			int nMax = Math.Min(Rows.Count, arrCells.Length);
 			for (int r = 0; r < nMax; r++)
 			{
 				// SetCell itself unbinds whatever already occupies each row of the column before
@@ -1274,6 +1274,7 @@ namespace BrireVel
 		/// <param name="e"/>
 		protected override void OnSizeChanged(EventArgs e)
 		{
+			base.OnSizeChanged(e);
 			// Cells whose visible-alignment flags include either axis are invalidated so their
 			// text is repositioned for the new client size.
 			DoCellsInRectangle(ClientRectangle, CellActionToBeDone.actionDrawRepositionedText, CellVisualProperties.VisibleAlignmentFlags.VABoth);
@@ -2602,9 +2603,8 @@ namespace BrireVel
 		/// <param name="ev">Parameters passed to OnKeyUp event receivers.</param>
 		protected virtual void OnKeyPress(object sender, KeyPressEventArgs ev)
 		{
-			// Checks the position only, so a focus position with no cell stored at it is not
-			// guarded here.
-			if (m_ptFocusCell != CellHash.NullPosition)
+			// Checks the cell itself, so a focus position with no cell stored at it is skipped.
+			if (FocusCell != null)
 				FocusCell.InvokeKeyPress(ev);
 		}
 		#endregion
@@ -3574,7 +3574,7 @@ namespace BrireVel
 					if (value == 0)
 						OnClearing(new EventArgs());
 
-					if (nOldCount > value && m_rowsHeight.Count != 0)        // removing rows
+					if (nOldCount > value)        // removing rows
 					{
 						for (int x = value; x < nOldCount; ++x)
 							OnRowRemoving(new RowEventArgs(x));
@@ -3793,7 +3793,7 @@ namespace BrireVel
 			/// </summary>
 			public void Insert(int nRow, params CellAbstract[] arrCells)
 			{
-				Insert(nRow, 1);
+				Insert(nRow, DefaultRowHeight);
 				Grid.SetRow(nRow, arrCells);
 			}
 
@@ -3815,7 +3815,7 @@ namespace BrireVel
 				// Custom heights inside the removed block are dropped and those after it shift
 				// down by nCount: removing 2 rows at row 1 moves a custom height at row 5 to row
 				// 3.
-				if (nRowIndex < 0 || nRowIndex + nCount >= Count)
+				if (nRowIndex < 0 || nRowIndex + nCount > Count)
 					throw new ApplicationException("Outside of bounds");
 				for (int c = 0; c < nCount; c++)
 				{
@@ -4458,7 +4458,7 @@ namespace BrireVel
 			/// <param name="arrCells">Cell that will be inserted on the column.</param>
 			public void Insert(int nColumn, params CellAbstract[] arrCells)
 			{
-				Insert(nColumn, 1);
+				Insert(nColumn, DefaultColWidth);
 				Grid.SetColumn(nColumn, arrCells);
 			}
 
@@ -4479,7 +4479,7 @@ namespace BrireVel
 			{
 				// Custom widths inside the removed block are dropped and later ones shift left by
 				// nCount, as in the row version.
-				if (nColumnIndex < 0 || nColumnIndex + nCount >= Count)
+				if (nColumnIndex < 0 || nColumnIndex + nCount > Count)
 					throw new ApplicationException("Outside of bounds");
 				for (int c = 0; c < nCount; c++)
 				{
