@@ -832,7 +832,7 @@ namespace BrireVel {
                 if( EnableUnmanagedScrollOptimization == false ) {
                     foreach( Control ctrl in lhs.Controls ) {
                         ctrl.Location = new Point(
-                            checked( ctrl.Location.X + sizeScroll.Width ),
+                            checked( ctrl.Location.X - sizeScroll.Width ),
                             ctrl.Location.Y );
                     }
                     lhs.Invalidate( false );
@@ -847,7 +847,7 @@ namespace BrireVel {
                     foreach( Control ctrl in lhs.Controls ) {
                         ctrl.Location = new Point(
                             ctrl.Location.X,
-                            checked( ctrl.Location.Y + sizeScroll.Height ) );
+                            checked( ctrl.Location.Y - sizeScroll.Height ) );
                     }
                     lhs.Invalidate( false );
                 } else {
@@ -991,7 +991,7 @@ namespace BrireVel {
                                 rcContainerInval.Width = checked( lhs.Right - rcToDo.Right );
                                 rcContainerInval.Height = lhs.Height;
                             } else if( lhs.Right < rcToDo.Right ) {
-                                rcCtrlInval.X = lhs.Right;
+                                rcCtrlInval.X = lhs.Width;
                                 rcCtrlInval.Y = 0;
                                 rcCtrlInval.Width = checked( rcToDo.Right - lhs.Right );
                                 rcCtrlInval.Height = lhs.Height;
@@ -1002,7 +1002,7 @@ namespace BrireVel {
                                 rcContainerInval.Width = lhs.Width;
                             } else if( lhs.Bottom < rcToDo.Bottom ) {
                                 rcCtrlInval.X = 0;
-                                rcCtrlInval.Y = lhs.Bottom;
+                                rcCtrlInval.Y = lhs.Height;
                                 rcCtrlInval.Width = lhs.Width;
                                 rcCtrlInval.Height = checked( rcToDo.Bottom - lhs.Bottom );
                             }
