@@ -1619,9 +1619,10 @@ namespace BrireVel
             PageSettings.FitToPages = new Size((int)numScaleWidth.Value,
                 (int)numScaleTall.Value);
 
-            // Paper size is always written. Quality and paper source are written only when an item
-            // is selected, so a value that had no match in the lists stays as it was.
-            PageSettings.PageSettings.PaperSize = ((PaperSizeHolder)cbPaperSize.SelectedItem).PaperSize;
+            // Paper size, quality and paper source are written only when an item is selected, so
+            // a value that had no match in the lists stays as it was.
+            if (cbPaperSize.SelectedIndex >= 0)
+                PageSettings.PageSettings.PaperSize = ((PaperSizeHolder)cbPaperSize.SelectedItem).PaperSize;
             if (cbPrinterQuality.SelectedIndex >= 0)
                 PageSettings.PageSettings.PrinterResolution = ((PrinterResolutionHolder)cbPrinterQuality.SelectedItem).PrinterResolution;
             if (cbPaperSources.SelectedIndex >= 0)
@@ -1706,12 +1707,13 @@ namespace BrireVel
 		}
 
 		/// <summary>
-		/// Re-applies the text rule whenever the Pages radio changes. The radio pair therefore
-		/// follows whether the box is empty rather than which radio was clicked.
+		/// Re-applies the text rule whenever the Pages radio becomes checked, so Pages with an
+		/// empty box falls back to All, while choosing All is left as it is.
 		/// </summary>
 		private void radioButtonPageRanges_CheckedChanged(object sender, System.EventArgs e)
 		{
-			tbPageRanges_TextChanged(sender,e);
+			if (radioButtonPageRanges.Checked)
+				tbPageRanges_TextChanged(sender,e);
 		}
 
         /// <summary>
