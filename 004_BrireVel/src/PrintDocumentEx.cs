@@ -429,8 +429,8 @@ namespace BrireVel
 
 		/// <summary>
 		/// Parses one comma-separated token: "7" gives 7 to 7 and "3-5" gives the range 3 to 5.
-		/// m_bError marks an empty token, zero or negative pages or a reversed range; non-numeric
-		/// text makes int.Parse throw FormatException instead.
+		/// m_bError marks an empty token, zero or negative pages, a reversed range or non-numeric
+		/// text.
 		/// </summary>
 		private struct PageMinMax
 		{
@@ -453,7 +453,8 @@ namespace BrireVel
 				if (nEquilPos < 0)
 				{
 					// Only one page
-					m_nMax = m_nMin = int.Parse(s);
+					if (!int.TryParse(s, out m_nMin)) return;
+					m_nMax = m_nMin;
 					m_bTwoBordersOperation = false;
 					m_bError = m_nMin <= 0;
 					return;
@@ -462,8 +463,8 @@ namespace BrireVel
 				string sFirst = s.Substring(0, nEquilPos);
 				string sSecond = s.Substring(nEquilPos+1, s.Length - (nEquilPos+1));
 
-				m_nMax = int.Parse(sSecond);
-				m_nMin = int.Parse(sFirst);
+				if (!int.TryParse(sSecond, out m_nMax)) return;
+				if (!int.TryParse(sFirst, out m_nMin)) return;
 				
 				m_bError = m_nMin <= 0 || m_nMax <= 0 || m_nMax < m_nMin;
 				if (m_bError) return;
