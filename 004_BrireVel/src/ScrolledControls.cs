@@ -314,7 +314,7 @@ namespace BrireVel
     }
 
 
-    public class ScrolledProgressBar : TrackBar, IHeaderScrolled
+    public class ScrolledProgressBar : ProgressBar, IHeaderScrolled
     {
         private Point realLocation;
 
