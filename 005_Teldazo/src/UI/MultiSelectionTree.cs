@@ -23,6 +23,7 @@ namespace Teldazo.UI
 		/// </summary>
 		bool _bActive;
 		Dictionary<int, TreeNode> _selNodes = new Dictionary<int, TreeNode>();
+		bool _bShiftFromEnd, _bShiftDone;
 
 		public MultiselectionTree()
 		{
@@ -164,14 +165,25 @@ namespace Teldazo.UI
 		// bSelect is a state-variable passed by ref which is automatically updated when current node is end node
 		protected void RecursiveShiftSelect(TreeNode tnCurrent, TreeNode tnEnd, ref bool bSelect)
 		{
-			// Once a node that is already selected, or the end node, is reached, every node after
-			// it in pre-order is selected; nodes before that point are deselected. Example: roots
+			// The range starts at the first node in pre-order that is already selected or is the
+			// end node, and runs to the other one; nodes outside it are deselected. Example: roots
 			// A–E with B selected and a Shift-click on D: A is deselected, B, C and D are
 			// selected, and E is deselected.
-			if (_selNodes.ContainsKey(tnCurrent.GetHashCode()) || (tnCurrent == tnEnd)) bSelect = true;
+			bool bWasSelected = _selNodes.ContainsKey(tnCurrent.GetHashCode());
+			if (!bSelect && !_bShiftDone && (bWasSelected || (tnCurrent == tnEnd)))
+			{
+				bSelect = true;
+				_bShiftFromEnd = !bWasSelected && SelectedNodes.Count > 0;
+			}
 			
 			if (bSelect) SelectNode(tnCurrent, false);
 			else DeselectNode(tnCurrent, false);
+
+			if (_bShiftFromEnd && bSelect && bWasSelected && tnCurrent != tnEnd)
+			{
+				bSelect = false;
+				_bShiftDone = true;
+			}
 
 			int nChild = tnCurrent.Nodes.Count;
 			for(int m = 0; m < nChild; m++)
@@ -180,7 +192,7 @@ namespace Teldazo.UI
 			}
 			// The flag is cleared only after the end node's children are visited, so the subtree
 			// of the end node is included in the range.
-			if (tnCurrent == tnEnd) bSelect = false;		
+			if (tnCurrent == tnEnd && !_bShiftFromEnd) { bSelect = false; _bShiftDone = true; }
 		}
 
 		// Iterates through top level nodes to make multi-selection
@@ -190,6 +202,8 @@ namespace Teldazo.UI
 			int nPgroups = Nodes.Count;
 					
 			bool bSelect = false;
+			_bShiftFromEnd = false;
+			_bShiftDone = false;
 			for (int n = 0; n < nPgroups; n++)
 			{
 				RecursiveShiftSelect(Nodes[n], tnEnd, ref bSelect);
