@@ -360,7 +360,7 @@ namespace RasonExceltest
                 + "  </ItemGroup>\r\n"
                 + "  <ItemGroup>\r\n"
                 + "    <!-- The model. It is copied next to the program, which loads it by name. -->\r\n"
-                + "    <None Include=\"" + fileName + "\">\r\n"
+                + "    <None Include=\"" + System.Security.SecurityElement.Escape(fileName) + "\">\r\n"
                 + "      <CopyToOutputDirectory>PreserveNewest</CopyToOutputDirectory>\r\n"
                 + "    </None>\r\n"
                 + "  </ItemGroup>\r\n"
