@@ -99,11 +99,13 @@ namespace RasonExceltest
 
             using (Process p = Process.Start(si))
             {
-                // Both streams are read to the end before waiting, and the combined text becomes
+                // Both streams are read to the end while waiting, and the combined text becomes
                 // the error message on a nonzero exit code.
-                string strOut = p.StandardOutput.ReadToEnd() + p.StandardError.ReadToEnd();
+                var tOut = p.StandardOutput.ReadToEndAsync();
+                var tErr = p.StandardError.ReadToEndAsync();
                 // 180000 ms is a three-minute limit.
                 if (!p.WaitForExit(180000)) return "VS Code took too long to install the extension.";
+                string strOut = tOut.Result + tErr.Result;
                 return p.ExitCode == 0 ? "" : strOut.Trim();
             }
         }
