@@ -99,10 +99,11 @@ namespace rason2pbi
                 return;
             }
 
+            bool nameGiven = !string.IsNullOrWhiteSpace(vizName);
             if (string.IsNullOrWhiteSpace(vizName))
             {
                 // The default name comes from the path as typed, so "C:\m\Plan.rason" gives
-                // "Plan"; with several matches it is replaced per file below.
+                // "Plan"; when the path matches files it is replaced by the matched names below.
                 vizName = Path.GetFileNameWithoutExtension(rasonFile);
             }
 
@@ -124,6 +125,7 @@ namespace rason2pbi
                     else if (rasonFiles.Length == 1)
                     {
                         // single file only passed on to process
+                        if (!nameGiven) { vizName = Path.GetFileNameWithoutExtension(rasonFiles[0]); }
                         VizCreator.CreatePbiVisual(rasonFiles[0], vizName, outputDir, saveWorkDir, rasonToken, modelName, baseUrl, fittedModel);
                     }
                     else
