@@ -117,7 +117,7 @@ namespace RiskSolver.Utils
         /// <summary>
         /// Lazily yields a port and workspace folder for every subfolder under the known roots
         /// whose Data folder holds msmdsrv.port.txt. Nothing is read until the caller enumerates,
-        /// and a port file that fails to parse throws during that enumeration.
+        /// and a port file that fails to parse, such as one still being written, is skipped.
         /// </summary>
         static IEnumerable<(int port, string workspacePath)> FindAllPowerBIInstances()
         {
@@ -170,7 +170,9 @@ namespace RiskSolver.Utils
                     if (!File.Exists(portFile))
                         continue;
 
-                    var port = ReadPortFromFile(portFile);
+                    int port;
+                    try { port = ReadPortFromFile(portFile); }
+                    catch (Exception) { continue; }
                     yield return (port: port, workspacePath: dir);
                 }
             }

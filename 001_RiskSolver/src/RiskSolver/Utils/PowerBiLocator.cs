@@ -173,7 +173,7 @@ namespace RiskSolver.Utils
             // 1) BOM → UTF‑16 LE
             if (raw.Length >= 2 && raw[0] == 0xFF && raw[1] == 0xFE)
             {
-                var s = Encoding.Unicode.GetString(raw).Trim();
+                var s = Encoding.Unicode.GetString(raw, 2, raw.Length - 2).Trim();
                 if (ushort.TryParse(s, out var p1)) return p1;
                 throw new Exception($"Invalid UTF‑16 port file (with BOM): '{s}'");
             }
