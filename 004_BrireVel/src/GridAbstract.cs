@@ -4243,7 +4243,7 @@ namespace BrireVel
 					if (value == 0)
 						OnClearing(new EventArgs());
 
-					if (nOldCount > value && m_colsWidth.Count != 0)        // removing cols
+					if (nOldCount > value)        // removing cols
 					{
 						for (int x = value; x < nOldCount; ++x)
 							OnColumnRemoving(new ColumnEventArgs(x));
