@@ -432,6 +432,10 @@ namespace RiskSolver.Globals
 
             txtScaleMin.Text = GetChartProp("CAxScMi").ToString();
             txtScaleMax.Text = GetChartProp("CAxScMa").ToString();
+            bool bAuto = (bool)GetChartProp("CAxScAu");
+            rbAuto.Checked = bAuto;
+            rbManual.Checked = !bAuto;
+            chkFixYValues.Checked = (bool)GetChartProp("CAxFxSc");
             SelectNumFormat((NumberFormat)GetChartProp("CAxNFor"));
             nudDecPlaces.Value = (int)GetChartProp("CAxDPla");
             chkThousandsSep.Checked = (bool)GetChartProp("CAxThS");
@@ -499,7 +503,7 @@ namespace RiskSolver.Globals
         {
             if (_bInLoad)
                 return;
-            OnChartPropChange(new ucParamsBase.ChartPropChangeData("CTitle", txtChartTitle.Text));
+            OnChartPropChange(new ucParamsBase.ChartPropChangeData("CAxLab", txtChartTitle.Text));
         }
 
         private void txtScaleMin_Validated(object sender, EventArgs e)
@@ -544,7 +548,7 @@ namespace RiskSolver.Globals
         {
             if (_bInLoad)
                 return;
-            OnChartPropChange(new ucParamsBase.ChartPropChangeData("CYTit", txtAxisTitle.Text));
+            OnChartPropChange(new ucParamsBase.ChartPropChangeData("CRAxLa", txtAxisTitle.Text));
         }
 
         private void chkFixYValues_CheckedChanged(object sender, System.EventArgs e)

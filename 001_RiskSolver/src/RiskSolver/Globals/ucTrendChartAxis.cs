@@ -519,8 +519,8 @@ namespace RiskSolver.Globals
         {
             if (_bInLoad) return;
 
-            // Sent on every keystroke, so the chart title updates while the user types.
-            OnChartPropChange(new ChartPropChangeData("CTitle", txtChartTitle.Text));
+            // Sent on every keystroke, so the axis label updates while the user types.
+            OnChartPropChange(new ChartPropChangeData("CAxLab", txtChartTitle.Text));
         }
         // --------------------------------------------------------------------------------------------
 
@@ -571,8 +571,8 @@ namespace RiskSolver.Globals
         {
             if (_bInLoad) return;
 
-            // The Y-axis title is sent on every keystroke, the same way as the chart title.
-            OnChartPropChange(new ChartPropChangeData("CYTit", txtAxisTitle.Text));
+            // The Y-axis label is sent on every keystroke, the same way as the axis label.
+            OnChartPropChange(new ChartPropChangeData("CRAxLa", txtAxisTitle.Text));
         }
 
         private void chkFixYValues_CheckedChanged(object sender, EventArgs e)
