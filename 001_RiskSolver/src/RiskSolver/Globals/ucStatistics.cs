@@ -60,7 +60,7 @@ namespace RiskSolver.Globals
             try
             {
                 // Returns early once created, so the repeated calls from OnResize create the
-                // window only once; any exception is ignored.
+                // window only once; after an exception the next resize tries again.
                 if (_items != null)
                     return;
                 _items = Global.ResourceLocator.CreateSolverItemProps();
@@ -71,6 +71,9 @@ namespace RiskSolver.Globals
             }
             catch
             {
+                if (_items != null)
+                    _items.Dispose();
+                _items = null;
             }
         }
         protected override void OnResize(EventArgs e)
