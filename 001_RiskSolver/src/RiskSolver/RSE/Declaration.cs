@@ -51,7 +51,7 @@ namespace RiskSolver.RSE
                 SetProperty("VarDistribution", Index, value.ComClass);
                 // The wrapper previously cached for this index is disposed. Any reference a caller
                 // still holds to it must not be used afterwards.
-                if (_Distributions.ContainsKey(Index)) _Distributions[Index].Dispose();
+                if (_Distributions.ContainsKey(Index) && !ReferenceEquals(_Distributions[Index], value)) _Distributions[Index].Dispose();
                 _Distributions[Index] = value;
             }
         }
@@ -702,9 +702,9 @@ namespace RiskSolver.RSE
             // the engine.
             set
             {
-                if (_DistCorrelations != null) _DistCorrelations.Dispose();
+                if (_DistCorrelations != null && !ReferenceEquals(_DistCorrelations, value)) _DistCorrelations.Dispose();
                 _DistCorrelations = null;
-                SetProperty("DistCorrelations", value);
+                SetProperty("DistCorrelations", value.ComClass);
                 _DistCorrelations = value;
             }
         }

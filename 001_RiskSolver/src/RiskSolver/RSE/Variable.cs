@@ -45,13 +45,13 @@ namespace RiskSolver.RSE
         /// would dispose it twice. A null value throws NullReferenceException at value.ComClass
         /// after the old matrix has already been disposed and cleared.
         /// </summary>
-        internal DoubleMatrix Percentiles { get { if (_Percentiles == null) _Percentiles = new DoubleMatrix(GetProperty("Percentiles")); return _Percentiles; } set { if (_Percentiles != null)_Percentiles.Dispose(); _Percentiles = null; SetProperty("Percentiles", value.ComClass); _Percentiles = value; } }
+        internal DoubleMatrix Percentiles { get { if (_Percentiles == null) _Percentiles = new DoubleMatrix(GetProperty("Percentiles")); return _Percentiles; } set { if (_Percentiles != null && !ReferenceEquals(_Percentiles, value))_Percentiles.Dispose(); _Percentiles = null; SetProperty("Percentiles", value.ComClass); _Percentiles = value; } }
         /// <summary>
         /// _AllTrials is internal rather than private, so other code in the assembly can reach the
         /// cached matrix without going through the getter.
         /// </summary>
         internal DoubleMatrix _AllTrials;
-        internal DoubleMatrix AllTrials { get { if (_AllTrials == null) _AllTrials = new DoubleMatrix(GetProperty("AllTrials")); return _AllTrials; } set { if (_AllTrials != null) _AllTrials.Dispose(); _AllTrials = null; SetProperty("AllTrials", value.ComClass); _AllTrials = value; } }
+        internal DoubleMatrix AllTrials { get { if (_AllTrials == null) _AllTrials = new DoubleMatrix(GetProperty("AllTrials")); return _AllTrials; } set { if (_AllTrials != null && !ReferenceEquals(_AllTrials, value)) _AllTrials.Dispose(); _AllTrials = null; SetProperty("AllTrials", value.ComClass); _AllTrials = value; } }
         VariantBuffer _LowerBound;
         internal VariantBuffer LowerBound { get { if (_LowerBound == null) _LowerBound = new VariantBuffer(GetProperty("LowerBound")); return _LowerBound; } }
         VariantBuffer _UpperBound;
