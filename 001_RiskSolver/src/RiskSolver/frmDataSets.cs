@@ -65,19 +65,19 @@ namespace RiskSolver
 				float zoomChange = (e.Delta > 0) ? 1.1f : 1 / 1.1f;
 
 				// Update the form's zoom factor
+				double oldZoom = _zoomFactor;
 				_zoomFactor *= zoomChange;
 
 				// Ensure the zoom factor stays within a reasonable range
 				_zoomFactor = Math.Max(1, _zoomFactor);
 
 
-				// The font changes only while the factor is above 1, and the factor is clamped at
-				// 1. Wheel-down can therefore shrink an enlarged font but cannot take it much
-				// below its starting size. For example, one step up gives a factor of 1.1 and a
-				// font 1.1 times larger.
-				if (_zoomFactor > 1.0)
+				// The font follows the factor, which is clamped at 1, so wheel-down brings an
+				// enlarged font back to its starting size and no further. For example, one step
+				// up gives a factor of 1.1 and a font 1.1 times larger.
+				if (_zoomFactor != oldZoom)
 				{
-					this.Font = new Font(this.Font.FontFamily, this.Font.Size * zoomChange, Font.Style);
+					this.Font = new Font(this.Font.FontFamily, (float)(this.Font.Size * _zoomFactor / oldZoom), Font.Style);
 				}
 
 

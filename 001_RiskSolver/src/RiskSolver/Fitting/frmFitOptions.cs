@@ -115,10 +115,12 @@ namespace RiskSolver.Fitting
             if (ModifierKeys == Keys.Control)
             {
                 var scaleFactor = e.Delta > 0 ? 1.1f : 1.0f / 1.1f;
+                double oldZoom = _zoomFactor;
                 _zoomFactor *= scaleFactor;
                 _zoomFactor = Math.Max(1.0, _zoomFactor);
-                if (_zoomFactor > 1.0)
+                if (_zoomFactor != oldZoom)
                 {
+                    scaleFactor = (float)(_zoomFactor / oldZoom);
                     SuspendLayout();
                     // Scale resizes the bounds of the controls but not their fonts, so ResizeFonts
                     // applies the same step to the text.

@@ -113,8 +113,8 @@ namespace RiskSolver.MultipleItemsReport
         /// <summary>
         /// Ctrl+wheel scales the form font by 10% per notch. Example: from factor 1.0, one notch up
         /// gives 1.1 and a 9pt font becomes 9.9pt; a second notch gives 1.21 and about 10.89pt. The
-        /// clamp keeps the factor from going below 1, and the font is rescaled only while the
-        /// factor is above 1.
+        /// clamp keeps the factor from going below 1, and the font follows the factor, so it
+        /// returns to its starting size.
         /// </summary>
         private void Form_MouseWheel(object sender, MouseEventArgs e)
         {
@@ -125,12 +125,13 @@ namespace RiskSolver.MultipleItemsReport
                 float zoomOut = 1 / 1.10f;
 
                 float zoom = (e.Delta > 0) ? zoomIn : zoomOut;
+                double oldZoom = _zoomFactor;
                 _zoomFactor *= zoom;
                 _zoomFactor = Math.Max(1, _zoomFactor);
 
-                if (_zoomFactor > 1)
+                if (_zoomFactor != oldZoom)
                 {
-                    Font = new Font(Font.FontFamily, Font.Size * zoom, Font.Style);
+                    Font = new Font(Font.FontFamily, (float)(Font.Size * _zoomFactor / oldZoom), Font.Style);
                 }
 
             }
