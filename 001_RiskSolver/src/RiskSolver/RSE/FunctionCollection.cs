@@ -82,12 +82,15 @@ namespace RiskSolver.RSE
                 }
                 if (Index is string)
                 {
-                    // A string key always fetches a new wrapper and stores it at the slot its
-                    // Index reports, disposing any wrapper already in that slot.
+                    // A string key always fetches the function again and stores it at the slot its
+                    // Index reports, re-attaching any wrapper already in that slot.
                     Function f = new Function(GetProperty("Item", Index));
                     int p = f.Index;
                     if (_Functions[p] != null)
-                        _Functions[p].Dispose();
+                    {
+                        _Functions[p].Attach(f.Detach());
+                        return _Functions[p];
+                    }
                     _Functions[p] = f;
                     return f;
                 }

@@ -37,12 +37,15 @@ namespace RiskSolver.RSE
         {
             get
             {
-                // Each access builds a fresh wrapper; if one with the same name is already held it
-                // is disposed and replaced. For example, reading this[0] twice disposes the first
-                // result.
+                // Each access fetches the parameter again; if a wrapper with the same name is
+                // already held it is re-attached to the new value and returned. For example,
+                // reading this[0] twice gives the same wrapper, so the first result stays usable.
                 Parameter parameter = new Parameter(this.GetProperty("Item", Index));
                 if (_Parameters.ContainsKey(parameter.Name))
-                    _Parameters[parameter.Name].Dispose();
+                {
+                    _Parameters[parameter.Name].Attach(parameter.Detach());
+                    return _Parameters[parameter.Name];
+                }
                 _Parameters[parameter.Name] = parameter;
                 return parameter;
             }

@@ -224,14 +224,17 @@ namespace RiskSolver.RSE
 				}
 				if (Index is string)
 				{
-					// A string key always fetches a fresh wrapper and stores it at the Index the
-					// engine reports, disposing any wrapper already in that slot; that Index must
+					// A string key always fetches the server again and stores it at the Index the
+					// engine reports, re-attaching any wrapper already in that slot; that Index must
 					// lie between 0 and Count minus one.
 					SolverServer s = new SolverServer(this.GetProperty("Item", Index));
 					int index = s.Index;
 
 					if (_Servers[index] != null)
-						_Servers[index].Dispose();
+					{
+						_Servers[index].Attach(s.Detach());
+						return _Servers[index];
+					}
 					_Servers[index] = s;
 
 					return s;
