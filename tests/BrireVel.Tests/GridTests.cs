@@ -66,6 +66,14 @@ namespace BrireVelTests
         }
 
         [Fact]
+        public void PageRangesDropTokensThatAreNotPagesOrRanges()
+        {
+            PageSettingsEx settings = new PageSettingsEx { PageRanges = "1-3, 5-,7" };
+
+            Assert.Equal(new object[] { 1, 2, 3, 7 }, settings.GetPrintedPages().ToArray());
+        }
+
+        [Fact]
         public void CopyPasteAndClearGoThroughFormattersAndSkipReadOnlyCells()
         {
             Grid grid = NewGrid(2, 2);

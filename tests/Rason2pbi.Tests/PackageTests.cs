@@ -107,6 +107,12 @@ namespace Rason2pbi.Tests
             Assert.Equal(new[] { "Part", "Unit_Cost", "Product", "Profit" }, Roles(capabilities, "name"));
             Assert.Contains("\\\"token\\\": \\\"tok\\\"", File.ReadAllText(Path.Combine(output, "PlanB", "src", "visual.ts")));
             Assert.False(File.Exists(Path.Combine(output, "PlanA", "src", "visual-fitted.ts")));
+
+            // A pattern that matches one file names the visual after that file too.
+            File.WriteAllText(Path.Combine(work, "SoloA.json"), ProductMix);
+            Run("-r", Path.Combine(work, "Solo*.json"), "-t", "tok", "-o", output, "-a", "http://127.0.0.1:9/api");
+            var solo = ReadPackage(Path.Combine(output, "SoloA.pbiviz"));
+            Assert.Equal("SoloA", (string)solo.resource["visual"]["displayName"]);
         }
 
         [Fact]

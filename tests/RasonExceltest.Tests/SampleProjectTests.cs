@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Xml.Linq;
 using RasonExceltest;
 using Xunit;
 
@@ -41,6 +42,20 @@ namespace RasonExceltest.Tests
                 Assert.EndsWith("// mine\r\n", File.ReadAllText(strProgram));
                 Assert.Contains("{ { 5, 7 } }", File.ReadAllText(strProgram + ".new"));
                 Assert.False(File.Exists(Path.Combine(_strFolder, "ProductMix.csproj.new")));
+            }
+        }
+
+        [Fact]
+        public void ModelNameWithAmpersandGivesLoadableProjectFile()
+        {
+            string strModel = Path.Combine(_strFolder, "R&D.json");
+            File.Copy(SdkModelTests.ModelFile("ProductMix.json"), strModel);
+            using (SdkModel model = new SdkModel(strModel, ""))
+            {
+                SampleProject.Write(model, _strFolder, model.GetInput);
+
+                XDocument project = XDocument.Load(Path.Combine(_strFolder, "R_D.csproj"));
+                Assert.Contains(project.Descendants(), e => e.Name.LocalName == "None" && (string)e.Attribute("Include") == "R&D.json");
             }
         }
 

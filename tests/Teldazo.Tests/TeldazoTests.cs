@@ -48,6 +48,15 @@ namespace TeldazoTests
                 tree.SelectedNode = roots[4];
                 Assert.Equal(new[] { "E" }, tree.SelectedNodes.Select(n => n.Text));
                 Assert.Equal(tree.BackColor, roots[1].BackColor);
+
+                // Upwards, the range runs from the clicked node down to the selected one.
+                tree.ShiftClick(roots[1]);
+                Assert.Equal(new[] { "B", "C", "D", "D1", "E" }, tree.SelectedNodes.Select(n => n.Text));
+
+                // With no selection, a Shift-click selects just that node.
+                tree.ClearSelection(false);
+                tree.ShiftClick(roots[1]);
+                Assert.Equal(new[] { "B" }, tree.SelectedNodes.Select(n => n.Text));
             }
         }
 
