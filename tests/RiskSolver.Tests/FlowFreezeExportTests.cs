@@ -44,6 +44,23 @@ namespace RiskSolver.Tests
             Assert.Equal("decisionTree-2Model", (string)stage["actions"]["decisionTree-2Score"]["fittedModel"]);
         }
 
+        [Fact]
+        public void RegressionWithFeatureSelectionAndNoCategoricalColumnsBecomesAWrappedStage()
+        {
+            string flow = @"{""nodes"":[
+                {""flowid"":""data-1"",""funcId"":1000,""group"":false,
+                 ""params"":{""wkbk"":""Book1.xlsx"",""wksheet"":""Data"",""data_range"":""A1:C10"",""has_header"":true,
+                             ""input_cols"":[{""varName"":""Age""},{""varName"":""Income""}],""output_var"":{""varName"":""Spend""}},
+                 ""connections"":[{""source"":""data-1"",""target"":""lr-2""}]},
+                {""flowid"":""lr-2"",""funcId"":701,""group"":false,
+                 ""params"":{""input_cols"":[{""varName"":""Age""},{""varName"":""Income""}],""output_var"":{""varName"":""Spend""},""has_header"":true,
+                             ""fsParams"":{""fsMethod"":2,""fIn"":3.84},""estimatorParams"":{}},
+                 ""connections"":[]}]}";
+
+            JObject wrap = (JObject)JObject.Parse(FlowConverter.ConvertFlow(flow, "Conn1", "myFlow"))["wraplinearRegression-2"];
+            Assert.Empty((JArray)wrap["estimator"]["linearWrap_linearRegression-2"]["parameters"]["categoricalFeaturesNames"]);
+        }
+
         static SolverDataFrame Frame(string key, params string[] cols)
         {
             return new SolverDataFrame { key = key, colNames = new List<string>(cols),

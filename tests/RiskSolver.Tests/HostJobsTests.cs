@@ -38,6 +38,23 @@ namespace RiskSolver.Tests
 
         bool AddinWindowOpen() { return Application.OpenForms.Cast<Form>().Any(f => f != _main && f.Visible); }
 
+        /// <summary>Runs the job under French settings, whose decimal separator is a comma, closing a box it shows.</summary>
+        static void InFrench(Action job)
+        {
+            Timer user = AsUser("MessageBoxForm", f => f.Close());
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+                job();
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+                user.Stop();
+            }
+        }
+
         [Fact]
         public void InitJoinsTheSpreadsheetAndTermLetsItGo()
         {
@@ -54,6 +71,10 @@ namespace RiskSolver.Tests
             Assert.DoesNotContain("Psi", Formula("B1"));
             Assert.Equal(3, (int)JObject.Parse(_rs.Freeze_State("{}"))["frozen"]);
             _rs.Freeze_Undo("{}");
+            Assert.Equal("=PsiNormal(100,10)", Formula("B1"));
+            // The same under French settings.
+            _rs.Freeze_Run("{}");
+            InFrench(() => _rs.Freeze_Undo("{}"));
             Assert.Equal("=PsiNormal(100,10)", Formula("B1"));
         }
 
@@ -97,6 +118,10 @@ namespace RiskSolver.Tests
             Assert.Equal(9, (double)d["maximum"], 6);
             // The cell keeps its own formula until the page saves.
             Assert.Equal("=PsiTriangular(4,5,7)", Formula("B2"));
+            // A seed argument left empty.
+            JObject o = JObject.Parse(_rs.InputPage_Evaluate("{\"address\":\"Model!B1\",\"formula\":\"=PsiNormal(100,10,PsiSeed())\"}"));
+            Assert.Null((string)o["error"]);
+            Assert.Equal(100, (double)o["distData"]["mean"], 6);
         }
 
         [Fact]
@@ -445,12 +470,16 @@ namespace RiskSolver.Tests
             _rs.SimButton_Action();
             double mean = (double)JObject.Parse(_rs.Output_GetData("{\"cell\":\"Model!B5\"}"))["simResults"]["0"]["outputs"]["'Model'!$B$5"]["statistics"]["mean"];
             _excel.ActiveSheet.get_Range("B5", Type.Missing).Select();
-            _rs.Fit_Action(false);
-            JProperty[] fits = ((JObject)JObject.Parse(_rs.FitResults_Get("{}"))["data"]).Properties().ToArray();
+            InFrench(() => _rs.Fit_Action(false));
+            JObject results = JObject.Parse(_rs.FitResults_Get("{}"));
+            Assert.Null((string)results["error"]);
+            JProperty[] fits = ((JObject)results["data"]).Properties().ToArray();
             double[] aic = fits.Select(p => (double)p.Value["fitstatistic"]).ToArray();
             Assert.True(aic.Length > 5 && aic.Zip(aic.Skip(1), (a, b) => a <= b).All(x => x));
             // The normal fit takes the trials' mean (maximum likelihood).
             Assert.Equal(mean, (double)fits.First(p => (string)p.Value["name"] == "Normal").Value["mean"], 6);
+            // The chart's sample is one row of values.
+            Assert.Equal(JTokenType.Array, results["sampleData"][0].Type);
             Assert.Equal("{\"close\":true}", _rs.FitResults_ShowOnOutput("{\"indices\":[0]}"));
         }
 
@@ -459,6 +488,17 @@ namespace RiskSolver.Tests
         void Name(string name, string refersTo) { _excel.ActiveWorkbook.Names.Add("Model!" + name, refersTo); }
 
         static double[] Row(JToken values) { return values[0].Select(v => (double)v).ToArray(); }
+
+        [Fact]
+        public void AStatisticCellWithTwoCallsKeepsBothCallsParameters()
+        {
+            Set("D1", "=PsiMean(B5)+PsiCount(B5)");
+            var cell = (Microsoft.Office.Interop.Excel.Range)_excel.ActiveSheet.get_Range("D1", Type.Missing);
+            // In a task, so that a read that never ends fails the test instead of hanging the run.
+            var read = System.Threading.Tasks.Task.Run(() => new RiskSolver.SimModel.RiskStatistic(cell));
+            Assert.True(read.Wait(5000));
+            Assert.Equal(new[] { "B5", "B5" }, read.Result.Params);
+        }
 
         [Fact]
         public void ParameterAnalysesRunOnceForEachValueOfTheParameters()

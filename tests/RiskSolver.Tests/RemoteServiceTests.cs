@@ -150,6 +150,15 @@ namespace RiskSolver.Tests
         }
 
         [Fact]
+        public void CreateModelAsyncStoresAnAccentedModelUnchanged()
+        {
+            string accented = Mix.Replace("\"Mix\",", "\"Mix\",\"comment\":\"Coût à 5 €\",");
+            _excel.ActiveSheet.get_Range("E1", Type.Missing).Value2 = accented;
+            Await(_rs.CreateModelAsync("Mix", "Plan!E1:E1", "token", false, ""));
+            Assert.Equal(accented, File.ReadAllText(Path.Combine(s_folder, "Mix.json")));
+        }
+
+        [Fact]
         public void UploadModeltoRasonStoresTheModelWithItsData()
         {
             string model = Path.Combine(Path.GetTempPath(), "Mix.json");
@@ -295,12 +304,17 @@ namespace RiskSolver.Tests
             // The report designer stand-in opens a report, with its engine in a workspace under a root of this test's.
             Environment.SetEnvironmentVariable("ANALYSIS_WORKSPACES", Path.Combine(s_folder, "workspaces"));
             string designer = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../stubs/PowerBiDesktop/bin/PBIDesktop"));
-            var report = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(designer, "\"" + Path.Combine(s_folder, "Plan.pbix") + "\"")
-                { UseShellExecute = false, RedirectStandardOutput = true });
+            Func<string, System.Diagnostics.Process> open = pbix => System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(designer,
+                "\"" + Path.Combine(s_folder, pbix) + "\"") { UseShellExecute = false, RedirectStandardOutput = true });
+            var report = open("Plan.pbix");
+            // Another report whose engine is still starting: its port file is still empty.
+            var starting = open("Starting.pbix");
             try
             {
-                string data = report.StandardOutput.ReadLine();
+                string data = report.StandardOutput.ReadLine(), empty = Path.Combine(starting.StandardOutput.ReadLine(), "msmdsrv.port.txt");
                 for (int i = 0; i < 100 && !File.Exists(Path.Combine(data, "msmdsrv.port.txt")); i++) System.Threading.Thread.Sleep(50);
+                for (int i = 0; i < 100 && !(File.Exists(empty) && File.ReadAllText(empty) != ""); i++) System.Threading.Thread.Sleep(50);
+                File.WriteAllText(empty, "");
                 using (var dlg = new RS.PowerBi.InputDialog(Mix, "user@example.org", "u1", "Mix"))
                 {
                     string listed = null;
@@ -316,6 +330,7 @@ namespace RiskSolver.Tests
             finally
             {
                 report.Kill();
+                starting.Kill();
             }
         }
 
