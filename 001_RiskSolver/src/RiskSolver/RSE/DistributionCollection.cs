@@ -17,10 +17,6 @@ namespace RiskSolver.RSE
         /// Holds one cached wrapper per engine item, with null for items not yet read.
         /// </summary>
         private List<Distribution> _Distributions = new List<Distribution>();
-        /// <summary>
-        /// Holds wrappers handed out before a Merge or Sort; they are disposed with the collection.
-        /// </summary>
-        private List<Distribution> _RetiredDistributions = new List<Distribution>();
 
         internal DistributionCollection(object comClass) : base(comClass) { }
         internal int Count { get { return (int)GetProperty("Count"); } }
@@ -54,34 +50,31 @@ namespace RiskSolver.RSE
         internal void Merge(DistributionCollection col)
         {
             Function("Merge", col._comClass);
-            ResetCache();
+            Invalidate();
         }
         internal void Sort(DistFit_SortType nSortType)
         {
             Function("Sort", (int)nSortType);
-            ResetCache();
-        }
-        private void ResetCache()
-        {
-            _RetiredDistributions.AddRange(_Distributions);
-            _Distributions.Clear();
+            Invalidate();
         }
         /// <summary>
         /// Disposes the cached wrappers from last to first, skipping slots that were never read,
-        /// then clears the cache before releasing the engine object.
+        /// then clears the cache.
         /// </summary>
-        public override void Dispose()
+        private void Invalidate()
         {
             for (int i = _Distributions.Count - 1; i >= 0; i--)
             {
                 if (_Distributions[i] != null) _Distributions[i].Dispose();
             }
             _Distributions.Clear();
-            for (int i = _RetiredDistributions.Count - 1; i >= 0; i--)
-            {
-                if (_RetiredDistributions[i] != null) _RetiredDistributions[i].Dispose();
-            }
-            _RetiredDistributions.Clear();
+        }
+        /// <summary>
+        /// Clears the cache before releasing the engine object.
+        /// </summary>
+        public override void Dispose()
+        {
+            Invalidate();
             base.Dispose();
         }
     }

@@ -739,7 +739,6 @@ namespace RiskSolver.RSE
 	internal class EngineCollection : RSEObject
 	{
 		private List<Engine> _Engines = new List<Engine>();
-		private List<Engine> _StaleEngines = new List<Engine>();
 		#region EngineCollection: Constructors and Destructors
 		
 		internal EngineCollection( Object comClass ) : base ( comClass )
@@ -794,45 +793,39 @@ namespace RiskSolver.RSE
 		internal Int32 Add( Engine eng )
 		{
 			Int32 result = (Int32) this.Function( "Add", eng.ComClass );
-			ResetEngines( );
+			Invalidate( );
 			return result;
 		}
 
-		private void ResetEngines()
+		private void Invalidate()
 		{
-			foreach( Engine cached in _Engines )
-				if ( cached != null )
-					_StaleEngines.Add( cached );
+			foreach( Engine eng in _Engines )
+				if ( eng != null )
+					eng.Dispose( );
 			_Engines.Clear( );
 		}
 		
 		internal void Insert( Int32 Index, Engine eng )
 		{
 			Procedure( "Insert", Index, eng.ComClass );
-			ResetEngines( );
+			Invalidate( );
 		}
 		
 		internal void Clear()
 		{
 			Procedure( "Clear" );
-			ResetEngines( );
+			Invalidate( );
 		}
 		
 		internal void Remove( Object Index )
 		{
 			Procedure( "Remove", Index );
-			ResetEngines( );
+			Invalidate( );
 		}
 		
 		public override void Dispose() 
 		{
-			foreach( Engine eng in _Engines )
-				if ( eng != null )
-					eng.Dispose( );
-			_Engines.Clear( );
-			foreach( Engine eng in _StaleEngines )
-				eng.Dispose( );
-			_StaleEngines.Clear( );
+			Invalidate( );
 			base.Dispose();
 		}
 		#endregion
