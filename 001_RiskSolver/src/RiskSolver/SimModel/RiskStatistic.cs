@@ -189,8 +189,8 @@ namespace RiskSolver.SimModel
         }
 
         /// <summary>
-        /// One parser serves all instances, and ParseStatistic resets its CurIndex before each
-        /// formula so position from an earlier parse does not carry over.
+        /// One parser serves all instances, and ParseStatistic resets its CurIndex before each call
+        /// it parses so position from an earlier parse does not carry over.
         /// </summary>
         private static Parser _parser = new Parser();
         /// <summary>
@@ -204,7 +204,6 @@ namespace RiskSolver.SimModel
             // empty name and an empty parameter list.
             if (strFormula == "" || (strFormula != "" && strFormula[0] != '='))
                 return false;
-            _parser.CurIndex = 0;
             int nStatIndex;
             int nIndex = FindStat(strFormula, out nStatIndex);
             // Each pass cuts the formula at the next match, parses that call, then cuts past it.

@@ -35,7 +35,7 @@ namespace RiskSolver.Utils {
 		}
 		public static int TryParseInt(string str, int defaultValue){
 			int i;
-			if(IsInteger(str) && int.TryParse(str, out i)){
+			if(TryParseInt(str, out i)){
 				return i;
 			}
 			return defaultValue;
