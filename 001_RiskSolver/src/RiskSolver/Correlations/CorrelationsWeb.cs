@@ -694,6 +694,18 @@ namespace RiskSolver.Correlations
                     catch { /* kept as written */ }
                 }
 
+                // Only the upper triangle of values is read: for n=3, the pairs (0,1), (0,2) and
+                // (1,2). The diagonal and the lower half are ignored. They are read before the old
+                // matrix is removed, so a value that is not a number leaves it as it was.
+                var mapCorr = new Dictionary<uint, double>();
+                if (!bArch)
+                {
+                    var aValues = (JArray)data["values"];
+                    for (int i = 0; i < n; i++)
+                        for (int j = i + 1; j < n; j++)
+                            mapCorr[CorrelationMatrix.MakeCacheKey(i, j)] = (double)aValues[i][j];
+                }
+
                 prob = OpenProblem(wkb);
                 string strOldKey = (string)data["key"] ?? "";
                 // When editing, the old matrix's arguments and cells are removed before the new
@@ -708,16 +720,6 @@ namespace RiskSolver.Correlations
                     ClearMatrixCells(cmOld);
                 }
 
-                // Only the upper triangle of values is read: for n=3, the pairs (0,1), (0,2) and
-                // (1,2). The diagonal and the lower half are ignored.
-                var mapCorr = new Dictionary<uint, double>();
-                if (!bArch)
-                {
-                    var aValues = (JArray)data["values"];
-                    for (int i = 0; i < n; i++)
-                        for (int j = i + 1; j < n; j++)
-                            mapCorr[CorrelationMatrix.MakeCacheKey(i, j)] = (double)aValues[i][j];
-                }
                 // The matrix occupies n by n cells from its first cell, so n=3 at K10 gives
                 // K10:M12.
                 Range rngMat = bArch ? Global.Application.Range["A1"] :
