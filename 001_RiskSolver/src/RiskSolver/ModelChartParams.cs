@@ -481,6 +481,8 @@ namespace RiskSolver
 							{
 								Global.Box(ex.Message, Global.AppData.Title, MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1);
 								b = false;
+								// A failed entry is dropped as well, so the loop ends.
+								_chartChangedParams.Remove(s);
 							}
 						}
 					} while (_chartChangedParams.Count > 0);
@@ -662,13 +664,16 @@ namespace RiskSolver
 		}
 		/// <summary>
 		/// Keeps the text before the first underscore, so "Color_B2C5" gives "Color"; a name with
-		/// no underscore, or one at position 0, is returned whole.
+		/// no underscore, or one at position 0, is returned whole. A worksheet name carries its
+		/// "W&lt;index&gt;_" scope first, so "W3_Color" gives "Color" too.
 		/// </summary>
 		private string DecodeParamName(string strName)
 		{
 			int i = strName.IndexOf('_');
 			if (i <= 0)
 				return strName;
+			if (strName[0] == 'W' && int.TryParse(strName.Substring(1, i - 1), out int nSheet))
+				return DecodeParamName(strName.Substring(i + 1));
 			return strName.Substring(0, i);
 		}
 
