@@ -80,8 +80,8 @@ namespace RiskSolver.RSE
 		{
 			int	i;
 			// Pads the list with nulls when the engine reports more cases. When it reports fewer,
-			// entries are dropped from the front and each is disposed; a list of 5 with a count of
-			// 3 loses its first two entries.
+			// entries are dropped from the end and each is disposed; a list of 5 with a count of
+			// 3 loses its last two entries.
 			int	nCount = this.Count;
 			//
 			for (i=this._Cases.Count; i<nCount; i++)
@@ -89,9 +89,9 @@ namespace RiskSolver.RSE
 			//
 			for (i=this._Cases.Count; i>nCount; i--)
 			{
-				if (this._Cases[0] != null)
-					this._Cases[0].Dispose();
-				this._Cases.RemoveAt(0);
+				if (this._Cases[i-1] != null)
+					this._Cases[i-1].Dispose();
+				this._Cases.RemoveAt(i-1);
 			}
 		}
 		// ------------------- Methods -----------------------------
@@ -115,7 +115,7 @@ namespace RiskSolver.RSE
 		/// Passes the case's underlying COM object and returns the engine's result, cast to int.
 		/// </summary>
 		internal int Add(Case c)	{ return (int)this.Function(strName:"Add", p1:c.ComClass); }
-		internal void Insert(int nIndex, Case c)	{ this.Procedure(strName:"Insert", c.ComClass); }
+		internal void Insert(int nIndex, Case c)	{ this.Procedure(strName:"Insert", nIndex, c.ComClass); }
 		internal void Clear()		{ this.Procedure(strName:"Clear"); }
 		internal void Remove(object Index) { this.Procedure(strName:"Remove", Index); }
 		//
