@@ -254,9 +254,9 @@ namespace RiskSolver.SimModel
                 {
                     return "Copula";
                 }
-                // Copulas have no block, so their range part stays empty and only the evaluated
-                // name is shown.
-                String strRange = (CorrType != Correlations.CorrelationType.ArchimedeanCopula) ? Global.ResourceLocator.GetRangeName(_Range.Address[true, true]) : "";
+                // Copulas, and matrices held only in the caches, have no block, so their range part
+                // stays empty and only the evaluated name is shown.
+                String strRange = (CorrType != Correlations.CorrelationType.ArchimedeanCopula && _Range != null) ? Global.ResourceLocator.GetRangeName(_Range.Address[true, true]) : "";
                 if (_strInstanceName != "")
                 {
                     String str = _strInstanceName;
@@ -339,7 +339,7 @@ namespace RiskSolver.SimModel
 				{
 					Global.Application.ScreenUpdating = false;
 					Global.Application.Calculation = Excel.XlCalculation.xlCalculationManual;
-					Excel.Worksheet wks = Range.Worksheet;
+					Excel.Worksheet wks = Range != null ? Range.Worksheet : null;
 					if (corrType != Correlations.CorrelationType.ArchimedeanCopula)
 					{
 						// With labels requested, the passed Range starts at the header corner.
@@ -744,9 +744,9 @@ namespace RiskSolver.SimModel
                     strAsSeenAddr = _Titles[i].Address[true, true];
                     String strRealName = Global.ResourceLocator.GetDistName(strAbsAddr);
                     // When no distribution name exists, so the lookup returns the plain address,
-                    // and the title is on another sheet, the external address is used without its
-                    // workbook name. For example, "[Book1]Sheet2!$A$1" becomes "Sheet2!$A$1".
-                    if (strRealName == strAsSeenAddr && _Titles[i].Worksheet.Name != Range.Worksheet.Name)
+                    // and the title is on another sheet than the matrix's (a copula's is its first
+                    // title's), the external address is used without its workbook name. For example, "[Book1]Sheet2!$A$1" becomes "Sheet2!$A$1".
+                    if (strRealName == strAsSeenAddr && _Titles[i].Worksheet.Name != Worksheet.Name)
                     {
                         String strBook = _Titles[i].Worksheet.Parent.Name;
                         strAbsAddr = strAbsAddr.Replace(strBook, "");
@@ -863,7 +863,7 @@ namespace RiskSolver.SimModel
                                                 nLength++;
                                             if (strFormula[nPos + nLength] == ',' || strFormula[nPos + nLength] == ')')
                                                 nEnd = nPos + nLength;
-                                            strFormula = strFormula.Replace(strFormula.Substring(nStart + 1, nEnd - nStart - 1), FreeDom.ToString());
+                                            strFormula = strFormula.Remove(nStart + 1, nEnd - nStart - 1).Insert(nStart + 1, FreeDom.ToString());
                                             Global.SetFormula(_Titles[i], strFormula);
                                         }
                                     }
@@ -1389,7 +1389,8 @@ namespace RiskSolver.SimModel
                 {
                     // Upper cells of each old row from the insertion column onward are copied, as
                     // values, that many columns right, and their lower counterparts that many rows
-                    // down. The vacated cells are then reset to 0, or 1 on the diagonal.
+                    // down; rows from the insertion point onward also move that many rows down. The
+                    // vacated cells are then reset to 0, or 1 on the diagonal.
                     for (int i = nOldSize - 1; i >= 0; i--)
                     {
                         for (int j = nOldSize; j >= Math.Max(nFrom, i); j--)
@@ -1397,10 +1398,11 @@ namespace RiskSolver.SimModel
                             Excel.Range rngFrom, rngTo;
                             if (j > i && j < nOldSize)
                             {
-                                rngTo = _Range.Cells[i + 1, j + 1 + Titles.Count];
+                                int nTo = i < nFrom ? i : i + Titles.Count;
+                                rngTo = _Range.Cells[nTo + 1, j + 1 + Titles.Count];
                                 rngFrom = _Range.Cells[i + 1, j + 1];
                                 rngTo.Value2 = rngFrom.Value2;
-                                rngTo = _Range.Cells[j + 1 + Titles.Count, i + 1];
+                                rngTo = _Range.Cells[j + 1 + Titles.Count, nTo + 1];
                                 rngFrom = _Range.Cells[j + 1, i + 1];
                                 rngTo.Value2 = rngFrom.Value2;
                             }
@@ -1593,7 +1595,7 @@ namespace RiskSolver.SimModel
                     Dictionary<string, List<Parser.CorrEntry>> foundUses = new Dictionary<string, List<Parser.CorrEntry>>();
                     Parser parser = new Parser();
                     parser.ParseCorrelation(rng, ref foundUses);
-                    foreach (String strKey in foundUses.Keys)
+                    foreach (String strKey in new List<String>(foundUses.Keys))
                     {
 						string strFuncName, strRangeName;
 						Parser.CorrNameRangeFromKey(strKey, out strFuncName, out strRangeName);
@@ -1645,6 +1647,10 @@ namespace RiskSolver.SimModel
                             }
                             strFormula = strFormula.Remove(nPos, nLength);
                         }
+                        // The other keys' entries are found again in the shortened string, since
+                        // their positions were read from the whole formula.
+                        foundUses.Clear();
+                        new Parser().ParseCorrelation(rng, strFormula, ref foundUses);
                         // The formula is written after each key's entries. A failed write is
                         // ignored, and the next key works on the same string.
                         try
