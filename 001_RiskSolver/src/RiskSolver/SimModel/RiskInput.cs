@@ -335,8 +335,9 @@ namespace RiskSolver.SimModel
 
 		/// <summary>
 		/// A range becomes a submenu of its cells, and a cell becomes a button that calls
-		/// Input_OnAction. The button id replaces each '$' of the local address with '_', so $B$2
-		/// gives ID_B_2.
+		/// Input_OnAction. The button id is the sheet's index, the local address with each '$'
+		/// replaced by '_', and the distribution's index in its cell, so $B$2 on the first sheet
+		/// gives ID1__B_2_0.
 		/// </summary>
 		public string MenuXML
 		{
@@ -356,7 +357,7 @@ namespace RiskSolver.SimModel
 				}
 				else
 				{
-					strMenu = "<button id=\"ID" + strName.Replace('$', '_') + "\" label=\"" + strName + "\" onAction=\"Input_OnAction\"/> \r\n";
+					strMenu = "<button id=\"ID" + _range.Worksheet.Index + "_" + strName.Replace('$', '_') + "_" + DistIndex + "\" label=\"" + strName + "\" onAction=\"Input_OnAction\"/> \r\n";
 				}
 				return strMenu;
 			}

@@ -164,9 +164,10 @@ namespace RiskSolver.SimModel
                 }
                 else
                 {
-                    // A single cell becomes a button whose id swaps each '$' for '_', e.g. $B$3
-                    // gives ID_B_3, with the local address as its label.
-                    strXML = "<button id=\"ID" + name.Replace('$', '_') +
+                    // A single cell becomes a button whose id is its sheet's index and the address
+                    // with each '$' swapped for '_', e.g. $B$3 on the first sheet gives ID1__B_3,
+                    // with the local address as its label.
+                    strXML = "<button id=\"ID" + _range.Worksheet.Index + "_" + name.Replace('$', '_') +
                             "\" label=\"" + name + "\" onAction=\"Output_OnAction\"/> \r\n";
                 }
                 return strXML;
