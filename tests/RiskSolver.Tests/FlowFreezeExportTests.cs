@@ -42,6 +42,13 @@ namespace RiskSolver.Tests
             Assert.Equal("myData", (string)stage["actions"]["decisionTree-2Model"]["data"]);
             Assert.Equal("predict", (string)stage["actions"]["decisionTree-2Score"]["action"]);
             Assert.Equal("decisionTree-2Model", (string)stage["actions"]["decisionTree-2Score"]["fittedModel"]);
+
+            // A data node of a fitted model with no new data reads the model's data.
+            JObject scored = JObject.Parse(flow);
+            scored["nodes"][0]["funcId"] = 1001;
+            scored["nodes"][0]["params"] = new JObject(new JProperty("modelData", scored["nodes"][0]["params"]));
+            stage = (JObject)JObject.Parse(FlowConverter.ConvertFlow(scored.ToString(), "Conn1", "myFlow"))["decisionTree-2"];
+            Assert.Equal("Data!A2:C10", (string)stage["datasources"]["msExcelSrc"]["selection"]);
         }
 
         [Fact]

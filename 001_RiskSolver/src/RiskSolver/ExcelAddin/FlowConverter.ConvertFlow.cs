@@ -118,12 +118,11 @@ namespace RiskSolver.ExcelAddin
                             {
                                 JToken dataToken = null;
                                 // A 1000 node reads its ranges from params directly. A 1001 node
-                                // uses params.newData, or params.modelData when newData is present
-                                // but an empty string. A 1001 node with no newData property leaves
-                                // dataToken null, and the data_range check then throws.
+                                // uses params.newData, or params.modelData when newData is missing
+                                // or an empty string.
                                 if (node["funcId"].ToString() == "1000") {
                                     dataToken = node["params"];
-                                } else if (node["params"]["newData"] != null && node["params"]["newData"].ToString() == "")
+                                } else if (node["params"]["newData"] == null || node["params"]["newData"].ToString() == "")
                                 {
                                     dataToken = node["params"]["modelData"];
                                 } else
