@@ -62,6 +62,8 @@ namespace RSPClusterClientTests
             Notifier notifier = new Notifier();
 
             client.ClusterRun(1, 3, notifier);
+            // A batch of no runs ends at once.
+            Assert.True(System.Threading.Tasks.Task.Run(() => client.ClusterRun(1, 0, notifier)).Wait(10000));
             client.CloseSession();
 
             Assert.Equal(new[] { 0, 1, 2 }, notifier.Runs);

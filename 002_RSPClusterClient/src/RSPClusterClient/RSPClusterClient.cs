@@ -218,8 +218,10 @@ namespace RSPClusterClient
             // responses for all requests will eventually be handled by the previously registered Response Handler.
             //
             hpcClient.EndRequests();
-            // Blocks until the callback signals completion or cancellation.
-            evt.WaitOne();
+            // Blocks until the callback signals completion or cancellation; with no runs no
+            // response comes, so there is nothing to wait for.
+            if (numRuns > 0)
+                evt.WaitOne();
             
             // Passes true only when fewer responses were counted than requests sent, e.g. 10 sent
             // and 4 received after a stop.
@@ -319,7 +321,8 @@ namespace RSPClusterClient
             // responses for all requests will eventually be handled by the previously registered Response Handler.
             //
             hpcClient.EndRequests();
-            evt.WaitOne();
+            if (numRuns > 0)
+                evt.WaitOne();
             
             // As in the Excel path, true is passed only after an early stop left responses
             // outstanding.
