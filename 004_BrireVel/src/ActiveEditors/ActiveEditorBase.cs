@@ -167,12 +167,12 @@ namespace BrireVel.ActiveEditors
 		//				with the grid and gives it the focus.
 		public void StartEdit(CellAbstract cell, object Value)
 		{
-			// Assigns the fields directly rather than through the guarded CellPosition and Grid
-			// setters, so no re-use check is made here.
-			m_Grid = cell.Grid;
-			m_ptCell = cell.Position;
 			if (!IsEditing)
 			{
+				// Assigns the fields directly rather than through the guarded CellPosition and Grid
+				// setters, so no re-use check is made here; an editor already editing keeps its cell.
+				m_Grid = cell.Grid;
+				m_ptCell = cell.Position;
 				// The editor control is created only if the cell takes focus; otherwise nothing
 				// happens and IsEditing stays false.
 				if (Cell.Focus())
