@@ -11,6 +11,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -167,10 +168,11 @@ namespace RasonExceltest
             {
                 sb.AppendLine("                // Input cells " + input.Display + ". Fill them from any source your program can reach:");
                 sb.AppendLine("                // a database, a file, a web service.");
-                // A small range gets its workbook values inline as a 2-D initializer; a 2 x 2
-                // range, for example, gives new double[,] { { 1, 2 }, { 3, 4 } }. From 101 cells
-                // up, a loop is emitted instead.
-                if (input.Rows * input.Columns <= MaxLiteralElements)
+                // A small range of numbers gets its workbook values inline as a 2-D initializer; a
+                // 2 x 2 range, for example, gives new double[,] { { 1, 2 }, { 3, 4 } }. From 101
+                // cells up, or with a blank or text cell, a loop is emitted instead.
+                if (input.Rows * input.Columns <= MaxLiteralElements &&
+                    Enumerable.Range(0, input.Rows * input.Columns).All(k => getValue(input, k / input.Columns, k % input.Columns) is double))
                 {
                     sb.Append("                " + inputData + "[" + Quote(input.Name) + "].Value.Array = new double[,] { ");
                     for (int row = 0; row < input.Rows; row++)

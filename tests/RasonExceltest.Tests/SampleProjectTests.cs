@@ -67,6 +67,11 @@ namespace RasonExceltest.Tests
                 string strCode = SampleProject.Generate(model, model.GetInput);
                 Assert.Contains("using (JSONCalculator model = new JSONCalculator())", strCode);
                 Assert.Contains("model.InputData[\"rate\"].Value.Array = new double[,] { { 0.005 } };", strCode);
+                // A text cell can't be a number literal: its input gets the loop instead.
+                model.SetInput(model.Inputs.Find(i => i.Name == "rate"), 0, 0, "n/a");
+                strCode = SampleProject.Generate(model, model.GetInput);
+                Assert.Contains(" = model.InputData[\"rate\"];", strCode);
+                Assert.DoesNotContain("n/a", strCode);
             }
         }
     }
