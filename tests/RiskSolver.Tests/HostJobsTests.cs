@@ -448,8 +448,21 @@ namespace RiskSolver.Tests
             _excel.Calculate();
             Assert.InRange(InputsRankCorrelation(), -0.1, 0.1);
             JObject matrix = (JObject)JObject.Parse(_rs.Correlations_GetData(""))["matrices"][0];
+            // An edit with a blank value is refused, and the matrix stays as it was.
+            matrix["values"] = JArray.Parse("[[1,null],[null,1]]");
+            Assert.NotEqual("", _rs.Correlations_Save(matrix.ToString()));
+            Assert.Contains("PsiCorrMatrix", Formula("B2"));
             Assert.Equal("", _rs.Correlations_Delete("{\"key\":\"" + (string)matrix["key"] + "\"}"));
             Assert.Equal("=PsiTriangular(4,5,7)", Formula("B2"));
+            // Deleting a matrix strips every correlation argument of its cells, also where a cell names two matrices.
+            _excel.ActiveSheet.get_Range("B1", Type.Missing).Formula = "=PsiNormal(100,10,PsiCorrMatrix(Model!$D$1:$E$2,1),PsiCorrMatrix(Model!$G$1:$H$2,1))";
+            _excel.ActiveSheet.get_Range("B2", Type.Missing).Formula = "=PsiTriangular(4,5,7,PsiCorrMatrix(Model!$D$1:$E$2,2),PsiCorrMatrix(Model!$G$1:$H$2,2))";
+            foreach (string cells in new[] { "D1:E2", "G1:H2" })
+                _excel.ActiveSheet.get_Range(cells, Type.Missing).Value2 = new object[,] { { 1, 0.5 }, { 0.5, 1 } };
+            Timer user = AsUser("MessageBoxForm", f => f.Close());
+            _rs.Delete_CorrMatrix("Model!$D$1:$E$2", "");
+            user.Stop();
+            Assert.Equal("=PsiNormal(100,10)", Formula("B1"));
         }
     
         [Fact]
