@@ -745,7 +745,8 @@ namespace RiskSolver.SimModel
                     String strRealName = Global.ResourceLocator.GetDistName(strAbsAddr);
                     // When no distribution name exists, so the lookup returns the plain address,
                     // and the title is on another sheet than the matrix's (a copula's is its first
-                    // title's), the external address is used without its workbook name. For example, "[Book1]Sheet2!$A$1" becomes "Sheet2!$A$1".
+                    // title's), the external address is used without its workbook name. For
+                    // example, "[Book1]Sheet2!$A$1" becomes "Sheet2!$A$1".
                     if (strRealName == strAsSeenAddr && _Titles[i].Worksheet.Name != Worksheet.Name)
                     {
                         String strBook = _Titles[i].Worksheet.Parent.Name;
