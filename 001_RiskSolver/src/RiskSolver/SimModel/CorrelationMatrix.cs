@@ -1651,7 +1651,7 @@ namespace RiskSolver.SimModel
                         // The other keys' entries are found again in the shortened string, since
                         // their positions were read from the whole formula.
                         foundUses.Clear();
-                        new Parser().ParseCorrelation(rng, strFormula, ref foundUses);
+                        parser.ParseCorrelation(rng, strFormula, ref foundUses);
                         // The formula is written after each key's entries. A failed write is
                         // ignored, and the next key works on the same string.
                         try
