@@ -672,7 +672,7 @@ namespace RiskSolver
 			int i = strName.IndexOf('_');
 			if (i <= 0)
 				return strName;
-			if (strName[0] == 'W' && int.TryParse(strName.Substring(1, i - 1), out int nSheet))
+			if (strName[0] == 'W' && int.TryParse(strName.Substring(1, i - 1), out _))
 				return DecodeParamName(strName.Substring(i + 1));
 			return strName.Substring(0, i);
 		}
